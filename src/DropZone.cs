@@ -1,0 +1,55 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+/// <summary>
+/// Marks a cell as a drop target by setting expectedParent on the dragged object while the pointer
+/// is over it.
+/// </summary>
+public class DropZone : MonoBehaviour, IDropHandler, IPointerEnterHandler, IPointerExitHandler
+{
+    public void OnDrop(PointerEventData eventData)
+    {
+        
+    }
+
+    public void OnPointerEnter(PointerEventData eventData)
+    {
+        if (eventData.pointerDrag == null)
+        {
+            return;
+        }
+
+        DraggableObject d = eventData.pointerDrag.GetComponent<DraggableObject>();
+        if (d != null)
+        {
+            BaseInventoryItemView display = GetComponent<BaseInventoryItemView>();
+            if (display != null)
+            {
+                // Loot cells never become drop targets, so items cannot be dropped into loot.
+                if (display.cellType == ItemCellType.Loot || display.cellType == ItemCellType.PlayerLoot)
+                {
+                    return;
+                }
+            }
+            d.expectedParent = transform;
+        }
+    }
+
+    
+
+    public void OnPointerExit(PointerEventData eventData)
+    {
+        if (eventData.pointerDrag == null)
+        {
+            return;
+        }
+        
+        DraggableObject d = eventData.pointerDrag.GetComponent<DraggableObject>();
+        if (d != null)
+        {
+            // Leaving a cell clears the target, so a drop outside any cell returns the item to its
+            // origin.
+            d.expectedParent = null;
+        }
+    }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+/// <summary>
+/// Attribute class of show our enums as checkboxes!
+/// </summary>
+public class EnumFlagsAttribute : PropertyAttribute { }

@@ -1,0 +1,47 @@
+using System;
+using System.Collections;
+using UnityEngine;
+
+public class SpeakingObject : MonoBehaviour
+{
+    private event EventHandler OnInteractQuest;
+    public PlotQuestsSO plotQuestSO;
+    public DialogsStorage dialogsStorage;
+    public int questID;
+    public Speaker speaker;
+
+    private void Start()
+    {
+        
+    }
+
+    /// <summary>
+    /// Waits for the story controller, subscribes to quest changes, then shows the object only
+    /// while its quest is the current one.
+    /// </summary>
+    private IEnumerator CheckQuest()
+    {
+        while (plotQuestSO.plotController == null)
+        {
+            yield return new WaitForFixedUpdate();
+        }
+        plotQuestSO.plotController.OnQuestChangeEvent += OnPlayerQuestComplete;
+        OnInteractQuest += plotQuestSO.plotController.OnEventCall;
+        CheckActivation();
+    }
+
+    private void CheckActivation()
+    {
+        // Only the object whose questID matches the current story quest stays active.
+        var active = questID == plotQuestSO.plotController.currentQuest.QuestID;
+        gameObject.SetActive(active);
+    }
+    public void OnPlayerQuestComplete(object sender, EventArgs args)
+    {
+        CheckActivation();
+    }
+
+    public void InteractWithObject()
+    {
+    }
+}

@@ -1,0 +1,61 @@
+using UnityEngine;
+
+[CreateAssetMenu(menuName = "PluggableAI/Decisions/SwitchHill")]
+public class SwitchHillDecision : EnemyDecision
+{
+    /// <summary>
+    /// Decides whether the enemy should heal: the player must be within playerDetectRadius, and
+    /// another collider on the heal mask must be within hillRange.
+    /// </summary>
+    public override bool Decide(EnemyStateController controller)
+    {
+        if (controller.playerStatsSO.IsPlayerDie())
+        {
+            controller.stateEnum = StateEnum.Deffault; 
+            controller.animatorController.SpellAttackDisable();
+            return false; 
+        }
+        bool yes = false;
+
+        EnemyCloseAttackAbility enemyCloseAttackAbility = controller.GetComponent<EnemyCloseAttackAbility>();
+        EnemyCallEnemyAbility enemyCallEnemyAbility = controller.GetComponent<EnemyCallEnemyAbility>();
+        // Both close attack and call-enemy abilities are required; otherwise yes stays false.
+        if (enemyCloseAttackAbility != null && enemyCallEnemyAbility != null)
+        {
+            yes = controller.chaseTarget.gameObject.activeSelf && Vector3.Distance(controller.transform.position, controller.playerPosition.value) > enemyCloseAttackAbility.attackCloseRange;
+            // This assignment overwrites the previous line, so only the detect-radius check
+            // decides the result.
+            yes = Vector3.Distance(controller.transform.position, controller.playerPosition.value) < enemyCallEnemyAbility.playerDetectRadius;
+        }
+        if (yes)
+        {
+            EnemyHillAbility enemyHillAbility = controller.GetComponent<EnemyHillAbility>();
+            if (enemyHillAbility != null)
+            {
+                Collider[] overlapColliders = Physics.OverlapSphere(controller.transform.position, enemyHillAbility.hillRange, enemyHillAbility.mask);
+
+                // One hit means only the enemy itself is in range, so there is nobody to heal.
+                if (overlapColliders == null || overlapColliders.Length <= 1)
+                { // (1) т.к есть хоть кто, то в этом радиусе - это сам враг.
+                    yes = false; 
+                }
+            }
+            else
+            {
+                yes = false; 
+            }
+        }
+
+        // As in the distance decision, leaving HillAbillity returns true after the spell animation
+        // is disabled, so the state machine switches out.
+        if (!yes && controller.stateEnum == StateEnum.HillAbillity)
+        {
+            controller.animatorController.SpellAttackDisable();
+            return true;
+        }
+        else
+        {
+            return yes;
+        }
+    }
+}

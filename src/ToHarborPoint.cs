@@ -1,0 +1,22 @@
+using UnityEngine;
+
+/// <summary>
+/// Trigger that sends the player to a harbour scene; fromMap is cleared before loading.
+/// </summary>
+public class ToHarborPoint : MonoBehaviour
+{
+    private GameManager gameManager;
+    public string sceneToLoading;
+    private string playerTag = "Player";
+    private string gameMan = "GameManager";
+    private void OnTriggerEnter(Collider other)
+    {
+        if (other.gameObject.tag == playerTag)
+        {
+            // Throws if no object is tagged GameManager or it has no GameManager component.
+            gameManager = GameObject.FindGameObjectWithTag(gameMan).GetComponent<GameManager>();
+            gameManager.scenesManager.fromMap = false;
+            gameManager.LoadingScene(sceneToLoading);
+        }
+    }
+}

@@ -1,0 +1,21 @@
+using UnityEngine;
+
+
+/// <summary>
+/// Trigger that opens the map scene when the player enters.
+/// </summary>
+public class ToMapPoint : MonoBehaviour
+{
+    private GameManager gameManager;
+    private string playerTag = "Player";
+    private string gameMan = "GameManager";
+
+    private void OnTriggerEnter(Collider other)
+    {
+        if (other.gameObject.tag == playerTag)
+        {
+            gameManager = GameObject.FindGameObjectWithTag(gameMan).GetComponent<GameManager>();
+            gameManager.LoadingMapScene();
+        }
+    }
+}

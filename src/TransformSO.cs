@@ -1,0 +1,6 @@
+using UnityEngine;
+
+[CreateAssetMenu]
+public class TransformSO : ScriptableObject {
+    public Transform transform;
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+[CreateAssetMenu]
+public class Vector3SO : ScriptableObject {
+    public Vector3 value;
+}

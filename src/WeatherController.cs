@@ -1,0 +1,103 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+[Serializable]
+public class Weather
+{
+    public string name;
+    public int id;
+    public Color lightColor;
+    public float lightIntensity;
+    public GameObject particle;
+    public Vector3 offset;
+}
+
+/// <summary>
+/// A chance weight for one weather id; a larger rarity makes that weather more likely.
+/// </summary>
+[Serializable]
+public class IdChance
+{
+    public int id;
+    public float rarity;
+}
+
+public class WeatherController : MonoBehaviour
+{
+    public WeathersStorage weathersStorage;
+    public List<IdChance> weathersIDs;
+    public Light light;
+
+    private ParticleSystem particle;
+    private ParticleSystem subParticle;
+
+    public void Start()
+    {
+        GenerateWeather();
+    }
+
+    /// <summary>
+    /// Weighted random pick: with weights 2 and 1 a roll in 0..3 chooses the first when it is at
+    /// most 2, otherwise the second.
+    /// </summary>
+    public void GenerateWeather()
+    {
+        if (weathersIDs == null || weathersIDs.Count == 0)
+        {
+            return;
+        }
+
+        // The filter keeps storage order, so myWeathers[i] matches weathersIDs[i] only when both
+        // lists have the same ids in the same order.
+        List<Weather> myWeathers = weathersStorage.weathers.Where(w => weathersIDs.Any(we => we.id== w.id)).ToList();
+
+        float maxChance = 0f;
+        for (int i = 0; i < myWeathers.Count; i++)
+        {
+            maxChance += weathersIDs[i].rarity;
+        }
+
+        float randomWeather = UnityEngine.Random.Range(0f, maxChance);
+
+        int newPeather = 0;
+
+        for (int i = 0; i < myWeathers.Count; i++)
+        {
+            if (randomWeather <= weathersIDs[i].rarity)
+            {
+                newPeather = i;
+                break;
+            }
+            randomWeather -= weathersIDs[i].rarity;
+        }
+
+        Debug.Log(weathersIDs[newPeather].id + "_____" + myWeathers[newPeather].id);
+
+        Weather myWeather = myWeathers[newPeather];
+
+        light.color = myWeather.lightColor;
+        light.intensity = myWeather.lightIntensity;
+
+        // Parented to the main camera so the effect follows the view, placed at offset and tilted
+        // 45 degrees.
+        particle =
+        Instantiate(myWeather.particle, Vector3.zero, Quaternion.identity, Camera.main.transform)
+            .GetComponent<ParticleSystem>();
+
+        particle.transform.localPosition = myWeather.offset;
+        particle.transform.localRotation = Quaternion.Euler(new Vector3(-45, 0, 0));
+
+        particle.Play();
+        subParticle = particle.GetComponentInChildren<ParticleSystem>();
+    }
+
+    public void OnDestroy()
+    {
+        if (particle != null)
+        {
+            Destroy(particle.gameObject);
+        }
+    }
+}
