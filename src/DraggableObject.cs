@@ -309,7 +309,7 @@ public class DraggableObject : MonoBehaviour,
         {
             EventItemInfo eventInfo = new EventItemInfo();
             eventInfo.objectName = displayer.itemSlot.GetSource();
-            displayer.inventorySO.inventory.ComplexAdd(displayer.itemSlot, eventInfo, makeUniq: false, throwIfFull: false,takeFromLoot: true);
+            displayer.inventorySO.inventory.ComplexAdd(displayer.itemSlot, eventInfo, ShowNotification: false, questAdd: false, sendEvent: true);
         }
         else
         {
@@ -333,7 +333,7 @@ public class DraggableObject : MonoBehaviour,
             }
             else
             { 
-                // takeFromLoot is set only when the right panel shows loot, so chest items are
+                // sendEvent is set only when the right panel shows loot, so chest items are
                 // added as normal.
                 bool takeLoot = false;
                 if (displayer.menuState.rightPanel == ItemCellType.Loot || displayer.menuState.rightPanel == ItemCellType.PlayerLoot)
@@ -342,7 +342,7 @@ public class DraggableObject : MonoBehaviour,
                 }
                 EventItemInfo eventInfo = new EventItemInfo();
                 eventInfo.objectName = displayer.itemSlot.GetSource();
-                displayer.inventorySO.inventory.ComplexAdd(displayer.itemSlot, eventInfo, makeUniq: false, throwIfFull: true, takeFromLoot: takeLoot);
+                displayer.inventorySO.inventory.ComplexAdd(displayer.itemSlot, eventInfo, ShowNotification: false, questAdd: true, sendEvent: takeLoot);
             }
         }
         else

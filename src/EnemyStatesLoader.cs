@@ -1,4 +1,3 @@
-using RPG.StateMachine;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

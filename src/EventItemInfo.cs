@@ -1,4 +1,3 @@
-using DT;
 using UnityEngine;
 using UnityEngine.Networking;
 

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using MELREREL.SaveSystem;
 using System;
-using MELREREL.Tools;
 using System.Linq;
 
 public class Inventory : MonoBehaviour

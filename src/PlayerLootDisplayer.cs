@@ -55,7 +55,7 @@ public class PlayerLootDisplayer : MonoBehaviour
 
         for (int i = 0; i < itemsDisplayers.Count; i++)
         {
-            // Empty slots are skipped; the others go through ComplexAdd with throwIfFull false, so
+            // Empty slots are skipped; the others go through ComplexAdd without notifications;
             // items that do not fit stay in the loot.
             if (inventory.inventory.playerLoot.items[i].ItemID == InventorySlot.noItemId)
             {

@@ -3,13 +3,12 @@ using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using System;
 
-public delegate int GetIntDelegate();
 public delegate string GetStringDelegate(string text);
 /// <summary>
 /// Supplies the background sprite for a recipe tile from the recipe's item ID, price and required
 /// level.
 /// </summary>
-public delegate Sprite GetRecipeBackground(string itemID, int price, int level);
+public delegate Sprite GetRecipeBackground(int itemID, int price, int level);
 
 /// <summary>
 /// Recipe tile that greys out and locks recipes above the player's level and raises clickEvent when

@@ -1,0 +1,14 @@
+/// <summary>
+/// What a rewarded advert is shown for.
+/// </summary>
+public enum AppodealType
+{
+    None,
+    Travel,
+    Building,
+    Craft,
+    LootBox,
+    GoldCoin,
+    EnergyPoint,
+    PlayerDie
+}

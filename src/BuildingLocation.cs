@@ -1,0 +1,8 @@
+/// <summary>
+/// Analytics label: where a building stands.
+/// </summary>
+public enum BuildingLocation
+{
+    ship,
+    island
+}

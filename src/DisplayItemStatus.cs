@@ -1,0 +1,10 @@
+/// <summary>
+/// What an item cell shows under the icon.
+/// </summary>
+public enum DisplayItemStatus
+{
+    NoItem,
+    Nothing,
+    SliderOnly,
+    CountOnly
+}

@@ -1,0 +1,4 @@
+/// <summary>
+/// Gives the localized text for a key.
+/// </summary>
+public delegate string GetLocalizedString(string key);

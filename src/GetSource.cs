@@ -1,0 +1,4 @@
+/// <summary>
+/// Names where an item came from.
+/// </summary>
+public delegate string GetSource();

@@ -1,0 +1,7 @@
+/// <summary>
+/// Kind of diary note.
+/// </summary>
+public enum NoteType
+{
+    Normal
+}

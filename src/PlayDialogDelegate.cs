@@ -1,0 +1,4 @@
+/// <summary>
+/// Plays a dialog.
+/// </summary>
+public delegate void PlayDialogDelegate(Dialog dialog);

@@ -1,0 +1,9 @@
+/// <summary>
+/// The player's class.
+/// </summary>
+public enum PlayerClass
+{
+    Pirate,
+    Inventor,
+    Sailor
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// What the player is doing.
+/// </summary>
+public enum PlayerStateEnum
+{
+    Deffault,
+    Attack,
+    Collect
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Analytics label: what happened to a quest.
+/// </summary>
+public enum QuestStatus
+{
+    completed,
+    skipped,
+    generated
+}

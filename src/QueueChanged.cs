@@ -1,0 +1,4 @@
+/// <summary>
+/// Raised when the craft queue changes.
+/// </summary>
+public delegate void QueueChanged();

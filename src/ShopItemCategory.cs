@@ -1,0 +1,9 @@
+/// <summary>
+/// Shop tab an offer belongs to.
+/// </summary>
+public enum ShopItemCategory
+{
+    Equipmant,
+    Resource,
+    Coin
+}

@@ -1,0 +1,10 @@
+/// <summary>
+/// What an enemy is doing.
+/// </summary>
+public enum StateEnum
+{
+    Deffault,
+    CloseAttack,
+    DistanceAttack,
+    HillAbillity
+}
