@@ -21,7 +21,7 @@ public class AdjustReporter : MonoBehaviour
 
     public List<string> levelUpTokens = new List<string>();
 
-    readonly string convertURLPrefix = "https://apilayer.net/api/convert?access_key=YOUR_APILAYER_ACCESS_KEY&from=";
+    public string convertURLPrefix = "https://apilayer.net/api/convert?access_key=YOUR_APILAYER_ACCESS_KEY&from=";
     readonly string convertURLSufix = "&to=USD&amount=";
 
     public void LevelUpEvent()

@@ -48,6 +48,7 @@ public class AllRewardsDisplayer : MonoBehaviour
         var player = GameObject.FindGameObjectWithTag("Player");
         playerRewards = player.GetComponent<PlayerRewards>();
         playerRewards.onChestRemvoe += OnRewardsSizeChange;
+        onOpenCrate += player.GetComponent<PlotSequenceController>().OnEventCall;
         spinList = rouletteItemsContainer.GetComponentsInChildren<ItemInRewardDisplayer>().ToList();
         for (int i = 0; i < spinList.Count; i++)
         {

@@ -71,7 +71,11 @@ public class AppodealManager : MonoBehaviour
                     break;
 
                 case AppodealType.LootBox:
-                    rouletteDisplayer.Spin();
+                    // The earned-crates screen, when it is the one open, asked for this ad.
+                    if (rewardsDisplayer.isActiveAndEnabled)
+                        rewardsDisplayer.AfterAdWached();
+                    else
+                        rouletteDisplayer.Spin();
                     break;
 
                 case AppodealType.GoldCoin:

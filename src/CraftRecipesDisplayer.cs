@@ -214,13 +214,12 @@ public class CraftRecipesDisplayer : MonoBehaviour
 
             SelectedRecipe = recipeDisp;
             SelectedRecipe.HighlightObject();
-            maxCount = storage.Items.FirstOrDefault(i => i.Id == SelectedRecipe.recipe.ItemID).MaxInStack;
+            countToCraft = 1;
         }
 
-        // This overwrites the stack size read above, so the count buttons always cap countToCraft
-        // at 1.
-        maxCount = 1;
-        countToCraft = 1;
+        // The count buttons cap countToCraft at the item's stack size; the count resets only when
+        // the selection changes.
+        maxCount = storage.Items.FirstOrDefault(i => i.Id == SelectedRecipe.recipe.ItemID).MaxInStack;
         
         DispRecipeImage.sprite = recipeDisp.MainImage.sprite;
 

@@ -68,6 +68,7 @@ public class DisplayWeapon : MonoBehaviour
                 DefaultIcon.gameObject.SetActive(true);
                 mainImage.gameObject.SetActive(false);
                 countText.gameObject.SetActive(false);
+                durability.gameObject.SetActive(false);
                 // Resets the fill so a bar shown later does not keep the last item's wear.
                 durability.fillAmount = 1;
                 break;

@@ -202,7 +202,7 @@ public class DraggableObject : MonoBehaviour,
         // Items taken from a fallen player do not count towards collect quests.
         if (displayer.itemSlot.GetSource() != "Dead Player")
         {
-            displayer.inventorySO.inventory.GetComponent<PlotSequenceController>().OnEventCall(this, new CollectQuestEventArgs(item.count, QuestType.Collect, otherItem.itemSlot.ItemID));
+            displayer.inventorySO.inventory.GetComponent<PlotSequenceController>().OnEventCall(this, new CollectQuestEventArgs(item.count, QuestType.Collect, displayer.itemSlot.ItemID));
         }
     }
 

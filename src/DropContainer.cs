@@ -316,7 +316,7 @@ public class DropContainer : MonoBehaviour
                 loot[i].ItemInfo = item;
                 if ((item.InventorySlotType & Inventory.StackableSlotType) == 0 && (item.InventorySlotType & InventorySlotType.Bag) == 0 && item.InventorySlotType != 0 && item.InventorySlotType != InventorySlotType.Story)
                 {
-                    float durq = UnityEngine.Random.Range(items[i].minValue, items[i].maxValue + 1f);
+                    float durq = UnityEngine.Random.Range(items[i].minValue, items[i].maxValue);
                     loot[i].currentDurability = durq * ((EquipmentItemInfo)loot[i].ItemInfo).maxDurability / 100f;
                     loot[i].CurrentCount = 1;
                 }

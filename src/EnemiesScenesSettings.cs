@@ -73,6 +73,11 @@ public class SceneEnemiesController : MonoBehaviour
     public EnemiesScenesStorage enemiesScenesStorageSO;
     private int countEnemies; 
 
+    private void Start()
+    {
+        Init();
+    }
+
     /// <summary>
     /// For each area of the active scene, picks the first candidate whose roll passes, hides the
     /// extra spawners and places the rest.

@@ -58,4 +58,13 @@ public class GameEventConcreteListener {
         listenerList = _listener;
         gameEvent = _gameEvent;
     }
+
+    public override bool Equals(object obj) {
+        GameEventConcreteListener other = obj as GameEventConcreteListener;
+        return other != null && other.listenerList == listenerList && other.gameEvent == gameEvent;
+    }
+
+    public override int GetHashCode() {
+        return System.HashCode.Combine(listenerList, gameEvent);
+    }
 }

@@ -325,8 +325,8 @@ public class GameManager : MonoBehaviour
         playerRestObjects.restorableObjects = new List<RestorableObjectData>();
     }
 
-    readonly string webTest = "https://test.gameserver.example/api/";
-    readonly string webBase = "http://203.0.113.5/api/";
+    public string webTest = "https://test.gameserver.example/api/";
+    public string webBase = "http://203.0.113.5/api/";
 
     string playerCurrentLanguage = "curent_game_language";
 

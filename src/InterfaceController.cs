@@ -212,10 +212,8 @@ public class InterfaceController : MonoBehaviour
             // Deffault as the current window. There is no same-window check here, so reopening one
             // of them while it is already open slides it in again.
             if (slideCoroutine != null) return;
-            // anchoredBox is slid here even though playerLootPannel is the panel being shown.
-            // anchoredPlayerLoot is never moved.
             argumentVectors.Add(anchoredInventory);
-            argumentVectors.Add(anchoredBox);
+            argumentVectors.Add(anchoredPlayerLoot);
             prevWindow = currentWindow;
             // Recording Deffault (0) means any slide into a container comes from the left, unless
             // the previous window was also Deffault.
@@ -371,9 +369,8 @@ public class InterfaceController : MonoBehaviour
         else
         {
             if (slideCoroutine != null) return;
-            // The workbench slides the box anchor, not the workbench panel itself.
             argumentVectors.Add(anchoredInventory);
-            argumentVectors.Add(anchoredBox);
+            argumentVectors.Add(workbenchPannel.GetComponent<RectTransform>());
             prevWindow = currentWindow;
             currentWindow = OpenedWindow.Deffault;
             slideCoroutine = StartCoroutine(SlideScreen(argumentVectors));
@@ -600,8 +597,7 @@ public class InterfaceController : MonoBehaviour
         else
         {
             if (slideCoroutine != null || currentWindow == OpenedWindow.SettingsPanel) return;
-            // Settings reuses the technologies anchor. Settings panel itself is never slid.
-            argumentVectors.Add(anchoredTech);
+            argumentVectors.Add(settingsPanel.GetComponent<RectTransform>());
             prevWindow = currentWindow;
             currentWindow = OpenedWindow.SettingsPanel;
             slideCoroutine = StartCoroutine(SlideScreen(argumentVectors));
@@ -808,7 +804,7 @@ public class InterfaceController : MonoBehaviour
         {
             if (slideCoroutine != null) return;
             argumentVectors.Add(anchoredInventory);
-            argumentVectors.Add(anchoredChest);
+            argumentVectors.Add(shipChestTransform.GetComponent<RectTransform>());
             prevWindow = currentWindow;
             currentWindow = OpenedWindow.Deffault;
             slideCoroutine = StartCoroutine(SlideScreen(argumentVectors));

@@ -98,8 +98,9 @@ public class ItemInCraftDisplayer : MonoBehaviour, IPointerClickHandler
     public void OnPointerClick(PointerEventData eventData)
     {
        
-        // Clicks only count on Available slots; a null itemInCraft throws here.
-        if (itemInCraft.type == ItemInQueueType.Available)
+        // Clicks only count on locked slots, which the queue offers for sale; a null itemInCraft
+        // throws here.
+        if (itemInCraft.type == ItemInQueueType.Unavailable)
         {
             if (clickEvent != null)
             {

@@ -351,7 +351,7 @@ public class PlayerShipStuffStorage : ScriptableObject
         if (NewManagerSet != null)
         {
             Debug.Log("Hello");
-            NewManagerSet(this, new System.EventArgs());
+            NewManagerSet(currentCellManager, new System.EventArgs());
         }
     }
     

@@ -58,8 +58,35 @@ public class PlayerTechnologies : MonoBehaviour
     }
 
     /// <summary>
-    /// Rewards and events fire only when the id is in the player's list, but canBuild is cleared in
-    /// any case.
+    /// Starts the timed build of a technology recipe: timeToBuild counts down in Update, and the
+    /// build ends at zero.
+    /// </summary>
+    public void StartBuild(CraftRecipe recipe)
+    {
+        recipeSO = recipe;
+        timeToBuild = recipe.CraftTime;
+        canBuild = true;
+        startBuildingEvent.Raise();
+    }
+
+    private void Update()
+    {
+        if (!canBuild)
+        {
+            return;
+        }
+        timeToBuild -= Time.deltaTime;
+        buildingTimerEvent.Raise();
+        if (timeToBuild <= 0)
+        {
+            timeToBuild = 0;
+            playerStatsSO.EndBuild(recipeSO.ItemID);
+        }
+    }
+
+    /// <summary>
+    /// The technology becomes Built and rewards and events fire only when the id is in the
+    /// player's list, but canBuild is cleared in any case.
     /// </summary>
     public void EndBuildStudied(int id)
     {
@@ -71,6 +98,7 @@ public class PlayerTechnologies : MonoBehaviour
 
         if (changeItemState != null)
         {   
+            changeItemState.technologyState = TechnologyState.Built;
             onBuildEvent?.Invoke(this, new TechQuestEventArgs(1, QuestType.Build, changeItemState.id));
             endBuildingEvent.Raise();
             notificationEndBuildingEvent.Raise(NotificationType.EndBuilding);

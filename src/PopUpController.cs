@@ -435,7 +435,11 @@ public class PopUpController : MonoBehaviour {
                 break;
 
             case PopUpState.SpendCraftConfirm:
-                workbenchDisplayer.OnSkipButtonClick();
+                // The craft queue and the workbench both ask through Craft; the open one asked.
+                if (craft.isActiveAndEnabled)
+                    craft.OnSkipButtonClick();
+                else
+                    workbenchDisplayer.OnSkipButtonClick();
                 break;
 
             case PopUpState.NoSpace:

@@ -131,7 +131,7 @@ public class ResourceDetector : MonoBehaviour
             if (resources != null && resources.Length > 0)
             {
                 // The current target is kept as the starting candidate while it remains active.
-                Transform tempTarget = currentResource == null || currentResource.gameObject.activeInHierarchy == false || currentResource.gameObject.layer != (int)mask ? resources[0].transform : currentResource;
+                Transform tempTarget = currentResource == null || currentResource.gameObject.activeInHierarchy == false || (mask.value & (1 << currentResource.gameObject.layer)) == 0 ? resources[0].transform : currentResource;
 
                 for (int i = 0; i < resources.Length; i++)
                 {
@@ -197,7 +197,7 @@ public class ResourceDetector : MonoBehaviour
 
                 if (currRes != null && currRes.Count > 0)
                 {
-                    Transform tempTarget = currentResource == null || currentResource.gameObject.activeInHierarchy == false || currentResource.gameObject.layer != (int)mask ? currRes[0].resource : currentResource;
+                    Transform tempTarget = currentResource == null || currentResource.gameObject.activeInHierarchy == false || (mask.value & (1 << currentResource.gameObject.layer)) == 0 ? currRes[0].resource : currentResource;
                     for (int i = 0; i < currRes.Count; i++)
                     {
                         if (Vector3.Distance(currRes[i].resource.position, transform.position) + deltaDistance < Vector3.Distance(tempTarget.transform.position, transform.position))

@@ -22,9 +22,9 @@ public class SelectedButton : MonoBehaviour, IPointerClickHandler
 
     private void OnEnable()
     {
-        // Toggles rather than resets, so the blocked state flips each time the object is
-        // re-enabled.
-        isSelected = !isSelected;
+        // Resets on every enable; the panel that opens selects its tab again through the
+        // controller.
+        isSelected = false;
     }
 
     public void OnClick()

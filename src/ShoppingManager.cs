@@ -17,7 +17,7 @@ public class ShoppingManager : MonoBehaviour
     public string keyCoinName = "keyCoinPurchase";
 
     public float googleInterestRate = 0.3f;
-    private readonly string convertURLPrefix = "https://apilayer.net/api/convert?access_key=YOUR_ACCESS_KEY&from=";
+    public string convertURLPrefix = "https://apilayer.net/api/convert?access_key=YOUR_ACCESS_KEY&from=";
     private readonly string convertURLSufix = "&to=USD&amount=";
 
     void Start()

@@ -107,8 +107,9 @@ public class TechnologiesDisplay : MonoBehaviour
         List<CraftRecipe> techs = new List<CraftRecipe>();
         List<Technology> techListConctrete = new List<Technology>();
         CraftRecipe currentRecipe = new CraftRecipe();
-        // One star count per TechnologyType, in enum order: the number of tree entries of that
-        // type; built stars are always 0 here.
+        // One entry per TechnologyType that has technologies, in enum order: the first level not
+        // yet built (the last level once all are), with the type's level count and built count as
+        // its stars.
         foreach (TechnologyType type in Enum.GetValues(typeof(TechnologyType)))
         {
             techListConctrete = technologiesTree.technologies.Where(someTech => someTech.technologyType == type).ToList();
@@ -119,20 +120,21 @@ public class TechnologiesDisplay : MonoBehaviour
                 techs.Add(currentRecipe);
                 currentTech = currentRecipe.ItemID;
             }
-            allStarList.Add(techListConctrete.Count);
-
-            int build = 0;
-            buildStarList.Add(build);
+            if (techs.Count > 0)
+            {
+                int build = techs.Count(someRecipe => playerStatsSO.IsBuild(someRecipe.ItemID));
+                resList.Add(techs[Math.Min(build, techs.Count - 1)]);
+                allStarList.Add(techListConctrete.Count);
+                buildStarList.Add(build);
+            }
             techs.Clear();
         }
 
-        // resList is never filled, so the display loop below runs zero times as written.
         recipes = resList;
         for (int i = 0; i < recipes.Count; ++i)
         {
             TechnologyDisplayer recipeDisplayer = Instantiate(techPrefab, techContainer).GetComponent<TechnologyDisplayer>();
-			// Star lists are indexed by recipe position, which assumes one recipe per technology
-			// type in enum order.
+			// Star lists are indexed like resList: one entry per technology type.
 			recipeDisplayer.allStar = allStarList[i];
 			recipeDisplayer.buildStar = buildStarList[i];
             recipeDisplayer.clickEvent += DisplayRecipe;
@@ -270,9 +272,10 @@ public class TechnologiesDisplay : MonoBehaviour
         EventItemInfo eventInfo = new EventItemInfo();
         eventInfo.objectName = selectedTech.recipe.Name;
         eventInfo.detail1 = ItemDetail1.produced.ToString();
-        // Consumes the components and tags the craft as produced, then rebuilds the list to
-        // refresh states.
+        // Consumes the components and tags the craft as produced, starts the timed build, then
+        // rebuilds the list to refresh states.
         inventory.inventory.UseItemsForCraft(selectedTech.recipe.Components, eventInfo);
+        playerStatsSO.playerTechnologies.StartBuild(selectedTech.recipe);
 
         LoadRecipesTable();
     }
@@ -283,7 +286,6 @@ public class TechnologiesDisplay : MonoBehaviour
 		if (playerStatsSO.playerManager.currentPlayerStats.techCoin >= technologiesTree.technologies.First(someItem => someItem.id == selectedTech.recipe.ItemID).coinCost)
 		{
 			playerStatsSO.LearnTechnology(selectedTech.recipe.ItemID);
-			playerStatsSO.ChangeTechCoin(-1 * technologiesTree.technologies.First(someItem => someItem.id == selectedTech.recipe.ItemID).coinCost);
             // Notifies the plot controller so learn quests can advance.
             OnLearnOrBuildEvent(this, new TechQuestEventArgs(1, QuestType.Learn, selectedTech.recipe.ItemID));
             LoadRecipesTable();
@@ -321,6 +323,8 @@ public class TechnologiesDisplay : MonoBehaviour
     public void ImmediatlyBuildConfirmed()
     {
         playerStatsSO.ChangeGoldCoin(-1 * goldCost);
+        // The build timer ends the build on its next tick.
+        playerStatsSO.playerTechnologies.timeToBuild = 0;
     }
 
     public void ReloadScreen()

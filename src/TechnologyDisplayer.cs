@@ -72,13 +72,12 @@ public class TechnologyDisplayer : MonoBehaviour, IPointerClickHandler
 			NotificationImage.color = new Color(0, 0, 0, 0);
 			notificationText.gameObject.SetActive(false);
 
-			// Here allStar drives buildStarImages and buildStar drives allStarImages; both lists
-			// must be at least as long as the counts.
+			// Both lists must be at least as long as the counts.
 			for (int i = 0; i < allStar; ++i) {
-				buildStarImages[i].gameObject.SetActive(true);
+				allStarImages[i].gameObject.SetActive(true);
 			}
 			for (int i = 0; i < buildStar; ++i) {
-				allStarImages[i].gameObject.SetActive(true);
+				buildStarImages[i].gameObject.SetActive(true);
 			}
 		}
     }

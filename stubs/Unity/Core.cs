@@ -230,6 +230,13 @@ namespace UnityEngine
             get { return selfActive; }
         }
 
+        [Obsolete("GameObject.active is obsolete. Use GameObject.SetActive(), GameObject.activeSelf or GameObject.activeInHierarchy.")]
+        public bool active
+        {
+            get { return activeInHierarchy; }
+            set { SetActive(value); }
+        }
+
         public bool activeInHierarchy
         {
             get

@@ -314,7 +314,7 @@ namespace UnityEngine
                 throw new ArgumentException("JSON must represent an object type.");
             }
             object target = UnityContractResolver.CreateInstance(type);
-            Populate(json, target, type);
+            Populate(json, target);
             return target;
         }
 
@@ -332,15 +332,14 @@ namespace UnityEngine
             {
                 throw new ArgumentNullException(nameof(objectToOverwrite));
             }
-            Type type = objectToOverwrite.GetType();
-            if (type.IsValueType)
+            if (objectToOverwrite.GetType().IsValueType)
             {
-                throw new ArgumentException("Cannot overwrite a value type; box it and use FromJson instead.");
+                throw new ArgumentException("FromJsonOverwrite needs a class instance, not a struct.");
             }
-            Populate(json, objectToOverwrite, type);
+            Populate(json, objectToOverwrite);
         }
 
-        private static void Populate(string json, object target, Type type)
+        private static void Populate(string json, object target)
         {
             try
             {
@@ -357,7 +356,7 @@ namespace UnityEngine
                     {
                         if (reader.TokenType != JsonToken.Comment)
                         {
-                            throw new ArgumentException("JSON parse error: The document root must not follow by other values.");
+                            throw new ArgumentException("JSON parse error: extra text after the root object.");
                         }
                     }
                 }
@@ -380,7 +379,7 @@ namespace UnityEngine
                 TypeNameHandling = TypeNameHandling.None,
                 ObjectCreationHandling = ObjectCreationHandling.Replace,
                 MissingMemberHandling = MissingMemberHandling.Ignore,
-                ReferenceLoopHandling = ReferenceLoopHandling.Serialize,
+                ReferenceLoopHandling = ReferenceLoopHandling.Ignore,
                 PreserveReferencesHandling = PreserveReferencesHandling.None,
                 MaxDepth = 64,
             });
@@ -491,15 +490,9 @@ namespace UnityEngine
             if (IsEngineObject(fieldType) || IsEngineObject(ElementType(fieldType)))
             {
                 // Engine objects are written by reference and never read back.
-                if (IsEngineObject(fieldType))
-                {
-                    property.Converter = objectReferenceConverter;
-                }
-                else
-                {
-                    property.ItemConverter = objectReferenceConverter;
-                    property.ValueProvider = new UnityValueProvider(property.ValueProvider, fieldType);
-                }
+                property.Converter = objectReferenceConverter;
+                property.ItemConverter = null;
+                property.ValueProvider = new UnityValueProvider(property.ValueProvider, fieldType);
                 property.NullValueHandling = NullValueHandling.Include;
                 property.ShouldDeserialize = _ => false;
             }
@@ -546,7 +539,7 @@ namespace UnityEngine
 
         private static bool IsSerializedField(FieldInfo field)
         {
-            if (field.IsStatic || field.IsInitOnly || field.IsLiteral || field.IsNotSerialized)
+            if (field.IsStatic || field.IsInitOnly || field.IsLiteral || field.IsDefined(typeof(NonSerializedAttribute), false))
             {
                 return false;
             }
@@ -669,6 +662,9 @@ namespace UnityEngine
         /// </summary>
         private sealed class UnityValueProvider : IValueProvider
         {
+            // Stands for a null engine object reference, written as {"instanceID":0}.
+            private static readonly object NoObject = new object();
+
             private readonly IValueProvider inner;
             private readonly Type fieldType;
 
@@ -688,6 +684,10 @@ namespace UnityEngine
                 if (fieldType == typeof(string))
                 {
                     return "";
+                }
+                if (IsEngineObject(fieldType))
+                {
+                    return NoObject;
                 }
                 if (fieldType.IsArray)
                 {
@@ -722,9 +722,27 @@ namespace UnityEngine
 
             public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
             {
+                IEnumerable collection = value as IEnumerable;
+                if (collection != null && !(value is Object))
+                {
+                    writer.WriteStartArray();
+                    foreach (object item in collection)
+                    {
+                        WriteReference(writer, item as Object);
+                    }
+                    writer.WriteEndArray();
+                }
+                else
+                {
+                    WriteReference(writer, value as Object);
+                }
+            }
+
+            private static void WriteReference(JsonWriter writer, Object obj)
+            {
                 writer.WriteStartObject();
                 writer.WritePropertyName("instanceID");
-                writer.WriteValue(InstanceId(value as Object));
+                writer.WriteValue(obj == null ? 0 : obj.GetInstanceID());
                 writer.WriteEndObject();
             }
 
@@ -732,15 +750,6 @@ namespace UnityEngine
             {
                 reader.Skip();
                 return existingValue;
-            }
-
-            private static int InstanceId(Object obj)
-            {
-                if (obj == null)
-                {
-                    return 0;
-                }
-                return obj.GetInstanceID();
             }
         }
     }

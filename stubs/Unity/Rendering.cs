@@ -328,6 +328,54 @@ namespace UnityEngine
         public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
     }
 
+    // Sorting layers are project settings; any name asked for gets an id, "Default" is 0.
+    public static class SortingLayer
+    {
+        private static readonly Dictionary<string, int> ids = new Dictionary<string, int> { { "Default", 0 } };
+
+        public static int NameToID(string name)
+        {
+            if (name == null)
+            {
+                return 0;
+            }
+            lock (ids)
+            {
+                if (!ids.TryGetValue(name, out int id))
+                {
+                    id = ids.Count;
+                    ids[name] = id;
+                }
+                return id;
+            }
+        }
+
+        public static string IDToName(int id)
+        {
+            lock (ids)
+            {
+                foreach (KeyValuePair<string, int> pair in ids)
+                {
+                    if (pair.Value == id)
+                    {
+                        return pair.Key;
+                    }
+                }
+            }
+            return "<unknown layer>";
+        }
+    }
+
+    // Editor-only drawing: nothing is drawn.
+    public static class Gizmos
+    {
+        public static Color color { get; set; } = Color.white;
+
+        public static void DrawCube(Vector3 center, Vector3 size)
+        {
+        }
+    }
+
     public enum FullScreenMovieControlMode
     {
         Full = 0,

@@ -169,11 +169,26 @@ namespace UnityEngine.UI
     {
         [SerializeField]
         private bool m_Interactable = true;
+        [SerializeField]
+        private Graphic m_TargetGraphic;
 
         public bool interactable
         {
             get { return m_Interactable; }
             set { m_Interactable = value; }
+        }
+
+        // Unset, it is the graphic on the same object, as the editor sets it when the widget is made.
+        public Graphic targetGraphic
+        {
+            get { return m_TargetGraphic != null ? m_TargetGraphic : GetComponent<Graphic>(); }
+            set { m_TargetGraphic = value; }
+        }
+
+        public Image image
+        {
+            get { return targetGraphic as Image; }
+            set { m_TargetGraphic = value; }
         }
     }
 
@@ -440,14 +455,10 @@ namespace UnityEngine.UI
         public int characterLimit
         {
             get { return m_CharacterLimit; }
-            set
-            {
-                m_CharacterLimit = Math.Max(0, value);
-                text = m_Text;
-            }
+            set { m_CharacterLimit = Math.Max(0, value); }
         }
 
-        // Cut to characterLimit when it is set; onValueChanged is raised on a change.
+        // Cut to characterLimit when there is one; onValueChanged is raised on a change.
         public string text
         {
             get { return m_Text; }
