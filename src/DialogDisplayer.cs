@@ -29,6 +29,7 @@ public class DialogDisplayer : MonoBehaviour
 
     private void Awake()
     {
+        plot.plotController.showDialog += PlayDialog;
         // The dialog starts hidden and is shown only through PlayDialog.
         gameObject.SetActive(false);
     }

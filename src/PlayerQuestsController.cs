@@ -64,6 +64,7 @@ public class PlayerQuestsController : MonoBehaviour
     /// </summary>
     void Awake()
     {
+        questsController.playerQuests = this;
         GetVariblesAndSubEvents();
         LoadData();
         GameManager gm = GameObject.FindObjectOfType<GameManager>();
@@ -237,7 +238,7 @@ public class PlayerQuestsController : MonoBehaviour
                 LocReporter.Quests(quests[i].QuestName, QuestStatus.completed.ToString());
                 // A missing reward entry only skips the chest report; the notification and diary
                 // update still run.
-                RewardContainter container = rewardsStorage.rewards.FirstOrDefault(r => r.id == quests[i].QuestID);
+                RewardContainter container = rewardsStorage.rewards.FirstOrDefault(r => r.id == quests[i].quest.rewardID);
                 inventory.notificationEvent.Raise(NotificationType.CompleteQuest);
                 playerDiary.InvokeQuestsCountCange();
                 if(container!=null)
@@ -373,7 +374,7 @@ public class PlayerQuestsController : MonoBehaviour
         quests = new List<QuestController>();
         for (int i = 0; i < QuestsCount; i++)
         {
-            quests.Add(new QuestController());
+            Quests.Add(new QuestController());
         }
         starQuest = new QuestController();
     }

@@ -203,7 +203,7 @@ public class PlotSequenceController : MonoBehaviour
         if (!wasDone && currentQuest.IsDone)
         {
             LocReporter.Quests(currentQuest.QuestName, QuestStatus.completed.ToString());
-            RewardContainter chests = rewardsStorage.rewards.FirstOrDefault(r => r.id == currentQuest.QuestID);
+            RewardContainter chests = rewardsStorage.rewards.FirstOrDefault(r => r.id == currentQuest.quest.rewardID);
             playerDiary.InvokeQuestsCountCange();
             inventory.notificationEvent.Raise(NotificationType.CompleteQuest);
             if(chests != null)
@@ -307,7 +307,7 @@ public class PlotSequenceController : MonoBehaviour
         {
             currentQuest.CompleteQuest();
             LocReporter.Quests(currentQuest.QuestName, QuestStatus.completed.ToString());
-            RewardContainter chests = rewardsStorage.rewards.FirstOrDefault(r => r.id == currentQuest.QuestID);
+            RewardContainter chests = rewardsStorage.rewards.FirstOrDefault(r => r.id == currentQuest.quest.rewardID);
             if (chests != null)
                 LocReporter.Chests(chests.name, ChestStatus.generate.ToString(), ChestSource.quest.ToString(), currentQuest.QuestName);
         }
@@ -316,7 +316,7 @@ public class PlotSequenceController : MonoBehaviour
         {
             currentQuest.CompleteQuest();
             LocReporter.Quests(currentQuest.QuestName, QuestStatus.completed.ToString());
-            RewardContainter chests = rewardsStorage.rewards.FirstOrDefault(r => r.id == currentQuest.QuestID);
+            RewardContainter chests = rewardsStorage.rewards.FirstOrDefault(r => r.id == currentQuest.quest.rewardID);
             if (chests != null)
                 LocReporter.Chests(chests.name, ChestStatus.generate.ToString(), ChestSource.quest.ToString(), currentQuest.QuestName);
         }
@@ -429,7 +429,7 @@ public class PlotSequenceController : MonoBehaviour
                 }
             }
 
-            List<OpenedSequence> otherSeqs = openedSequences.Where(s => s.state == QuestSequenceState.Opened && s.sequenceID != currentQuest.ID).ToList();
+            List<OpenedSequence> otherSeqs = openedSequences.Where(s => s.state == QuestSequenceState.Opened && s.sequenceID != currentSeq.ID).ToList();
             if (otherSeqs != null)
             {
                 List<QuestsSequence> otherSeqIDs = questSequences.questSequences.Where(s => otherSeqs.Any(inS => inS.sequenceID == s.ID) && s.ID != currentSeq.ID)

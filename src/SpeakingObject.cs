@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Linq;
 using UnityEngine;
 
 public class SpeakingObject : MonoBehaviour
@@ -12,7 +13,7 @@ public class SpeakingObject : MonoBehaviour
 
     private void Start()
     {
-        
+        StartCoroutine(CheckQuest());
     }
 
     /// <summary>
@@ -43,5 +44,7 @@ public class SpeakingObject : MonoBehaviour
 
     public void InteractWithObject()
     {
+        OnInteractQuest?.Invoke(this, new SpeakQuestEventArgs(1, QuestType.Speak, speaker));
+        plotQuestSO.plotController.ShowDialog(dialogsStorage.beginQuestDialogs.FirstOrDefault(dialog => dialog.questID == questID));
     }
 }

@@ -57,6 +57,7 @@ public class TechnologiesDisplay : MonoBehaviour
 
     void Awake() {
         OnLearnOrBuildEvent += plot.plotController.OnEventCall;
+        OnLearnOrBuildEvent += quests.sequenceController.OnEventCall;
 
 		componentsDisplays = componentsGrid.GetComponentsInChildren<CraftComponentDisplayer>().ToList();
 		for (int i = 0; i < componentsDisplays.Count; ++i) {

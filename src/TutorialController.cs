@@ -35,7 +35,7 @@ public class TutorialController : MonoBehaviour
     }
     /// <summary>
     /// Read as a bit mask of finished TutorialStep flags by IsStepCompleted, IsStageCompleted and
-    /// IsTutorialCompleted. This class never sets bits in it.
+    /// IsTutorialCompleted. CompleteStep and CompleteStage set the bit of the step that ends.
     /// </summary>
     public static int TutorialProgress
     {
@@ -157,6 +157,7 @@ public class TutorialController : MonoBehaviour
     /// <param name="step">Данные активированного шага</param>
     public void CompleteStep(TutorialStep step)
     {
+        TutorialProgress |= (int)step;
         // The switch advances the stage only for the listed steps. Any other step changes only the
         // current step.
         tutorialData.tutorialStep = step;
@@ -248,6 +249,7 @@ public class TutorialController : MonoBehaviour
 
     public void CompleteStage(TutorialStage stage)
     {
+        TutorialProgress |= (int)tutorialData.tutorialStep;
         switch (stage)
         {
             case TutorialStage.Joystick:

@@ -382,12 +382,10 @@ public class WorkbenchDisplayer : MonoBehaviour
     public void SetSkipButton()
     {
         skipContainer.gameObject.SetActive(itemInCraft.type == ItemInQueueType.InProgress && playerLearnedRecipes.IsLearned(SelectedRecipe.recipe.ItemID));
-        // Integer division plus one, so with 60 seconds per coin 120 seconds shows 3 while
-        // CalculateSkipPrice charges 2; this shown price also gates the button.
-        int time = itemInCraft.timeToCraft / secondsPerCoin + 1;
+        // The shown price is the one charged; it also gates the button.
+        int time = CalculateSkipPrice();
         skipPriceText.text = time.ToString();
-        // Strictly greater, so a player holding exactly the shown price cannot press skip.
-        skipButton.interactable = playerStatsSO.playerManager.currentPlayerStats.goldCoin > time;
+        skipButton.interactable = playerStatsSO.playerManager.currentPlayerStats.goldCoin >= time;
     }
 
     public bool CanCraftItem()

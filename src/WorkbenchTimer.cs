@@ -83,6 +83,7 @@ public class WorkbenchTimer : MonoBehaviour
     {
         string url = GameManager.webAddress + "items-in-craft";
         workbenchManager.IsUpdated = false;
+        workbenchManager.localID = GameManager.currentID;
         string json = JsonUtility.ToJson(workbenchManager);
         byte[] jsonBytes = Encoding.UTF8.GetBytes(json);
         UnityWebRequest uploader = UnityWebRequest.Put(url, jsonBytes);

@@ -143,7 +143,7 @@ public class ItemsTests : GameTest
     public void ComplexAddFillsStacksThenEmptySlotsAndKeepsTheRest()
     {
         MakePlayer();
-        List<NotificationType> notices = ListenToNotifications();
+        Transform notices = MakeNotifications("wood", "Wood", " collected", "collected", "No enough space in Inventory!", "No space in the bag");
         Fill(inventory.inventorySlots[0], Wood, 15);
         for (int i = 2; i < Inventory.defaultInventorySize; i++)
             Fill(inventory.inventorySlots[i], Stone, 20);
@@ -155,8 +155,7 @@ public class ItemsTests : GameTest
         Assert.Equal(Wood, inventory.inventorySlots[1].ItemID);
         Assert.Equal(20, inventory.inventorySlots[1].CurrentCount);
         Assert.Equal(15, incoming.CurrentCount);
-        Assert.Contains(NotificationType.Collecting, notices);
-        Assert.Contains(NotificationType.NoSpaceInInventory, notices);
+        Assert.Equal(new[] { "25 x Wood collected", "No space in the bag" }, Notices(notices));
     }
 
     // 3. Without notifications a full bag raises OnNoSpace, which opens the pop-up.
@@ -374,7 +373,7 @@ public class ItemsTests : GameTest
     public void DurabilityWearsAndItemsBreakAtZero()
     {
         MakePlayer();
-        List<NotificationType> notices = ListenToNotifications();
+        Transform notices = MakeNotifications("Your weapon is broken - ", "Weapon broken", "Your equipement is broken - ", "Broken:", "leather_helmet", "Leather helmet");
         Fill(inventory.inventorySlots[0], Spear, 1, 4);
         Fill(inventory.inventorySlots[1], Helmet, 1, 6);
         inventory.inventorySlots[0].MergeSlots(EquipmentSlot(InventorySlotType.Weapon));
@@ -393,8 +392,7 @@ public class ItemsTests : GameTest
         Assert.Equal(attackWithSpear - 10, playerManager.currentPlayerStats.playerCurrentAttackPower);
         Assert.Equal(0, playerManager.currentPlayerStats.playerCurrentArmor);
         Assert.True(model.Find("Hair").gameObject.activeSelf);
-        Assert.Contains(NotificationType.WeaponBroke, notices);
-        Assert.Contains(NotificationType.ArmorBroke, notices);
+        Assert.Equal(new[] { "Weapon broken", "Broken: Leather helmet" }, Notices(notices));
     }
 
     // 8. Death drops everything into the body loot, which is saved with the place of death and
@@ -448,7 +446,7 @@ public class ItemsTests : GameTest
         bagCells[0].LongClick(true);
 
         Assert.Equal("Leather helmet", description.nameText.text);
-        Assert.Equal("Keeps the head whole.", description.descriptionText.text);
+        Assert.Equal("Leather helmet.", description.descriptionText.text);
         Text[] stats = description.statsContainer.GetComponentsInChildren<Text>(true);
         Assert.Equal("Armor:", stats[0].text);
         Assert.Equal("5", stats[1].text);
@@ -584,7 +582,7 @@ public class ItemsTests : GameTest
         view.OnPointerUp(null);
 
         Assert.Equal(RestorableObjectDisplayer.readyColor, view.countText.color);
-        Assert.Equal(3, redraws);
+        Assert.Equal(4, redraws);
         Assert.Equal(new[] { true, false }, presses);
     }
 
@@ -645,6 +643,8 @@ public class ItemsTests : GameTest
         inventory.scenesManager = ScriptableObject.CreateInstance<ScenesManager>();
         inventory.scenesManager.currentScene = "Island1";
         inventory.playerChestSO = ScriptableObject.CreateInstance<PlayerChestSO>();
+        // The quest system is only reached through its OnEventCall here; it stays switched off.
+        player.AddComponent<PlotSequenceController>().enabled = false;
         player.SetActive(true);
         inventory.LoadInventoryData();
         inventory.LoadEquipmentData();
@@ -850,23 +850,59 @@ public class ItemsTests : GameTest
         listenerObject.SetActive(true);
     }
 
-    private List<NotificationType> ListenToNotifications()
+    /// <summary>
+    /// The notice area of the interface: a NotificationSystem listening to the inventory's
+    /// NotificationEvent, with the notice prefab. Returns where the notices appear.
+    /// </summary>
+    private Transform MakeNotifications(params string[] localizedPairs)
     {
-        throw new NotImplementedException();
+        LocalizationDictionary localization = MakeLocalization(localizedPairs);
+        GameObject notices = new GameObject("Notifications", typeof(RectTransform));
+        notices.SetActive(false);
+        NotificationSystem system = notices.AddComponent<NotificationSystem>();
+        system.localizationDictionary = localization;
+        system.parrentTransform = notices.transform;
+        GameObject prefab = new GameObject("Notice", typeof(RectTransform));
+        prefab.SetActive(false);
+        NotificationContainer container = prefab.AddComponent<NotificationContainer>();
+        container.messageText = NewChild<Text>(prefab.transform, "Text");
+        container.iconImage = NewChild<Image>(prefab.transform, "Icon");
+        system.transformMessage = prefab.transform;
+        NotificationEventListener listener = notices.AddComponent<NotificationEventListener>();
+        listener.Event = inventory.notificationEvent;
+        listener.notificationSystem = system;
+        notices.SetActive(true);
+        return notices.transform;
+    }
+
+    private static List<string> Notices(Transform notices)
+    {
+        return notices.GetComponentsInChildren<NotificationContainer>(true).Select(c => c.messageText.text).ToList();
     }
 
     /// <summary>
-    /// The quest system on the player with a collect quest running.
+    /// An English dictionary of the given key, name pairs.
+    /// </summary>
+    private static LocalizationDictionary MakeLocalization(params string[] pairs)
+    {
+        LocalizationDictionary localization = ScriptableObject.CreateInstance<LocalizationDictionary>();
+        List<string> items = new List<string>();
+        for (int i = 0; i + 1 < pairs.Length; i += 2)
+            items.Add("{\"key\":\"" + pairs[i] + "\",\"name\":\"" + pairs[i + 1] + "\",\"description\":\"" + pairs[i + 1] + ".\"}");
+        localization.AddLocalization(Languages.English, "{\"localizationItems\":[" + string.Join(",", items) + "]}");
+        localization.LoadLocalizedText(Languages.English);
+        return localization;
+    }
+
+    /// <summary>
+    /// A collect quest running in the player's quest system.
     /// </summary>
     private QuestController GiveCollectQuest(int itemID, int count)
     {
         CollectQuest quest = ScriptableObject.CreateInstance<CollectQuest>();
         quest.itemID = itemID;
         quest.countToDo = count;
-        inventory.gameObject.SetActive(false);
-        PlotSequenceController plot = inventory.gameObject.AddComponent<PlotSequenceController>();
-        plot.enabled = false;
-        inventory.gameObject.SetActive(true);
+        PlotSequenceController plot = inventory.GetComponent<PlotSequenceController>();
         plot.currentQuest = new QuestController(quest);
         return plot.currentQuest;
     }
@@ -970,11 +1006,7 @@ public class ItemsTests : GameTest
 
     private ShowDescriptionOfItem MakeTooltip()
     {
-        LocalizationDictionary localization = ScriptableObject.CreateInstance<LocalizationDictionary>();
-        localization.AddLocalization(Languages.English, "{\"localizationItems\":["
-            + "{\"key\":\"leather_helmet\",\"name\":\"Leather helmet\",\"description\":\"Keeps the head whole.\"},"
-            + "{\"key\":\"_craft_armor\",\"name\":\"Armor\",\"description\":\"\"}]}");
-        localization.LoadLocalizedText(Languages.English);
+        LocalizationDictionary localization = MakeLocalization("leather_helmet", "Leather helmet", "_craft_armor", "Armor");
         GameObject tooltip = new GameObject("Description", typeof(RectTransform));
         tooltip.SetActive(false);
         tooltip.transform.SetParent(ui.transform);

@@ -34,7 +34,7 @@ public class PlayerTests : GameTest
     readonly ResourcesList resourcesList;
     readonly ScenesManager scenesManager;
     readonly NotificationEvent notifications;
-    readonly List<NotificationType> notified = new List<NotificationType>();
+    readonly Transform notices;
     // Inactive, so what it holds plays the part of the prefab assets.
     readonly GameObject prefabs;
     readonly EventHandler noResource = (sender, args) => { };
@@ -64,7 +64,7 @@ public class PlayerTests : GameTest
         scenesManager.gameScenes = new List<string>();
         scenesManager.iventScene = new List<string>();
         notifications = ScriptableObject.CreateInstance<NotificationEvent>();
-        ListenNotifications();
+        notices = MakeNotices();
         // The animation events raise these without a check; the scene always has listeners.
         PlayerAnimationsEvents.noResourceEvent += noResource;
         PlayerAnimationsEvents.noEnemyEvent += noEnemy;
@@ -151,7 +151,7 @@ public class PlayerTests : GameTest
         Assert.Equal(50, player.currentPlayerStats.playerCurrentExperience);
         Assert.Equal(240, player.currentPlayerStats.playerNextLevelExperience);
         Assert.Equal(1, levels());
-        Assert.Equal(new[] { NotificationType.NewLevel }, notified);
+        Assert.Equal(new[] { "newLevelSprite" }, Notices());
         Assert.Equal(ParticleType.PlayerLvlUp, ParticlesManager.conreteParticleType);
     }
 
@@ -217,7 +217,7 @@ public class PlayerTests : GameTest
         state.attackButtonPressed.value = true;
         Assert.True(Engine.RunUntil(() => animator.GetBool("Attack"), 200));
         Assert.Equal(PlayerStateEnum.Attack, state.stateEnum);
-        Assert.Equal(crab.transform, state.currentEnemy);
+        Assert.Same(crab.transform, state.currentEnemy);
         // The spear reaches 2.5.
         Assert.InRange(Vector3.Distance(player.transform.position, crab.transform.position), 2f, 2.5f);
         Assert.Equal((int)AttackAnimation.Spear, animator.GetInteger("AttackType"));
@@ -250,7 +250,7 @@ public class PlayerTests : GameTest
         state.collectButtonPressed.value = true;
         Assert.True(Engine.RunUntil(() => animator.GetBool("Collect"), 200));
         Assert.True(Vector3.Distance(player.transform.position, tree.transform.position) < 1f);
-        Assert.Equal(tree.transform, state.currentResource);
+        Assert.Same(tree.transform, state.currentResource);
         // The axe went from the bag into the hand for the job.
         Assert.Equal(stoneAxeId, WeaponSlot(player).ItemID);
         Assert.Equal(InstrumentType.StoneAxe, player.playerAnimationController.instrumentType);
@@ -289,11 +289,11 @@ public class PlayerTests : GameTest
         state.AutoModeOn();
         // Both lie beyond the normal detection radius 6.
         Assert.True(Engine.RunUntil(() => state.inCollect, 400));
-        Assert.Equal(near.transform, state.currentResource);
+        Assert.Same(near.transform, state.currentResource);
         events.TakeResource();
         events.EndTakeResource();
         Assert.True(Engine.RunUntil(() => state.inCollect, 600));
-        Assert.Equal(far.transform, state.currentResource);
+        Assert.Same(far.transform, state.currentResource);
         Assert.False(near.gameObject.activeSelf);
 
         state.AutoModeOff();
@@ -344,7 +344,7 @@ public class PlayerTests : GameTest
         Engine.RunFrames(2);
 
         ResourceDetector detector = player.GetComponent<ResourceDetector>();
-        Assert.Equal(stone.transform, detector.currentResource);
+        Assert.Same(stone.transform, detector.currentResource);
         Transform highlight = UnityEngine.Object.FindObjectOfType<CircleMessGenerator>().transform;
         Assert.Equal(stone.transform.position + detector.offset, highlight.position);
         Assert.Equal("pickaxe", button.icon.sprite.name);
@@ -461,7 +461,7 @@ public class PlayerTests : GameTest
         state.collectButtonPressed.value = true;
         Engine.RunFrames(10);
 
-        Assert.Contains(NotificationType.NoInstrument, notified);
+        Assert.Equal(new[] { "notInstrumentSprite" }, Notices());
         Assert.Equal(PlayerStateEnum.Deffault, state.stateEnum);
         Assert.Equal(Vector3.zero, player.transform.position);
     }
@@ -505,7 +505,7 @@ public class PlayerTests : GameTest
 
         state.PlayerAttacked();
         Assert.True(Engine.RunUntil(() => animator.GetBool("Attack"), 30));
-        Assert.Equal(crab.transform, state.currentEnemy);
+        Assert.Same(crab.transform, state.currentEnemy);
         player.GetComponentInChildren<PlayerAnimationsEvents>().MakeDamageToEnemy();
         Assert.Equal(23, crab.currentHP);
         Assert.True(state.inAttack);
@@ -519,15 +519,15 @@ public class PlayerTests : GameTest
         CollectableGameObject second = MakeResource("Bush", new Vector3(0, 0, 3), InstrumentType.Hand, 1, 0, "bush");
         ResourceDetector detector = player.GetComponent<ResourceDetector>();
         Engine.RunFrames(2);
-        Assert.Equal(second.transform, detector.currentResource);
+        Assert.Same(second.transform, detector.currentResource);
 
         // Now 3.4 away against the current 3: not near enough to take the highlight.
         first.transform.position = new Vector3(3.4f, 0, 0);
         Engine.RunFrames(2);
-        Assert.Equal(second.transform, detector.currentResource);
+        Assert.Same(second.transform, detector.currentResource);
         first.transform.position = new Vector3(2f, 0, 0);
         Engine.RunFrames(2);
-        Assert.Equal(first.transform, detector.currentResource);
+        Assert.Same(first.transform, detector.currentResource);
     }
 
     [Fact]
@@ -936,8 +936,36 @@ public class PlayerTests : GameTest
         return () => count;
     }
 
-    void ListenNotifications()
+    /// <summary>The notices' list on screen, fed by the game's notification event.</summary>
+    Transform MakeNotices()
     {
+        GameObject go = new GameObject("Notices");
+        go.SetActive(false);
+        NotificationSystem system = go.AddComponent<NotificationSystem>();
+        system.localizationDictionary = ScriptableObject.CreateInstance<LocalizationDictionary>();
+        GameObject list = new GameObject("List");
+        list.AddComponent<RectTransform>();
+        list.transform.SetParent(go.transform);
+        system.parrentTransform = list.transform;
+        NotificationContainer notice = MakePrefab<NotificationContainer>("Notice");
+        notice.messageText = Child<Text>(notice.gameObject, "Text");
+        notice.iconImage = Child<Image>(notice.gameObject, "Icon");
+        system.transformMessage = notice.transform;
+        foreach (FieldInfo field in typeof(NotificationSystem).GetFields().Where(f => f.FieldType == typeof(Sprite)))
+        {
+            field.SetValue(system, new Sprite(field.Name));
+        }
+        NotificationEventListener listener = go.AddComponent<NotificationEventListener>();
+        listener.Event = notifications;
+        listener.notificationSystem = system;
+        go.SetActive(true);
+        return list.transform;
+    }
+
+    /// <summary>The kinds of the notices shown, by their icons.</summary>
+    List<string> Notices()
+    {
+        return notices.GetComponentsInChildren<NotificationContainer>().Select(n => n.iconImage.sprite.name).ToList();
     }
 
     /// <summary>Runs frames while real time passes, for the timers that read the clock.</summary>
