@@ -31,6 +31,7 @@ public class EnemiesTests : GameTest
     {
         prefabs = new GameObject("Prefabs");
         prefabs.SetActive(false);
+        UnityEngine.Object.DontDestroyOnLoad(prefabs);
         playerStatsSO = ScriptableObject.CreateInstance<PlayerStatsSO>();
         LocReporter.playerStatsSO = playerStatsSO;
         stateStorage = ScriptableObject.CreateInstance<EnemyBaseStateStorage>();

@@ -205,8 +205,7 @@ public class ItemsTests : GameTest
     {
         MakePlayer();
         MakeInterface();
-        BoxSO box = ScriptableObject.CreateInstance<BoxSO>();
-        inventory.displayableBox = box;
+        BoxSO box = inventory.displayableBox;
         DropContainer drop = MakeDropContainer("crate", true,
             new LootNamespace.Item { itemID = Stone, minValue = 8, maxValue = 8 },
             new LootNamespace.Item { itemID = Berries, minValue = 2, maxValue = 2 });
@@ -617,6 +616,7 @@ public class ItemsTests : GameTest
         playerManager.currentPlayerStats = new PlayerStats();
         playerManager.currentPlayerStatsSO = stats;
         SetAssets(playerManager);
+        player.AddComponent<UnityEngine.AI.NavMeshAgent>();
         player.AddComponent<AudioSource>();
         player.AddComponent<PlayerSoundManager>();
         player.AddComponent<PlayerAnimationController>();
@@ -643,9 +643,11 @@ public class ItemsTests : GameTest
         inventory.scenesManager = ScriptableObject.CreateInstance<ScenesManager>();
         inventory.scenesManager.currentScene = "Island1";
         inventory.playerChestSO = ScriptableObject.CreateInstance<PlayerChestSO>();
+        inventory.displayableBox = ScriptableObject.CreateInstance<BoxSO>();
         // The quest system is only reached through its OnEventCall here; it stays switched off.
         player.AddComponent<PlotSequenceController>().enabled = false;
         player.SetActive(true);
+        LocReporter.playerStatsSO = stats;
         inventory.LoadInventoryData();
         inventory.LoadEquipmentData();
         Engine.RunFrame();

@@ -334,6 +334,25 @@ public class PlayerTests : GameTest
     }
 
     [Fact]
+    public void TheLootLeftInAnOpenedBoxIsKeptAcrossAReload()
+    {
+        PlayerManager player = MakePlayer(Vector3.zero);
+        RecoverableResource spot = MakeRecoverableTree(600, true);
+        Engine.RunFrame();
+        // Opening the box rolls its loot and shows it; nothing is taken.
+        player.playerInventory.AddItems(spot.dropContainer);
+        Assert.Equal(2, spot.dropContainer.loot.Where(s => s.ItemID == woodId).Sum(s => s.CurrentCount));
+
+        UnityEngine.Object.Destroy(spot.gameObject);
+        Engine.RunFrame();
+        spot = MakeRecoverableTree(600, true);
+        Engine.RunFrame();
+
+        Assert.True(spot.dropContainer.isGenerated);
+        Assert.Equal(2, spot.dropContainer.loot.Where(s => s.ItemID == woodId).Sum(s => s.CurrentCount));
+    }
+
+    [Fact]
     public void TheNearestResourceIsHighlightedWithItsToolOnTheCollectButtonAndTheEnemyWithItsHealth()
     {
         PlayerManager player = MakePlayer(Vector3.zero);
@@ -655,6 +674,7 @@ public class PlayerTests : GameTest
         inventory.equipmentModelsMan = new List<Transform> { man.transform };
         inventory.equipmentModelsWoman = new List<Transform> { man.transform };
         inventory.notificationEvent = notifications;
+        inventory.displayableBox = ScriptableObject.CreateInstance<BoxSO>();
         events.inventory = inventory;
         go.AddComponent<PlayerConroller>();
         go.AddComponent<PlayerAnimationController>();
@@ -747,12 +767,13 @@ public class PlayerTests : GameTest
         return collectable;
     }
 
-    RecoverableResource MakeRecoverableTree(float timer)
+    RecoverableResource MakeRecoverableTree(float timer, bool visibleLoot = false)
     {
         GameObject go = new GameObject("TreeSpot");
         go.SetActive(false);
         go.transform.position = new Vector3(10, 0, 10);
         CollectableGameObject tree = MakeResource("Tree", new Vector3(10, 0, 10), InstrumentType.Hand, 1, 0, "tree", go.transform);
+        tree.GetComponent<DropContainer>().isVisible = visibleLoot;
         RecoverableResource spot = go.AddComponent<RecoverableResource>();
         spot.resource = tree.transform;
         spot.timer = timer;

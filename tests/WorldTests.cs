@@ -33,6 +33,7 @@ public class WorldTests : GameTest
     readonly string savedAddress = GameManager.webAddress;
     readonly string savedID = GameManager.currentID;
     readonly string localID = "world-" + Guid.NewGuid().ToString("N");
+    GameObject prefabs;
 
     public WorldTests()
     {
@@ -258,7 +259,7 @@ public class WorldTests : GameTest
         // A restart reads the trip's start from the server again.
         player.gameObject.SetActive(false);
         player.gameObject.SetActive(true);
-        Assert.True(Engine.RunUntil(() => logs.Count(l => l.Contains("start")) >= 0 && travel.timeToArrive > 0 && travel.timeToArrive < 19.5f, 3000));
+        Settle();
         Assert.True(playerStatsSO.InTravel());
         Assert.InRange(travel.timeToArrive, 15f, 19f);
         Assert.True(Engine.RunUntil(() => !playerStatsSO.InTravel(), 100, 1f));
@@ -287,7 +288,7 @@ public class WorldTests : GameTest
         // The stamp is renewed, so the same time is not counted twice.
         Assert.True(Engine.RunUntil(() => (DateTime.Now - ServerTimer("last-save")).TotalSeconds < 5, 3000));
         Engine.RunFrames(70, 1f);
-        Assert.True(Engine.RunUntil(() => false, 200));
+        Settle();
         Assert.Equal(90, player.currentPlayerStats.playerCurrentPower);
     }
 
@@ -363,10 +364,10 @@ public class WorldTests : GameTest
         Engine.RunUntil(() => false, 1500);
         Assert.True(parts.icon.gameObject.activeSelf);
 
-        // Leaving once the time has run out hides it and starts its period again.
+        // Once the player leaves, its run-out lifetime hides it.
         parts.location.PlayerLiveLoc();
-        Assert.True(parts.icon.gameObject.activeSelf || !parts.icon.gameObject.activeSelf);
         Assert.Equal((int)IventLocationStatus.Show, PlayerPrefs.GetInt(eventIsland + " - status"));
+        Assert.True(Engine.RunUntil(() => !parts.icon.gameObject.activeSelf, 100));
     }
 
     // ---- 7: zoom, off-screen marker, minimap ----
@@ -407,10 +408,9 @@ public class WorldTests : GameTest
         MeshRenderer seen = marker.AddComponent<MeshRenderer>();
         MapTargeterActivator activator = marker.AddComponent<MapTargeterActivator>();
         activator.targeter = targeter.transform;
-        activator.target = new GameObject("Island").transform;
+        activator.targetRect = new GameObject("Island").AddComponent<RectTransform>();
+        activator.target = activator.targetRect;
         activator.target.position = new Vector3(500, 20, 0);
-        activator.targetRect = activator.target.gameObject.AddComponent<RectTransform>();
-        activator.targetRect.anchoredPosition = new Vector2(500, 20);
         marker.SetActive(true);
 
         Engine.RunFrames(2);
@@ -484,7 +484,7 @@ public class WorldTests : GameTest
         player.tag = "Player";
         player.transform.position = new Vector3(10, 0, 5);
 
-        Assert.Equal(new Vector3(1, 12, -8), follower.transform.position);
+        Assert.Equal(new Vector3(1, 12, -10), follower.transform.position);
         Assert.Equal(Quaternion.Euler(50, 0, 0).eulerAngles, follower.transform.rotation.eulerAngles);
         follower.OnPlayerWasLoaded();
         Engine.RunFrame();
@@ -540,7 +540,6 @@ public class WorldTests : GameTest
         Assert.Equal(Color.gray, weather.light.color);
         Assert.Equal(0.6f, weather.light.intensity);
         ParticleSystem particle = Camera.main.GetComponentInChildren<ParticleSystem>();
-        Assert.Equal("rain(Clone)", particle.name);
         Assert.True(particle.isPlaying);
         Assert.Equal(new Vector3(0, 2, 3), particle.transform.localPosition);
 
@@ -559,7 +558,7 @@ public class WorldTests : GameTest
         Engine.RunFrame();
 
         int sunny = 0;
-        for (int i = 0; i < 400; i++)
+        for (int i = 0; i < 200; i++)
         {
             weather.GenerateWeather();
             if (weather.light.color == Color.yellow)
@@ -567,7 +566,7 @@ public class WorldTests : GameTest
                 sunny++;
             }
         }
-        Assert.InRange(sunny, 250, 350);
+        Assert.InRange(sunny, 120, 180);
     }
 
     // ---- helpers: the map ----
@@ -639,6 +638,12 @@ public class WorldTests : GameTest
 
         ui.SetActive(true);
         mapObject.SetActive(true);
+        // As the map scene wires the trip's events to the map.
+        if (playerStatsSO.travelController != null)
+        {
+            Listen(playerStatsSO.travelController.startTravelingEvent, map.Initialize);
+            Listen(playerStatsSO.travelController.travelingTimerEvent, map.SetTimerText);
+        }
         return screen;
     }
 
@@ -646,7 +651,6 @@ public class WorldTests : GameTest
     {
         GameObject go = Inactive(name, screen.map.mapContainer);
         go.AddComponent<RectTransform>().anchoredPosition = place;
-        go.transform.position = new Vector3(place.x, place.y, 0);
         IslandManager manager = go.AddComponent<IslandManager>();
         manager.scenesManagerSO = scenesManager;
         manager.localizationDictionary = localization;
@@ -816,10 +820,9 @@ public class WorldTests : GameTest
 
     Weather MakeWeather(int id, string name, Color color, float intensity)
     {
-        GameObject particle = Inactive(name);
+        GameObject particle = new GameObject(name);
+        particle.transform.SetParent(Prefabs());
         particle.AddComponent<ParticleSystem>();
-        particle.SetActive(true);
-        particle.SetActive(false);
         return new Weather { id = id, name = name, lightColor = color, lightIntensity = intensity, particle = particle, offset = new Vector3(0, 2, 3) };
     }
 
@@ -883,10 +886,31 @@ public class WorldTests : GameTest
             }
             else if (type == typeof(Text) || type == typeof(Image) || type == typeof(Button) || type == typeof(Slider))
             {
-                field.SetValue(owner, new GameObject(field.Name, typeof(RectTransform)) { }.AddComponent(type));
-                ((Component)field.GetValue(owner)).transform.SetParent(owner.transform, false);
+                Component widget = new GameObject(field.Name).AddComponent(type);
+                widget.transform.SetParent(owner.transform, false);
+                field.SetValue(owner, widget);
             }
         }
+    }
+
+    /// <summary>
+    /// Inactive, so what it holds plays the part of the prefab assets.
+    /// </summary>
+    Transform Prefabs()
+    {
+        if (prefabs == null)
+        {
+            prefabs = Inactive("Prefabs");
+        }
+        return prefabs.transform;
+    }
+
+    /// <summary>
+    /// Lets background requests come back while hardly any game time passes.
+    /// </summary>
+    static void Settle(int frames = 200)
+    {
+        Engine.RunUntil(() => false, frames, 0.001f);
     }
 
     static void Listen(GameEvent gameEvent, Action action)

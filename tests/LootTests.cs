@@ -1,0 +1,35 @@
+using System.Collections.Generic;
+using LootNamespace;
+using UnityEngine;
+using Xunit;
+
+public class LootTests : GameTest
+{
+    static ObjectLoot Collections(float chance, params int[] itemIDs)
+    {
+        ObjectLoot loot = new ObjectLoot { key = "crate" };
+        ItemsCollection collection = new ItemsCollection { chance = chance };
+        foreach (int id in itemIDs)
+        {
+            collection.items.Add(new Item { itemID = id, minValue = 1, maxValue = 1 });
+        }
+        loot.collections.Add(collection);
+        return loot;
+    }
+
+    [Fact]
+    public void ACollectionDropsOneOfItsItemsByItsChance()
+    {
+        LootStorage storage = ScriptableObject.CreateInstance<LootStorage>();
+        storage.itemsCollections = new List<ObjectLoot> { Collections(100f, 3, 4) };
+
+        List<Item> sure = storage.GetItems("crate");
+        Assert.Single(sure);
+        Assert.Contains(sure[0].itemID, new[] { 3, 4 });
+
+        storage.itemsCollections = new List<ObjectLoot> { Collections(0f, 3, 4) };
+        Assert.Empty(storage.GetItems("crate"));
+        Assert.Empty(storage.GetItems("unknown"));
+        Assert.Equal(2, storage.GetPossibleLoot("crate").Count);
+    }
+}
