@@ -270,8 +270,8 @@ public class AllRewardsDisplayer : MonoBehaviour
     public void SetButtonsInteraction()
     {
         // Opening is allowed only with a selected crate that has a nonzero count and no spin in
-        // progress.
-        if (selectedReward == null || selectedReward.Reward.count == 0 || isSpinning)
+        // progress; a tile left empty by the last crate's removal has no crate.
+        if (selectedReward == null || selectedReward.Reward == null || selectedReward.Reward.count == 0 || isSpinning)
             openCrateButton.interactable = false;
         else
             openCrateButton.interactable = true;

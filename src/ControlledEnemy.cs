@@ -91,8 +91,8 @@ public class ControlledEnemy : MonoBehaviour
 
     public void PlaceEnemy()
     {
-        // Does nothing if the active scene has no settings entry.
-        ConcreteSceneEnemies concreteSceneEnemies = enemiesScenesStorageSO.concreteSceneEnemies.concreteSceneEnemies.Find(some => some.sceneName == SceneManager.GetActiveScene().name);
+        // Does nothing if its scene has no settings entry.
+        ConcreteSceneEnemies concreteSceneEnemies = enemiesScenesStorageSO.concreteSceneEnemies.concreteSceneEnemies.Find(some => some.sceneName == gameObject.scene.name);
 
         if (concreteSceneEnemies != null) 
         {

@@ -79,12 +79,12 @@ public class SceneEnemiesController : MonoBehaviour
     }
 
     /// <summary>
-    /// For each area of the active scene, picks the first candidate whose roll passes, hides the
+    /// For each area of its own scene, picks the first candidate whose roll passes, hides the
     /// extra spawners and places the rest.
     /// </summary>
     public void Init()
     {
-        ConcreteSceneEnemies concreteSceneEnemies = enemiesScenesStorageSO.concreteSceneEnemies.concreteSceneEnemies.Find(some => some.sceneName == SceneManager.GetActiveScene().name);
+        ConcreteSceneEnemies concreteSceneEnemies = enemiesScenesStorageSO.concreteSceneEnemies.concreteSceneEnemies.Find(some => some.sceneName == gameObject.scene.name);
 
         if (concreteSceneEnemies != null) 
         { 

@@ -363,7 +363,10 @@ public class GlobalMap : MonoBehaviour
 			// the elapsed part of the shortened duration, and then timeWalking is divided. The
 			// order matters: the shift uses the old timeWalking. With 600 s at 50% and a
 			// coefficient of 30, the start moves back to 10 s ago and the new total is 20 s.
+			System.DateTime oldStart = playerStatsSO.travelController.timeStartTraveling;
 			playerStatsSO.travelController.timeStartTraveling = playerStatsSO.travelController.currentTimer - System.TimeSpan.FromSeconds((double)((playerStatsSO.playerManager.currentPlayerStats.timeWalking * (percentComplete / 100)) / energyTravelTimeCoef));
+			// The server keeps the trip's start, so the shift goes there too, as the ad speed-up's does.
+			playerStatsSO.travelController.ChangeStartTravel((int)(oldStart - playerStatsSO.travelController.timeStartTraveling).TotalSeconds);
 			playerStatsSO.playerManager.currentPlayerStats.timeWalking = playerStatsSO.playerManager.currentPlayerStats.timeWalking / energyTravelTimeCoef;
 			playerStatsSO.ChangePower(costConcreteMomentRun);
 			locationPanel.gameObject.SetActive(false);

@@ -195,7 +195,7 @@ public class PopUpController : MonoBehaviour {
             // Cost scales with the missing share of energy, rounded up: with goldCoinPriceEnergy
             // 25, current 40 and maximum 100, (1 - 0.4) * 25 = 15 gold. Any shortfall at all costs
             // at least 1 gold.
-            energyCost = (int)Mathf.CeilToInt(((float)1 - (float)playerStatsSO.playerManager.currentPlayerStats.playerCurrentPower / (float)playerStatsSO.playerManager.currentPlayerStats.playerMaximumPower) * (goldCoinPriceEnergy));
+            energyCost = (int)Mathf.CeilToInt((float)((playerStatsSO.playerManager.currentPlayerStats.playerMaximumPower - playerStatsSO.playerManager.currentPlayerStats.playerCurrentPower) * goldCoinPriceEnergy) / (float)playerStatsSO.playerManager.currentPlayerStats.playerMaximumPower);
             // Here the player may spend exactly the gold they hold, because the check is <= rather
             // than the strict > used by the spend dialogs.
             if (energyCost <= playerStatsSO.playerManager.currentPlayerStats.goldCoin) {

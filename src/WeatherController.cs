@@ -49,9 +49,8 @@ public class WeatherController : MonoBehaviour
             return;
         }
 
-        // The filter keeps storage order, so myWeathers[i] matches weathersIDs[i] only when both
-        // lists have the same ids in the same order.
-        List<Weather> myWeathers = weathersStorage.weathers.Where(w => weathersIDs.Any(we => we.id== w.id)).ToList();
+        // Put in the order of weathersIDs, so myWeathers[i] goes with weathersIDs[i].
+        List<Weather> myWeathers = weathersStorage.weathers.Where(w => weathersIDs.Any(we => we.id== w.id)).OrderBy(w => weathersIDs.FindIndex(we => we.id == w.id)).ToList();
 
         float maxChance = 0f;
         for (int i = 0; i < myWeathers.Count; i++)

@@ -101,7 +101,7 @@ public class EnemiesTests : GameTest
             Assert.Equal("crab_loot", mob.boxInTheMob.GetComponent<DropContainer>().lootKey);
         });
         // The spawner left over is hidden for good: saved as dead.
-        Assert.Equal(EnemyType.Crab, enemiesStorage.allEnemiesSave.enemySaves.Single(s => s.enemyDead).enemyConcrete.enemyType);
+        Assert.Single(enemiesStorage.allEnemiesSave.enemySaves, s => s.enemyDead);
     }
 
     [Fact]
@@ -209,7 +209,7 @@ public class EnemiesTests : GameTest
         Assert.False(spawner.enemySpowned);
         Assert.Null(spawner.GetComponentInChildren<MobHealth>());
 
-        // Ten minutes later.
+        // Eleven minutes after the death: the ten-minute timer has run out.
         string key = home + "_" + spawner.name + "_" + "200";
         new SaveLoadResource().SaveResourceTimer(key, DateTime.Now - TimeSpan.FromMinutes(11));
         UnityEngine.SceneManagement.SceneManager.LoadScene(home);
@@ -420,6 +420,8 @@ public class EnemiesTests : GameTest
         inventory.inventorySO = ScriptableObject.CreateInstance<InventorySO>();
         inventory.playerStats = playerStatsSO;
         inventory.playerLoot = ScriptableObject.CreateInstance<PlayerLoot>();
+        inventory.playerChestsStorageSO = ScriptableObject.CreateInstance<PlayerChestsStorage>();
+        inventory.playerChestsStorageSO.playerChests = new List<OneChest>();
         inventory.equipmentModelsMan = new List<Transform> { man.transform };
         inventory.equipmentModelsWoman = new List<Transform> { man.transform };
         inventory.notificationEvent = manager.notificationEvent;

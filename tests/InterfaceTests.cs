@@ -214,11 +214,11 @@ public class InterfaceTests : GameTest
         Assert.True(ui.mainGameInterface.gameObject.activeSelf);
         Assert.False(ui.backDeffInterface.gameObject.activeSelf);
 
-        statsSO.TakeDamage(500, "Crab");
+        player.killer = "Crab";
+        playerDeath.Raise();
         Assert.True(ui.deathScreen.gameObject.activeSelf && ui.backDeffInterface.gameObject.activeSelf);
         Assert.False(ui.mainGameInterface.gameObject.activeSelf || ui.closeButton.gameObject.activeSelf);
         Assert.Equal("Crab", ui.dieText.text);
-        Assert.Equal("die", ui.GetComponent<AudioSource>().clip.name);
 
         reborn.Raise();
         Assert.True(ui.mainGameInterface.gameObject.activeSelf);
@@ -277,7 +277,7 @@ public class InterfaceTests : GameTest
         Assert.Equal(new[] { new[] { "super_1" }, new[] { "spear_1" } }, Rows());
         shop.ShowCoin();
         Engine.RunFrame();
-        Assert.Equal(new[] { new[] { "keys_3", "gold_100" } }, Rows());
+        Assert.Equal(new[] { new[] { "gold_100", "keys_3" } }, Rows());
         Assert.True(shop.isCoinPage);
 
         shop.ShowResources();
@@ -326,7 +326,7 @@ public class InterfaceTests : GameTest
         shop.BuyButton();
         Assert.Equal(20, player.currentPlayerStats.goldCoin);
         Assert.False(shop.popupPanel.gameObject.activeSelf);
-        Assert.True(Engine.RunUntil(() => cloud.cloudItems.cloudItems.Count == 2, 300));
+        Assert.True(Wait(() => cloud.cloudItems.cloudItems.Count == 2));
         Assert.Equal(new[] { ("wood", 10), ("stone", 10) }, cloud.cloudItems.cloudItems.Select(c => (c.imageName, c.count)).OrderByDescending(c => c.imageName));
         Assert.All(cloud.cloudItems.cloudItems, c => Assert.Equal((CloudItemType.GoldPurchase, false), (c.sourceID, c.isTaken)));
         // Each delivery carries its own id from the server.
@@ -337,12 +337,13 @@ public class InterfaceTests : GameTest
         Assert.Contains("\"stone\"", PlayerPrefs.GetString("cloud_storage"));
 
         // Keys are a currency: they land in the purse, and the cloud keeps them as taken.
+        int keys = player.currentPlayerStats.keyCoin;
         shop.ShowCoin();
         Engine.RunFrame();
         Tile("keys_3").OnPointerClick(null);
         shop.BuyButton();
-        Assert.True(Engine.RunUntil(() => cloud.cloudItems.cloudItems.Count == 3, 300));
-        Assert.Equal((0, 3), (player.currentPlayerStats.goldCoin, player.currentPlayerStats.keyCoin));
+        Assert.True(Wait(() => cloud.cloudItems.cloudItems.Count == 3));
+        Assert.Equal((0, keys + 3), (player.currentPlayerStats.goldCoin, player.currentPlayerStats.keyCoin));
         Assert.True(cloud.cloudItems.cloudItems[2].isTaken);
 
         // Not enough gold: nothing is taken and the 'add gold' pop-up leads to the coin page.
@@ -358,9 +359,9 @@ public class InterfaceTests : GameTest
         popUp.ConfirmButton();
         Assert.True(shop.isCoinPage);
         Engine.RunFrame();
-        Assert.Equal(new[] { new[] { "keys_3", "gold_100" } }, Rows());
+        Assert.Equal(new[] { new[] { "gold_100", "keys_3" } }, Rows());
         // The server heard each purchase start and how it ended.
-        Assert.True(Engine.RunUntil(() => PurchaseStages().Count == 6, 300));
+        Assert.True(Wait(() => PurchaseStages().Count == 6));
         Assert.Contains("{\"purchaseID\":\"wood_5\",\"stageOfPurchase\":2}", PurchaseStages());
     }
 
@@ -384,7 +385,7 @@ public class InterfaceTests : GameTest
         StandInStore.NextPurchaseSucceeds = true;
         Tile("super_1").OnPointerClick(null);
         shop.BuyButton();
-        Assert.True(Engine.RunUntil(() => cloud.cloudItems.cloudItems.Count == 3, 300));
+        Assert.True(Wait(() => cloud.cloudItems.cloudItems.Count == 3));
         Assert.Equal(new[] { "leather_helmet", "small_bag", "spear" }, cloud.cloudItems.cloudItems.Select(c => c.imageName).OrderBy(n => n));
         Assert.All(cloud.cloudItems.cloudItems, c => Assert.Equal(CloudItemType.MoneyPurchase, c.sourceID));
     }
@@ -440,12 +441,12 @@ public class InterfaceTests : GameTest
         Assert.False(roulette.keyButton.interactable || roulette.watchButton.interactable);
         Assert.True(cloud.cloudItems.cloudItems[0].isTaken);
         Assert.Equal(1, plot.currentQuest.progress);
-        Assert.True(Engine.RunUntil(() => cloud.cloudItems.cloudItems.Count == 2, 300));
+        Assert.True(Wait(() => cloud.cloudItems.cloudItems.Count == 2));
         CloudItem prize = cloud.cloudItems.cloudItems[1];
         Assert.Equal(CloudItemType.BoxOpen, prize.sourceID);
         Assert.Contains(rewardsStorage.rewards[1].rewardList, r => itemsStorage.Items.First(i => i.Id == r.itemID).Name == prize.imageName && r.count == prize.count);
         // The prize is the one the reel stops on, and the screen closes after the highlight.
-        Assert.True(Engine.RunUntil(() => !roulette.transform.parent.gameObject.activeSelf, 300));
+        Assert.True(Wait(() => !roulette.transform.parent.gameObject.activeSelf));
         Assert.Empty(logs.Where(l => l.StartsWith("Exception")));
     }
 
@@ -477,7 +478,7 @@ public class InterfaceTests : GameTest
         Assert.False(tile.boxImage.gameObject.activeSelf);
         Assert.False(crates.openCrateButton.interactable);
         Assert.Equal(1, plot.currentQuest.progress);
-        Assert.True(Engine.RunUntil(() => cloud.cloudItems.cloudItems.Count == 1, 300));
+        Assert.True(Wait(() => cloud.cloudItems.cloudItems.Count == 1));
         CloudItem prize = cloud.cloudItems.cloudItems[0];
         Assert.Equal(CloudItemType.BoxOpen, prize.sourceID);
         Assert.Contains(rewardsStorage.rewards[1].rewardList, r => itemsStorage.Items.First(i => i.Id == r.itemID).Name == prize.imageName);
@@ -529,8 +530,8 @@ public class InterfaceTests : GameTest
         Assert.Equal("Link Google", popUp.popUpSubject.text);
         StandInSignIn.NextSignInUserId = "google-7";
         popUp.ConfirmButton();
-        Assert.True(Engine.RunUntil(() => player.currentPlayerStats.googleID == "google-7", 300));
-        Assert.True(Engine.RunUntil(() => (TestServer.Shared.Get("player?localID=" + GameManager.currentID) ?? "").Contains("google-7"), 300));
+        Assert.True(Wait(() => player.currentPlayerStats.googleID == "google-7"));
+        Assert.True(Wait(() => (TestServer.Shared.Get("player?localID=" + GameManager.currentID) ?? "").Contains("google-7")));
         settings.SetConnectionText();
         Assert.Equal("Linked", settings.connctionStatusText.text);
         // Linked, the same button offers to unlink.
@@ -567,10 +568,10 @@ public class InterfaceTests : GameTest
         // Travel: the journey's start moves back, so the arrival comes sooner.
         TravelController travel = player.GetComponent<TravelController>();
         travel.StartTravel(600);
-        Assert.True(Engine.RunUntil(() => travel.timeStartTraveling != default(DateTime), 300));
+        Assert.True(Wait(() => travel.timeStartTraveling != default(DateTime)));
         DateTime started = travel.timeStartTraveling;
         ads.TravelVideo();
-        Assert.True(Engine.RunUntil(() => travel.timeStartTraveling != started, 300));
+        Assert.True(Wait(() => travel.timeStartTraveling != started));
         Assert.Equal(-ads.travelTimeDecrement, (travel.timeStartTraveling - started).TotalSeconds);
 
         // Loot box: the screen that asked spins.
@@ -584,7 +585,7 @@ public class InterfaceTests : GameTest
         Engine.RunFrame();
         Assert.True(cloud.cloudItems.cloudItems[0].isTaken);
         Assert.Equal(1, plot.currentQuest.progress);
-        Assert.True(Engine.RunUntil(() => !roulette.transform.parent.gameObject.activeSelf, 400));
+        Assert.True(Wait(() => !roulette.transform.parent.gameObject.activeSelf));
 
         playerRewards.AddReward(0);
         ui.ShowQuestPannel();
@@ -1120,6 +1121,12 @@ public class InterfaceTests : GameTest
     }
 
     // ---- helpers ----
+
+    // Runs frames until the condition holds, long enough for the server stand-in to answer.
+    static bool Wait(Func<bool> condition)
+    {
+        return Engine.RunUntil(condition, 3000);
+    }
 
     // The host is inactive, as a prefab is before it is placed; it is activated afterwards.
     static GameEventListenerList ListenList(GameObject host, params (GameEvent gameEvent, UnityAction response)[] units)

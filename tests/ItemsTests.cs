@@ -32,6 +32,7 @@ public class ItemsTests : GameTest
     GameObject ui;
     DeffaultMenuState menuState;
     SpriteAtlasContainer sprites;
+    DiaryStorage diaryStorage;
     SelectedItemController selector;
     List<BaseInventoryItemView> bagCells;
     List<EquipmnetItemView> equipmentCells;
@@ -290,6 +291,7 @@ public class ItemsTests : GameTest
         bagCells[1].Click();
         selector.DeleteSelectedItem();
         Assert.True(popUp.popUp.gameObject.activeSelf);
+        Assert.Equal("Delete the item?", popUp.popUpSubject.text);
         Assert.Equal(Stone, inventory.inventorySlots[1].ItemID);
         popUp.ConfirmButton();
 
@@ -665,6 +667,8 @@ public class ItemsTests : GameTest
         sprites.TechnologyAtlases = new List<UnityEngine.U2D.SpriteAtlas>();
         sprites.otherAtlases = new List<UnityEngine.U2D.SpriteAtlas>();
         sprites.boxes = new UnityEngine.U2D.SpriteAtlas();
+        diaryStorage = ScriptableObject.CreateInstance<DiaryStorage>();
+        diaryStorage.Load(File.ReadAllText(DataPath(Path.Combine("start", "diary-storage.json"))));
 
         ui = new GameObject("Interface", typeof(RectTransform));
         ui.SetActive(false);
@@ -734,6 +738,7 @@ public class ItemsTests : GameTest
         NewChild<Image>(view.slider, "Fill");
         view.Sprites = sprites;
         view.menuState = menuState;
+        view.diaryStorage = diaryStorage;
         view.inventorySO = inventory.inventorySO;
         view.cellType = type;
         view.itemSlot = slot;
@@ -974,7 +979,10 @@ public class ItemsTests : GameTest
         gameManager.tag = "GameManager";
         PopUpController popUp = ui.AddComponent<PopUpController>();
         popUp.selectedItemController = selector;
-        popUp.localizationDictionary = ScriptableObject.CreateInstance<LocalizationDictionary>();
+        popUp.localizationDictionary = MakeLocalization("_delete_item", "Delete the item?", "_confirm", "Yes", "_cancel", "No");
+        popUp.deleteConfirmSubject = "_delete_item";
+        popUp.confirmText = "_confirm";
+        popUp.cancelText = "_cancel";
         popUp.popUp = new GameObject("PopUp", typeof(RectTransform)).transform;
         popUp.popUp.SetParent(ui.transform);
         popUp.confirmButton = NewChild<Button>(popUp.popUp, "Confirm").transform;

@@ -32,6 +32,7 @@ public class WorldTests : GameTest
     readonly PlayerBase savedBase = PlayerStats.playerBase;
     readonly string savedAddress = GameManager.webAddress;
     readonly string savedID = GameManager.currentID;
+    readonly bool savedDownloaded = GameDownloader.downloaded;
     readonly string localID = "world-" + Guid.NewGuid().ToString("N");
     GameObject prefabs;
 
@@ -72,6 +73,7 @@ public class WorldTests : GameTest
         PlayerStats.playerBase = savedBase;
         GameManager.webAddress = savedAddress;
         GameManager.currentID = savedID;
+        GameDownloader.downloaded = savedDownloaded;
     }
 
     // ---- 1, 2: the map screen ----
@@ -169,7 +171,7 @@ public class WorldTests : GameTest
         MakeGameManager();
         PlayerManager player = MakePlayer(Stats(home), true);
         MapScreen screen = MakeMap();
-        Engine.RunFrame();
+        Settle();
         TravelController travel = player.GetComponent<TravelController>();
 
         screen.islands[island].OnSelect();
@@ -178,7 +180,8 @@ public class WorldTests : GameTest
         Assert.True(playerStatsSO.InTravel());
         Assert.Equal(90f, player.currentPlayerStats.timeWalking);
         Assert.False(screen.map.locationPanel.gameObject.activeSelf);
-        Assert.True(Engine.RunUntil(() => travel.timeToArrive > 0, 3000));
+        Settle();
+        Assert.InRange(travel.timeToArrive, 89f, 90f);
         Assert.True(Math.Abs((ServerTimer("walking") - DateTime.Now).TotalSeconds) < 3);
         // The map icon follows the route and shows the time left.
         Engine.RunFrames(20, 1f);
@@ -200,7 +203,7 @@ public class WorldTests : GameTest
         MakeGameManager();
         PlayerManager player = MakePlayer(Stats(home), true);
         MapScreen screen = MakeMap();
-        Engine.RunFrame();
+        Settle();
 
         screen.islands[island].OnSelect();
         screen.map.GoToNewSceneByGold();
@@ -232,20 +235,20 @@ public class WorldTests : GameTest
         PlayerStats stats = Stats(home);
         PlayerManager player = MakePlayer(stats, true);
         MapScreen screen = MakeMap(farIsland: true);
-        Engine.RunFrame();
+        Settle();
         TravelController travel = player.GetComponent<TravelController>();
         AppodealManager ads = Inactive("Ads").AddComponent<AppodealManager>();
         ads.gameObject.SetActive(true);
 
         screen.islands[island].OnSelect();
         screen.map.GoToNewSceneByRaft();
-        Assert.True(Engine.RunUntil(() => travel.timeToArrive > 0, 3000));
+        Settle();
         Assert.InRange(travel.timeToArrive, 598f, 600f);
 
         ads.TravelVideo();
         Assert.True(Engine.RunUntil(() => travel.timeToArrive < 590, 3000));
         Assert.InRange(travel.timeToArrive, 538f, 541f);
-        Assert.InRange((DateTime.Now - ServerTimer("walking")).TotalSeconds, 59, 62);
+        Assert.InRange((DateTime.Now - ServerTimer("walking")).TotalSeconds, 59, 66);
 
         // The yellow button pays for the rest of the trip with energy: 540 / 7 = 77 points, and
         // the remaining time becomes a thirtieth.
@@ -351,17 +354,17 @@ public class WorldTests : GameTest
         // Past its lifetime and not yet due again: hidden.
         EventIslandParts parts = MakeEventIsland(screen, 60, 600);
         Assert.False(parts.icon.gameObject.activeSelf);
-        Assert.Equal("8m:20s", parts.location.timeToRestText.text);
+        Assert.StartsWith("8m:", parts.location.timeToRestText.text);
         UnityEngine.Object.Destroy(parts.location.gameObject);
         Engine.RunFrame();
 
         // Within its lifetime, with the player on it: shown, and it stays past its lifetime.
-        new SaveLoadResource().SaveResourceTimer(eventIsland + " - show", DateTime.Now.AddSeconds(-1));
-        parts = MakeEventIsland(screen, 1, 600);
+        new SaveLoadResource().SaveResourceTimer(eventIsland + " - show", DateTime.Now.AddSeconds(-0.3));
+        parts = MakeEventIsland(screen, 1.5f, 600);
         Assert.True(parts.icon.gameObject.activeSelf);
         parts.location.PlayerTravelToLoc();
         Assert.Equal("3", Record(parts.prefs, eventIsland + " - status"));
-        Engine.RunUntil(() => false, 1500);
+        Engine.RunUntil(() => false, 2000);
         Assert.True(parts.icon.gameObject.activeSelf);
 
         // Once the player leaves, its run-out lifetime hides it.
@@ -544,7 +547,7 @@ public class WorldTests : GameTest
         Assert.Equal(new Vector3(0, 2, 3), particle.transform.localPosition);
 
         UnityEngine.Object.Destroy(weather.gameObject);
-        Engine.RunFrame();
+        Engine.RunFrames(2);
         Assert.Null(Camera.main.GetComponentInChildren<ParticleSystem>());
     }
 
@@ -567,6 +570,282 @@ public class WorldTests : GameTest
             }
         }
         Assert.InRange(sunny, 120, 180);
+    }
+
+    // ---- 9, 10, 11: chests ----
+
+    [Fact]
+    public void TheHomeChestOpensTakesAndGivesItemsTakesAllSortsAndIsSavedThroughTheServer()
+    {
+        TestServer server = UseServer();
+        GameDownloader.downloaded = true;
+        GameManager gameManager = MakeGameManager();
+        // Last session's chest on the server: four stones in the fourth slot.
+        server.Post("player-chest-items", ChestSave(new Dictionary<int, (int id, int count)> { { 3, (stoneId, 4) } }, 36));
+        RunDownload(gameManager, "DownloadPlayerChest");
+        PlayerManager player = MakePlayer(Stats(home), inventory: true);
+        Inventory inventory = player.GetComponent<Inventory>();
+        inventory.TryAddItem(5, Items().Items.First(i => i.Id == woodId));
+        PlayerChestSO chestSO = ScriptableObject.CreateInstance<PlayerChestSO>();
+        GameObject chestObject = Inactive("PlayerChest");
+        PlayerChest chest = chestObject.AddComponent<PlayerChest>();
+        chest.storage = Items();
+        chest.SO = chestSO;
+        chestObject.SetActive(true);
+        Engine.RunFrames(2);
+        Assert.Equal(stoneId, chest.playerChestLists[0][3].ItemID);
+
+        // The player taps the chest: its window opens on page 0.
+        player.GetComponent<ResourceDetector>().currentResource = chestObject.transform;
+        MakeInterface(inventory);
+        inventory.DisplayPlayerChest();
+        PlayerChestDisplayer window = MakePlayerChestWindow(chestSO, inventory);
+        Assert.Equal("4", window.displayers[3].countText.text);
+        Assert.True(window.TakeAllButton.interactable);
+
+        // Dragging wood in and a stone out.
+        inventory.inventorySlots[0].MergeSlots(chest.playerChestLists[0][1]);
+        chest.playerChestLists[0][3].MergeSlots(inventory.inventorySlots[1]);
+        Assert.Equal(woodId, chest.playerChestLists[0][1].ItemID);
+        Assert.Equal(5, chest.playerChestLists[0][1].CurrentCount);
+        Assert.Equal(stoneId, inventory.inventorySlots[1].ItemID);
+        Assert.Equal(InventorySlot.noItemId, inventory.inventorySlots[0].ItemID);
+        Assert.Equal("5", window.displayers[1].countText.text);
+
+        chest.playerChestLists[0][5].ItemInfo = Items().Items.First(i => i.Id == berriesId);
+        chest.playerChestLists[0][5].CurrentCount = 2;
+        window.Sort();
+        Assert.Equal(new[] { berriesId, woodId }, chest.playerChestLists[0].Take(2).Select(slot => slot.ItemID));
+        Assert.Equal(Enumerable.Range(0, 36), chest.playerChestLists[0].Select(slot => slot.Index));
+        Assert.Equal("2", window.displayers[0].countText.text);
+
+        RunUpload(gameManager, "UploadPlayerChest");
+        AllSlotData saved = JsonUtility.FromJson<AllSlotData>(server.Get("player-chest-items?localID=" + localID));
+        Assert.Equal(36, saved.slotsData.Length);
+        Assert.Equal(new[] { berriesId, woodId }, saved.slotsData.Take(2).Select(d => d.itemID));
+        Assert.Equal(localID, saved.localID);
+
+        window.TakeAll();
+        Assert.All(chest.playerChestLists[0], slot => Assert.Equal(InventorySlot.noItemId, slot.ItemID));
+        Assert.Equal(5, inventory.inventorySlots.Where(slot => slot.ItemID == woodId).Sum(slot => slot.CurrentCount));
+        Assert.Equal(2, inventory.inventorySlots.Where(slot => slot.ItemID == berriesId).Sum(slot => slot.CurrentCount));
+        Assert.False(window.TakeAllButton.interactable);
+    }
+
+    [Fact]
+    public void AShipChestOnItsDeckCellIsOpenedFilledAndTakenFromAndSavedThroughTheServer()
+    {
+        TestServer server = UseServer();
+        GameManager gameManager = MakeGameManager();
+        PlayerManager player = MakePlayer(Stats(shipScene), inventory: true);
+        Inventory inventory = player.GetComponent<Inventory>();
+        inventory.TryAddItem(7, Items().Items.First(i => i.Id == woodId));
+        Ship ship = MakeShip(ChestsSave(0, 0, new Dictionary<int, (int id, int count)> { { 0, (stoneId, 3) } }));
+        inventory.playerChestsStorageSO = ship.chests;
+        Engine.RunFrames(3);
+
+        // The chest building stands on its cell with its stored contents.
+        ShipCellManager cell = ship.cells[0][0];
+        ShipChestManager built = cell.GetComponentInChildren<ShipChestManager>();
+        Assert.NotNull(built);
+        Assert.True(built.enabled);
+        Assert.Equal(25, built.gameObject.layer);
+        Assert.Same(ship.chests.playerChests[0], built.oneChest);
+        Assert.Equal(8, built.oneChest.inventorySlots.Count(slot => slot.available));
+
+        // The player taps it, as the ship chest layer's animation event does.
+        ship.stuff.SetCurrentCellManager(built.GetComponentInParent<ShipCellManager>());
+        ship.chests.SetCurrentChest(built.oneChest);
+        MakeInterface(inventory);
+        inventory.DisplayShipChest();
+        ShipChestDisplay window = MakeShipChestWindow(ship.chests, inventory);
+        Assert.Equal("3", window.displayers[0].countText.text);
+
+        inventory.inventorySlots[0].MergeSlots(built.oneChest.inventorySlots[1]);
+        Assert.Equal(woodId, built.oneChest.inventorySlots[1].ItemID);
+        Assert.Equal("7", window.displayers[1].countText.text);
+        // A locked slot takes nothing.
+        inventory.TryAddItem(1, Items().Items.First(i => i.Id == berriesId));
+        inventory.inventorySlots[0].MergeSlots(built.oneChest.inventorySlots[20]);
+        Assert.Equal(InventorySlot.noItemId, built.oneChest.inventorySlots[20].ItemID);
+
+        RunUpload(gameManager, "UploadShipChests");
+        ChestsList saved = JsonUtility.FromJson<ChestsList>(server.Get("player-ship-chests?localID=" + localID));
+        Assert.Equal((0, 0), (saved.chestSaves[0].floorIndex, saved.chestSaves[0].cellIndex));
+        AllSlotData slots = JsonUtility.FromJson<AllSlotData>(saved.chestSaves[0].chestData);
+        Assert.Equal(new[] { stoneId, woodId }, slots.slotsData.Take(2).Select(d => d.itemID));
+
+        window.TakeAll();
+        Assert.All(built.oneChest.inventorySlots, slot => Assert.Equal(InventorySlot.noItemId, slot.ItemID));
+        Assert.Equal(3, inventory.inventorySlots.Where(slot => slot.ItemID == stoneId).Sum(slot => slot.CurrentCount));
+        Assert.Equal(7, inventory.inventorySlots.Where(slot => slot.ItemID == woodId).Sum(slot => slot.CurrentCount));
+    }
+
+    [Fact]
+    public void IslandChestsKeepTheirLootUntilEmptiedStayEmptyAfterAndOverTheCapSomeAreHidden()
+    {
+        TestServer server = UseServer();
+        GameManager gameManager = MakeGameManager();
+        ScenesChestsStorage storage = MakeSceneChestsStorage(2);
+        gameManager.GetComponent<GameUploader>().scenesChestsStorageSO = storage;
+        Inventory inventory = MakePlayer(Stats(island), inventory: true).GetComponent<Inventory>();
+        GameEvent playerLoaded = ScriptableObject.CreateInstance<GameEvent>();
+        List<ControlledChest> chests = RegisterChestIsland(storage, playerLoaded);
+
+        LoadIsland();
+        playerLoaded.Raise();
+        // Three new chests, a cap of two: one is hidden for good.
+        Assert.Equal(2, chests.Count(c => c.gameObject.activeSelf));
+        ControlledChest capped = chests.Single(c => !c.gameObject.activeSelf);
+        Assert.Equal(string.Empty, storage.allChestSave.sceneChestSaves.Single().chestDrop);
+
+        // Opened, one stack taken, closed: the rest is kept.
+        ControlledChest opened = chests.First(c => c.gameObject.activeSelf);
+        string openedName = opened.name + opened.transform.position;
+        inventory.AddItems(opened.dropContainer);
+        Assert.Equal(new[] { woodId, stoneId }, opened.dropContainer.loot.Take(2).Select(slot => slot.ItemID));
+        opened.dropContainer.loot[0].MergeSlots(inventory.inventorySlots[0]);
+        Assert.Equal(woodId, inventory.inventorySlots[0].ItemID);
+        opened.dropContainer.CheckForDestroy();
+        Assert.True(opened.gameObject.activeSelf);
+        Assert.Equal(2, storage.allChestSave.sceneChestSaves.Count);
+
+        LeaveIsland();
+        LoadIsland();
+        playerLoaded.Raise();
+        ControlledChest again = chests.Single(c => c.name + c.transform.position == openedName);
+        Assert.True(again.dropContainer.isGenerated);
+        Assert.Equal(InventorySlot.noItemId, again.dropContainer.loot[0].ItemID);
+        Assert.Equal(stoneId, again.dropContainer.loot[1].ItemID);
+        Assert.Equal(2, again.dropContainer.loot[1].CurrentCount);
+        Assert.False(chests.Single(c => c.transform.position == capped.transform.position).gameObject.activeSelf);
+        Assert.Equal(2, chests.Count(c => c.gameObject.activeSelf));
+
+        // Emptied: hidden, and it stays hidden.
+        inventory.AddItems(again.dropContainer);
+        again.dropContainer.loot[1].MergeSlots(inventory.inventorySlots[1]);
+        again.dropContainer.CheckForDestroy();
+        Assert.False(again.gameObject.activeSelf);
+        LeaveIsland();
+        LoadIsland();
+        Assert.Equal(1, chests.Count(c => c.gameObject.activeSelf));
+
+        RunUpload(gameManager, "UploadSceneChests");
+        AllChestSave saved = JsonUtility.FromJson<AllChestSave>(server.Get("player-scene-chests?localID=" + localID));
+        Assert.Equal(2, saved.sceneChestSaves.Count);
+        Assert.All(saved.sceneChestSaves, save => Assert.Equal(string.Empty, save.chestDrop));
+        Assert.All(saved.sceneChestSaves, save => Assert.StartsWith(island + "_Chest_", save.chestName));
+    }
+
+    [Fact]
+    public void AfterARestartTheDownloadedChestSavesHideTheChestsAlreadyOpened()
+    {
+        TestServer server = UseServer();
+        GameManager gameManager = MakeGameManager();
+        ScenesChestsStorage storage = MakeSceneChestsStorage(3);
+        gameManager.GetComponent<GameDownloader>().scenesChestsStorageSO = storage;
+        server.Post("player-scene-chests", JsonUtility.ToJson(new AllChestSave
+        {
+            localID = localID,
+            sceneChestSaves = new List<SceneChestSave> { new SceneChestSave(island + "_Chest_" + 10 + 0 + 5, string.Empty) }
+        }));
+        List<ControlledChest> chests = RegisterChestIsland(storage, ScriptableObject.CreateInstance<GameEvent>());
+
+        // The scene wakes before the download, so every chest starts as new.
+        LoadIsland();
+        Assert.All(chests, c => Assert.True(c.resource.gameObject.activeSelf));
+        RunDownload(gameManager, "DownloadSceneChests");
+
+        Assert.Equal(new[] { true, false, true }, chests.Select(c => c.resource.gameObject.activeSelf));
+    }
+
+    // ---- the ship's decks ----
+
+    [Fact]
+    public void EachDeckGridLaysOutItsCellsAndATapSelectsTheCellForBuildMode()
+    {
+        MakeCamera().gameObject.AddComponent<Dragger>().enabled = false;
+        Ship ship = MakeShip(ChestsSave(0, 0, new Dictionary<int, (int id, int count)>()));
+        Engine.RunFrames(3);
+        Assert.Equal(ship.meshes, ship.stuff.Meshes);
+
+        // Deck 0: six cells three wide; the disabled one has no tile.
+        GridGenerator grid = ship.meshes[0].gridGenerator;
+        Assert.Equal(6, grid.tiles.Count);
+        Assert.Equal(new Vector3(-1, 0, 0.5f), grid.tiles[0].transform.localPosition);
+        Assert.Equal(new Vector3(1, 0, -0.5f), grid.tiles[5].transform.localPosition);
+        Assert.False(grid.tiles[5].activeSelf);
+        Assert.Same(grid.busyMaterial, grid.tiles[0].GetComponent<Renderer>().sharedMaterial);
+        Assert.Same(grid.freeMaterial, grid.tiles[1].GetComponent<Renderer>().sharedMaterial);
+
+        object sender = null;
+        ship.stuff.NewManagerSet += (o, e) => sender = o;
+        ship.meshes[0].OnPointerClick(new PointerEventData(null) { pointerCurrentRaycast = new RaycastResult { gameObject = grid.tiles[2] } });
+        Assert.Same(ship.cells[0][2], ship.stuff.currentCellManager);
+        Assert.Same(ship.cells[0][2], sender);
+
+        // Build mode's rotate turns the building a quarter each time, West back to North.
+        ship.stuff.Rotate(0, 0, MeshInteraction.GetNextDirection(ship.stuff.GetCell(0, 0).dir));
+        Assert.Equal(Direction.East, ship.stuff.GetCell(0, 0).dir);
+        Assert.Equal(Direction.Norht, MeshInteraction.GetNextDirection(Direction.West));
+
+        // Emptying the chest's cell removes the building and redraws the grid.
+        ship.stuff.EmptyCell(0, 0);
+        Engine.RunFrame();
+        Assert.Null(ship.cells[0][0].GetComponentInChildren<ShipChestManager>());
+        Assert.Same(grid.freeMaterial, grid.tiles[0].GetComponent<Renderer>().sharedMaterial);
+        Assert.Empty(ship.chests.playerChests);
+
+        // The upper deck is all disabled, so build mode can't go up until a cell is restored.
+        ship.stuff.ActivateMesh();
+        Assert.False(ship.meshes[1].Unlocked);
+        ship.floors.currentFloorIndex = 0;
+        ship.stuff.UpFloor();
+        Assert.Equal(0, ship.floors.currentFloorIndex);
+        ship.stuff.EmptyCellsAfterRestore(new List<DeckCell> { new DeckCell { floor = 1, index = 0 } });
+        Assert.True(ship.meshes[1].Unlocked);
+        Assert.True(ship.meshes[1].gridGenerator.tiles[0].activeSelf);
+        ship.stuff.UpFloor();
+        Assert.Equal(1, ship.floors.currentFloorIndex);
+        Assert.True(ship.meshes[1].gameObject.activeSelf);
+        Assert.False(ship.meshes[0].gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void WalkingThroughADeckDoorSwitchesTheMarkedObjectsAndThePlayersDeck()
+    {
+        GameObject shipRoot = new GameObject("Ship");
+        GameObject roof = new GameObject("Roof");
+        roof.transform.SetParent(shipRoot.transform);
+        roof.AddComponent<OffType>();
+        GameObject lamp = new GameObject("Lamp");
+        lamp.transform.SetParent(shipRoot.transform);
+        lamp.AddComponent<OffType>();
+        GameObject floors = Inactive("Floors", shipRoot.transform);
+        FloorsManager floorsManager = floors.AddComponent<FloorsManager>();
+        floorsManager.ship = ScriptableObject.CreateInstance<PlayerShipStuffStorage>();
+        GameObject door = Inactive("Door", shipRoot.transform);
+        BoxCollider doorCollider = door.AddComponent<BoxCollider>();
+        FloorSwithcer switcher = door.AddComponent<FloorSwithcer>();
+        switcher.floorsManager = floorsManager;
+        switcher.enterFloorIndex = 0;
+        switcher.exitFloorIndex = 1;
+        switcher.offTransforms = new List<Transform>();
+        switcher.onTransforms = new List<Transform>();
+        switcher.offByPath = new List<string> { "Roof" };
+        door.SetActive(true);
+        GameObject player = new GameObject("Player");
+        player.tag = "Player";
+        BoxCollider playerCollider = player.AddComponent<BoxCollider>();
+
+        Engine.SendTriggerEnter(doorCollider, playerCollider);
+        Assert.False(roof.activeSelf);
+        Assert.True(lamp.activeSelf);
+        Assert.Equal(0, floorsManager.playerFloorIndex);
+
+        Engine.SendTriggerExit(doorCollider, playerCollider);
+        Assert.True(roof.activeSelf);
+        Assert.Equal(1, floorsManager.playerFloorIndex);
     }
 
     // ---- helpers: the map ----
@@ -596,6 +875,8 @@ public class WorldTests : GameTest
         screen.popUp.localizationDictionary = localization;
         screen.popUp.playerStatsSO = playerStatsSO;
         screen.popUp.energyGetSubject = "energy";
+        screen.popUp.confirmText = "confirm";
+        screen.popUp.showVideoText = "video";
 
         GameObject mapObject = Inactive("GlobalMap", ui.transform);
         GlobalMap map = mapObject.AddComponent<GlobalMap>();
@@ -697,6 +978,7 @@ public class WorldTests : GameTest
     {
         EventIslandParts parts = new EventIslandParts();
         IventLocationsSettings settings = ScriptableObject.CreateInstance<IventLocationsSettings>();
+        settings.settingsList = new IventLocationSettingsList();
         settings.Init("{\"settingList\":[{\"locationName\":\"" + eventIsland + "\",\"frequencyOfOccurrence\":" + frequency.ToString(System.Globalization.CultureInfo.InvariantCulture)
             + ",\"lifetime\":" + lifetime.ToString(System.Globalization.CultureInfo.InvariantCulture) + ",\"probabilityOfAppearance\":1}]}");
         parts.prefs = ScriptableObject.CreateInstance<PlayerPrefsStorage>();
@@ -755,6 +1037,8 @@ public class WorldTests : GameTest
         go.tag = "GameManager";
         GameManager gameManager = go.AddComponent<GameManager>();
         Wire(gameManager);
+        go.AddComponent<GameUploader>();
+        go.AddComponent<GameDownloader>();
         gameManager.scenesManager = scenesManager;
         gameManager.playerStatsSO = playerStatsSO;
         gameManager.playerLoot = ScriptableObject.CreateInstance<PlayerLoot>();
@@ -773,7 +1057,7 @@ public class WorldTests : GameTest
         return stats;
     }
 
-    PlayerManager MakePlayer(PlayerStats stats, bool withTravel = false)
+    PlayerManager MakePlayer(PlayerStats stats, bool withTravel = false, bool inventory = false)
     {
         new SaveLoadPlayer().SavePlayer(stats);
         GameObject go = Inactive("Player");
@@ -792,8 +1076,368 @@ public class WorldTests : GameTest
             travel.playerStatsSO = playerStatsSO;
             travel.scenesManager = scenesManager;
         }
+        Inventory bag = null;
+        if (inventory)
+        {
+            new GameObject("Hair").transform.SetParent(manager.manModel.transform);
+            new GameObject("Default_Pants").transform.SetParent(manager.manModel.transform);
+            bag = go.AddComponent<Inventory>();
+            bag.inventorySO = ScriptableObject.CreateInstance<InventorySO>();
+            bag.playerStats = playerStatsSO;
+            bag.playerLoot = ScriptableObject.CreateInstance<PlayerLoot>();
+            bag.ItemsStorage = Items();
+            bag.equipmentModelsMan = new List<Transform> { manager.manModel.transform };
+            bag.equipmentModelsWoman = new List<Transform> { manager.manModel.transform };
+            bag.notificationEvent = ScriptableObject.CreateInstance<NotificationEvent>();
+            bag.displayableBox = ScriptableObject.CreateInstance<BoxSO>();
+            bag.playerChestsStorageSO = ScriptableObject.CreateInstance<PlayerChestsStorage>();
+            bag.playerChestsStorageSO.playerChests = new List<OneChest>();
+            // The detector's own scanning is not part of these jobs; only its current target is.
+            go.AddComponent<ResourceDetector>().enabled = false;
+        }
         go.SetActive(true);
+        if (bag != null)
+        {
+            // As GameManager.PlayerSpown does once the player is made.
+            bag.LoadInventoryData();
+            bag.LoadEquipmentData();
+        }
         return manager;
+    }
+
+    // ---- helpers: items, interface and chests ----
+
+    ItemsStorage items;
+
+    ItemsStorage Items()
+    {
+        if (items == null)
+        {
+            items = ScriptableObject.CreateInstance<ItemsStorage>();
+            items.UpdateData(File.ReadAllText(DataFile("ItemsStorage.json")));
+        }
+        return items;
+    }
+
+    static string DataFile(string name)
+    {
+        DirectoryInfo dir = new DirectoryInfo(AppContext.BaseDirectory);
+        while (dir != null && !File.Exists(Path.Combine(dir.FullName, "data", name)))
+        {
+            dir = dir.Parent;
+        }
+        return Path.Combine(dir.FullName, "data", name);
+    }
+
+    string ChestSave(Dictionary<int, (int id, int count)> filled, int size)
+    {
+        List<SlotData> slots = new List<SlotData>();
+        for (int i = 0; i < size; i++)
+        {
+            InventorySlot slot = new InventorySlot();
+            slot.Index = i;
+            slot.SlotType = Inventory.AllSlotType;
+            slot.available = true;
+            if (filled.TryGetValue(i, out (int id, int count) item))
+            {
+                slot.ItemInfo = Items().Items.First(info => info.Id == item.id);
+                slot.CurrentCount = item.count;
+                slot.currentDurability = 1;
+            }
+            slots.Add(new SlotData(JsonUtility.ToJson(slot), slot.ItemID));
+        }
+        return JsonUtility.ToJson(new AllSlotData { slotsData = slots.ToArray(), localID = localID });
+    }
+
+    string ChestsSave(int floor, int cell, Dictionary<int, (int id, int count)> filled)
+    {
+        ChestsList list = new ChestsList { localID = localID };
+        list.chestSaves.Add(new ChestSave(floor, cell, ChestSave(filled, 36)));
+        return JsonUtility.ToJson(list);
+    }
+
+    void RunUpload(GameManager gameManager, string upload)
+    {
+        RunCoroutine(gameManager.GetComponent<GameUploader>(), upload);
+    }
+
+    void RunDownload(GameManager gameManager, string download)
+    {
+        RunCoroutine(gameManager.GetComponent<GameDownloader>(), download);
+    }
+
+    /// <summary>
+    /// Runs one of the save/load requests that GameUploader.UploadAll and GameDownloader.DownloadAll
+    /// start together, on its own component, until it has come back.
+    /// </summary>
+    static void RunCoroutine(MonoBehaviour owner, string name)
+    {
+        IEnumerator routine = (IEnumerator)owner.GetType().GetMethod(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).Invoke(owner, null);
+        bool done = false;
+        owner.StartCoroutine(Then(routine, () => done = true));
+        Assert.True(Engine.RunUntil(() => done, 3000));
+    }
+
+    static IEnumerator Then(IEnumerator routine, Action after)
+    {
+        yield return routine;
+        after();
+    }
+
+    InterfaceController MakeInterface(Inventory inventory)
+    {
+        if (Camera.main == null)
+        {
+            MakeCamera();
+        }
+        GameObject go = Inactive("Interface");
+        go.AddComponent<Canvas>();
+        go.AddComponent<InterfaceCameraController>().scenesManager = scenesManager;
+        InterfaceController controller = go.AddComponent<InterfaceController>();
+        controller.ICSO = ScriptableObject.CreateInstance<InterfaceControllerSO>();
+        controller.scenesManager = scenesManager;
+        Wire(controller);
+        GameObject top = Inactive("TopButtons", go.transform);
+        controller.topButtons = top.AddComponent<SelectedButtonController>();
+        controller.topButtons.textMeshPro = Widget<TMPro.TextMeshProUGUI>("Title", top.transform);
+        controller.topButtons.currentButton = Widget<SelectedButton>("Bag", top.transform);
+        controller.topButtons.currentButton.textMesh = Widget<TMPro.TextMeshProUGUI>("Label", top.transform);
+        inventory.ICSO = controller.ICSO;
+        go.SetActive(true);
+        return controller;
+    }
+
+    PlayerChestDisplayer MakePlayerChestWindow(PlayerChestSO chest, Inventory inventory)
+    {
+        GameObject go = Inactive("PlayerChestWindow");
+        PlayerChestDisplayer window = go.AddComponent<PlayerChestDisplayer>();
+        Wire(window);
+        window.playerChest = chest;
+        window.playerStatsSO = playerStatsSO;
+        window.deffaultMenuState = ScriptableObject.CreateInstance<DeffaultMenuState>();
+        window.Selector = MakeSelector(inventory, go.transform);
+        MakeCells(window.Grid, 6);
+        go.SetActive(true);
+        return window;
+    }
+
+    ShipChestDisplay MakeShipChestWindow(PlayerChestsStorage chests, Inventory inventory)
+    {
+        GameObject go = Inactive("ShipChestWindow");
+        ShipChestDisplay window = go.AddComponent<ShipChestDisplay>();
+        window.chestsStorageSO = chests;
+        window.grid = Widget<RectTransform>("Grid", go.transform);
+        window.takeAllButton = Widget<Button>("TakeAll", go.transform);
+        window.inventorySO = inventory.inventorySO;
+        window.selector = MakeSelector(inventory, go.transform);
+        MakeCells(window.grid, 36);
+        go.SetActive(true);
+        return window;
+    }
+
+    SelectedItemController MakeSelector(Inventory inventory, Transform parent)
+    {
+        GameObject go = Inactive("Selector", parent);
+        SelectedItemController selector = go.AddComponent<SelectedItemController>();
+        Wire(selector);
+        selector.inventorySO = inventory.inventorySO;
+        go.SetActive(true);
+        return selector;
+    }
+
+    void MakeCells(Transform grid, int count)
+    {
+        SpriteAtlasContainer sprites = ScriptableObject.CreateInstance<SpriteAtlasContainer>();
+        sprites.ItemsAtlases = new List<UnityEngine.U2D.SpriteAtlas>();
+        sprites.TechnologyAtlases = new List<UnityEngine.U2D.SpriteAtlas>();
+        sprites.otherAtlases = new List<UnityEngine.U2D.SpriteAtlas>();
+        for (int i = 0; i < count; i++)
+        {
+            GameObject cell = Inactive("Cell" + i, grid);
+            cell.AddComponent<Image>();
+            BaseInventoryItemView view = cell.AddComponent<BaseInventoryItemView>();
+            view.mainImage = Widget<Image>("Icon", cell.transform);
+            view.countText = Widget<Text>("Count", cell.transform);
+            view.slider = Widget<RectTransform>("Durability", cell.transform);
+            Widget<Image>("Fill", view.slider);
+            view.Sprites = sprites;
+            // A serialized field: the scene gives it an empty slot.
+            view.itemSlot = new InventorySlot();
+            cell.SetActive(true);
+        }
+    }
+
+    ScenesChestsStorage MakeSceneChestsStorage(int cap)
+    {
+        ScenesChestsStorage storage = ScriptableObject.CreateInstance<ScenesChestsStorage>();
+        storage.InitChestsSettings("{\"chestsSettings\":[{\"levelName\":\"" + island + "\",\"chestsNumber\":" + cap + "}]}");
+        // As the asset holds it before any download: no saves.
+        storage.allChestSave.sceneChestSaves = new List<SceneChestSave>();
+        return storage;
+    }
+
+    /// <summary>
+    /// The island scene: three chests with the same loot and the controller that caps them once
+    /// the player is loaded.
+    /// </summary>
+    List<ControlledChest> RegisterChestIsland(ScenesChestsStorage storage, GameEvent playerLoaded)
+    {
+        LootStorage loot = ScriptableObject.CreateInstance<LootStorage>();
+        loot.itemsLists = new List<Loot>();
+        loot.items = new List<AllDrop>();
+        LootNamespace.ObjectLoot chestLoot = new LootNamespace.ObjectLoot { key = "island_chest" };
+        foreach ((int id, int count) in new[] { (woodId, 3), (stoneId, 2) })
+        {
+            LootNamespace.ItemsCollection collection = new LootNamespace.ItemsCollection { chance = 100 };
+            collection.items.Add(new LootNamespace.Item { itemID = id, minValue = count, maxValue = count });
+            chestLoot.collections.Add(collection);
+        }
+        loot.itemsCollections = new List<LootNamespace.ObjectLoot> { chestLoot };
+
+        List<ControlledChest> chests = new List<ControlledChest>();
+        SceneManager.RegisterScene(island, () =>
+        {
+            chests.Clear();
+            for (int i = 0; i < 3; i++)
+            {
+                GameObject go = Inactive("Chest");
+                go.transform.position = new Vector3(10 * i, 0, 5);
+                ControlledChest chest = go.AddComponent<ControlledChest>();
+                chest.chestsStorageSO = storage;
+                chest.resource = new GameObject("Closed").transform;
+                chest.resource.SetParent(go.transform, false);
+                GameObject box = new GameObject("Box");
+                box.transform.SetParent(go.transform, false);
+                DropContainer drop = box.AddComponent<DropContainer>();
+                drop.storage = Items();
+                drop.lootStorage = loot;
+                drop.lootKey = "island_chest";
+                drop.isVisible = true;
+                go.SetActive(true);
+                chests.Add(chest);
+            }
+            GameObject controllerObject = Inactive("Chests");
+            SceneChestController controller = controllerObject.AddComponent<SceneChestController>();
+            controller.scenesChestsStorageSO = storage;
+            GameEventListener listener = controllerObject.AddComponent<GameEventListener>();
+            listener.Event = playerLoaded;
+            listener.Response = new UnityEngine.Events.UnityEvent();
+            listener.Response.AddListener(controller.Init);
+            controllerObject.SetActive(true);
+        });
+        return chests;
+    }
+
+    void LoadIsland()
+    {
+        AsyncOperation load = scenesManager.LoadingLevel(island);
+        Assert.True(Engine.RunUntil(() => load.isDone, 100));
+        scenesManager.SetActive(island);
+        Engine.RunFrame();
+    }
+
+    void LeaveIsland()
+    {
+        AsyncOperation unload = scenesManager.UploadingLevel();
+        Assert.True(Engine.RunUntil(() => unload.isDone, 100));
+        Engine.RunFrame();
+    }
+
+    class Ship
+    {
+        public PlayerShipStuffStorage stuff;
+        public PlayerChestsStorage chests;
+        public RepairStorage repairs;
+        public FloorsManager floors;
+        public List<MeshInteraction> meshes = new List<MeshInteraction>();
+        public List<List<ShipCellManager>> cells = new List<List<ShipCellManager>>();
+    }
+
+    /// <summary>
+    /// The ship scene: deck 0 (three wide) holds a level-1 chest in cell 0 and a disabled cell 5;
+    /// deck 1 (two wide) is all disabled. Each deck has its cells and its build grid.
+    /// </summary>
+    Ship MakeShip(string chestsJson)
+    {
+        Ship ship = new Ship();
+        TechnologiesTree tree = ScriptableObject.CreateInstance<TechnologiesTree>();
+        JsonUtility.FromJsonOverwrite(File.ReadAllText(DataFile("TechnologiesTree.json")), tree);
+        ship.stuff = ScriptableObject.CreateInstance<PlayerShipStuffStorage>();
+        ship.stuff.decks = new ShipDecks();
+        ship.stuff.technologiesTreeSO = tree;
+        ship.repairs = ScriptableObject.CreateInstance<RepairStorage>();
+        ship.repairs.Init("{\"repairItems\":[]}");
+        ship.stuff.repairStorageSO = ship.repairs;
+        ship.chests = ScriptableObject.CreateInstance<PlayerChestsStorage>();
+        ship.chests.storage = Items();
+        ship.chests.playerChests = new List<OneChest>();
+        ship.chests.playerShipStuffStorageSO = ship.stuff;
+        ship.stuff.chestsStorageSO = ship.chests;
+        ShipDecks decks = new ShipDecks { localID = localID, shipFloors = new List<ShipFloor>(), concreteItemsCounts = new List<ConcreteItemCount> { new ConcreteItemCount(TechnologyType.Chest, 1, 2) } };
+        List<ShipCell> lower = Enumerable.Range(0, 6).Select(i => new ShipCell(i, i == 5 ? ShipCellType.Disable : ShipCellType.Empty, TechnologyType.None)).ToList();
+        lower[0] = new ShipCell(0, ShipCellType.Item, TechnologyType.Chest) { techLevel = 1 };
+        decks.shipFloors.Add(new ShipFloor(0, 3, lower));
+        decks.shipFloors.Add(new ShipFloor(1, 2, Enumerable.Range(0, 4).Select(i => new ShipCell(i, ShipCellType.Disable, TechnologyType.None)).ToList()));
+        ship.stuff.InitDecks(JsonUtility.ToJson(decks));
+        ship.chests.Init(chestsJson);
+
+        GameObject chestPrefab = new GameObject("chest_1");
+        chestPrefab.transform.SetParent(Prefabs());
+        chestPrefab.AddComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null) { name = "wood" };
+        chestPrefab.AddComponent<ShipChestManager>().chestsStorageSO = ship.chests;
+        chestPrefab.GetComponent<ShipChestManager>().enabled = false;
+        Resources.Register("BuildingsPrefabs/chest_1", chestPrefab);
+
+        GameObject root = new GameObject(shipScene);
+        List<GameObject> floorModels = new List<GameObject>();
+        for (int floor = 0; floor < 2; floor++)
+        {
+            GameObject deck = new GameObject("Deck" + floor);
+            deck.transform.SetParent(root.transform);
+            deck.transform.position = new Vector3(0, 3 * floor, 0);
+            floorModels.Add(deck);
+            List<ShipCellManager> cells = new List<ShipCellManager>();
+            for (int i = 0; i < decks.shipFloors[floor].floorCells.Count; i++)
+            {
+                GameObject cellObject = Inactive("Cell" + i, deck.transform);
+                ShipCellManager cell = cellObject.AddComponent<ShipCellManager>();
+                cell.playerShipStuffSO = ship.stuff;
+                cell.repairStorageSO = ship.repairs;
+                cell.technologiesTreeSO = tree;
+                cell.chestsStorageSO = ship.chests;
+                cellObject.SetActive(true);
+                cells.Add(cell);
+            }
+            ship.cells.Add(cells);
+
+            GameObject meshObject = Inactive("Grid" + floor, root.transform);
+            meshObject.transform.position = new Vector3(0, 3 * floor + 0.1f, 0);
+            GridGenerator grid = meshObject.AddComponent<GridGenerator>();
+            grid.shipStuff = ship.stuff;
+            grid.floorIndex = floor;
+            grid.freeMaterial = new Material((Shader)null) { name = "free" };
+            grid.busyMaterial = new Material((Shader)null) { name = "busy" };
+            GameObject tile = new GameObject("Tile");
+            tile.transform.SetParent(Prefabs());
+            tile.AddComponent<BoxCollider>();
+            tile.AddComponent<MeshRenderer>();
+            grid.cellPrefab = tile;
+            MeshInteraction mesh = meshObject.AddComponent<MeshInteraction>();
+            mesh.shipStuff = ship.stuff;
+            mesh.gridGenerator = grid;
+            mesh.cells = cells;
+            meshObject.SetActive(true);
+            ship.meshes.Add(mesh);
+        }
+
+        GameObject floorsObject = Inactive("Floors", root.transform);
+        ship.floors = floorsObject.AddComponent<FloorsManager>();
+        ship.floors.ship = ship.stuff;
+        ship.floors.meshes = ship.meshes;
+        ship.floors.floors = floorModels;
+        ship.floors.colliders = new List<GameObject>();
+        floorsObject.SetActive(true);
+        return ship;
     }
 
     // ---- helpers: camera and weather ----

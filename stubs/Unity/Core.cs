@@ -318,6 +318,7 @@ namespace UnityEngine
                 throw new ArgumentException("Can't add component of type " + componentType.Name);
             }
             c = (Component)Activator.CreateInstance(componentType, true);
+            Cloner.FillSerializedDefaults(c);
             Attach(c);
             Engine.ComponentAdded(c);
             return c;
@@ -764,6 +765,7 @@ namespace UnityEngine
         public static ScriptableObject CreateInstance(Type type)
         {
             ScriptableObject so = (ScriptableObject)Activator.CreateInstance(type, true);
+            Cloner.FillSerializedDefaults(so);
             so.name = string.Empty;
             Engine.RegisterAsset(so);
             Messages.Call(so, "Awake", null, false);

@@ -891,6 +891,61 @@ namespace UnityEngine
             });
         }
 
+        static bool IsSerializableClass(Type type)
+        {
+            return type.IsClass && !type.IsAbstract && type.IsSerializable && !type.IsGenericType && !typeof(Delegate).IsAssignableFrom(type)
+                && !typeof(Object).IsAssignableFrom(type) && (type.Namespace == null || !type.Namespace.StartsWith("System"));
+        }
+
+        /// <summary>
+        /// As the engine's serializer does for a new component or asset: serialized fields left null get
+        /// an empty string, list, array or serializable object, so scripts never see them null.
+        /// </summary>
+        internal static void FillSerializedDefaults(object target, int depth = 0)
+        {
+            if (depth > 6 || IsStandIn(target.GetType()))
+            {
+                return;
+            }
+            foreach (FieldInfo f in SerializedFields(target.GetType()))
+            {
+                if (f.GetValue(target) != null)
+                {
+                    continue;
+                }
+                Type t = f.FieldType;
+                object value = null;
+                if (t == typeof(string))
+                {
+                    value = string.Empty;
+                }
+                else if (t.IsArray && t.GetArrayRank() == 1)
+                {
+                    value = Array.CreateInstance(t.GetElementType(), 0);
+                }
+                else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
+                {
+                    value = Activator.CreateInstance(t);
+                }
+                else if (IsSerializableClass(t) && !(depth > 0 && t == target.GetType()))
+                {
+                    try
+                    {
+                        value = Activator.CreateInstance(t, true);
+                    }
+                    catch (MissingMethodException)
+                    {
+                        value = RuntimeHelpers.GetUninitializedObject(t);
+                    }
+                    FillSerializedDefaults(value, depth + 1);
+                }
+                if (value != null)
+                {
+                    f.SetValue(target, value);
+                }
+            }
+        }
+
         static void CopyFields(object from, object to, Dictionary<object, object> map)
         {
             foreach (FieldInfo f in SerializedFields(from.GetType()))
@@ -961,7 +1016,7 @@ namespace UnityEngine
                 result = value;
                 return true;
             }
-            if (!type.IsSerializable && !IsStandIn(type))
+            if (!IsSerializableClass(type) && !IsStandIn(type))
             {
                 return false;
             }
