@@ -30,7 +30,13 @@ public static class Program
             }
         }
         Console.WriteLine("[Host] server " + server + ", device " + SystemInfo.deviceUniqueIdentifier);
-        SceneManager.sceneUnloaded += scene => Console.WriteLine("[Scene] unloaded " + scene.name);
+        SceneManager.sceneUnloaded += scene =>
+        {
+            if (scene.name != string.Empty)
+            {
+                Console.WriteLine("[Scene] unloaded " + scene.name);
+            }
+        };
         SceneManager.activeSceneChanged += (from, to) => Console.WriteLine("[Scene] active " + to.name);
         bool autosaveStarted = false;
         Application.logMessageReceived += (text, stack, type) =>

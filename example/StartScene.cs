@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -36,7 +35,7 @@ public static class StartScene
         SceneManager.RegisterScene(Scenes.startLoadingScene, () => MakeStartScene(serverAddress));
         SceneManager.RegisterScene(Scenes.promoScene, MakePromoScene);
         SceneManager.RegisterScene(Scenes.genderSelectScene, MakeGenderSelectScene);
-        SceneManager.RegisterScene(Scenes.homeScene, () => MakeSpawnPoints(new Vector3(0, 0, 0)));
+        SceneManager.RegisterScene(Scenes.homeScene, MakeHomeScene);
         SceneManager.RegisterScene(Scenes.globalMapScene, () => MakeSpawnPoints(new Vector3(100, 0, 100)));
         SceneManager.RegisterScene(Scenes.playerShipScene, () => MakeSpawnPoints(new Vector3(0, 0, 0)));
         foreach (string island in Scenes.gameScenes.Concat(Scenes.iventScene))
@@ -61,7 +60,6 @@ public static class StartScene
     {
         ScriptableObject asset = ScriptableObject.CreateInstance(type);
         asset.name = key;
-        Deserialized(asset, 0);
         assets[key] = asset;
         WireFields(asset, null);
         return asset;
@@ -104,7 +102,7 @@ public static class StartScene
         return File.ReadAllText(Path.Combine(DataDir, file));
     }
 
-    static string FindDataDir()
+    public static string FindDataDir()
     {
         foreach (string start in new[] { Directory.GetCurrentDirectory(), AppContext.BaseDirectory })
         {
@@ -120,15 +118,14 @@ public static class StartScene
     }
 
     /// <summary>
-    /// What the engine does when it loads a scene or prefab: the asset references set (events by the
-    /// field's name, every other asset one per type), the references to components of the same object
-    /// tree, and empty lists for serialized lists.
+    /// What the engine does when it loads a scene or prefab: the references hold what the scene or prefab
+    /// points at: events by the field's name, every other asset one per type, components of the same
+    /// object tree.
     /// </summary>
     static void Wire(GameObject root)
     {
         foreach (MonoBehaviour component in root.GetComponentsInChildren<MonoBehaviour>(true))
         {
-            Deserialized(component, 0);
             WireFields(component, root);
         }
     }
@@ -166,58 +163,6 @@ public static class StartScene
         if (root != null && typeof(Component).IsAssignableFrom(type) && type != typeof(Transform) && !field.IsDefined(typeof(HideInInspector)))
         {
             return root.GetComponentsInChildren<Component>(true).FirstOrDefault(c => type.IsInstanceOfType(c));
-        }
-        return null;
-    }
-
-    /// <summary>
-    /// As an object comes out of the engine's deserializer: its serialized lists, arrays and fields of
-    /// serializable classes are never null.
-    /// </summary>
-    static void Deserialized(object target, int depth)
-    {
-        for (Type type = target.GetType(); type != null && type != typeof(ScriptableObject) && type != typeof(MonoBehaviour) && type != typeof(object); type = type.BaseType)
-        {
-            foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-            {
-                if ((field.IsPublic || field.IsDefined(typeof(SerializeField))) && !field.IsNotSerialized)
-                {
-                    object value = field.GetValue(target);
-                    if (value == null)
-                    {
-                        value = SerializedDefault(field.FieldType, depth);
-                        field.SetValue(target, value);
-                    }
-                    else if (depth < 4 && IsSerializableClass(field.FieldType))
-                    {
-                        Deserialized(value, depth + 1);
-                    }
-                }
-            }
-        }
-    }
-
-    static bool IsSerializableClass(Type type)
-    {
-        return type.IsClass && !type.IsAbstract && type.IsSerializable && type.Assembly == typeof(GameManager).Assembly
-            && !typeof(UnityEngine.Object).IsAssignableFrom(type) && !typeof(Delegate).IsAssignableFrom(type);
-    }
-
-    static object SerializedDefault(Type type, int depth)
-    {
-        if (type.IsArray)
-        {
-            return Array.CreateInstance(type.GetElementType(), 0);
-        }
-        if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
-        {
-            return Activator.CreateInstance(type);
-        }
-        if (depth < 4 && IsSerializableClass(type) && type.GetConstructor(Type.EmptyTypes) != null)
-        {
-            object value = Activator.CreateInstance(type);
-            Deserialized(value, depth + 1);
-            return value;
         }
         return null;
     }
@@ -378,6 +323,11 @@ public static class StartScene
         GameObject go = new GameObject("UserInterface");
         go.transform.SetParent(prefabs.transform);
         go.AddComponent<Canvas>();
+        go.AddComponent<CloudController>();
+        PlayerDiaryManager diary = go.AddComponent<PlayerDiaryManager>();
+        diary.popupCanva = Widget<RectTransform>(go.transform, "DiaryPopup");
+        diary.popupCanva.gameObject.SetActive(false);
+        diary.subjectText = Widget<Text>(diary.popupCanva, "Subject");
         Wire(go);
         return go;
     }
@@ -416,8 +366,24 @@ public static class StartScene
         go.SetActive(true);
     }
 
+    /// <summary>The home island: its spawn points and the player's storage chest.</summary>
+    static void MakeHomeScene()
+    {
+        MakeSpawnPoints(new Vector3(0, 0, 0));
+        GameObject chest = new GameObject("PlayerChest");
+        chest.SetActive(false);
+        chest.AddComponent<PlayerChest>();
+        Wire(chest);
+        chest.SetActive(true);
+    }
+
+    /// <summary>An island's camera and the points where the player appears.</summary>
     static void MakeSpawnPoints(Vector3 position)
     {
+        GameObject camera = new GameObject("Main Camera");
+        camera.tag = "MainCamera";
+        camera.AddComponent<Camera>();
+        camera.transform.position = position + new Vector3(0, 10, -10);
         GameObject island = new GameObject("IslandPoint");
         island.tag = "IslandPoint";
         island.transform.position = position;

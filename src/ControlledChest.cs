@@ -42,6 +42,7 @@ public class ControlledChest : MonoBehaviour
 
     private void OnEnable()
     {
+        chestsStorageSO.AllSaveLoaded += ChestsStorage_SaveLoaded;
         // chestsStorageSO is dereferenced here without the null check that Awake makes.
         if (chestsStorageSO.IsConcreteChestSave(nameSave))
         {
@@ -56,13 +57,15 @@ public class ControlledChest : MonoBehaviour
     {
         if (chestsStorageSO != null)
         {
+            chestsStorageSO.AllSaveLoaded -= ChestsStorage_SaveLoaded;
             chestsStorageSO.RemoveChest(this);
         }
         SaveDrop();
     }
 
     /// <summary>
-    /// Never subscribed in the shown code.
+    /// Heard while enabled: once the saves arrive from the server, a chest that has one hides its
+    /// resource.
     /// </summary>
     private void ChestsStorage_SaveLoaded(object sender, EventArgs e)
     {

@@ -110,9 +110,11 @@ public class GameDownloader : MonoBehaviour {
         downloadPlayerPrefs = StartCoroutine(DownloadPlayerPrefs());
         downloadShipChests = StartCoroutine(DownloadShipChests());
         downloadSceneChests = StartCoroutine(DownloadSceneChests());
+        downloadWorkbenches = StartCoroutine(DownloadWorkbenches());
 
-        // Handles for quests, workbenches, ready items and tutorial data are included, but nothing
-        // here starts them, so they stay null and never hold up the loop.
+        // Handles for quests, ready items and tutorial data are included, but nothing here starts
+        // them (PlayerQuestsController downloads the quests, the pref records carry the tutorial),
+        // so they stay null and never hold up the loop.
         while (
             downloadPlayer != null ||
             downloadInventory != null ||
@@ -162,6 +164,11 @@ public class GameDownloader : MonoBehaviour {
         }
         // Cleared on both success and failure so the waiting loop can finish.
         downloadQuests = null;
+    }
+
+    IEnumerator DownloadWorkbenches() {
+        yield return workbenchTimer.DownloadWorkbenches();
+        downloadWorkbenches = null;
     }
 
     IEnumerator DownloadTutorialData() {

@@ -376,6 +376,7 @@ public class GameManager : MonoBehaviour
         if (request.isNetworkError || request.isHttpError)
         {
             Debug.Log(request.error);
+            NetworkError();
         }
         else
         {

@@ -144,6 +144,10 @@ public class GameUploader : MonoBehaviour
         uploadPlayerPlotSeq = StartCoroutine(UploadPlayerPlotSeq());
         uploadPlayerCloud = StartCoroutine(UploadPlayerCloud());
         uploadPlayerLog = StartCoroutine(UploadPlayerLog());
+        uploadPlayerQuests = StartCoroutine(UploadPlayerQuests());
+        uploadPlayerRewards = StartCoroutine(UploadPlayerRewards());
+        uploadTutorialData = StartCoroutine(UploadTutorialProgress());
+        uploadWorkbenches = StartCoroutine(UploadWorkbenches());
 
         // The player chest is only uploaded in the home scene. In other scenes its handle is never
         // set by this pass, so it does not hold up the wait below.
@@ -215,6 +219,12 @@ public class GameUploader : MonoBehaviour
             gameManager.NetworkError();
         }
         uploadPlayer = null;
+    }
+
+    IEnumerator UploadWorkbenches()
+    {
+        yield return workbenchTimer.UploadWorkbenches();
+        uploadWorkbenches = null;
     }
 
     /// <summary>

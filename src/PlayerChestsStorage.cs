@@ -19,6 +19,7 @@ public class PlayerChestsStorage : ScriptableObject
     public void Create()
     {
         chestsList.localID = GameManager.currentID;
+        isUpdated = true;
     }
 
 

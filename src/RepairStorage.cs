@@ -24,6 +24,7 @@ public class RepairStorage : ScriptableObject
         // Create empties the list and stamps it with the current ID, so it doesn't touch the saved
         // copy until OnDisable.
         repairItemList.localID = GameManager.currentID;
+        isUpdated = true;
     }
 
     public void Init(string _json)

@@ -126,7 +126,7 @@ public class InterfaceTests : GameTest
         scenesManager.globalMapScene = "GlobalMap";
         scenesManager.currentScene = "Home";
         scenesManager.gameScenes = new List<string>();
-        scenesManager.iventScene = new List<string>();
+        scenesManager.iventScene = new List<string> { "EventIsland" };
         interfaceSO = ScriptableObject.CreateInstance<InterfaceControllerSO>();
         menuState = ScriptableObject.CreateInstance<DeffaultMenuState>();
         crateQuest = ScriptableObject.CreateInstance<OpenCrateQuest>();
@@ -190,6 +190,14 @@ public class InterfaceTests : GameTest
         Engine.RunFrames(10);
         Assert.Equal(new Vector2(55, 0), ((RectTransform)ui.questsPannel).anchoredPosition);
         Assert.True(ui.questsPannel.gameObject.activeSelf);
+
+        // On the map scene closing returns to the map.
+        scenesManager.currentScene = scenesManager.globalMapScene;
+        ui.CloseButton();
+        Engine.RunFrames(10);
+        Assert.True(ui.globalMapInterface.gameObject.activeSelf && ui.mapButton.gameObject.activeSelf);
+        Assert.False(ui.backDeffInterface.gameObject.activeSelf || ui.questsPannel.gameObject.activeSelf);
+        Assert.DoesNotContain(logs, l => l.StartsWith("Exception"));
     }
 
     [Fact]
@@ -203,6 +211,7 @@ public class InterfaceTests : GameTest
         ListenList(events,
             (gameManager.showLoadingScreen, ui.ShowLoadingScreen),
             (gameManager.showUIScreen, ui.ShowMainUI),
+            (gameManager.showMapUI, ui.ShowGlobalMap),
             (playerDeath, ui.ShowDieScreen),
             (reborn, ui.HideDieScreen));
 
@@ -210,9 +219,17 @@ public class InterfaceTests : GameTest
         Assert.True(ui.loadingNewScene.gameObject.activeSelf && ui.backDeffInterface.gameObject.activeSelf);
         Assert.False(ui.mainGameInterface.gameObject.activeSelf || ui.closeButton.gameObject.activeSelf || ui.topButtons.gameObject.activeSelf);
 
+        gameManager.showMapUI.Raise();
+        Assert.True(ui.globalMapInterface.gameObject.activeSelf && ui.globalMapPathes.gameObject.activeSelf && ui.mapButton.gameObject.activeSelf);
+        Assert.False(ui.backDeffInterface.gameObject.activeSelf);
+        // The map shows the island the player is on, and the canvas renders through the camera.
+        GlobalMap map = ui.GetComponentInChildren<GlobalMap>();
+        Assert.True(map.mapContainer.Find("Home").GetComponent<IslandManager>().currentIslandMarker.gameObject.activeSelf);
+        Assert.Equal(RenderMode.ScreenSpaceCamera, ui.GetComponent<Canvas>().renderMode);
+
         gameManager.showUIScreen.Raise();
         Assert.True(ui.mainGameInterface.gameObject.activeSelf);
-        Assert.False(ui.backDeffInterface.gameObject.activeSelf);
+        Assert.False(ui.backDeffInterface.gameObject.activeSelf || ui.globalMapInterface.gameObject.activeSelf);
 
         player.killer = "Crab";
         playerDeath.Raise();
@@ -253,6 +270,32 @@ public class InterfaceTests : GameTest
         popUp.CanselButton();
         Engine.RunFrame();
         Assert.Equal((35, 5), (stats.playerCurrentPower, stats.goldCoin));
+    }
+
+    [Fact]
+    public void TheCraftQueuePopUpsChargeTheirPriceForTheSkipOfTheQueueThatAskedAndForALockedSlot()
+    {
+        World(withQueue: true);
+        CraftQueueController queue = player.GetComponent<CraftQueueController>();
+        queue.craftQueue[0] = new ItemInCraft(10, 2, woodId, ItemInQueueType.InProgress, 0);
+        player.currentPlayerStats.goldCoin = 150;
+        ui.ShowCraftPannel();
+        Engine.RunFrames(10);
+        CraftQueueDisplayer queueDisplayer = ui.craftPannel.GetComponent<CraftQueueDisplayer>();
+
+        queueDisplayer.ShowPopUp();
+        Assert.True(popUp.confirmButton.gameObject.activeSelf);
+        Assert.Equal("10", popUp.coinCountText.text);
+        popUp.ConfirmButton();
+
+        Assert.Equal((140, 0), (player.currentPlayerStats.goldCoin, queue.craftQueue[0].timeToCraft));
+        Assert.False(popUp.popUp.gameObject.activeSelf);
+
+        // A locked slot is offered at its price and bought on confirm.
+        queueDisplayer.BuyQueueSlot(queueDisplayer.queue[1], EventArgs.Empty);
+        Assert.Equal("100", popUp.coinCountText.text);
+        popUp.ConfirmButton();
+        Assert.Equal((40, ItemInQueueType.Available), (player.currentPlayerStats.goldCoin, queue.craftQueue[2].type));
     }
 
     [Fact]
@@ -447,7 +490,7 @@ public class InterfaceTests : GameTest
         Assert.Contains(rewardsStorage.rewards[1].rewardList, r => itemsStorage.Items.First(i => i.Id == r.itemID).Name == prize.imageName && r.count == prize.count);
         // The prize is the one the reel stops on, and the screen closes after the highlight.
         Assert.True(Wait(() => !roulette.transform.parent.gameObject.activeSelf));
-        Assert.Empty(logs.Where(l => l.StartsWith("Exception")));
+        Assert.DoesNotContain(logs, l => l.StartsWith("Exception"));
     }
 
     [Fact]
@@ -482,7 +525,7 @@ public class InterfaceTests : GameTest
         CloudItem prize = cloud.cloudItems.cloudItems[0];
         Assert.Equal(CloudItemType.BoxOpen, prize.sourceID);
         Assert.Contains(rewardsStorage.rewards[1].rewardList, r => itemsStorage.Items.First(i => i.Id == r.itemID).Name == prize.imageName);
-        Assert.Empty(logs.Where(l => l.StartsWith("Exception")));
+        Assert.DoesNotContain(logs, l => l.StartsWith("Exception"));
     }
 
     [Fact]
@@ -567,6 +610,8 @@ public class InterfaceTests : GameTest
 
         // Travel: the journey's start moves back, so the arrival comes sooner.
         TravelController travel = player.GetComponent<TravelController>();
+        // As on the map: the journey starts once the controller has the server's clock.
+        Assert.True(Wait(() => travel.currentTimer != default(DateTime)));
         travel.StartTravel(600);
         Assert.True(Wait(() => travel.timeStartTraveling != default(DateTime)));
         DateTime started = travel.timeStartTraveling;
@@ -689,12 +734,14 @@ public class InterfaceTests : GameTest
 
     // ---- the scene ----
 
-    void World(bool withTravel = false)
+    void World(bool withTravel = false, bool withQueue = false)
     {
         shopStorage.LoadItems(catalogue);
         MakeCamera();
         MakeGameManager();
-        MakePlayer(withTravel);
+        MakePlayer(withTravel, withQueue);
+        player.currentPlayerStats.fromIsland = "Home";
+        player.currentPlayerStats.toIsland = "Home";
         MakeInterface();
         Engine.RunFrame();
     }
@@ -761,7 +808,7 @@ public class InterfaceTests : GameTest
         gameManager.purchaseManager = purchases;
     }
 
-    void MakePlayer(bool withTravel)
+    void MakePlayer(bool withTravel, bool withQueue)
     {
         GameObject go = new GameObject("Player");
         go.SetActive(false);
@@ -811,6 +858,18 @@ public class InterfaceTests : GameTest
             travel.startTravelingEvent = ScriptableObject.CreateInstance<GameEvent>();
             travel.endTravelingEvent = ScriptableObject.CreateInstance<GameEvent>();
         }
+        if (withQueue)
+        {
+            // The queue's own timing (its countdown and the server's craft timer) is the crafting
+            // part's; here it only holds the queue that the pop-up skips.
+            CraftQueueController queue = go.AddComponent<CraftQueueController>();
+            queue.enabled = false;
+            queue.storage = itemsStorage;
+            queue.playerStatsSO = statsSO;
+            queue.craftQContrSO = ScriptableObject.CreateInstance<CraftQueueControllerSO>();
+            queue.notification = notifications;
+            queue.InitCraftQueue();
+        }
         go.SetActive(true);
         inventory.LoadInventoryData();
         inventory.LoadEquipmentData();
@@ -837,9 +896,12 @@ public class InterfaceTests : GameTest
         ui.localizationDictionary = localization;
         ui.mainGameInterface = UI("Main", r).transform;
         ui.backDeffInterface = Panel("Back", r);
+        foreach (string name in new[] { "globalMapInterface", "globalMapOverInterface", "mapButton", "globalMapPathes" })
+        {
+            typeof(InterfaceController).GetField(name).SetValue(ui, Panel(name, r));
+        }
         foreach (string name in new[] { "equipment", "inventory", "box", "restorableObject", "repairObject", "craftPannel",
-            "technologiesPanel", "globalMapInterface", "globalMapOverInterface", "mapButton", "globalMapPathes", "loadingNewScene",
-            "playerChestTransform", "shipChestTransform", "questsPannel", "playerLootPannel", "workbenchPannel", "buildingsPannel", "deathScreen" })
+            "technologiesPanel", "loadingNewScene", "playerChestTransform", "shipChestTransform", "questsPannel", "playerLootPannel", "workbenchPannel", "buildingsPannel", "deathScreen" })
         {
             typeof(InterfaceController).GetField(name).SetValue(ui, Panel(name, ui.backDeffInterface));
         }
@@ -853,6 +915,7 @@ public class InterfaceTests : GameTest
         currencies.keyTransform = UI("Keys", currencies.transform).transform;
         ui.currenciesController = currencies;
 
+        MakeMap(ui.globalMapInterface);
         ui.shopPanel = Panel("Shop", ui.backDeffInterface);
         shop = MakeShop(ui.shopPanel);
         ui.settingsPanel = Panel("Settings", ui.backDeffInterface);
@@ -865,7 +928,59 @@ public class InterfaceTests : GameTest
         roulette.appodealManager = ads;
         crates.appodealManager = ads;
         popUp = MakePopUp(root);
+        CraftQueueController queueController = player.GetComponent<CraftQueueController>();
+        if (queueController != null)
+        {
+            popUp.craft = MakeQueue(ui.craftPannel, queueController.craftQContrSO);
+        }
         root.SetActive(true);
+    }
+
+    // The map screen with the one island the player is on.
+    void MakeMap(Transform parent)
+    {
+        GameObject go = UI("GlobalMap", parent);
+        GlobalMap map = go.AddComponent<GlobalMap>();
+        foreach (FieldInfo field in typeof(GlobalMap).GetFields().Where(f => f.GetValue(map) == null))
+        {
+            if (field.FieldType == typeof(Transform))
+            {
+                field.SetValue(map, UI(field.Name, go.transform).transform);
+            }
+            else if (field.FieldType == typeof(Text) || field.FieldType == typeof(Image))
+            {
+                field.SetValue(map, UI(field.Name, go.transform).AddComponent(field.FieldType));
+            }
+        }
+        map.localizationDictionary = localization;
+        map.playerStatsSO = statsSO;
+        map.locationName = new List<Text>();
+        map.dangerLevelLine = new List<Transform>();
+        map.bottomButton.gameObject.AddComponent<Image>();
+        GameObject targeter = UI("Targeter", go.transform);
+        targeter.SetActive(false);
+        MapTargeter arrow = targeter.AddComponent<MapTargeter>();
+        arrow.targetIcon = UI("Arrow", targeter.transform).transform;
+        // The screen's edges: top, right, bottom, left.
+        arrow.directions = new[] { new Vector3(0, 100, 0), new Vector3(100, 0, 0), new Vector3(0, -100, 0), new Vector3(-100, 0, 0) }
+            .Select(edge => { Transform t = UI("Edge", targeter.transform).transform; t.position = edge; return t; }).ToList();
+
+        GameObject island = UI("Home", map.mapContainer);
+        island.SetActive(false);
+        IslandManager manager = island.AddComponent<IslandManager>();
+        manager.newItemSprites = new List<Sprite>();
+        manager.newItemsContainers = new List<Transform>();
+        manager.newItemIcons = new List<Image>();
+        manager.enterButtonPlace = UI("Enter", island.transform).transform;
+        GameObject marker = UI("Marker", island.transform);
+        marker.AddComponent<Image>();
+        MapTargeterActivator activator = marker.AddComponent<MapTargeterActivator>();
+        activator.workAfterStart = false;
+        activator.targeter = targeter.transform;
+        activator.target = island.transform;
+        activator.targetRect = (RectTransform)island.transform;
+        manager.currentIslandMarker = marker.transform;
+        island.SetActive(true);
     }
 
     ShopDisplay MakeShop(Transform panel)
@@ -960,6 +1075,33 @@ public class InterfaceTests : GameTest
         display.itemsInCrateDisplayer = contents.AddComponent<ItemsInCrateDisplayer>();
         display.itemsInCrateDisplayer.atlases = atlases;
         display.itemsInCrateDisplayer.itemsContainer = Reel(contents.transform, 4);
+        return display;
+    }
+
+    CraftQueueDisplayer MakeQueue(Transform panel, CraftQueueControllerSO queueSO)
+    {
+        CraftQueueDisplayer display = panel.gameObject.AddComponent<CraftQueueDisplayer>();
+        display.craftQueue = queueSO;
+        display.rightTime = ScriptableObject.CreateInstance<RightTime>();
+        display.rightTime.localizationDictionary = localization;
+        display.atlases = atlases;
+        display.queueContainer = UI("Queue", panel).transform;
+        for (int i = 0; i < 4; i++)
+        {
+            ItemInCraftDisplayer cell = UI<ItemInCraftDisplayer>("Slot" + i, display.queueContainer);
+            cell.ItemImage = UI<Image>("Image", cell.transform);
+            cell.countText = UI<Text>("Count", cell.transform);
+            cell.notificationPanel = UI("Notification", cell.transform).transform;
+            cell.notificationText = cell.notificationPanel.gameObject.AddComponent<Text>();
+            cell.LockImageTransform = UI("Lock", cell.transform).transform;
+        }
+        display.currentItem = UI<Image>("Current", panel);
+        display.timerText = UI<Text>("Timer", panel);
+        display.countText = UI<Text>("Count", panel);
+        display.skipButton = UI<Button>("Skip", panel).transform;
+        display.skipPriceText = UI<Text>("SkipPrice", display.skipButton);
+        display.PlayerCoins = UI<Text>("Coins", panel);
+        display.popUpController = popUp;
         return display;
     }
 

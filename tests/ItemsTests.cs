@@ -159,26 +159,20 @@ public class ItemsTests : GameTest
         Assert.Equal(new[] { "25 x Wood collected", "No space in the bag" }, Notices(notices));
     }
 
-    // 3. Without notifications a full bag raises OnNoSpace, which opens the pop-up.
+    // 3. Without notifications a full bag raises OnNoSpace, which opens the 'no space' pop-up.
     [Fact]
-    public void FullBagWithoutNotificationsRaisesNoSpace()
+    public void FullBagWithoutNotificationsOpensNoSpacePopUp()
     {
         MakePlayer();
+        MakeInterface();
+        PopUpController popUp = MakePopUp();
         for (int i = 0; i < Inventory.defaultInventorySize; i++)
             Fill(inventory.inventorySlots[i], Stone, 20);
-        int raised = 0;
-        Inventory.NoSpace handler = () => raised++;
-        Inventory.OnNoSpace += handler;
-        try
-        {
-            inventory.ComplexAdd(Loose(Wood, 3), new EventItemInfo(), ShowNotification: false);
-        }
-        finally
-        {
-            Inventory.OnNoSpace -= handler;
-        }
 
-        Assert.Equal(1, raised);
+        inventory.ComplexAdd(Loose(Wood, 3), new EventItemInfo(), ShowNotification: false);
+
+        Assert.True(popUp.popUp.gameObject.activeSelf);
+        Assert.Equal("No space in the bag", popUp.popUpSubject.text);
         Assert.DoesNotContain(inventory.inventorySlots, s => s.ItemID == Wood);
     }
 
@@ -424,9 +418,9 @@ public class ItemsTests : GameTest
         inventory.playerLoot = body;
         MakeInterface();
         int closed = 0;
-        MakePlayerLootDisplayer(() => closed++);
+        PlayerLootDisplayer bodyLoot = MakePlayerLootDisplayer(() => closed++);
 
-        ui.GetComponentInChildren<PlayerLootDisplayer>().TakeAll();
+        bodyLoot.TakeAll();
 
         Assert.Equal(12, inventory.inventorySlots.Where(s => s.ItemID == Wood).Sum(s => s.CurrentCount));
         Assert.Equal(20f, inventory.inventorySlots.Single(s => s.ItemID == Spear).currentDurability);
@@ -573,7 +567,6 @@ public class ItemsTests : GameTest
         view.DisplayItem();
         Assert.False(view.countText.gameObject.activeSelf);
         Fill(slot, Wood, 3);
-        view.DisplayItem();
         Assert.Equal("3", view.countText.text);
         Assert.Equal("/5", view.maxCountText.text);
         Assert.Equal(RestorableObjectDisplayer.notEnoughtColor, view.countText.color);
@@ -583,7 +576,7 @@ public class ItemsTests : GameTest
         view.OnPointerUp(null);
 
         Assert.Equal(RestorableObjectDisplayer.readyColor, view.countText.color);
-        Assert.Equal(4, redraws);
+        Assert.Equal(3, redraws);
         Assert.Equal(new[] { true, false }, presses);
     }
 
@@ -979,8 +972,9 @@ public class ItemsTests : GameTest
         gameManager.tag = "GameManager";
         PopUpController popUp = ui.AddComponent<PopUpController>();
         popUp.selectedItemController = selector;
-        popUp.localizationDictionary = MakeLocalization("_delete_item", "Delete the item?", "_confirm", "Yes", "_cancel", "No");
+        popUp.localizationDictionary = MakeLocalization("_delete_item", "Delete the item?", "_no_space", "No space in the bag", "_confirm", "Yes", "_cancel", "No");
         popUp.deleteConfirmSubject = "_delete_item";
+        popUp.noSpaceSubject = "_no_space";
         popUp.confirmText = "_confirm";
         popUp.cancelText = "_cancel";
         popUp.popUp = new GameObject("PopUp", typeof(RectTransform)).transform;
@@ -989,7 +983,7 @@ public class ItemsTests : GameTest
         popUp.confirmButtonText = NewChild<Text>(popUp.confirmButton, "Text");
         popUp.canselButton = NewChild<Button>(popUp.popUp, "Cancel").transform;
         popUp.cansecButtonText = NewChild<Text>(popUp.canselButton, "Text");
-        popUp.cancelBackGround = popUp.canselButton.GetComponent<Image>() ?? popUp.canselButton.gameObject.AddComponent<Image>();
+        popUp.cancelBackGround = popUp.canselButton.gameObject.AddComponent<Image>();
         popUp.coinCount = new GameObject("Coins").transform;
         popUp.coinImage = new GameObject("CoinImage").transform;
         popUp.popUpSubject = NewChild<Text>(popUp.popUp, "Subject");
@@ -998,7 +992,7 @@ public class ItemsTests : GameTest
         return popUp;
     }
 
-    private void MakePlayerLootDisplayer(Action onClose)
+    private PlayerLootDisplayer MakePlayerLootDisplayer(Action onClose)
     {
         GameObject panel = Panel("PlayerLoot");
         panel.SetActive(false);
@@ -1012,6 +1006,7 @@ public class ItemsTests : GameTest
         displayer.closeButton = NewChild<Button>(panel.transform, "Close");
         displayer.closeButton.onClick.AddListener(() => onClose());
         panel.SetActive(true);
+        return displayer;
     }
 
     private ShowDescriptionOfItem MakeTooltip()

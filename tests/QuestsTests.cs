@@ -311,7 +311,7 @@ public class QuestsTests : GameTest
     }
 
     [Fact]
-    public void ADisabledListenerHearsNothingAndRateLimitedNoticesAreDroppedUntilTheirTimerEnds()
+    public void ARateLimitedNoticeIsDroppedWhileItsTimerRunsAndADisabledListenerHearsNothing()
     {
         MakeNotices();
         notifications.Raise("Plain text", NotificationType.Deffoult);
@@ -495,7 +495,9 @@ public class QuestsTests : GameTest
         tutorial = MakeTutorial(prefs);
         Engine.RunFrames(3);
         Assert.Empty(Shown().Skip(2));
+        // As GameDownloader.DownloadPlayerPrefs hands the server's records over.
         prefs.Init(records);
+        prefs.IsUpdated = true;
         Engine.RunFrames(3);
         Assert.Equal(TutorialStage.TakeButton, tutorial.tutorialData.tutorialStage);
         Assert.Equal("TakeStep", Shown().Last());

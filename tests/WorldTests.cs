@@ -572,6 +572,48 @@ public class WorldTests : GameTest
         Assert.InRange(sunny, 120, 180);
     }
 
+    // ---- 8: scene exits ----
+
+    [Fact]
+    public void WalkingIntoAMapIslandHarbourOrShipPointSavesAndLoadsThatScene()
+    {
+        using TestServer server = new TestServer();
+        string id = SystemInfo.deviceUniqueIdentifier;
+        server.Post("player", "{\"localID\":\"" + id + "\",\"playerName\":\"Ann\",\"playerGender\":true,\"fromIsland\":\"Home\"}");
+        StartScene.Build(server.Url);
+        Engine.RunFrame();
+        GameManager gameManager = GameObject.FindGameObjectWithTag("GameManager").GetComponent<GameManager>();
+        Assert.True(Engine.RunUntil(() => gameManager.startingNotifications.startingNotificationsPanel.gameObject.activeInHierarchy));
+        while (gameManager.startingNotifications.startingNotificationsPanel.gameObject.activeInHierarchy)
+        {
+            gameManager.startingNotifications.ConfirmButton();
+        }
+        Assert.True(Engine.RunUntil(() => gameManager.playerLoaded, 3000));
+        Assert.Equal("Home", StartScene.Scenes.currentScene);
+
+        GameObject.FindGameObjectWithTag("Player").GetComponent<PlayerManager>().currentPlayerStats.goldCoin = 77;
+        WalkInto(new GameObject("ToMap").AddComponent<ToMapPoint>(), gameManager, "GlobalMap");
+        Assert.Contains("\"goldCoin\":77", server.Get("player?localID=" + id));
+
+        // From the map the player lands at the island's map point; by the harbour, at its island point.
+        ToIslandPoint toIsland = new GameObject("ToIsland").AddComponent<ToIslandPoint>();
+        toIsland.sceneToLoading = "Island2";
+        WalkInto(toIsland, gameManager, "Island2");
+        Assert.Equal(GameObject.FindGameObjectWithTag("MapPoint").transform.position, GameObject.FindGameObjectWithTag("Player").transform.position);
+
+        ToHarborPoint toHarbor = new GameObject("ToHarbor").AddComponent<ToHarborPoint>();
+        toHarbor.sceneToLoading = "Island1";
+        WalkInto(toHarbor, gameManager, "Island1");
+        Assert.False(StartScene.Scenes.fromMap);
+        Assert.Equal(GameObject.FindGameObjectWithTag("IslandPoint").transform.position, GameObject.FindGameObjectWithTag("Player").transform.position);
+
+        ToShipPoint toShip = new GameObject("ToShip").AddComponent<ToShipPoint>();
+        toShip.sceneToLoading = "PlayerShip";
+        WalkInto(toShip, gameManager, "PlayerShip");
+        Assert.Contains("\"fromIsland\":\"PlayerShip\",\"toIsland\":\"PlayerShip\"", server.Get("player?localID=" + id));
+        Assert.Equal("PlayerShip", GameObject.FindGameObjectWithTag("Player").GetComponent<PlayerManager>().currentPlayerStats.fromIsland);
+    }
+
     // ---- 9, 10, 11: chests ----
 
     [Fact]
@@ -581,12 +623,13 @@ public class WorldTests : GameTest
         GameDownloader.downloaded = true;
         GameManager gameManager = MakeGameManager();
         // Last session's chest on the server: four stones in the fourth slot.
-        server.Post("player-chest-items", ChestSave(new Dictionary<int, (int id, int count)> { { 3, (stoneId, 4) } }, 36));
+        server.Post("player-chest-items", ChestSave(new Dictionary<int, (int id, int count)> { { 3, (stoneId, 4) } }, 36, 36));
         RunDownload(gameManager, "DownloadPlayerChest");
         PlayerManager player = MakePlayer(Stats(home), inventory: true);
         Inventory inventory = player.GetComponent<Inventory>();
-        inventory.TryAddItem(5, Items().Items.First(i => i.Id == woodId));
+        Give(inventory.inventorySlots[0], woodId, 5);
         PlayerChestSO chestSO = ScriptableObject.CreateInstance<PlayerChestSO>();
+        gameManager.GetComponent<GameUploader>().playerChestSO = chestSO;
         GameObject chestObject = Inactive("PlayerChest");
         PlayerChest chest = chestObject.AddComponent<PlayerChest>();
         chest.storage = Items();
@@ -597,10 +640,13 @@ public class WorldTests : GameTest
 
         // The player taps the chest: its window opens on page 0.
         player.GetComponent<ResourceDetector>().currentResource = chestObject.transform;
-        MakeInterface(inventory);
+        InterfaceController ui = MakeInterface(inventory);
+        PlayerChestDisplayer window = MakePlayerChestWindow(chestSO, inventory, ui);
         inventory.DisplayPlayerChest();
-        PlayerChestDisplayer window = MakePlayerChestWindow(chestSO, inventory);
-        Assert.Equal("4", window.displayers[3].countText.text);
+        Assert.True(window.gameObject.activeInHierarchy);
+        Assert.Same(chest.playerChestLists[0][3], window.displayers[3].itemSlot);
+        Assert.True(window.displayers[3].mainImage.gameObject.activeSelf);
+        Assert.False(window.displayers[2].mainImage.gameObject.activeSelf);
         Assert.True(window.TakeAllButton.interactable);
 
         // Dragging wood in and a stone out.
@@ -610,10 +656,10 @@ public class WorldTests : GameTest
         Assert.Equal(5, chest.playerChestLists[0][1].CurrentCount);
         Assert.Equal(stoneId, inventory.inventorySlots[1].ItemID);
         Assert.Equal(InventorySlot.noItemId, inventory.inventorySlots[0].ItemID);
-        Assert.Equal("5", window.displayers[1].countText.text);
+        Assert.True(window.displayers[1].mainImage.gameObject.activeSelf);
+        Assert.False(window.displayers[3].mainImage.gameObject.activeSelf);
 
-        chest.playerChestLists[0][5].ItemInfo = Items().Items.First(i => i.Id == berriesId);
-        chest.playerChestLists[0][5].CurrentCount = 2;
+        Give(chest.playerChestLists[0][5], berriesId, 2);
         window.Sort();
         Assert.Equal(new[] { berriesId, woodId }, chest.playerChestLists[0].Take(2).Select(slot => slot.ItemID));
         Assert.Equal(Enumerable.Range(0, 36), chest.playerChestLists[0].Select(slot => slot.Index));
@@ -639,9 +685,10 @@ public class WorldTests : GameTest
         GameManager gameManager = MakeGameManager();
         PlayerManager player = MakePlayer(Stats(shipScene), inventory: true);
         Inventory inventory = player.GetComponent<Inventory>();
-        inventory.TryAddItem(7, Items().Items.First(i => i.Id == woodId));
+        Give(inventory.inventorySlots[0], woodId, 7);
         Ship ship = MakeShip(ChestsSave(0, 0, new Dictionary<int, (int id, int count)> { { 0, (stoneId, 3) } }));
         inventory.playerChestsStorageSO = ship.chests;
+        gameManager.GetComponent<GameUploader>().playerChestsStorageSO = ship.chests;
         Engine.RunFrames(3);
 
         // The chest building stands on its cell with its stored contents.
@@ -656,16 +703,18 @@ public class WorldTests : GameTest
         // The player taps it, as the ship chest layer's animation event does.
         ship.stuff.SetCurrentCellManager(built.GetComponentInParent<ShipCellManager>());
         ship.chests.SetCurrentChest(built.oneChest);
-        MakeInterface(inventory);
+        InterfaceController ui = MakeInterface(inventory);
+        ShipChestDisplay window = MakeShipChestWindow(ship.chests, inventory, ui);
         inventory.DisplayShipChest();
-        ShipChestDisplay window = MakeShipChestWindow(ship.chests, inventory);
-        Assert.Equal("3", window.displayers[0].countText.text);
+        Assert.True(window.gameObject.activeInHierarchy);
+        Assert.Same(built.oneChest.inventorySlots[0], window.displayers[0].itemSlot);
+        Assert.True(window.displayers[0].mainImage.gameObject.activeSelf);
 
         inventory.inventorySlots[0].MergeSlots(built.oneChest.inventorySlots[1]);
         Assert.Equal(woodId, built.oneChest.inventorySlots[1].ItemID);
-        Assert.Equal("7", window.displayers[1].countText.text);
+        Assert.True(window.displayers[1].mainImage.gameObject.activeSelf);
         // A locked slot takes nothing.
-        inventory.TryAddItem(1, Items().Items.First(i => i.Id == berriesId));
+        Give(inventory.inventorySlots[0], berriesId, 1);
         inventory.inventorySlots[0].MergeSlots(built.oneChest.inventorySlots[20]);
         Assert.Equal(InventorySlot.noItemId, built.oneChest.inventorySlots[20].ItemID);
 
@@ -978,7 +1027,6 @@ public class WorldTests : GameTest
     {
         EventIslandParts parts = new EventIslandParts();
         IventLocationsSettings settings = ScriptableObject.CreateInstance<IventLocationsSettings>();
-        settings.settingsList = new IventLocationSettingsList();
         settings.Init("{\"settingList\":[{\"locationName\":\"" + eventIsland + "\",\"frequencyOfOccurrence\":" + frequency.ToString(System.Globalization.CultureInfo.InvariantCulture)
             + ",\"lifetime\":" + lifetime.ToString(System.Globalization.CultureInfo.InvariantCulture) + ",\"probabilityOfAppearance\":1}]}");
         parts.prefs = ScriptableObject.CreateInstance<PlayerPrefsStorage>();
@@ -1012,6 +1060,25 @@ public class WorldTests : GameTest
     }
 
     // ---- helpers: the game manager, the player and the server ----
+    /// <summary>
+    /// The player walks into the exit's trigger; the save goes up, the scene is changed and the
+    /// player is spawned there.
+    /// </summary>
+    static void WalkInto(MonoBehaviour exit, GameManager gameManager, string scene)
+    {
+        BoxCollider trigger = exit.gameObject.AddComponent<BoxCollider>();
+        trigger.isTrigger = true;
+        GameObject player = GameObject.FindGameObjectWithTag("Player");
+        Collider body = player.GetComponent<Collider>();
+        if (body == null)
+        {
+            body = player.AddComponent<CapsuleCollider>();
+        }
+        Engine.SendTriggerEnter(trigger, body);
+        Assert.True(Engine.RunUntil(() => StartScene.Scenes.currentScene == scene && gameManager.playerLoaded, 3000));
+        Assert.Equal(scene, SceneManager.GetActiveScene().name);
+    }
+
 
     TestServer UseServer()
     {
@@ -1129,7 +1196,14 @@ public class WorldTests : GameTest
         return Path.Combine(dir.FullName, "data", name);
     }
 
-    string ChestSave(Dictionary<int, (int id, int count)> filled, int size)
+    void Give(InventorySlot slot, int id, int count)
+    {
+        slot.ItemInfo = Items().Items.First(i => i.Id == id);
+        slot.CurrentCount = count;
+        slot.currentDurability = 1;
+    }
+
+    string ChestSave(Dictionary<int, (int id, int count)> filled, int size, int available)
     {
         List<SlotData> slots = new List<SlotData>();
         for (int i = 0; i < size; i++)
@@ -1137,7 +1211,7 @@ public class WorldTests : GameTest
             InventorySlot slot = new InventorySlot();
             slot.Index = i;
             slot.SlotType = Inventory.AllSlotType;
-            slot.available = true;
+            slot.available = i < available;
             if (filled.TryGetValue(i, out (int id, int count) item))
             {
                 slot.ItemInfo = Items().Items.First(info => info.Id == item.id);
@@ -1152,7 +1226,8 @@ public class WorldTests : GameTest
     string ChestsSave(int floor, int cell, Dictionary<int, (int id, int count)> filled)
     {
         ChestsList list = new ChestsList { localID = localID };
-        list.chestSaves.Add(new ChestSave(floor, cell, ChestSave(filled, 36)));
+        // A level-1 chest: eight open slots.
+        list.chestSaves.Add(new ChestSave(floor, cell, ChestSave(filled, 36, 8)));
         return JsonUtility.ToJson(list);
     }
 
@@ -1193,10 +1268,19 @@ public class WorldTests : GameTest
         GameObject go = Inactive("Interface");
         go.AddComponent<Canvas>();
         go.AddComponent<InterfaceCameraController>().scenesManager = scenesManager;
+        go.AddComponent<InterfaceSoundManager>();
         InterfaceController controller = go.AddComponent<InterfaceController>();
         controller.ICSO = ScriptableObject.CreateInstance<InterfaceControllerSO>();
         controller.scenesManager = scenesManager;
+        controller.menuState = ScriptableObject.CreateInstance<DeffaultMenuState>();
         Wire(controller);
+        controller.shopPanel.gameObject.SetActive(false);
+        controller.shopPanel.gameObject.AddComponent<ShopDisplay>();
+        GameObject currencies = Inactive("Currencies", go.transform);
+        currencies.AddComponent<RectTransform>();
+        controller.currenciesController = currencies.AddComponent<CurrenciesController>();
+        Wire(controller.currenciesController);
+        currencies.SetActive(true);
         GameObject top = Inactive("TopButtons", go.transform);
         controller.topButtons = top.AddComponent<SelectedButtonController>();
         controller.topButtons.textMeshPro = Widget<TMPro.TextMeshProUGUI>("Title", top.transform);
@@ -1207,9 +1291,13 @@ public class WorldTests : GameTest
         return controller;
     }
 
-    PlayerChestDisplayer MakePlayerChestWindow(PlayerChestSO chest, Inventory inventory)
+    /// <summary>
+    /// The chest window in the interface, hidden until the interface shows it.
+    /// </summary>
+    PlayerChestDisplayer MakePlayerChestWindow(PlayerChestSO chest, Inventory inventory, InterfaceController ui)
     {
-        GameObject go = Inactive("PlayerChestWindow");
+        GameObject go = Inactive("PlayerChestWindow", ui.backDeffInterface);
+        ui.playerChestTransform = go.transform;
         PlayerChestDisplayer window = go.AddComponent<PlayerChestDisplayer>();
         Wire(window);
         window.playerChest = chest;
@@ -1217,13 +1305,13 @@ public class WorldTests : GameTest
         window.deffaultMenuState = ScriptableObject.CreateInstance<DeffaultMenuState>();
         window.Selector = MakeSelector(inventory, go.transform);
         MakeCells(window.Grid, 6);
-        go.SetActive(true);
         return window;
     }
 
-    ShipChestDisplay MakeShipChestWindow(PlayerChestsStorage chests, Inventory inventory)
+    ShipChestDisplay MakeShipChestWindow(PlayerChestsStorage chests, Inventory inventory, InterfaceController ui)
     {
-        GameObject go = Inactive("ShipChestWindow");
+        GameObject go = Inactive("ShipChestWindow", ui.backDeffInterface);
+        ui.shipChestTransform = go.transform;
         ShipChestDisplay window = go.AddComponent<ShipChestDisplay>();
         window.chestsStorageSO = chests;
         window.grid = Widget<RectTransform>("Grid", go.transform);
@@ -1231,7 +1319,6 @@ public class WorldTests : GameTest
         window.inventorySO = inventory.inventorySO;
         window.selector = MakeSelector(inventory, go.transform);
         MakeCells(window.grid, 36);
-        go.SetActive(true);
         return window;
     }
 
@@ -1251,6 +1338,7 @@ public class WorldTests : GameTest
         sprites.ItemsAtlases = new List<UnityEngine.U2D.SpriteAtlas>();
         sprites.TechnologyAtlases = new List<UnityEngine.U2D.SpriteAtlas>();
         sprites.otherAtlases = new List<UnityEngine.U2D.SpriteAtlas>();
+        sprites.boxes = new UnityEngine.U2D.SpriteAtlas();
         for (int i = 0; i < count; i++)
         {
             GameObject cell = Inactive("Cell" + i, grid);

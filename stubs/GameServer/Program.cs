@@ -132,6 +132,10 @@ namespace GameServer
             api.MapPost("purchase-stage", async (HttpRequest request) =>
             {
                 string body = await ReadBody(request);
+                if (string.IsNullOrWhiteSpace(body))
+                {
+                    return Results.Ok();
+                }
                 string? localID = Id(request.Query["localID"]) ?? JsonID(body, out _);
                 if (localID == null)
                 {
@@ -188,6 +192,10 @@ namespace GameServer
                     return Results.NotFound();
                 }
                 string body = await ReadBody(request);
+                if (string.IsNullOrWhiteSpace(body))
+                {
+                    return Results.Ok();
+                }
                 string? localID = Id(request.Query["localID"]) ?? JsonID(body, out _);
                 if (localID == null)
                 {

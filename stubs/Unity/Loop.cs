@@ -909,8 +909,13 @@ namespace UnityEngine
             }
             foreach (FieldInfo f in SerializedFields(target.GetType()))
             {
-                if (f.GetValue(target) != null)
+                object current = f.GetValue(target);
+                if (current != null)
                 {
+                    if (IsSerializableClass(current.GetType()))
+                    {
+                        FillSerializedDefaults(current, depth + 1);
+                    }
                     continue;
                 }
                 Type t = f.FieldType;
