@@ -72,7 +72,7 @@ public class AppodealManager : MonoBehaviour
 
                 case AppodealType.LootBox:
                     // The earned-crates screen, when it is the one open, asked for this ad.
-                    if (rewardsDisplayer.isActiveAndEnabled)
+                    if (rewardsDisplayer != null && rewardsDisplayer.isActiveAndEnabled)
                         rewardsDisplayer.AfterAdWached();
                     else
                         rouletteDisplayer.Spin();

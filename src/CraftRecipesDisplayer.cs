@@ -75,9 +75,10 @@ public class CraftRecipesDisplayer : MonoBehaviour
 
         StatsText = StatsContainer.GetComponentsInChildren<Text>().ToList();
 
-        // Each craft raises onCraftEvent, which feeds the quest sequence controller so craft
-        // quests get credit.
+        // Each craft raises onCraftEvent, which feeds the quest sequence controller and the daily
+        // quests so craft quests get credit.
         onCraftEvent += quests.sequenceController.OnEventCall;
+        onCraftEvent += quests.playerQuests.OnEventCall;
     }
 
     void OnEnable()

@@ -436,7 +436,7 @@ public class PopUpController : MonoBehaviour {
 
             case PopUpState.SpendCraftConfirm:
                 // The craft queue and the workbench both ask through Craft; the open one asked.
-                if (craft.isActiveAndEnabled)
+                if (craft != null && craft.isActiveAndEnabled)
                     craft.OnSkipButtonClick();
                 else
                     workbenchDisplayer.OnSkipButtonClick();

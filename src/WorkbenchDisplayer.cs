@@ -73,6 +73,7 @@ public class WorkbenchDisplayer : MonoBehaviour
             componentsDisplayers[i].showDescriptionEvent += ShowDescription;
         }
         onCraftEvent += quests.sequenceController.OnEventCall;
+        onCraftEvent += quests.playerQuests.OnEventCall;
     }
 
     

@@ -72,6 +72,7 @@ public class CraftingTests : GameTest
         plot.currentQuest = new QuestController();
         quests = ScriptableObject.CreateInstance<PlayerQuestsScriptableObject>();
         quests.sequenceController = plot;
+        quests.playerQuests = plotObject.AddComponent<PlayerQuestsController>();
     }
 
     static string ReadData(string name)
@@ -368,10 +369,13 @@ public class CraftingTests : GameTest
         Give(1, 10);
         Give(2, 10);
         CraftRecipesDisplayer book = MakeRecipeBook();
-        CraftQuestEventArgs crafted = null;
-        book.onCraftEvent += (s, e) => crafted = e as CraftQuestEventArgs;
         RecipeDisplayer axeTile = Tile(book.recipesContainer, "stone_axe");
         CraftRecipe axe = axeTile.recipe;
+        CraftQuest craftAxe = ScriptableObject.CreateInstance<CraftQuest>();
+        craftAxe.itemID = axe.ItemID;
+        craftAxe.countToDo = 2;
+        QuestController daily = new QuestController(craftAxe);
+        quests.playerQuests.Quests.Add(daily);
         axeTile.DisplayRecipe();
 
         book.CraftSelectedObject();
@@ -383,8 +387,7 @@ public class CraftingTests : GameTest
         Assert.Equal(1, Count(axe.ItemID));
         Assert.Equal(8, Count(1));
         Assert.Equal(7, Count(2));
-        Assert.Equal(axe.ItemID, crafted.itemID);
-        Assert.Equal(QuestType.Craft, crafted.questType);
+        Assert.Equal(1, daily.progress);
     }
 
     [Fact]

@@ -7,7 +7,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.Advertisements;
 using UnityEngine.Events;
-using UnityEngine.EventSystems;
 using UnityEngine.Purchasing;
 using UnityEngine.SocialPlatforms;
 using UnityEngine.U2D;
@@ -131,6 +130,16 @@ public class InterfaceTests : GameTest
         menuState = ScriptableObject.CreateInstance<DeffaultMenuState>();
         crateQuest = ScriptableObject.CreateInstance<OpenCrateQuest>();
         crateQuest.countToDo = 3;
+    }
+
+    public override void Dispose()
+    {
+        StandInStore.NextPurchaseSucceeds = false;
+        StandInStore.Prices.Clear();
+        StandInAds.Ready = true;
+        StandInAds.Result = ShowResult.Finished;
+        AudioListener.volume = 1f;
+        base.Dispose();
     }
 
     // ---- jobs ----

@@ -180,7 +180,7 @@ public class WorldTests : GameTest
         Assert.True(playerStatsSO.InTravel());
         Assert.Equal(90f, player.currentPlayerStats.timeWalking);
         Assert.False(screen.map.locationPanel.gameObject.activeSelf);
-        Settle();
+        Assert.True(Await(() => travel.timeToArrive > 0));
         Assert.InRange(travel.timeToArrive, 89f, 90f);
         Assert.True(Math.Abs((ServerTimer("walking") - DateTime.Now).TotalSeconds) < 3);
         // The map icon follows the route and shows the time left.
@@ -242,11 +242,11 @@ public class WorldTests : GameTest
 
         screen.islands[island].OnSelect();
         screen.map.GoToNewSceneByRaft();
-        Settle();
+        Assert.True(Await(() => travel.timeToArrive > 0));
         Assert.InRange(travel.timeToArrive, 598f, 600f);
 
         ads.TravelVideo();
-        Assert.True(Engine.RunUntil(() => travel.timeToArrive < 590, 3000));
+        Assert.True(Await(() => travel.timeToArrive < 590));
         Assert.InRange(travel.timeToArrive, 538f, 541f);
         Assert.InRange((DateTime.Now - ServerTimer("walking")).TotalSeconds, 59, 66);
 
@@ -257,7 +257,7 @@ public class WorldTests : GameTest
         Assert.Equal(20f, player.currentPlayerStats.timeWalking);
         Engine.RunFrame();
         Assert.InRange(travel.timeToArrive, 16f, 19f);
-        Assert.True(Engine.RunUntil(() => (DateTime.Now - ServerTimer("walking")).TotalSeconds < 10, 3000));
+        Assert.True(Await(() => (DateTime.Now - ServerTimer("walking")).TotalSeconds < 10));
 
         // A restart reads the trip's start from the server again.
         player.gameObject.SetActive(false);
@@ -1643,6 +1643,14 @@ public class WorldTests : GameTest
     static void Settle(int frames = 200)
     {
         Engine.RunUntil(() => false, frames, 0.001f);
+    }
+
+    /// <summary>
+    /// Waits for an answer from the server while hardly any game time passes.
+    /// </summary>
+    static bool Await(Func<bool> condition)
+    {
+        return Engine.RunUntil(condition, 5000, 0.001f);
     }
 
     static void Listen(GameEvent gameEvent, Action action)
