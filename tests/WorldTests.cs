@@ -259,10 +259,13 @@ public class WorldTests : GameTest
         Assert.InRange(travel.timeToArrive, 16f, 19f);
         Assert.True(Await(() => (DateTime.Now - ServerTimer("walking")).TotalSeconds < 10));
 
-        // A restart reads the trip's start from the server again.
+        // A restart reads the trip's start and the clock from the server again.
+        int clockReads = 0;
+        Listen(travel.startTravelingEvent, () => clockReads++);
         player.gameObject.SetActive(false);
         player.gameObject.SetActive(true);
-        Settle();
+        Assert.True(Await(() => clockReads > 0));
+        Engine.RunFrame();
         Assert.True(playerStatsSO.InTravel());
         Assert.InRange(travel.timeToArrive, 15f, 19f);
         Assert.True(Engine.RunUntil(() => !playerStatsSO.InTravel(), 100, 1f));
