@@ -155,7 +155,8 @@ public class EnemiesTests : GameTest
     [Fact]
     public void ThePlayersKillingHitDropsTheLootBoxGivesExperienceAndCountsForKillQuests()
     {
-        PlayerManager player = MakePlayer(Vector3.zero);
+        PlayerQuestsController daily = null;
+        PlayerManager player = MakePlayer(Vector3.zero, go => daily = DailyKillQuests(go));
         EnemyController spawner = MakeRespawner(new Vector3(1, 0, 0), 1);
         Engine.RunFrames(2);
         MobHealth mob = spawner.enemyTransform.GetComponent<MobHealth>();
@@ -163,8 +164,6 @@ public class EnemiesTests : GameTest
         PlayerStateController state = player.GetComponent<PlayerStateController>();
         state.currentEnemy = mob.transform;
         PlayerAnimationsEvents events = player.GetComponentInChildren<PlayerAnimationsEvents>();
-        List<KillQuestEventArgs> kills = new List<KillQuestEventArgs>();
-        events.OnEnemyDeadEvent += (sender, args) => kills.Add((KillQuestEventArgs)args);
         EventHandler noEnemy = (sender, args) => { };
         PlayerAnimationsEvents.noEnemyEvent += noEnemy;
         try
@@ -177,7 +176,8 @@ public class EnemiesTests : GameTest
         }
 
         Assert.True(mob.enemyDead);
-        Assert.Equal(EnemyType.Crab, Assert.Single(kills).enemyType);
+        // The daily crab quest advances; the others, of another kind, do not.
+        Assert.Equal(new[] { 1, 0, 0 }, daily.quests.Select(q => q.progress));
         Assert.Equal(10, player.currentPlayerStats.playerCurrentExperience);
         GameObject box = spawner.boxInTheEnemy;
         Assert.True(box.activeInHierarchy);
@@ -389,7 +389,7 @@ public class EnemiesTests : GameTest
         return spawner;
     }
 
-    PlayerManager MakePlayer(Vector3 position)
+    PlayerManager MakePlayer(Vector3 position, Action<GameObject> more = null)
     {
         GameObject go = new GameObject("Player");
         go.SetActive(false);
@@ -436,9 +436,39 @@ public class EnemiesTests : GameTest
         state.attackButtonPressed = ScriptableObject.CreateInstance<BoolSO>();
         // The test plays the attack's animation event itself, so the decisions stay off.
         state.enabled = false;
+        more?.Invoke(go);
         go.SetActive(true);
         inventory.LoadEquipmentData();
         return manager;
+    }
+
+    /// <summary>
+    /// The daily quests on the player prefab (crabs, then two of skeletons): in its Awake it subscribes
+    /// to the player's animation events and finds the GameManager, whose boot is the start's.
+    /// Its quest download (Start) is the quests part's, so it stays disabled.
+    /// </summary>
+    PlayerQuestsController DailyKillQuests(GameObject player)
+    {
+        GameObject manager = new GameObject("GameManager");
+        manager.SetActive(false);
+        manager.AddComponent<GameManager>().buildVersion = new GameObject("Version").AddComponent<UnityEngine.UI.Text>();
+        manager.SetActive(true);
+        // Off before its first frame, so its Start (the boot) never runs.
+        Engine.Post(() => manager.GetComponent<GameManager>().enabled = false);
+        player.AddComponent<PlayerTechnologies>().playerStatsSO = playerStatsSO;
+        PlayerQuestsController daily = player.AddComponent<PlayerQuestsController>();
+        daily.enabled = false;
+        daily.questsController = ScriptableObject.CreateInstance<PlayerQuestsScriptableObject>();
+        daily.inventory = player.GetComponent<Inventory>();
+        daily.questStorage = ScriptableObject.CreateInstance<QuestStorage>();
+        foreach (EnemyType enemy in new[] { EnemyType.Crab, EnemyType.Skeleton, EnemyType.Skeleton })
+        {
+            KillQuest quest = ScriptableObject.CreateInstance<KillQuest>();
+            quest.enemy = enemy;
+            quest.countToDo = 3;
+            daily.questStorage.quests.Add(quest);
+        }
+        return daily;
     }
 
     EnemyCanvasDisplayer MakeHighlightPrefab()

@@ -53,6 +53,7 @@ public class InterfaceTests : GameTest
         {""key"":""_popup_gold"",""name"":""Not enough gold"",""description"":""Get gold in the shop""},
         {""key"":""_popup_google_add"",""name"":""Link Google"",""description"":""Keep your save""},
         {""key"":""_popup_google_remove"",""name"":""Unlink Google"",""description"":""""},
+        {""key"":""_popup_exit"",""name"":""Leave the island?"",""description"":""Your progress is saved""},
         {""key"":""Connected"",""name"":""Linked"",""description"":""""},
         {""key"":""Dissconnected"",""name"":""Not linked"",""description"":""""}
     ]}";
@@ -305,6 +306,56 @@ public class InterfaceTests : GameTest
         Assert.Equal("100", popUp.coinCountText.text);
         popUp.ConfirmButton();
         Assert.Equal((40, ItemInQueueType.Available), (player.currentPlayerStats.goldCoin, queue.craftQueue[2].type));
+    }
+
+    /// <summary>
+    /// Exit, the confirm left to test here: the instant build's is CraftingTests'
+    /// (TechnologyBuildIsFinishedAtOnceForGold); the chest-page one is never opened, the chest having
+    /// one page, open from the start (PlayerChest's list counts are both 1). Exit saves a loaded player
+    /// first, so the game behind the pop-up is the host's start scene, booted for a known player.
+    /// </summary>
+    [Fact]
+    public void TheBackKeyOpensTheExitPopUpAndConfirmSavesThePlayerAndQuits()
+    {
+        using TestServer server = new TestServer();
+        server.Post("player", "{\"localID\":\"" + SystemInfo.deviceUniqueIdentifier + "\",\"playerName\":\"Ann\"}");
+        StartScene.Build(server.Url);
+        Engine.RunFrame();
+        GameManager game = GameObject.FindGameObjectWithTag("GameManager").GetComponent<GameManager>();
+        Transform notice = game.startingNotifications.startingNotificationsPanel;
+        Assert.True(Engine.RunUntil(() => notice.gameObject.activeInHierarchy));
+        while (notice.gameObject.activeInHierarchy)
+        {
+            game.startingNotifications.ConfirmButton();
+        }
+        Assert.True(Engine.RunUntil(() => game.playerLoaded, 3000));
+        // The boot loaded the server's texts; the pop-up's are the test's.
+        localization.LoadLocalizedText(Languages.English);
+        popUp = MakePopUp(UI("Interface"));
+        popUp.exitButtonSubject = "_popup_exit";
+        Engine.RunFrame();
+
+        // Android's back key.
+        RuntimePlatform platform = Application.platform;
+        Application.platform = RuntimePlatform.Android;
+        Input.SetKey(KeyCode.Escape, true);
+        try
+        {
+            Engine.RunFrame();
+        }
+        finally
+        {
+            Input.SetKey(KeyCode.Escape, false);
+            Application.platform = platform;
+        }
+        Assert.True(popUp.popUp.gameObject.activeSelf && popUp.confirmButton.gameObject.activeSelf);
+        Assert.Equal(("Leave the island?", "Your progress is saved", "Confirm"), (popUp.popUpSubject.text, popUp.popUpDescription.text, popUp.confirmButtonText.text));
+
+        GameObject.FindGameObjectWithTag("Player").GetComponent<PlayerManager>().currentPlayerStats.goldCoin = 77;
+        popUp.ConfirmButton();
+        Assert.False(popUp.popUp.gameObject.activeSelf);
+        Assert.True(Engine.RunUntil(() => !Application.isPlaying, 3000));
+        Assert.Contains("\"goldCoin\":77", server.Get("player?localID=" + GameManager.currentID));
     }
 
     [Fact]
@@ -748,6 +799,8 @@ public class InterfaceTests : GameTest
         shopStorage.LoadItems(catalogue);
         MakeCamera();
         MakeGameManager();
+        // As the boot does once the starting parameters are in (GameManager.EndDownloadStartingInfo).
+        purchases.InitializePurchasing();
         MakePlayer(withTravel, withQueue);
         player.currentPlayerStats.fromIsland = "Home";
         player.currentPlayerStats.toIsland = "Home";

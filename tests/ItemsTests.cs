@@ -255,6 +255,47 @@ public class ItemsTests : GameTest
         Assert.Equal(AttackAnimation.Spear, playerManager.currentPlayerStatsSO.attackAnimation);
     }
 
+    // 5. A double tap on a bag cell moves the item into the open ship chest, the repair panel
+    // (up to the part's needed count) or the restorable object on the right.
+    [Fact]
+    public void DoubleTapMovesItemIntoShipChestRepairPanelAndRestorableObject()
+    {
+        MakePlayer();
+        MakeInterface();
+        ShipChestDisplay shipChest = MakeShipChestWindow();
+        ShipCellManager ghost = MakeRepairPanel();
+        RestorableObject bridge = MakeRestorableObject("island_bridge");
+        Fill(inventory.inventorySlots[0], Wood, 7);
+        Fill(inventory.inventorySlots[1], Wood, 6);
+        Fill(inventory.inventorySlots[2], Stone, 3);
+        menuState.leftPanel = ItemCellType.Bag;
+
+        menuState.rightPanel = ItemCellType.ShipChest;
+        DoubleTap(bagCells[0]);
+        menuState.rightPanel = ItemCellType.Repair;
+        DoubleTap(bagCells[1]);
+        menuState.rightPanel = ItemCellType.Ship;
+        DoubleTap(bagCells[2]);
+
+        Assert.True(inventory.inventorySlots[0].IsEmpty);
+        Assert.Equal(Wood, inventory.playerChestsStorageSO.currentChest.inventorySlots[0].ItemID);
+        Assert.Equal("7", shipChest.displayers[0].countText.text);
+        Assert.True(shipChest.takeAllButton.interactable);
+        // Workbench needs 4 wood: 2 stay in the bag, the cell's repair record keeps the 4.
+        RepairPartDisplay woodPart = inventory.playerShipStuffSO.repairItemDisplay.partsCellsParent.GetComponentInChildren<RepairPartDisplay>();
+        Assert.Equal(2, inventory.inventorySlots[1].CurrentCount);
+        Assert.Equal(4, woodPart.itemSlot.CurrentCount);
+        Assert.Equal("/4", woodPart.maxCountText.text);
+        Assert.Equal(4, ghost.repairItem.repairParts.Single(p => p.id == Wood).count);
+        Assert.False(inventory.playerShipStuffSO.repairItemDisplay.buildButton.interactable);
+        // The bridge needs 3 stone, which is all there was; its progress is saved.
+        Assert.True(inventory.inventorySlots[2].IsEmpty);
+        Assert.Equal(3, bridge.BottomItems.Single(s => s.ItemID == Stone).CurrentCount);
+        RestorableSlotsData saved = JsonUtility.FromJson<RestorableSlotsData>(bridge.restorableObjects.GetObjectData("island_bridge"));
+        Assert.Equal(3, JsonUtility.FromJson<InventorySlot>(saved.slotsData[1].slotInfo).CurrentCount);
+        Assert.False(bridge.CheckIsDone());
+    }
+
     // 6. The Equip button puts a bag on and opens its slots.
     [Fact]
     public void EquipButtonPutsOnBagAndOpensSlots()
@@ -426,6 +467,50 @@ public class ItemsTests : GameTest
         Assert.Equal(20f, inventory.inventorySlots.Single(s => s.ItemID == Spear).currentDurability);
         Assert.Equal(70f, inventory.inventorySlots.Single(s => s.ItemID == Helmet).currentDurability);
         Assert.False(body.HaveItems());
+        Assert.Equal(1, closed);
+    }
+
+    // 8. The body loot saved at death is spawned where the player died when the game starts
+    // again in that scene; Take all from the spawned player's loot gets it back.
+    [Fact]
+    public void BodyLootIsSpawnedWhereThePlayerDiedOnTheNextStartAndTakenBack()
+    {
+        MakePlayer();
+        inventory.scenesManager.currentScene = "Home";
+        inventory.transform.position = new Vector3(3, 0, 5);
+        Fill(inventory.inventorySlots[0], Wood, 12);
+        Fill(inventory.inventorySlots[4], Spear, 1, 20);
+        inventory.OnDie("Wolf");
+        string id = SystemInfo.deviceUniqueIdentifier;
+        using TestServer server = new TestServer();
+        // What GameUploader.UploadDeadPlayerLoot posts; the player is known and not at sea.
+        server.Post("player-body", inventory.playerLoot.GetDataToSave(id));
+        server.Post("player", "{\"localID\":\"" + id + "\",\"playerName\":\"Ann\"}");
+        Engine.Reset();
+
+        StartScene.Build(server.Url);
+        Engine.RunFrame();
+        GameManager gameManager = GameObject.FindGameObjectWithTag("GameManager").GetComponent<GameManager>();
+        StartingNotifications notices = gameManager.startingNotifications;
+        Assert.True(Engine.RunUntil(() => notices.startingNotificationsPanel.gameObject.activeInHierarchy));
+        while (notices.startingNotificationsPanel.gameObject.activeInHierarchy)
+            notices.ConfirmButton();
+        Assert.True(Engine.RunUntil(() => gameManager.playerLoaded, 3000));
+
+        Assert.Equal("Home", StartScene.Scenes.currentScene);
+        Assert.Equal(new Vector3(3, 0, 5), GameObject.Find("PlayerLoot(Clone)").transform.position);
+        inventory = GameObject.FindGameObjectWithTag("Player").GetComponent<Inventory>();
+        storage = inventory.ItemsStorage;
+        Assert.All(inventory.inventorySlots, s => Assert.True(s.IsEmpty));
+        // The equipment screen's camera, which the start's player prefab leaves out.
+        new GameObject("InUICamera").transform.SetParent(inventory.transform);
+        MakeInterface();
+        int closed = 0;
+        MakePlayerLootDisplayer(() => closed++).TakeAll();
+
+        Assert.Equal(12, inventory.inventorySlots.Where(s => s.ItemID == Wood).Sum(s => s.CurrentCount));
+        Assert.Equal(20f, inventory.inventorySlots.Single(s => s.ItemID == Spear).currentDurability);
+        Assert.False(inventory.playerLoot.HaveItems());
         Assert.Equal(1, closed);
     }
 
@@ -638,6 +723,7 @@ public class ItemsTests : GameTest
         inventory.scenesManager = ScriptableObject.CreateInstance<ScenesManager>();
         inventory.scenesManager.currentScene = "Island1";
         inventory.playerChestSO = ScriptableObject.CreateInstance<PlayerChestSO>();
+        inventory.playerChestsStorageSO = ScriptableObject.CreateInstance<PlayerChestsStorage>();
         inventory.displayableBox = ScriptableObject.CreateInstance<BoxSO>();
         // The quest system is only reached through its OnEventCall here; it stays switched off.
         player.AddComponent<PlotSequenceController>().enabled = false;
@@ -741,6 +827,11 @@ public class ItemsTests : GameTest
         {
             restoreView.bkImage = cell.GetComponent<Image>();
             restoreView.maxCountText = NewChild<Text>(cell.transform, "MaxCount");
+        }
+        if (view is RepairPartDisplay repairView)
+        {
+            repairView.bkImage = cell.GetComponent<Image>();
+            repairView.maxCountText = NewChild<Text>(cell.transform, "MaxCount");
         }
         GameObject drag = new GameObject("Drag", typeof(RectTransform));
         drag.transform.SetParent(cell.transform);
@@ -964,6 +1055,97 @@ public class ItemsTests : GameTest
         Engine.RunFrames(2);
         GameDownloader.downloaded = downloaded;
         return chest;
+    }
+
+    /// <summary>
+    /// A built chest on the ship, opened as the ship chest layer's animation event does, and its
+    /// window with the 36 cells of the prefab.
+    /// </summary>
+    private ShipChestDisplay MakeShipChestWindow()
+    {
+        PlayerChestsStorage chests = inventory.playerChestsStorageSO;
+        chests.storage = storage;
+        chests.AddChest(0, 2, 1);
+        ShipChestManager built = new GameObject("ShipChest").AddComponent<ShipChestManager>();
+        built.chestsStorageSO = chests;
+        built.cellIndex = 2;
+        built.InitChest();
+        chests.SetCurrentChest(built.oneChest);
+        GameObject panel = Panel("ShipChest");
+        panel.SetActive(false);
+        ShipChestDisplay window = panel.AddComponent<ShipChestDisplay>();
+        window.chestsStorageSO = chests;
+        window.selector = selector;
+        window.inventorySO = inventory.inventorySO;
+        window.takeAllButton = NewChild<Button>(panel.transform, "TakeAll");
+        window.grid = new GameObject("Grid", typeof(RectTransform)).transform;
+        window.grid.SetParent(panel.transform);
+        foreach (InventorySlot slot in built.oneChest.inventorySlots)
+            MakeCell<BaseInventoryItemView>(window.grid, slot, ItemCellType.ShipChest);
+        panel.SetActive(true);
+        return window;
+    }
+
+    /// <summary>
+    /// A workbench ghost on the ship with its empty repair record, chosen as the repair layer's
+    /// animation event does, and the repair panel with two part cells. Returns the ghost's cell.
+    /// </summary>
+    private ShipCellManager MakeRepairPanel()
+    {
+        PlayerShipStuffStorage ship = ScriptableObject.CreateInstance<PlayerShipStuffStorage>();
+        ship.technologiesTreeSO = ScriptableObject.CreateInstance<TechnologiesTree>();
+        JsonUtility.FromJsonOverwrite(File.ReadAllText(DataPath("TechnologiesTree.json")), ship.technologiesTreeSO);
+        ship.recipesStorageSO = ScriptableObject.CreateInstance<RecipesStorage>();
+        ship.recipesStorageSO.UpdateData(File.ReadAllText(DataPath("RecipesStorage.json")));
+        sprites.technologies = ship.technologiesTreeSO;
+        inventory.playerShipStuffSO = ship;
+        GameObject cellObject = new GameObject("Cell");
+        cellObject.SetActive(false);
+        ShipCellManager cell = cellObject.AddComponent<ShipCellManager>();
+        cell.shipCell = new ShipCell { cellType = ShipCellType.Ghost, technologyType = TechnologyType.Workbench, techLevel = 1 };
+        cell.repairItem = new RepairItem(0, 0, new List<RepairPart> { new RepairPart(Wood, 0), new RepairPart(Stone, 0) });
+        ship.SetCurrentCellManager(cell);
+
+        GameObject panel = Panel("Repair");
+        panel.SetActive(false);
+        RepairItemDispaly repair = panel.AddComponent<RepairItemDispaly>();
+        repair.spriteAtlasSO = sprites;
+        repair.localizationSO = MakeLocalization("workbench_1", "Workbench");
+        repair.shipStuffStorageSO = ship;
+        repair.itemsStorageSO = storage;
+        repair.descriptionDisplayer = MakeTooltip();
+        repair.subjectText = NewChild<Text>(panel.transform, "Subject");
+        repair.itemImage = NewChild<Image>(panel.transform, "Image");
+        repair.buildButton = NewChild<Button>(panel.transform, "Build");
+        repair.partsCellsParent = new GameObject("Parts", typeof(RectTransform)).transform;
+        repair.partsCellsParent.SetParent(panel.transform);
+        for (int i = 0; i < 2; i++)
+            MakeCell<RepairPartDisplay>(repair.partsCellsParent, new InventorySlot(), ItemCellType.Repair);
+        panel.SetActive(true);
+        return cell;
+    }
+
+    /// <summary>
+    /// A restorable object of the island with nothing saved yet, shown as
+    /// Inventory.DisplayResorableObject does.
+    /// </summary>
+    private RestorableObject MakeRestorableObject(string key)
+    {
+        GameObject go = new GameObject(key);
+        go.SetActive(false);
+        RestorableObject restorable = go.AddComponent<RestorableObject>();
+        restorable.SaveKey = key;
+        restorable.itemsStorage = storage;
+        restorable.restItemsStorage = ScriptableObject.CreateInstance<RestorableObjectsItemsStorage>();
+        JsonUtility.FromJsonOverwrite(File.ReadAllText(DataPath("RestorableObjectsItemsStorage.json")), restorable.restItemsStorage);
+        restorable.restorableObjects = ScriptableObject.CreateInstance<RestorableObjects>();
+        restorable.restorableObjects.restorableObjects = new List<RestorableObjectData>();
+        restorable.restorableObjects.IsUpdated = true;
+        go.SetActive(true);
+        Engine.RunFrames(3);
+        inventory.RestObjSO = ScriptableObject.CreateInstance<RestorableObjectSO>();
+        inventory.RestObjSO.restorableObject = restorable;
+        return restorable;
     }
 
     private PopUpController MakePopUp()
