@@ -32,12 +32,10 @@ public class CraftingTests : GameTest
 
     public CraftingTests()
     {
-        items = ScriptableObject.CreateInstance<ItemsStorage>();
-        items.UpdateData(ReadData("ItemsStorage.json"));
+        items = LoadItems();
         recipes = ScriptableObject.CreateInstance<RecipesStorage>();
         recipes.UpdateData(ReadData("RecipesStorage.json"));
-        tree = ScriptableObject.CreateInstance<TechnologiesTree>();
-        JsonUtility.FromJsonOverwrite(ReadData("TechnologiesTree.json"), tree);
+        tree = Asset<TechnologiesTree>("TechnologiesTree.json");
         recipes.Storage = items;
         recipes.Technologies = tree;
 
@@ -75,21 +73,6 @@ public class CraftingTests : GameTest
         quests.playerQuests = plotObject.AddComponent<PlayerQuestsController>();
     }
 
-    static string ReadData(string name)
-    {
-        return File.ReadAllText(DataPath(name));
-    }
-
-    static string DataPath(string name)
-    {
-        string dir = AppContext.BaseDirectory;
-        while (!File.Exists(Path.Combine(dir, "data", "RecipesStorage.json")))
-        {
-            dir = Path.GetDirectoryName(dir);
-        }
-        return Path.Combine(dir, "data", name);
-    }
-
     /// <summary>
     /// The player prefab as far as crafting reads it: stats, the bag and the equipment, loaded empty.
     /// </summary>
@@ -103,20 +86,11 @@ public class CraftingTests : GameTest
         player.manModel = Child(go, "Man");
         player.womanModel = Child(go, "Woman");
         Events(player);
-        inventory = go.AddComponent<Inventory>();
-        inventory.playerStats = stats;
-        inventory.inventorySO = inventorySO;
-        inventory.ItemsStorage = items;
-        inventory.playerLoot = ScriptableObject.CreateInstance<PlayerLoot>();
-        inventory.playerLoot.itemsStorage = items;
-        inventory.playerChestsStorageSO = ScriptableObject.CreateInstance<PlayerChestsStorage>();
-        inventory.playerChestsStorageSO.playerChests = new List<OneChest>();
         GameObject model = Child(go, "Model");
         Child(model, "Hair");
         Child(model, "Default_Pants");
         Child(model, "Default_Chest");
-        inventory.equipmentModelsMan = new List<Transform> { model.transform };
-        inventory.equipmentModelsWoman = new List<Transform> { model.transform };
+        inventory = AddInventory(go, stats, items, model.transform, inventorySO);
         Events(inventory);
         more?.Invoke(go);
         go.SetActive(true);
@@ -170,24 +144,6 @@ public class CraftingTests : GameTest
     }
 
     /// <summary>
-    /// Runs frames until the condition holds, giving the server stand-in real time to answer.
-    /// </summary>
-    static bool Until(Func<bool> condition, double seconds = 10)
-    {
-        DateTime end = DateTime.Now.AddSeconds(seconds);
-        while (!condition())
-        {
-            if (DateTime.Now > end)
-            {
-                return false;
-            }
-            Engine.RunFrame();
-            System.Threading.Thread.Sleep(1);
-        }
-        return true;
-    }
-
-    /// <summary>
     /// The notice strip listening to a notification event; gives the texts of the notices shown.
     /// </summary>
     Func<string[]> Notices(NotificationEvent notificationEvent)
@@ -209,13 +165,6 @@ public class CraftingTests : GameTest
     }
 
     // ---- scene-making helpers ----
-
-    static GameObject Child(GameObject parent, string name)
-    {
-        GameObject go = new GameObject(name, typeof(RectTransform));
-        go.transform.SetParent(parent.transform);
-        return go;
-    }
 
     /// <summary>
     /// Gives each unset engine widget field (Text, Image, Button, Transform, GameObject ...) of a
@@ -253,20 +202,6 @@ public class CraftingTests : GameTest
             }
         }
         return component;
-    }
-
-    /// <summary>
-    /// Gives each unset GameEvent and NotificationEvent field an asset of its own.
-    /// </summary>
-    static void Events(Component component)
-    {
-        foreach (FieldInfo field in component.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
-        {
-            if (field.GetValue(component) == null && (field.FieldType == typeof(GameEvent) || field.FieldType == typeof(NotificationEvent)))
-            {
-                field.SetValue(component, ScriptableObject.CreateInstance(field.FieldType));
-            }
-        }
     }
 
     /// <summary>
@@ -498,7 +433,7 @@ public class CraftingTests : GameTest
         Func<string[]> notices = Notices(queue.notification);
         queue.AddToCraft(10, 2, 5);
 
-        Assert.True(Until(() => cloud.cloudItems.cloudItems.Count > 0));
+        Assert.True(Until(() => cloud.cloudItems.cloudItems.Count > 0, seconds: 10));
         Assert.Equal(new[] { "Craft end" }, notices());
 
         CloudItem done = cloud.cloudItems.cloudItems[0];
@@ -523,7 +458,7 @@ public class CraftingTests : GameTest
         int before = queue.craftQueue[0].timeToCraft;
 
         queue.OnApplicationPause(false);
-        Assert.True(Until(() => queue.craftQueue[0].timeToCraft <= before - 100));
+        Assert.True(Until(() => queue.craftQueue[0].timeToCraft <= before - 100, seconds: 10));
 
         Assert.InRange(queue.craftQueue[0].timeToCraft, before - 105, before - 100);
     }
@@ -559,7 +494,7 @@ public class CraftingTests : GameTest
         popUp.ConfirmButton();
 
         Assert.Equal(47, player.currentPlayerStats.goldCoin);
-        Assert.True(Until(() => cloud.cloudItems.cloudItems.Count > 0));
+        Assert.True(Until(() => cloud.cloudItems.cloudItems.Count > 0, seconds: 10));
         Assert.Equal(2, cloud.cloudItems.cloudItems[0].count);
     }
 
@@ -731,10 +666,10 @@ public class CraftingTests : GameTest
         screen.OnCraftTakeButtonClick();
 
         benchTimer.SendMessage("OnApplicationPause", true);
-        Assert.True(Until(() => TestServer.Shared.Get("items-in-craft?localID=" + GameManager.currentID) != null));
+        Assert.True(Until(() => TestServer.Shared.Get("items-in-craft?localID=" + GameManager.currentID) != null, seconds: 10));
         benches.Clear();
         benchTimer.SendMessage("OnApplicationPause", false);
-        Assert.True(Until(() => benches.IsUpdated && benches.workbenches.Count > 0));
+        Assert.True(Until(() => benches.IsUpdated && benches.workbenches.Count > 0, seconds: 10));
 
         WorkbenchIndexer saved = benches.workbenches.Single();
         Assert.Equal(GameManager.currentID, benches.localID);
@@ -923,7 +858,7 @@ public class CraftingTests : GameTest
     {
         TechCoinSettingsStorage settings = ScriptableObject.CreateInstance<TechCoinSettingsStorage>();
         settings.techCoinSettings = new TechCoinSettings();
-        settings.Init(File.ReadAllText(Path.Combine(Path.GetDirectoryName(DataPath("RecipesStorage.json")), "start", "tech-coin-settings.json")));
+        settings.Init(ReadData(Path.Combine("start", "tech-coin-settings.json")));
         ScenesManager scenes = ScriptableObject.CreateInstance<ScenesManager>();
         scenes.homeScene = UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
         scenes.iventScene = new List<string>();
@@ -1325,8 +1260,7 @@ public class CraftingTests : GameTest
     {
         if (restItems == null)
         {
-            restItems = ScriptableObject.CreateInstance<RestorableObjectsItemsStorage>();
-            JsonUtility.FromJsonOverwrite(ReadData("RestorableObjectsItemsStorage.json"), restItems);
+            restItems = Asset<RestorableObjectsItemsStorage>("RestorableObjectsItemsStorage.json");
             restored = ScriptableObject.CreateInstance<RestorableObjects>();
             restored.restorableObjects = new List<RestorableObjectData>();
             restored.IsUpdated = true;

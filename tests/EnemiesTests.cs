@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.AI;
+using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
@@ -412,10 +414,7 @@ public class EnemiesTests : GameTest
         manager.manModel = man;
         manager.womanModel = woman;
         manager.notificationEvent = ScriptableObject.CreateInstance<NotificationEvent>();
-        foreach (FieldInfo field in typeof(PlayerManager).GetFields().Where(f => f.FieldType == typeof(GameEvent)))
-        {
-            field.SetValue(manager, ScriptableObject.CreateInstance<GameEvent>());
-        }
+        Events(manager);
         Inventory inventory = go.AddComponent<Inventory>();
         inventory.inventorySO = ScriptableObject.CreateInstance<InventorySO>();
         inventory.playerStats = playerStatsSO;
@@ -430,7 +429,7 @@ public class EnemiesTests : GameTest
         go.AddComponent<PlayerConroller>();
         EnemyDetector detector = go.AddComponent<EnemyDetector>();
         detector.mask = 1 << enemyLayer;
-        typeof(EnemyDetector).GetField("highlightCanvasPrefab", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(detector, MakeHighlightPrefab());
+        SetPrivate(detector, "highlightCanvasPrefab", MakeHighlightPrefab());
         PlayerStateController state = go.AddComponent<PlayerStateController>();
         state.playerStatsSO = playerStatsSO;
         state.attackButtonPressed = ScriptableObject.CreateInstance<BoolSO>();

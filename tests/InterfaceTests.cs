@@ -104,10 +104,8 @@ public class InterfaceTests : GameTest
         prefabs.SetActive(false);
         statsSO = ScriptableObject.CreateInstance<PlayerStatsSO>();
         LocReporter.playerStatsSO = statsSO;
-        itemsStorage = ScriptableObject.CreateInstance<ItemsStorage>();
-        itemsStorage.UpdateData(File.ReadAllText(DataFile("ItemsStorage.json")));
-        rewardsStorage = ScriptableObject.CreateInstance<RewardsStorage>();
-        JsonUtility.FromJsonOverwrite(File.ReadAllText(DataFile("RewardsStorage.json")), rewardsStorage);
+        itemsStorage = LoadItems();
+        rewardsStorage = Asset<RewardsStorage>("RewardsStorage.json");
         localization = ScriptableObject.CreateInstance<LocalizationDictionary>();
         localization.AddLocalization(Languages.English, english);
         localization.AddLocalization(Languages.Russian, russian);
@@ -850,10 +848,7 @@ public class InterfaceTests : GameTest
         gameManager.scenesManager = scenesManager;
         gameManager.playerStatsSO = statsSO;
         gameManager.localizationDictionary = localization;
-        foreach (FieldInfo field in typeof(GameManager).GetFields().Where(f => f.FieldType == typeof(GameEvent)))
-        {
-            field.SetValue(gameManager, ScriptableObject.CreateInstance<GameEvent>());
-        }
+        Events(gameManager);
         SocialLogin social = go.AddComponent<SocialLogin>();
         social.googleLoginEvent = ScriptableObject.CreateInstance<GameEvent>();
         purchases = go.AddComponent<PurchaseManager>();
@@ -888,21 +883,9 @@ public class InterfaceTests : GameTest
         player.womanModel = woman;
         NotificationEvent notifications = ScriptableObject.CreateInstance<NotificationEvent>();
         player.notificationEvent = notifications;
-        foreach (FieldInfo field in typeof(PlayerManager).GetFields().Where(f => f.FieldType == typeof(GameEvent)))
-        {
-            field.SetValue(player, ScriptableObject.CreateInstance<GameEvent>());
-        }
-        Inventory inventory = go.AddComponent<Inventory>();
-        inventory.inventorySO = ScriptableObject.CreateInstance<InventorySO>();
-        inventory.playerStats = statsSO;
-        inventory.ItemsStorage = itemsStorage;
-        inventory.playerLoot = ScriptableObject.CreateInstance<PlayerLoot>();
-        inventory.playerLoot.itemsStorage = itemsStorage;
-        inventory.playerChestsStorageSO = ScriptableObject.CreateInstance<PlayerChestsStorage>();
-        inventory.playerChestsStorageSO.playerChests = new List<OneChest>();
+        Events(player);
+        Inventory inventory = AddInventory(go, statsSO, itemsStorage, man.transform);
         inventory.scenesManager = scenesManager;
-        inventory.equipmentModelsMan = new List<Transform> { man.transform };
-        inventory.equipmentModelsWoman = new List<Transform> { man.transform };
         inventory.notificationEvent = notifications;
         playerRewards = go.AddComponent<PlayerRewards>();
         playerRewards.rewardsStorage = rewardsStorage;
@@ -1347,19 +1330,6 @@ public class InterfaceTests : GameTest
         return list;
     }
 
-    static Func<int> Listen(GameEvent gameEvent)
-    {
-        int count = 0;
-        GameObject go = new GameObject("Listener");
-        go.SetActive(false);
-        GameEventListener listener = go.AddComponent<GameEventListener>();
-        listener.Event = gameEvent;
-        listener.Response = new UnityEvent();
-        listener.Response.AddListener(() => count++);
-        go.SetActive(true);
-        return () => count;
-    }
-
     static GameObject UI(string name, Transform parent = null)
     {
         GameObject go = new GameObject(name, typeof(RectTransform));
@@ -1380,22 +1350,5 @@ public class InterfaceTests : GameTest
         GameObject go = UI(name, parent);
         go.SetActive(false);
         return go.transform;
-    }
-
-    static SpriteAtlas Atlas(params string[] names)
-    {
-        SpriteAtlas atlas = new SpriteAtlas();
-        atlas.sprites = names.Select(n => new Sprite(n)).ToList();
-        return atlas;
-    }
-
-    static string DataFile(string name)
-    {
-        DirectoryInfo dir = new DirectoryInfo(AppContext.BaseDirectory);
-        while (dir != null && !File.Exists(Path.Combine(dir.FullName, "data", name)))
-        {
-            dir = dir.Parent;
-        }
-        return Path.Combine(dir.FullName, "data", name);
     }
 }

@@ -580,7 +580,7 @@ public class ItemsTests : GameTest
     [Fact]
     public void StorageLoadsEachEntryAsItsOwnSubclassAndSkipsInvalidEntries()
     {
-        ItemsStorage items = LoadStorage();
+        ItemsStorage items = LoadItems();
         items.ItemsDataList.Add(new ItemsStorage.ItemData("FoodItemInfo", string.Empty));
         items.LoadData();
         items.LoadData();
@@ -667,35 +667,20 @@ public class ItemsTests : GameTest
 
     // ---- set-up as the scene and the prefabs would make it ----
 
-    private static string DataPath(string file)
-    {
-        string dir = AppContext.BaseDirectory;
-        while (dir != null && !File.Exists(Path.Combine(dir, "data", file)))
-            dir = Path.GetDirectoryName(dir);
-        return Path.Combine(dir, "data", file);
-    }
-
-    private static ItemsStorage LoadStorage()
-    {
-        ItemsStorage items = ScriptableObject.CreateInstance<ItemsStorage>();
-        items.UpdateData(File.ReadAllText(DataPath("ItemsStorage.json")));
-        return items;
-    }
-
     /// <summary>
     /// The player prefab: PlayerManager, sound, animation and Inventory, a model with the default
     /// hair and pants and the helmet's model; the bag and equipment loaded as GameManager does.
     /// </summary>
     private void MakePlayer()
     {
-        storage = LoadStorage();
+        storage = LoadItems();
         GameObject player = new GameObject("Player");
         player.SetActive(false);
         PlayerStatsSO stats = ScriptableObject.CreateInstance<PlayerStatsSO>();
         playerManager = player.AddComponent<PlayerManager>();
         playerManager.currentPlayerStats = new PlayerStats();
         playerManager.currentPlayerStatsSO = stats;
-        SetAssets(playerManager);
+        Events(playerManager);
         player.AddComponent<UnityEngine.AI.NavMeshAgent>();
         player.AddComponent<AudioSource>();
         player.AddComponent<PlayerSoundManager>();
@@ -747,7 +732,7 @@ public class ItemsTests : GameTest
         sprites.otherAtlases = new List<UnityEngine.U2D.SpriteAtlas>();
         sprites.boxes = new UnityEngine.U2D.SpriteAtlas();
         diaryStorage = ScriptableObject.CreateInstance<DiaryStorage>();
-        diaryStorage.Load(File.ReadAllText(DataPath(Path.Combine("start", "diary-storage.json"))));
+        diaryStorage.Load(ReadData(Path.Combine("start", "diary-storage.json")));
 
         ui = new GameObject("Interface", typeof(RectTransform));
         ui.SetActive(false);
@@ -756,10 +741,10 @@ public class ItemsTests : GameTest
         selector = ui.AddComponent<SelectedItemController>();
         selector.inventorySO = inventory.inventorySO;
         selector.playerstatsSO = inventory.playerStats;
-        selector.EquipButton = NewChild<Button>(ui.transform, "Equip");
-        selector.UseButton = NewChild<Button>(ui.transform, "Use");
-        selector.DeleteButton = NewChild<Button>(ui.transform, "Delete");
-        selector.divideButton = NewChild<Button>(ui.transform, "Divide");
+        selector.EquipButton = Child<Button>(ui.transform, "Equip");
+        selector.UseButton = Child<Button>(ui.transform, "Use");
+        selector.DeleteButton = Child<Button>(ui.transform, "Delete");
+        selector.divideButton = Child<Button>(ui.transform, "Divide");
 
         GameObject bagPanel = Panel("Inventory");
         bagCells = new List<BaseInventoryItemView>();
@@ -809,12 +794,12 @@ public class ItemsTests : GameTest
         cell.AddComponent<Image>();
         cell.AddComponent<DropZone>();
         T view = cell.AddComponent<T>();
-        view.mainImage = NewChild<Image>(cell.transform, "Icon");
-        view.countText = NewChild<Text>(cell.transform, "Count");
-        view.HightlightImage = NewChild<Image>(cell.transform, "Highlight");
+        view.mainImage = Child<Image>(cell.transform, "Icon");
+        view.countText = Child<Text>(cell.transform, "Count");
+        view.HightlightImage = Child<Image>(cell.transform, "Highlight");
         view.slider = new GameObject("Durability").transform;
         view.slider.SetParent(cell.transform);
-        NewChild<Image>(view.slider, "Fill");
+        Child<Image>(view.slider, "Fill");
         view.Sprites = sprites;
         view.menuState = menuState;
         view.diaryStorage = diaryStorage;
@@ -822,16 +807,16 @@ public class ItemsTests : GameTest
         view.cellType = type;
         view.itemSlot = slot;
         if (view is EquipmnetItemView equipmentView)
-            equipmentView.itemIcon = NewChild<Image>(cell.transform, "SlotIcon");
+            equipmentView.itemIcon = Child<Image>(cell.transform, "SlotIcon");
         if (view is RestoreSlotItemView restoreView)
         {
             restoreView.bkImage = cell.GetComponent<Image>();
-            restoreView.maxCountText = NewChild<Text>(cell.transform, "MaxCount");
+            restoreView.maxCountText = Child<Text>(cell.transform, "MaxCount");
         }
         if (view is RepairPartDisplay repairView)
         {
             repairView.bkImage = cell.GetComponent<Image>();
-            repairView.maxCountText = NewChild<Text>(cell.transform, "MaxCount");
+            repairView.maxCountText = Child<Text>(cell.transform, "MaxCount");
         }
         GameObject drag = new GameObject("Drag", typeof(RectTransform));
         drag.transform.SetParent(cell.transform);
@@ -839,26 +824,6 @@ public class ItemsTests : GameTest
         view.draggableObject = drag.AddComponent<DraggableObject>();
         cell.SetActive(true);
         return view;
-    }
-
-    private static T NewChild<T>(Transform parent, string name) where T : Component
-    {
-        GameObject child = new GameObject(name, typeof(RectTransform));
-        child.transform.SetParent(parent);
-        return child.AddComponent<T>();
-    }
-
-    /// <summary>
-    /// Gives every GameEvent and NotificationEvent field of a component its own asset, as the
-    /// prefab would.
-    /// </summary>
-    private static void SetAssets(object component)
-    {
-        foreach (FieldInfo field in component.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
-        {
-            if (field.FieldType == typeof(GameEvent) || field.FieldType == typeof(NotificationEvent))
-                field.SetValue(component, ScriptableObject.CreateInstance(field.FieldType));
-        }
     }
 
     private static InventorySlot[] EmptySlots(int count)
@@ -887,7 +852,7 @@ public class ItemsTests : GameTest
 
     private void Fill(InventorySlot slot, int id, int count, float durability = 1f)
     {
-        slot.ItemInfo = (storage ?? LoadStorage()).Items.First(i => i.Id == id);
+        slot.ItemInfo = (storage ?? LoadItems()).Items.First(i => i.Id == id);
         slot.CurrentCount = count;
         slot.currentDurability = durability;
         slot.ValuesChanged();
@@ -930,17 +895,6 @@ public class ItemsTests : GameTest
         Engine.RunFrames(15);
     }
 
-    private static void Listen(GameEvent gameEvent, Action response)
-    {
-        GameObject listenerObject = new GameObject("Listener");
-        listenerObject.SetActive(false);
-        GameEventListener listener = listenerObject.AddComponent<GameEventListener>();
-        listener.Event = gameEvent;
-        listener.Response = new UnityEngine.Events.UnityEvent();
-        listener.Response.AddListener(() => response());
-        listenerObject.SetActive(true);
-    }
-
     /// <summary>
     /// The notice area of the interface: a NotificationSystem listening to the inventory's
     /// NotificationEvent, with the notice prefab. Returns where the notices appear.
@@ -956,8 +910,8 @@ public class ItemsTests : GameTest
         GameObject prefab = new GameObject("Notice", typeof(RectTransform));
         prefab.SetActive(false);
         NotificationContainer container = prefab.AddComponent<NotificationContainer>();
-        container.messageText = NewChild<Text>(prefab.transform, "Text");
-        container.iconImage = NewChild<Image>(prefab.transform, "Icon");
+        container.messageText = Child<Text>(prefab.transform, "Text");
+        container.iconImage = Child<Image>(prefab.transform, "Icon");
         system.transformMessage = prefab.transform;
         NotificationEventListener listener = notices.AddComponent<NotificationEventListener>();
         listener.Event = inventory.notificationEvent;
@@ -1034,10 +988,10 @@ public class ItemsTests : GameTest
         chest.gridTransform.SetParent(panel.transform);
         for (int i = 0; i < 8; i++)
             MakeCell<BaseInventoryItemView>(chest.gridTransform, box.dropContainer.loot[i], ItemCellType.Loot);
-        chest.TakeAllButton = NewChild<Button>(panel.transform, "TakeAll");
-        chest.CloseButton = NewChild<Button>(panel.transform, "Close");
+        chest.TakeAllButton = Child<Button>(panel.transform, "TakeAll");
+        chest.CloseButton = Child<Button>(panel.transform, "Close");
         chest.CloseButton.onClick.AddListener(() => onClose());
-        chest.headerText = NewChild<Text>(panel.transform, "Header");
+        chest.headerText = Child<Text>(panel.transform, "Header");
         panel.SetActive(true);
         return chest;
     }
@@ -1077,7 +1031,7 @@ public class ItemsTests : GameTest
         window.chestsStorageSO = chests;
         window.selector = selector;
         window.inventorySO = inventory.inventorySO;
-        window.takeAllButton = NewChild<Button>(panel.transform, "TakeAll");
+        window.takeAllButton = Child<Button>(panel.transform, "TakeAll");
         window.grid = new GameObject("Grid", typeof(RectTransform)).transform;
         window.grid.SetParent(panel.transform);
         foreach (InventorySlot slot in built.oneChest.inventorySlots)
@@ -1093,10 +1047,9 @@ public class ItemsTests : GameTest
     private ShipCellManager MakeRepairPanel()
     {
         PlayerShipStuffStorage ship = ScriptableObject.CreateInstance<PlayerShipStuffStorage>();
-        ship.technologiesTreeSO = ScriptableObject.CreateInstance<TechnologiesTree>();
-        JsonUtility.FromJsonOverwrite(File.ReadAllText(DataPath("TechnologiesTree.json")), ship.technologiesTreeSO);
+        ship.technologiesTreeSO = Asset<TechnologiesTree>("TechnologiesTree.json");
         ship.recipesStorageSO = ScriptableObject.CreateInstance<RecipesStorage>();
-        ship.recipesStorageSO.UpdateData(File.ReadAllText(DataPath("RecipesStorage.json")));
+        ship.recipesStorageSO.UpdateData(ReadData("RecipesStorage.json"));
         sprites.technologies = ship.technologiesTreeSO;
         inventory.playerShipStuffSO = ship;
         GameObject cellObject = new GameObject("Cell");
@@ -1114,9 +1067,9 @@ public class ItemsTests : GameTest
         repair.shipStuffStorageSO = ship;
         repair.itemsStorageSO = storage;
         repair.descriptionDisplayer = MakeTooltip();
-        repair.subjectText = NewChild<Text>(panel.transform, "Subject");
-        repair.itemImage = NewChild<Image>(panel.transform, "Image");
-        repair.buildButton = NewChild<Button>(panel.transform, "Build");
+        repair.subjectText = Child<Text>(panel.transform, "Subject");
+        repair.itemImage = Child<Image>(panel.transform, "Image");
+        repair.buildButton = Child<Button>(panel.transform, "Build");
         repair.partsCellsParent = new GameObject("Parts", typeof(RectTransform)).transform;
         repair.partsCellsParent.SetParent(panel.transform);
         for (int i = 0; i < 2; i++)
@@ -1136,8 +1089,7 @@ public class ItemsTests : GameTest
         RestorableObject restorable = go.AddComponent<RestorableObject>();
         restorable.SaveKey = key;
         restorable.itemsStorage = storage;
-        restorable.restItemsStorage = ScriptableObject.CreateInstance<RestorableObjectsItemsStorage>();
-        JsonUtility.FromJsonOverwrite(File.ReadAllText(DataPath("RestorableObjectsItemsStorage.json")), restorable.restItemsStorage);
+        restorable.restItemsStorage = Asset<RestorableObjectsItemsStorage>("RestorableObjectsItemsStorage.json");
         restorable.restorableObjects = ScriptableObject.CreateInstance<RestorableObjects>();
         restorable.restorableObjects.restorableObjects = new List<RestorableObjectData>();
         restorable.restorableObjects.IsUpdated = true;
@@ -1161,15 +1113,15 @@ public class ItemsTests : GameTest
         popUp.cancelText = "_cancel";
         popUp.popUp = new GameObject("PopUp", typeof(RectTransform)).transform;
         popUp.popUp.SetParent(ui.transform);
-        popUp.confirmButton = NewChild<Button>(popUp.popUp, "Confirm").transform;
-        popUp.confirmButtonText = NewChild<Text>(popUp.confirmButton, "Text");
-        popUp.canselButton = NewChild<Button>(popUp.popUp, "Cancel").transform;
-        popUp.cansecButtonText = NewChild<Text>(popUp.canselButton, "Text");
+        popUp.confirmButton = Child<Button>(popUp.popUp, "Confirm").transform;
+        popUp.confirmButtonText = Child<Text>(popUp.confirmButton, "Text");
+        popUp.canselButton = Child<Button>(popUp.popUp, "Cancel").transform;
+        popUp.cansecButtonText = Child<Text>(popUp.canselButton, "Text");
         popUp.cancelBackGround = popUp.canselButton.gameObject.AddComponent<Image>();
         popUp.coinCount = new GameObject("Coins").transform;
         popUp.coinImage = new GameObject("CoinImage").transform;
-        popUp.popUpSubject = NewChild<Text>(popUp.popUp, "Subject");
-        popUp.popUpDescription = NewChild<Text>(popUp.popUp, "Description");
+        popUp.popUpSubject = Child<Text>(popUp.popUp, "Subject");
+        popUp.popUpDescription = Child<Text>(popUp.popUp, "Description");
         Engine.RunFrame();
         return popUp;
     }
@@ -1185,7 +1137,7 @@ public class ItemsTests : GameTest
         displayer.gridTransform.SetParent(panel.transform);
         for (int i = 0; i < inventory.playerLoot.items.Count; i++)
             MakeCell<BaseInventoryItemView>(displayer.gridTransform, inventory.playerLoot.items[i], ItemCellType.PlayerLoot);
-        displayer.closeButton = NewChild<Button>(panel.transform, "Close");
+        displayer.closeButton = Child<Button>(panel.transform, "Close");
         displayer.closeButton.onClick.AddListener(() => onClose());
         panel.SetActive(true);
         return displayer;
@@ -1202,16 +1154,16 @@ public class ItemsTests : GameTest
         description.localization = localization;
         description.storage = storage;
         description.mainImage = tooltip.AddComponent<Image>();
-        description.nameText = NewChild<Text>(tooltip.transform, "Name");
-        description.descriptionText = NewChild<Text>(tooltip.transform, "Text");
+        description.nameText = Child<Text>(tooltip.transform, "Name");
+        description.descriptionText = Child<Text>(tooltip.transform, "Text");
         description.statsContainer = new GameObject("Stats", typeof(RectTransform)).transform;
         description.statsContainer.SetParent(tooltip.transform);
         for (int i = 0; i < 2; i++)
         {
             Transform row = new GameObject("Row", typeof(RectTransform)).transform;
             row.SetParent(description.statsContainer);
-            NewChild<Text>(row, "Key");
-            NewChild<Text>(row, "Value");
+            Child<Text>(row, "Key");
+            Child<Text>(row, "Value");
         }
         tooltip.SetActive(true);
         selector.description = description;
@@ -1223,9 +1175,9 @@ public class ItemsTests : GameTest
         GameObject bar = new GameObject("Currencies", typeof(RectTransform));
         bar.SetActive(false);
         CurrenciesController currencies = bar.AddComponent<CurrenciesController>();
-        currencies.goldTransform = NewChild<Text>(bar.transform, "Gold").transform;
-        currencies.techTransform = NewChild<Text>(bar.transform, "Tech").transform;
-        currencies.keyTransform = NewChild<Text>(bar.transform, "Key").transform;
+        currencies.goldTransform = Child<Text>(bar.transform, "Gold").transform;
+        currencies.techTransform = Child<Text>(bar.transform, "Tech").transform;
+        currencies.keyTransform = Child<Text>(bar.transform, "Key").transform;
         currencies.craftPosition = new Vector2(0, -40);
         currencies.shopPosition = new Vector2(120, -40);
         bar.SetActive(true);

@@ -1,6 +1,11 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
 using LootNamespace;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 public class LootTests : GameTest

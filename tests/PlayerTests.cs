@@ -8,7 +8,6 @@ using System.Threading;
 using LootNamespace;
 using UnityEngine;
 using UnityEngine.AI;
-using UnityEngine.Events;
 using UnityEngine.U2D;
 using UnityEngine.UI;
 using Xunit;
@@ -46,8 +45,7 @@ public class PlayerTests : GameTest
         prefabs.SetActive(false);
         statsSO = ScriptableObject.CreateInstance<PlayerStatsSO>();
         LocReporter.playerStatsSO = statsSO;
-        itemsStorage = ScriptableObject.CreateInstance<ItemsStorage>();
-        itemsStorage.UpdateData(File.ReadAllText(DataFile("ItemsStorage.json")));
+        itemsStorage = LoadItems();
         lootStorage = ScriptableObject.CreateInstance<LootStorage>();
         lootStorage.itemsLists = new List<Loot>();
         lootStorage.items = new List<AllDrop>();
@@ -658,21 +656,9 @@ public class PlayerTests : GameTest
         manager.manModel = man;
         manager.womanModel = woman;
         manager.notificationEvent = notifications;
-        foreach (FieldInfo field in typeof(PlayerManager).GetFields().Where(f => f.FieldType == typeof(GameEvent)))
-        {
-            field.SetValue(manager, ScriptableObject.CreateInstance<GameEvent>());
-        }
-        Inventory inventory = go.AddComponent<Inventory>();
-        inventory.inventorySO = ScriptableObject.CreateInstance<InventorySO>();
-        inventory.playerStats = statsSO;
-        inventory.ItemsStorage = itemsStorage;
-        inventory.playerLoot = ScriptableObject.CreateInstance<PlayerLoot>();
-        inventory.playerLoot.itemsStorage = itemsStorage;
-        inventory.playerChestsStorageSO = ScriptableObject.CreateInstance<PlayerChestsStorage>();
-        inventory.playerChestsStorageSO.playerChests = new List<OneChest>();
+        Events(manager);
+        Inventory inventory = AddInventory(go, statsSO, itemsStorage, man.transform);
         inventory.scenesManager = scenesManager;
-        inventory.equipmentModelsMan = new List<Transform> { man.transform };
-        inventory.equipmentModelsWoman = new List<Transform> { man.transform };
         inventory.notificationEvent = notifications;
         inventory.displayableBox = ScriptableObject.CreateInstance<BoxSO>();
         events.inventory = inventory;
@@ -912,13 +898,6 @@ public class PlayerTests : GameTest
         return go.AddComponent<T>();
     }
 
-    static T Child<T>(GameObject parent, string name) where T : Component
-    {
-        GameObject go = new GameObject(name);
-        go.transform.SetParent(parent.transform);
-        return go.AddComponent<T>();
-    }
-
     static ObjectLoot MakeLoot(string key, int itemId, int count)
     {
         ObjectLoot loot = new ObjectLoot { key = key };
@@ -936,25 +915,6 @@ public class PlayerTests : GameTest
     static string SaveKey(RecoverableResource spot)
     {
         return (string)typeof(RecoverableResource).GetField("nameSave", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(spot);
-    }
-
-    static void SetPrivate(object target, string field, object value)
-    {
-        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
-    }
-
-    /// <summary>Counts the raises of a game event, as a listener in the scene would hear them.</summary>
-    static Func<int> Listen(GameEvent gameEvent)
-    {
-        int count = 0;
-        GameObject go = new GameObject("Listener");
-        go.SetActive(false);
-        GameEventListener listener = go.AddComponent<GameEventListener>();
-        listener.Event = gameEvent;
-        listener.Response = new UnityEvent();
-        listener.Response.AddListener(() => count++);
-        go.SetActive(true);
-        return () => count;
     }
 
     /// <summary>The notices' list on screen, fed by the game's notification event.</summary>
@@ -1003,15 +963,5 @@ public class PlayerTests : GameTest
             Thread.Sleep(10);
         }
         return condition();
-    }
-
-    static string DataFile(string name)
-    {
-        DirectoryInfo dir = new DirectoryInfo(AppContext.BaseDirectory);
-        while (dir != null && !File.Exists(Path.Combine(dir.FullName, "data", name)))
-        {
-            dir = dir.Parent;
-        }
-        return Path.Combine(dir.FullName, "data", name);
     }
 }

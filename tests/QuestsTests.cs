@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Threading;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -70,10 +68,9 @@ public class QuestsTests : GameTest
         prefabs.SetActive(false);
         stats = ScriptableObject.CreateInstance<PlayerStatsSO>();
         LocReporter.playerStatsSO = stats;
-        items = ScriptableObject.CreateInstance<ItemsStorage>();
-        items.UpdateData(Data("ItemsStorage.json"));
+        items = LoadItems();
         recipes = ScriptableObject.CreateInstance<RecipesStorage>();
-        recipes.UpdateData(Data("RecipesStorage.json"));
+        recipes.UpdateData(ReadData("RecipesStorage.json"));
         tree = Asset<TechnologiesTree>("TechnologiesTree.json");
         rewards = Asset<RewardsStorage>("RewardsStorage.json");
         dailyQuests = Asset<QuestStorage>("QuestStorage.json");
@@ -98,7 +95,7 @@ public class QuestsTests : GameTest
 
         notifications = ScriptableObject.CreateInstance<NotificationEvent>();
         diaryStorage = ScriptableObject.CreateInstance<DiaryStorage>();
-        diaryStorage.Load(Data("start/diary-storage.json"));
+        diaryStorage.Load(ReadData("start/diary-storage.json"));
         diary = ScriptableObject.CreateInstance<PlayerDiary>();
         diary.getNewNoteEvent = ScriptableObject.CreateInstance<GameEvent>();
         questsSO = ScriptableObject.CreateInstance<PlayerQuestsScriptableObject>();
@@ -627,20 +624,11 @@ public class QuestsTests : GameTest
         player.womanModel = Child(go, "Woman");
         player.notificationEvent = notifications;
         Events(player);
-        inventory = go.AddComponent<Inventory>();
-        inventory.playerStats = stats;
-        inventory.inventorySO = ScriptableObject.CreateInstance<InventorySO>();
-        inventory.ItemsStorage = items;
-        inventory.playerLoot = ScriptableObject.CreateInstance<PlayerLoot>();
-        inventory.playerLoot.itemsStorage = items;
-        inventory.playerChestsStorageSO = ScriptableObject.CreateInstance<PlayerChestsStorage>();
-        inventory.playerChestsStorageSO.playerChests = new List<OneChest>();
         GameObject model = Child(go, "Model");
         Child(model, "Hair");
         Child(model, "Default_Pants");
         Child(model, "Default_Chest");
-        inventory.equipmentModelsMan = new List<Transform> { model.transform };
-        inventory.equipmentModelsWoman = new List<Transform> { model.transform };
+        inventory = AddInventory(go, stats, items, model.transform);
         inventory.notificationEvent = notifications;
         inventory.playerDiary = diary;
         Events(inventory);
@@ -1024,8 +1012,8 @@ public class QuestsTests : GameTest
     static LocalizationDictionary BothLanguages()
     {
         LocalizationDictionary dictionary = ScriptableObject.CreateInstance<LocalizationDictionary>();
-        dictionary.AddLocalization(Languages.English, Data("start/localization-English.json"));
-        dictionary.AddLocalization(Languages.Russian, Data("start/localization-Russian.json"));
+        dictionary.AddLocalization(Languages.English, ReadData("start/localization-English.json"));
+        dictionary.AddLocalization(Languages.Russian, ReadData("start/localization-Russian.json"));
         return dictionary;
     }
 
@@ -1056,11 +1044,6 @@ public class QuestsTests : GameTest
         slot.CurrentCount = 1;
         drop.loot = new List<InventorySlot> { slot };
         inventory.AddItems(drop);
-    }
-
-    static void SetPrivate(object target, string field, object value)
-    {
-        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
     }
 
     /// <summary>
@@ -1097,70 +1080,10 @@ public class QuestsTests : GameTest
         return span;
     }
 
-    /// <summary>
-    /// Runs frames until the condition holds, giving the server stand-in real time to answer.
-    /// </summary>
-    static bool Until(Func<bool> condition, float deltaTime = 1f / 30f)
-    {
-        Stopwatch watch = Stopwatch.StartNew();
-        while (!condition())
-        {
-            if (watch.Elapsed.TotalSeconds > 20)
-            {
-                return false;
-            }
-            Engine.RunFrame(deltaTime);
-            Thread.Sleep(1);
-        }
-        return true;
-    }
-
-    static SpriteAtlas Atlas(params string[] names)
-    {
-        SpriteAtlas atlas = new SpriteAtlas();
-        atlas.sprites.AddRange(names.Select(n => new Sprite(n)));
-        return atlas;
-    }
-
-    static T Asset<T>(string file) where T : ScriptableObject
-    {
-        T asset = ScriptableObject.CreateInstance<T>();
-        JsonUtility.FromJsonOverwrite(Data(file), asset);
-        return asset;
-    }
-
-    static string Data(string name)
-    {
-        string dir = AppContext.BaseDirectory;
-        while (!File.Exists(Path.Combine(dir, "data", "ItemsStorage.json")))
-        {
-            dir = Path.GetDirectoryName(dir);
-        }
-        return File.ReadAllText(Path.Combine(dir, "data", name));
-    }
-
-    static GameObject Child(GameObject parent, string name)
-    {
-        GameObject go = new GameObject(name);
-        go.transform.SetParent(parent.transform);
-        return go;
-    }
-
     static T UI<T>(string name, Transform parent) where T : Component
     {
         GameObject go = new GameObject(name, typeof(RectTransform));
         go.transform.SetParent(parent, false);
         return go.AddComponent<T>();
-    }
-
-    /// <summary>
-    /// Gives every GameEvent field an event asset, as the scene does.
-    /// </summary>
-    static void Events(object target)
-    {
-        foreach (FieldInfo field in target.GetType().GetFields().Where(f => f.FieldType == typeof(GameEvent)))
-        {
-            field.SetValue(target, ScriptableObject.CreateInstance<GameEvent>());
-        }
     }
 }

@@ -1,9 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
-
 /// <summary>
 /// The start: GameManager in the start scene as the host's part makes it (example/StartScene), against a
 /// server stand-in of the test's own: version check, starting parameters, start-up notices, the player's

@@ -1183,20 +1183,9 @@ public class WorldTests : GameTest
     {
         if (items == null)
         {
-            items = ScriptableObject.CreateInstance<ItemsStorage>();
-            items.UpdateData(File.ReadAllText(DataFile("ItemsStorage.json")));
+            items = LoadItems();
         }
         return items;
-    }
-
-    static string DataFile(string name)
-    {
-        DirectoryInfo dir = new DirectoryInfo(AppContext.BaseDirectory);
-        while (dir != null && !File.Exists(Path.Combine(dir.FullName, "data", name)))
-        {
-            dir = dir.Parent;
-        }
-        return Path.Combine(dir.FullName, "data", name);
     }
 
     void Give(InventorySlot slot, int id, int count)
@@ -1451,8 +1440,7 @@ public class WorldTests : GameTest
     Ship MakeShip(string chestsJson)
     {
         Ship ship = new Ship();
-        TechnologiesTree tree = ScriptableObject.CreateInstance<TechnologiesTree>();
-        JsonUtility.FromJsonOverwrite(File.ReadAllText(DataFile("TechnologiesTree.json")), tree);
+        TechnologiesTree tree = Asset<TechnologiesTree>("TechnologiesTree.json");
         ship.stuff = ScriptableObject.CreateInstance<PlayerShipStuffStorage>();
         ship.stuff.decks = new ShipDecks();
         ship.stuff.technologiesTreeSO = tree;
@@ -1654,16 +1642,6 @@ public class WorldTests : GameTest
     static bool Await(Func<bool> condition)
     {
         return Engine.RunUntil(condition, 5000, 0.001f);
-    }
-
-    static void Listen(GameEvent gameEvent, Action action)
-    {
-        GameObject go = Inactive("Listener " + gameEvent.name);
-        GameEventListener listener = go.AddComponent<GameEventListener>();
-        listener.Event = gameEvent;
-        listener.Response = new UnityEngine.Events.UnityEvent();
-        listener.Response.AddListener(() => action());
-        go.SetActive(true);
     }
 
     static void AssertNear(Vector3 expected, Vector3 actual)
