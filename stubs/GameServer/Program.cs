@@ -154,21 +154,10 @@ namespace GameServer
             {
                 from = from?.ToUpperInvariant();
                 to = to?.ToUpperInvariant();
-                if (string.IsNullOrEmpty(access_key))
+                if (string.IsNullOrEmpty(access_key) || from == null || !rates.ContainsKey(from) || to == null || !rates.ContainsKey(to)
+                    || !double.TryParse(amount?.Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out double value))
                 {
-                    return ConvertError(101, "missing_access_key");
-                }
-                if (from == null || !rates.ContainsKey(from))
-                {
-                    return ConvertError(201, "invalid_source_currency");
-                }
-                if (to == null || !rates.ContainsKey(to))
-                {
-                    return ConvertError(202, "invalid_currency_codes");
-                }
-                if (!double.TryParse(amount?.Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out double value))
-                {
-                    return ConvertError(403, "invalid_conversion_amount");
+                    return Results.Json(new { success = false });
                 }
                 double quote = rates[from] / rates[to];
                 return Results.Json(new
@@ -254,11 +243,6 @@ namespace GameServer
         static IResult NoID()
         {
             return Results.Text("no localID", statusCode: 400);
-        }
-
-        static IResult ConvertError(int code, string type)
-        {
-            return Results.Json(new { success = false, error = new { code, type } });
         }
 
         static string? Id(string? value)
