@@ -36,20 +36,6 @@ public class ItemsStorage : ScriptableObject
     public List<ItemData> ItemsDataList = new List<ItemData>();
 
     /// <summary>
-    /// Stores each item as its runtime type name plus JSON.
-    /// </summary>
-    public void SaveData()
-    {
-        ItemsDataList = new List<ItemData>();
-        foreach (BaseItemInfo item in Items)
-        {
-            string type = item.GetType().AssemblyQualifiedName;
-            string data = JsonUtility.ToJson(item);
-            ItemsDataList.Add(new ItemData(type, data));
-        }
-    }
-
-    /// <summary>
     /// Rebuilds Items from the saved entries, skipping any with an empty type or data. Callers
     /// run it before their lookups again and again; each call gives the same list.
     /// </summary>

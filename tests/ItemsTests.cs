@@ -591,10 +591,6 @@ public class ItemsTests : GameTest
         Assert.Equal(DisplayItemStatus.CountOnly, berries.DisplayItem());
         Assert.Equal(1, Assert.IsType<StoryItemInfo>(items.Items.Single(i => i.Id == DiaryPage)).noteID);
         Assert.Equal(InstrumentType.StoneAxe, Assert.IsType<WeaponItemInfo>(items.Items.Single(i => i.Id == StoneAxe)).instrumentType);
-        // SaveData writes the entries back; loading them gives the same items.
-        items.SaveData();
-        items.LoadData();
-        Assert.Equal(new[] { 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11 }, items.Items.Select(i => i.Id));
     }
 
     [Fact]
