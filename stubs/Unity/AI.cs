@@ -1,6 +1,6 @@
 // Stand-in for Unity's navigation (UnityEngine.AI): a NavMeshAgent with no navigation mesh. The agent
-// goes in a straight line toward its destination at its speed each frame, stops at its stopping
-// distance and, if updateRotation is set, turns to face where it goes. Its velocity is the distance
+// goes in a straight line toward its destination at its speed each frame, stops there
+// and, if updateRotation is set, turns to face where it goes. Its velocity is the distance
 // it moved in the frame over the frame's time, so it reads zero once it has arrived or is stopped.
 using System;
 
@@ -9,10 +9,6 @@ namespace UnityEngine.AI
     public class NavMeshAgent : Behaviour
     {
         private float agentSpeed = 3.5f;
-        private float agentAngularSpeed = 120f;
-        private float agentAcceleration = 8f;
-        private float agentStoppingDistance;
-        private bool agentAutoBraking = true;
         private bool agentUpdateRotation = true;
         private bool agentUpdatePosition = true;
         private bool agentStopped;
@@ -27,30 +23,6 @@ namespace UnityEngine.AI
         {
             get { return agentSpeed; }
             set { agentSpeed = value; }
-        }
-
-        public float angularSpeed
-        {
-            get { return agentAngularSpeed; }
-            set { agentAngularSpeed = value; }
-        }
-
-        public float acceleration
-        {
-            get { return agentAcceleration; }
-            set { agentAcceleration = value; }
-        }
-
-        public float stoppingDistance
-        {
-            get { return agentStoppingDistance; }
-            set { agentStoppingDistance = value; }
-        }
-
-        public bool autoBraking
-        {
-            get { return agentAutoBraking; }
-            set { agentAutoBraking = value; }
         }
 
         public bool updateRotation
@@ -86,21 +58,6 @@ namespace UnityEngine.AI
             }
         }
 
-        public bool hasPath
-        {
-            get { return agentHasPath; }
-        }
-
-        public bool pathPending
-        {
-            get { return false; }
-        }
-
-        public bool isOnNavMesh
-        {
-            get { return true; }
-        }
-
         /// <summary>The destination while the agent has a path, otherwise where it stands.</summary>
         public Vector3 destination
         {
@@ -112,12 +69,6 @@ namespace UnityEngine.AI
         {
             get { return agentVelocity; }
             set { agentVelocity = value; }
-        }
-
-        /// <summary>The straight-line distance left to the destination; zero without a path.</summary>
-        public float remainingDistance
-        {
-            get { return agentHasPath ? Distance(CurrentPosition(), agentDestination) : 0f; }
         }
 
         public Vector3 nextPosition
@@ -147,16 +98,6 @@ namespace UnityEngine.AI
             agentVelocity = Vector3.zero;
         }
 
-        /// <summary>Puts the agent at the position at once; the path is dropped.</summary>
-        public bool Warp(Vector3 newPosition)
-        {
-            transform.position = newPosition;
-            simulatedPosition = newPosition;
-            simulatedPositionSet = true;
-            ResetPath();
-            return true;
-        }
-
         private Vector3 CurrentPosition()
         {
             if (agentUpdatePosition || !simulatedPositionSet)
@@ -178,7 +119,7 @@ namespace UnityEngine.AI
 
             Vector3 offset = agentDestination - from;
             float distance = Distance(from, agentDestination);
-            float step = Math.Min(agentSpeed * deltaTime, distance - agentStoppingDistance);
+            float step = Math.Min(agentSpeed * deltaTime, distance);
             if (step <= 0f || distance <= 0f)
             {
                 agentVelocity = Vector3.zero;

@@ -4,33 +4,8 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class RuntimeAnimatorController : Object
-    {
-    }
-
     public struct AnimatorStateInfo
     {
-        internal int nameHash;
-
-        public int fullPathHash
-        {
-            get { return nameHash; }
-        }
-
-        public int shortNameHash
-        {
-            get { return nameHash; }
-        }
-
-        public float normalizedTime { get; internal set; }
-        public float length { get; internal set; }
-        public float speed { get; internal set; }
-        public bool loop { get; internal set; }
-
-        public bool IsName(string name)
-        {
-            return nameHash != 0 && Animator.StringToHash(name) == nameHash;
-        }
     }
 
     public class Animator : Behaviour
@@ -41,8 +16,6 @@ namespace UnityEngine
         private readonly Dictionary<int, int> currentStates = new Dictionary<int, int>();
 
         public float speed = 1f;
-        public RuntimeAnimatorController runtimeAnimatorController;
-        public bool applyRootMotion;
 
         // Any deterministic hash serves: the scripts only compare hashes made by this method.
         public static int StringToHash(string name)
@@ -160,16 +133,6 @@ namespace UnityEngine
         public void CrossFade(int stateHashName, float normalizedTransitionDuration, int layer = -1, float normalizedTimeOffset = 0f)
         {
             Play(stateHashName, layer, normalizedTimeOffset);
-        }
-
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
-        {
-            AnimatorStateInfo info = new AnimatorStateInfo();
-            currentStates.TryGetValue(layerIndex, out info.nameHash);
-            info.normalizedTime = 0f;
-            info.length = 1f;
-            info.speed = speed;
-            return info;
         }
     }
 

@@ -28,10 +28,7 @@ namespace UnityEngine
     {
         public AudioClip clip;
         public float volume = 1f;
-        public float pitch = 1f;
         public bool loop;
-        public bool mute;
-        public bool playOnAwake = true;
         public float spatialBlend;
         public float maxDistance = 500f;
         public AudioRolloffMode rolloffMode = AudioRolloffMode.Logarithmic;
@@ -51,11 +48,6 @@ namespace UnityEngine
         public void Pause()
         {
             isPlaying = false;
-        }
-
-        public void UnPause()
-        {
-            isPlaying = true;
         }
 
         public void PlayOneShot(AudioClip clip)

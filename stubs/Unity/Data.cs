@@ -895,7 +895,7 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// Input state. Nothing reads a device: the host and tests set touches and held keys.
+    /// Input state. Nothing reads a device: no finger is on the screen; the host and tests set held keys.
     /// </summary>
     public static class Input
     {
@@ -919,14 +919,6 @@ namespace UnityEngine
         public static bool GetKey(KeyCode key)
         {
             return heldKeys.Contains(key);
-        }
-
-        /// <summary>
-        /// Sets the fingers on the screen (none when called without arguments).
-        /// </summary>
-        public static void SetTouches(params Touch[] touches)
-        {
-            currentTouches = touches ?? new Touch[0];
         }
 
         /// <summary>

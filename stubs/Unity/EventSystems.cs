@@ -81,15 +81,10 @@ namespace UnityEngine.EventSystems
         {
         }
 
-        public int pointerId { get; set; } = -1;
         public Vector2 position { get; set; }
-        public Vector2 delta { get; set; }
-        public Vector2 pressPosition { get; set; }
         public InputButton button { get; set; }
         public int clickCount { get; set; }
         public bool dragging { get; set; }
-        public GameObject pointerEnter { get; set; }
-        public GameObject pointerPress { get; set; }
         public GameObject pointerDrag { get; set; }
         public RaycastResult pointerCurrentRaycast { get; set; }
     }
@@ -100,26 +95,8 @@ namespace UnityEngine.EventSystems
 
     public class EventSystem : UIBehaviour
     {
-        private GameObject selected;
-
         // The last enabled one, as in a scene that holds a single EventSystem.
         public static EventSystem current { get; set; }
-
-        public GameObject currentSelectedGameObject
-        {
-            get { return selected; }
-        }
-
-        public void SetSelectedGameObject(GameObject selected)
-        {
-            this.selected = selected;
-        }
-
-        // Nothing is raycast here, so the pointer is over no object.
-        public bool IsPointerOverGameObject()
-        {
-            return false;
-        }
 
         private void OnEnable()
         {

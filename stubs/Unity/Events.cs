@@ -49,14 +49,6 @@ namespace UnityEngine.Events
             listeners.RemoveAll(d => d.Equals(call));
         }
 
-        public void RemoveAllListeners()
-        {
-            if (listeners != null)
-            {
-                listeners.Clear();
-            }
-        }
-
         // A snapshot, so that listeners added or removed during a call take effect next time.
         protected Delegate[] PrepareInvoke()
         {

@@ -38,7 +38,6 @@ namespace UnityEngine
             public MonoBehaviour target;
             public string method;
             public float time;
-            public float repeat;
         }
 
         // ---- registry ----
@@ -399,9 +398,9 @@ namespace UnityEngine
             }
         }
 
-        internal static void AddInvoke(MonoBehaviour target, string method, float time, float repeat)
+        internal static void AddInvoke(MonoBehaviour target, string method, float time)
         {
-            invokes.Add(new InvokeEntry { target = target, method = method, time = Time.time + time, repeat = repeat });
+            invokes.Add(new InvokeEntry { target = target, method = method, time = Time.time + time });
         }
 
         internal static void CancelInvokes(MonoBehaviour target, string method)
@@ -423,18 +422,11 @@ namespace UnityEngine
                     invokes.Remove(entry);
                     continue;
                 }
-                if (Time.time < entry.time || !entry.target.isActiveAndEnabled && entry.repeat < 0f && !entry.target.gameObject.activeInHierarchy)
+                if (Time.time < entry.time || !entry.target.isActiveAndEnabled && !entry.target.gameObject.activeInHierarchy)
                 {
                     continue;
                 }
-                if (entry.repeat > 0f)
-                {
-                    entry.time += entry.repeat;
-                }
-                else
-                {
-                    invokes.Remove(entry);
-                }
+                invokes.Remove(entry);
                 Messages.Call(entry.target, entry.method, null, false);
             }
         }

@@ -231,16 +231,6 @@ namespace UnityEngine
     {
     }
 
-    public class SkinnedMeshRenderer : Renderer
-    {
-    }
-
-    public class SpriteRenderer : Renderer
-    {
-        public Sprite sprite;
-        public Color color = Color.white;
-    }
-
     public class LineRenderer : Renderer
     {
         public float widthMultiplier = 1f;
@@ -257,7 +247,6 @@ namespace UnityEngine
 
     public class Camera : Behaviour
     {
-        public float fieldOfView = 60f;
         public float orthographicSize = 5f;
         public bool orthographic;
         public int cullingMask = -1;
@@ -398,10 +387,6 @@ namespace UnityEngine
         public static bool PlayFullScreenMovie(string path, Color bgColor, FullScreenMovieControlMode controlMode, FullScreenMovieScalingMode scalingMode)
         {
             return true;
-        }
-
-        public static void Vibrate()
-        {
         }
     }
 }

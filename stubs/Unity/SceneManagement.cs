@@ -174,19 +174,9 @@ namespace UnityEngine.SceneManagement
             get { return data?.handle ?? 0; }
         }
 
-        public int rootCount
-        {
-            get { return data == null ? 0 : data.Roots().Length; }
-        }
-
         public bool IsValid()
         {
             return data != null;
-        }
-
-        public GameObject[] GetRootGameObjects()
-        {
-            return data == null ? new GameObject[0] : data.Roots();
         }
 
         public bool Equals(Scene other)
@@ -234,16 +224,6 @@ namespace UnityEngine.SceneManagement
             }
         }
 
-        public static int sceneCount
-        {
-            get { return SceneRegistry.loaded.Count; }
-        }
-
-        public static int sceneCountInBuildSettings
-        {
-            get { return SceneRegistry.buildOrder.Count; }
-        }
-
         public static Scene GetActiveScene()
         {
             return new Scene(SceneRegistry.active);
@@ -264,11 +244,6 @@ namespace UnityEngine.SceneManagement
         public static Scene GetSceneByName(string name)
         {
             return new Scene(SceneRegistry.loaded.FirstOrDefault(s => s.name == name));
-        }
-
-        public static Scene GetSceneAt(int index)
-        {
-            return new Scene(SceneRegistry.loaded[index]);
         }
 
         public static void LoadScene(string sceneName)

@@ -9,11 +9,6 @@ namespace UnityEngine.U2D
         // Filled by the host or a test, as the atlas asset would be packed in the editor.
         public List<Sprite> sprites = new List<Sprite>();
 
-        public int spriteCount
-        {
-            get { return sprites == null ? 0 : sprites.Count; }
-        }
-
         // The first sprite of that name, or null when the atlas has none.
         public Sprite GetSprite(string name)
         {

@@ -395,21 +395,6 @@ namespace DG.Tweening
             return count;
         }
 
-        // For the host and tests: stops every running tween.
-        public static int KillAll(bool complete = false)
-        {
-            int count = 0;
-            foreach (Tween tween in TweenManager.Running())
-            {
-                if (tween.active)
-                {
-                    KillOne(tween, complete);
-                    count++;
-                }
-            }
-            return count;
-        }
-
         private static void KillOne(Tween tween, bool complete)
         {
             if (complete)

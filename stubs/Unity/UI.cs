@@ -113,19 +113,11 @@ namespace UnityEngine.UI
     {
         [SerializeField]
         private Color m_Color = Color.white;
-        [SerializeField]
-        private bool m_RaycastTarget = true;
 
         public virtual Color color
         {
             get { return m_Color; }
             set { m_Color = value; }
-        }
-
-        public virtual bool raycastTarget
-        {
-            get { return m_RaycastTarget; }
-            set { m_RaycastTarget = value; }
         }
     }
 
@@ -330,32 +322,16 @@ namespace UnityEngine.UI
         }
 
         [SerializeField]
-        private Text m_CaptionText;
-        [SerializeField]
         private List<OptionData> m_Options = new List<OptionData>();
         [SerializeField]
         private int m_Value;
         [SerializeField]
         private DropdownEvent m_OnValueChanged = new DropdownEvent();
 
-        public Text captionText
-        {
-            get { return m_CaptionText; }
-            set
-            {
-                m_CaptionText = value;
-                RefreshShownValue();
-            }
-        }
-
         public List<OptionData> options
         {
             get { return m_Options; }
-            set
-            {
-                m_Options = value;
-                RefreshShownValue();
-            }
+            set { m_Options = value; }
         }
 
         public DropdownEvent onValueChanged
@@ -375,31 +351,13 @@ namespace UnityEngine.UI
                     return;
                 }
                 m_Value = Mathf.Clamp(value, 0, m_Options.Count - 1);
-                RefreshShownValue();
                 m_OnValueChanged.Invoke(m_Value);
-            }
-        }
-
-        public void RefreshShownValue()
-        {
-            if (m_CaptionText == null)
-            {
-                return;
-            }
-            if (m_Options.Count > 0 && m_Value >= 0 && m_Value < m_Options.Count)
-            {
-                m_CaptionText.text = m_Options[m_Value].text ?? string.Empty;
-            }
-            else
-            {
-                m_CaptionText.text = string.Empty;
             }
         }
 
         public void AddOptions(List<OptionData> options)
         {
             m_Options.AddRange(options);
-            RefreshShownValue();
         }
 
         public void AddOptions(List<string> options)
@@ -408,24 +366,11 @@ namespace UnityEngine.UI
             {
                 m_Options.Add(new OptionData(option));
             }
-            RefreshShownValue();
-        }
-
-        public void ClearOptions()
-        {
-            m_Options.Clear();
-            m_Value = 0;
-            RefreshShownValue();
         }
     }
 
     public class InputField : Selectable
     {
-        [Serializable]
-        public class SubmitEvent : UnityEvent<string>
-        {
-        }
-
         [Serializable]
         public class OnChangeEvent : UnityEvent<string>
         {
@@ -436,15 +381,7 @@ namespace UnityEngine.UI
         [SerializeField]
         private int m_CharacterLimit;
         [SerializeField]
-        private SubmitEvent m_OnEndEdit = new SubmitEvent();
-        [SerializeField]
         private OnChangeEvent m_OnValueChanged = new OnChangeEvent();
-
-        public SubmitEvent onEndEdit
-        {
-            get { return m_OnEndEdit; }
-            set { m_OnEndEdit = value; }
-        }
 
         public OnChangeEvent onValueChanged
         {
@@ -500,22 +437,10 @@ namespace UnityEngine.UI
         }
 
         // Nothing is laid out, so the scroll position is held as set, within 0..1.
-        public Vector2 normalizedPosition
-        {
-            get { return normalized; }
-            set { normalized = new Vector2(Mathf.Clamp01(value.x), Mathf.Clamp01(value.y)); }
-        }
-
         public float horizontalNormalizedPosition
         {
             get { return normalized.x; }
             set { normalized = new Vector2(Mathf.Clamp01(value), normalized.y); }
-        }
-
-        public float verticalNormalizedPosition
-        {
-            get { return normalized.y; }
-            set { normalized = new Vector2(normalized.x, Mathf.Clamp01(value)); }
         }
 
         public void StopMovement()
