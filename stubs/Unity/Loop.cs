@@ -81,7 +81,7 @@ namespace UnityEngine
             }
             return AllGameObjects().Where(g => includeInactive || g.activeInHierarchy)
                 .SelectMany(g => g.components)
-                .Where(c => !c.isDestroyed && type.IsInstanceOfType(c) && (includeInactive || !(c is Behaviour b) || b.enabled))
+                .Where(c => !c.isDestroyed && type.IsInstanceOfType(c))
                 .Cast<Object>().ToArray();
         }
 
