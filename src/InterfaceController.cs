@@ -419,9 +419,9 @@ public class InterfaceController : MonoBehaviour
         // The layout of the text container is rebuilt before new text is assigned. It is not
         // rebuilt after the assignment.
         LayoutRebuilder.ForceRebuildLayoutImmediate((RectTransform)dieTextString);
-        // Looks up a localized name using the killer key from playerStatsSO. "not localized" is
-        // the fallback passed to that lookup.
-        dieText.text = localizationDictionary.GetLocalizedValueName(playerStatsSO.playerManager.killer, "not localized");
+        // Looks up the death phrase, the killer key from playerStatsSO plus dieSuffix. "not
+        // localized" is the fallback passed to that lookup.
+        dieText.text = localizationDictionary.GetLocalizedValueName(playerStatsSO.playerManager.killer + dieSuffix, "not localized");
         deathScreen.gameObject.SetActive(true);
 
         closeButton.gameObject.SetActive(false);

@@ -40,7 +40,7 @@ public class InterfaceTests : GameTest
     const string english = @"{""localizationItems"":[
         {""key"":""wood"",""name"":""Wood"",""description"":""Logs""},
         {""key"":""stone"",""name"":""Stone"",""description"":""Rocks""},
-        {""key"":""Crab"",""name"":""Crab"",""description"":""""},
+        {""key"":""Crab_dead_you_dead"",""name"":""A crab got you"",""description"":""""},
         {""key"":""pack_res"",""name"":""Builder pack"",""description"":""Wood and stone""},
         {""key"":""_shop_buy"",""name"":""Buy"",""description"":""""},
         {""key"":""_shop_take"",""name"":""Take"",""description"":""""},
@@ -243,7 +243,7 @@ public class InterfaceTests : GameTest
         playerDeath.Raise();
         Assert.True(ui.deathScreen.gameObject.activeSelf && ui.backDeffInterface.gameObject.activeSelf);
         Assert.False(ui.mainGameInterface.gameObject.activeSelf || ui.closeButton.gameObject.activeSelf);
-        Assert.Equal("Crab", ui.dieText.text);
+        Assert.Equal("A crab got you", ui.dieText.text);
 
         reborn.Raise();
         Assert.True(ui.mainGameInterface.gameObject.activeSelf);
