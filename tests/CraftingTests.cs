@@ -504,10 +504,9 @@ public class CraftingTests : GameTest
     WorkbenchTimer benchTimer;
 
     /// <summary>
-    /// A level-1 workbench on the ship (floor 0, cell 2), the boot object's one-second timer, and the
-    /// bench screen opened on it.
+    /// The workbench storage and the boot object's one-second timer that counts its benches down.
     /// </summary>
-    WorkbenchDisplayer MakeWorkbench(int techLevel = 1, bool showHigherRecipes = false)
+    void MakeBenchTimer()
     {
         benches = ScriptableObject.CreateInstance<WorkbenchManager>();
         benches.workbenches = new List<WorkbenchIndexer>();
@@ -518,6 +517,15 @@ public class CraftingTests : GameTest
         benchTimer = boot.AddComponent<WorkbenchTimer>();
         benchTimer.workbenchManager = benches;
         boot.SetActive(true);
+    }
+
+    /// <summary>
+    /// A level-1 workbench on the ship (floor 0, cell 2), the boot object's one-second timer, and the
+    /// bench screen opened on it.
+    /// </summary>
+    WorkbenchDisplayer MakeWorkbench(int techLevel = 1, bool showHigherRecipes = false)
+    {
+        MakeBenchTimer();
 
         GameObject benchObject = new GameObject("workbench_1");
         benchObject.SetActive(false);
@@ -922,15 +930,7 @@ public class CraftingTests : GameTest
     /// </summary>
     void MakeShip(Action<ShipDecks> layout = null)
     {
-        benches = ScriptableObject.CreateInstance<WorkbenchManager>();
-        benches.workbenches = new List<WorkbenchIndexer>();
-        benches.IsUpdated = true;
-        GameObject boot = new GameObject("GameManager");
-        boot.tag = "GameManager";
-        boot.SetActive(false);
-        benchTimer = boot.AddComponent<WorkbenchTimer>();
-        benchTimer.workbenchManager = benches;
-        boot.SetActive(true);
+        MakeBenchTimer();
 
         repairs = ScriptableObject.CreateInstance<RepairStorage>();
         repairs.repairItemList.repairItems = new List<RepairItem>();
