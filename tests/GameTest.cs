@@ -50,12 +50,7 @@ public abstract class GameTest : IDisposable
     /// </summary>
     protected static string DataPath(string name)
     {
-        string dir = AppContext.BaseDirectory;
-        while (!File.Exists(Path.Combine(dir, "data", "ItemsStorage.json")))
-        {
-            dir = Path.GetDirectoryName(dir);
-        }
-        return Path.Combine(dir, "data", name);
+        return Path.Combine(StartScene.FindDataDir(), name);
     }
 
     protected static string ReadData(string name)
