@@ -2,6 +2,9 @@
 // and the UnityAction delegates. Listeners are called in the order they were added; a listener
 // removed is not called again (a removal made while the event is being raised takes effect from
 // the next Invoke, as in the engine). Runtime listeners are not copied when an object is cloned.
+// Persistent listeners, what the editor saves with a scene or prefab (added through
+// UnityEditor.Events.UnityEventTools), hold their target and method name: they are called before the
+// runtime ones while their target lives, and a clone's point at the clone's own parts.
 using System;
 using System.Collections.Generic;
 
@@ -18,6 +21,15 @@ namespace UnityEngine.Events
     {
         [NonSerialized]
         private List<Delegate> listeners;
+
+        [Serializable]
+        private class PersistentCall
+        {
+            public Object target;
+            public string methodName;
+        }
+
+        private List<PersistentCall> persistentCalls;
 
         private List<Delegate> Listeners
         {
@@ -49,10 +61,38 @@ namespace UnityEngine.Events
             listeners.RemoveAll(d => d.Equals(call));
         }
 
+        internal void AddPersistentCall(UnityAction call)
+        {
+            if (!(call.Target is Object target))
+            {
+                throw new ArgumentException("Could not register callback " + call.Method.Name + ": its target is not a UnityEngine.Object");
+            }
+            if (persistentCalls == null)
+            {
+                persistentCalls = new List<PersistentCall>();
+            }
+            persistentCalls.Add(new PersistentCall { target = target, methodName = call.Method.Name });
+        }
+
         // A snapshot, so that listeners added or removed during a call take effect next time.
         protected Delegate[] PrepareInvoke()
         {
-            return listeners == null ? Array.Empty<Delegate>() : listeners.ToArray();
+            List<Delegate> calls = new List<Delegate>();
+            if (persistentCalls != null)
+            {
+                foreach (PersistentCall call in persistentCalls)
+                {
+                    if (call.target != null)
+                    {
+                        calls.Add(Delegate.CreateDelegate(typeof(UnityAction), call.target, call.methodName));
+                    }
+                }
+            }
+            if (listeners != null)
+            {
+                calls.AddRange(listeners);
+            }
+            return calls.ToArray();
         }
     }
 
@@ -163,6 +203,19 @@ namespace UnityEngine.Events
             {
                 ((UnityAction<T0, T1, T2, T3>)d)(arg0, arg1, arg2, arg3);
             }
+        }
+    }
+}
+
+namespace UnityEditor.Events
+{
+    // The editor's tool that adds a listener saved with the scene or prefab; the host's part uses it as
+    // the editor would.
+    public static class UnityEventTools
+    {
+        public static void AddPersistentListener(UnityEngine.Events.UnityEvent unityEvent, UnityEngine.Events.UnityAction call)
+        {
+            unityEvent.AddPersistentCall(call);
         }
     }
 }
