@@ -3,10 +3,12 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using UnityEditor.Events;
 using UnityEngine;
 using UnityEngine.AI;
 using UnityEngine.Events;
 using UnityEngine.SceneManagement;
+using UnityEngine.U2D;
 using UnityEngine.UI;
 
 /// <summary>
@@ -89,6 +91,15 @@ public static class StartScene
         Load(Asset<RestorableObjectsItemsStorage>(), "RestorableObjectsItemsStorage.json");
         Load(Asset<QuestStorage>(), "QuestStorage.json").LoadData();
         Load(Asset<QuestStorage>("PlotQuestStorage"), "PlotQuestStorage.json").LoadData();
+
+        SpriteAtlasContainer atlases = Asset<SpriteAtlasContainer>();
+        atlases.ItemsAtlases = new List<SpriteAtlas> { new SpriteAtlas() };
+        atlases.TechnologyAtlases = new List<SpriteAtlas> { new SpriteAtlas() };
+        atlases.otherAtlases = new List<SpriteAtlas> { new SpriteAtlas() };
+        atlases.enemies = new SpriteAtlas();
+        atlases.boxes = new SpriteAtlas();
+        atlases.restoreObjects = new SpriteAtlas();
+        atlases.questDescriptionImages = new SpriteAtlas();
     }
 
     static T Load<T>(T asset, string file) where T : ScriptableObject
@@ -187,7 +198,12 @@ public static class StartScene
         MakeScreen(canvas.transform, "NetworkErrorScreen", "showNetworkErrorScreen", null);
         MakeScreen(canvas.transform, "OldVersionScreen", "showOldVersion", null);
         MakeScreen(canvas.transform, "BanScreen", "showBan", null);
-        MakeScreen(canvas.transform, "OutOfServiceScreen", "showAutOfService", null);
+        GameObject outOfService = MakeScreen(canvas.transform, "OutOfServiceScreen", "showAutOfService", null);
+        ServerOutOfService service = outOfService.AddComponent<ServerOutOfService>();
+        service.subjectText = Widget<Text>(outOfService.transform, "Subject");
+        service.descriptionText = Widget<Text>(outOfService.transform, "Description");
+        service.timer = Widget<Text>(outOfService.transform, "Timer");
+        Wire(outOfService);
 
         GameObject go = new GameObject("GameManager");
         go.SetActive(false);
@@ -200,6 +216,7 @@ public static class StartScene
         go.AddComponent<ShoppingManager>();
         go.AddComponent<WorkbenchTimer>();
         go.AddComponent<com.adjust.sdk.Adjust>();
+        go.AddComponent<AdjustReporter>().convertURLPrefix = serverAddress + "convert?access_key=KEY&from=";
 
         StartingNotifications notifications = go.AddComponent<StartingNotifications>();
         notifications.containerTransform = Widget<RectTransform>(canvas.transform, "NotificationsContainer");
@@ -224,7 +241,7 @@ public static class StartScene
     }
 
     /// <summary>A screen of the start scene: a panel shown and hidden by its events, as its listeners do.</summary>
-    static void MakeScreen(Transform canvas, string name, string showEvent, string hideEvent)
+    static GameObject MakeScreen(Transform canvas, string name, string showEvent, string hideEvent)
     {
         GameObject panel = new GameObject(name);
         panel.transform.SetParent(canvas);
@@ -238,6 +255,7 @@ public static class StartScene
         {
             Listen(canvas.gameObject, hideEvent, () => panel.SetActive(false));
         }
+        return panel;
     }
 
     static void Listen(GameObject go, string gameEvent, UnityAction response)
@@ -289,10 +307,19 @@ public static class StartScene
         state.attackAction = Asset<PlayerAttackAction>();
         state.collectDecision = Asset<CollectDecision>();
         state.collectAction = Asset<CollectAction>();
+        GameEventListener attacked = go.AddComponent<GameEventListener>();
+        attacked.Event = Asset<GameEvent>("enemyAttack");
+        attacked.Response = new UnityEvent();
+        UnityEventTools.AddPersistentListener(attacked.Response, state.PlayerAttacked);
+        go.AddComponent<MiniTutorial>();
         go.AddComponent<TravelController>();
         go.AddComponent<PlayerTechnologies>();
         go.AddComponent<PlayerQuestsController>().questStorage = Asset<QuestStorage>();
-        go.AddComponent<PlotSequenceController>().questStorage = Asset<QuestStorage>("PlotQuestStorage");
+        PlotSequenceController sequences = go.AddComponent<PlotSequenceController>();
+        sequences.questStorage = Asset<QuestStorage>("PlotQuestStorage");
+        sequences.openedSequences = Asset<QuestSequences>().questSequences.Select(s => new OpenedSequence(s.ID, QuestSequenceState.Closed)).ToList();
+        go.AddComponent<PlotController>().plotStorage = Asset<QuestStorage>("PlotQuestStorage");
+        new GameObject("InUICamera").transform.SetParent(go.transform);
         go.AddComponent<PlayerRewards>();
         go.AddComponent<TechCoinManager>();
         go.AddComponent<CraftQueueController>();
@@ -336,6 +363,7 @@ public static class StartScene
     {
         GameObject go = new GameObject("PlayerLoot");
         go.transform.SetParent(prefabs.transform);
+        go.tag = "DeadPlayer";
         Wire(go);
         return go;
     }
@@ -381,9 +409,17 @@ public static class StartScene
     static void MakeSpawnPoints(Vector3 position)
     {
         GameObject camera = new GameObject("Main Camera");
+        camera.SetActive(false);
         camera.tag = "MainCamera";
         camera.AddComponent<Camera>();
-        camera.transform.position = position + new Vector3(0, 10, -10);
+        CameraFollower follower = camera.AddComponent<CameraFollower>();
+        follower.targetPosition = Asset<Vector3SO>("playerPosition");
+        follower.Offset = Asset<Vector3SO>("cameraOffset");
+        follower.Offset.value = new Vector3(0, 10, -10);
+        follower.Rotation = Asset<Vector3SO>("cameraRotation");
+        follower.Rotation.value = new Vector3(45, 0, 0);
+        camera.AddComponent<MusicSoundManager>();
+        camera.SetActive(true);
         GameObject island = new GameObject("IslandPoint");
         island.tag = "IslandPoint";
         island.transform.position = position;

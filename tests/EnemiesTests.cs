@@ -158,26 +158,25 @@ public class EnemiesTests : GameTest
     public void ThePlayersKillingHitDropsTheLootBoxGivesExperienceAndCountsForKillQuests()
     {
         PlayerQuestsController daily = null;
-        PlayerManager player = MakePlayer(Vector3.zero, go => daily = DailyKillQuests(go));
+        PlayerActionsCounters counters = ScriptableObject.CreateInstance<PlayerActionsCounters>();
+        counters.prefsStorageSO = ScriptableObject.CreateInstance<PlayerPrefsStorage>();
+        PlayerManager player = MakePlayer(Vector3.zero, go =>
+        {
+            daily = DailyKillQuests(go);
+            // The kill's listener, as on the prefab; the resource detector it also listens to stays idle.
+            go.AddComponent<ResourceDetector>().enabled = false;
+            go.AddComponent<MiniTutorial>().actionsCounters = counters;
+        });
         EnemyController spawner = MakeRespawner(new Vector3(1, 0, 0), 1);
         Engine.RunFrames(2);
         MobHealth mob = spawner.enemyTransform.GetComponent<MobHealth>();
         mob.currentHP = 5;
         PlayerStateController state = player.GetComponent<PlayerStateController>();
         state.currentEnemy = mob.transform;
-        PlayerAnimationsEvents events = player.GetComponentInChildren<PlayerAnimationsEvents>();
-        EventHandler noEnemy = (sender, args) => { };
-        PlayerAnimationsEvents.noEnemyEvent += noEnemy;
-        try
-        {
-            events.MakeDamageToEnemy();
-        }
-        finally
-        {
-            PlayerAnimationsEvents.noEnemyEvent -= noEnemy;
-        }
+        player.GetComponentInChildren<PlayerAnimationsEvents>().MakeDamageToEnemy();
 
         Assert.True(mob.enemyDead);
+        Assert.Equal(1, counters.enemyKill);
         // The daily crab quest advances; the others, of another kind, do not.
         Assert.Equal(new[] { 1, 0, 0 }, daily.quests.Select(q => q.progress));
         Assert.Equal(10, player.currentPlayerStats.playerCurrentExperience);

@@ -502,8 +502,6 @@ public class ItemsTests : GameTest
         inventory = GameObject.FindGameObjectWithTag("Player").GetComponent<Inventory>();
         storage = inventory.ItemsStorage;
         Assert.All(inventory.inventorySlots, s => Assert.True(s.IsEmpty));
-        // The equipment screen's camera, which the start's player prefab leaves out.
-        new GameObject("InUICamera").transform.SetParent(inventory.transform);
         MakeInterface();
         int closed = 0;
         MakePlayerLootDisplayer(() => closed++).TakeAll();
@@ -512,6 +510,9 @@ public class ItemsTests : GameTest
         Assert.Equal(20f, inventory.inventorySlots.Single(s => s.ItemID == Spear).currentDurability);
         Assert.False(inventory.playerLoot.HaveItems());
         Assert.Equal(1, closed);
+        // The emptied body is gone.
+        Engine.RunFrame();
+        Assert.Null(GameObject.Find("PlayerLoot(Clone)"));
     }
 
     // 9. A long press shows the tooltip with the localized name, description and stats.
@@ -1134,6 +1135,7 @@ public class ItemsTests : GameTest
         for (int i = 0; i < inventory.playerLoot.items.Count; i++)
             MakeCell<BaseInventoryItemView>(displayer.gridTransform, inventory.playerLoot.items[i], ItemCellType.PlayerLoot);
         displayer.closeButton = Child<Button>(panel.transform, "Close");
+        displayer.closeButton.onClick.AddListener(displayer.OnClose);
         displayer.closeButton.onClick.AddListener(() => onClose());
         panel.SetActive(true);
         return displayer;

@@ -92,7 +92,38 @@ public class StartTests : GameTest
         Assert.Equal(string.Empty, StartScene.Scenes.currentScene);
     }
 
+    [Fact]
+    public void AnEnemysHitMakesTheSpawnedPlayerAttacked()
+    {
+        using TestServer server = new TestServer();
+        server.Post("player", "{\"localID\":\"" + Id + "\",\"playerName\":\"Ann\"}");
+        GameManager gameManager = Start(server);
+        ConfirmNotices(gameManager);
+        Assert.True(Engine.RunUntil(() => gameManager.playerLoaded, 3000));
+        PlayerStateController state = GameObject.FindGameObjectWithTag("Player").GetComponent<PlayerStateController>();
+        Assert.False(state.isAttacked);
+
+        // What EnemyAnimationEvents raises on a hit.
+        StartScene.Asset<GameEvent>("enemyAttack").Raise();
+
+        Assert.True(state.isAttacked);
+    }
+
     // ---- rules and error paths ----
+
+    [Fact]
+    public void AServerOutOfServiceShowsItsDescriptionAndACountdown()
+    {
+        using TestServer server = new TestServer("--unavailable", "--description", "notice_welcome", "--timer", "3700");
+        Start(server);
+
+        Assert.True(Engine.RunUntil(() => ScreenShown("OutOfServiceScreen"), 3000));
+        ServerOutOfService screen = GameObject.Find("Canvas").GetComponentInChildren<ServerOutOfService>();
+        Assert.Equal("Gather wood and stone, build a raft and find the other islands.", screen.descriptionText.text);
+        string shown = screen.timer.text;
+        Assert.StartsWith("1", shown);
+        Assert.True(Engine.RunUntil(() => screen.timer.text != shown, 100));
+    }
 
     [Fact]
     public void AKnownPlayerAtSeaSkipsThePromoAndSpawnsOnTheGlobalMap()
