@@ -97,6 +97,7 @@ public class WorkbenchTimer : MonoBehaviour
         else
             Debug.Log("Uploaded");
 
+        workbenchManager.IsUpdated = true;
         uploadWorkbenches = null;
     }
 

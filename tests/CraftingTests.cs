@@ -508,15 +508,18 @@ public class CraftingTests : GameTest
     /// </summary>
     void MakeBenchTimer()
     {
+        GameManager.webAddress = TestServer.BaseUrl;
+        GameManager.currentID = "bench-" + Guid.NewGuid().ToString("N");
         benches = ScriptableObject.CreateInstance<WorkbenchManager>();
-        benches.workbenches = new List<WorkbenchIndexer>();
-        benches.IsUpdated = true;
         GameObject boot = new GameObject("GameManager");
         boot.tag = "GameManager";
         boot.SetActive(false);
         benchTimer = boot.AddComponent<WorkbenchTimer>();
         benchTimer.workbenchManager = benches;
         boot.SetActive(true);
+        // The start's download, as GameDownloader runs it: a new player has no benches on the server.
+        benchTimer.StartCoroutine(benchTimer.DownloadWorkbenches());
+        Assert.True(Until(() => benches.IsUpdated, seconds: 10));
     }
 
     /// <summary>
@@ -663,8 +666,6 @@ public class CraftingTests : GameTest
     [Fact]
     public void ItemsInCraftAreSavedOnTheServerAndComeBack()
     {
-        GameManager.webAddress = TestServer.BaseUrl;
-        GameManager.currentID = "bench-" + Guid.NewGuid().ToString("N");
         learned.LearnRecipe(10);
         MakePlayer();
         MakePopUp();
@@ -675,6 +676,10 @@ public class CraftingTests : GameTest
 
         benchTimer.SendMessage("OnApplicationPause", true);
         Assert.True(Until(() => TestServer.Shared.Get("items-in-craft?localID=" + GameManager.currentID) != null, seconds: 10));
+        // A bench built after the save gets its record too.
+        Workbench second = UnityEngine.Object.Instantiate(benches.currentWorkbench);
+        second.cellIndex = 3;
+        Assert.True(Until(() => benches.workbenches.Any(w => w.cellIndex == 3), seconds: 10));
         benches.Clear();
         benchTimer.SendMessage("OnApplicationPause", false);
         Assert.True(Until(() => benches.IsUpdated && benches.workbenches.Count > 0, seconds: 10));
