@@ -225,7 +225,7 @@ public class TechnologiesDisplay : MonoBehaviour
         List<bool> techHave = new List<bool>();
         for (int i = 0; i < recipeDisp.recipe.TechnologiesIDs.Count; ++i)
         {
-            techHave.Add(playerStatsSO.IsLearned(recipeDisp.recipe.TechnologiesIDs[i]));
+            techHave.Add(playerStatsSO.IsLearned(recipeDisp.recipe.TechnologiesIDs[i]) || playerStatsSO.IsBuild(recipeDisp.recipe.TechnologiesIDs[i]));
         }
 
         // Learn needs the technology not yet Learned and the player level reached; build also

@@ -782,7 +782,7 @@ public class CraftingTests : GameTest
     [Fact]
     public void TechnologyScreenListsLearnsAndBuildsATechnology()
     {
-        MakePlayer(techCoin: 10, more: AddTechnologies);
+        MakePlayer(techCoin: 10, level: 2, more: AddTechnologies);
         MakePopUp();
         Give(1, 10);
         Give(2, 10);
@@ -818,6 +818,12 @@ public class CraftingTests : GameTest
         TechnologyDisplayer next = TechTile(screen, "workbench_2");
         Assert.Equal(2, next.allStar);
         Assert.Equal(1, next.buildStar);
+        // Learned, it can be built on the built workbench_1.
+        next.DisplayRecipe();
+        screen.LearningSelectedObject();
+        Engine.RunFrame();
+        TechTile(screen, "workbench_2").DisplayRecipe();
+        Assert.True(screen.buildButton.interactable);
     }
 
     [Fact]
