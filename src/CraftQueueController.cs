@@ -55,6 +55,7 @@ public class CraftQueueController : MonoBehaviour
 
     private void OnDestroy()
     {
+        PlayerPrefs.SetString(queueSaveKey, JsonUtility.ToJson(new AllItemsInCraft { itemsInCraft = craftQueue }));
     }
 
     private void Start()

@@ -478,6 +478,14 @@ public class CraftingTests : GameTest
         Assert.Equal(50, player.currentPlayerStats.goldCoin);
         Assert.Equal(ItemInQueueType.Available, locked.ItemInCraft.type);
         Assert.Equal(3, queue.craftQueue.Count(q => q.type == ItemInQueueType.Available));
+
+        // The next scene's player keeps the bought slot and the queued craft.
+        queue.AddToCraft(10, 500, 1);
+        UnityEngine.Object.Destroy(player.gameObject);
+        Engine.RunFrame();
+        MakeQueue();
+        Assert.Equal(2, queue.craftQueue.Count(q => q.type == ItemInQueueType.Unavailable));
+        Assert.Equal(10, queue.craftQueue[0].itemID);
     }
 
     [Fact]
