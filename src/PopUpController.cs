@@ -196,8 +196,7 @@ public class PopUpController : MonoBehaviour {
             // 25, current 40 and maximum 100, (1 - 0.4) * 25 = 15 gold. Any shortfall at all costs
             // at least 1 gold.
             energyCost = (int)Mathf.CeilToInt((float)((playerStatsSO.playerManager.currentPlayerStats.playerMaximumPower - playerStatsSO.playerManager.currentPlayerStats.playerCurrentPower) * goldCoinPriceEnergy) / (float)playerStatsSO.playerManager.currentPlayerStats.playerMaximumPower);
-            // Here the player may spend exactly the gold they hold, because the check is <= rather
-            // than the strict > used by the spend dialogs.
+            // Here the player may spend exactly the gold they hold, as in the spend dialogs.
             if (energyCost <= playerStatsSO.playerManager.currentPlayerStats.goldCoin) {
                 confirmButton.gameObject.SetActive(true);
                 confirmButtonText.text = localizationDictionary.GetLocalizedValueName(confirmText);
@@ -235,9 +234,7 @@ public class PopUpController : MonoBehaviour {
         popUpState = PopUpState.SpendBuildingConfirm;
         popUpSubject.text = localizationDictionary.GetLocalizedValueName(spendGoldConfirmSubject);
         popUpDescription.text = localizationDictionary.GetLocalizedValueDescription(spendGoldConfirmSubject);
-        // The comparison is strict, so a player holding exactly _gold sees no confirm or cancel
-        // button. Only ChangeQuestsForCoins accepts an equal balance.
-        if (playerStatsSO.playerManager.currentPlayerStats.goldCoin > _gold) {
+        if (playerStatsSO.playerManager.currentPlayerStats.goldCoin >= _gold) {
             confirmButton.gameObject.SetActive(true);
             confirmButtonText.text = localizationDictionary.GetLocalizedValueName(confirmText);
             coinCount.gameObject.SetActive(true);
@@ -256,7 +253,7 @@ public class PopUpController : MonoBehaviour {
         popUpState = PopUpState.SpendCraftConfirm;
         popUpSubject.text = localizationDictionary.GetLocalizedValueName(spendGoldConfirmSubject);
         popUpDescription.text = localizationDictionary.GetLocalizedValueDescription(spendGoldConfirmSubject);
-        if (playerStatsSO.playerManager.currentPlayerStats.goldCoin > _gold) {
+        if (playerStatsSO.playerManager.currentPlayerStats.goldCoin >= _gold) {
             confirmButton.gameObject.SetActive(true);
             confirmButtonText.text = localizationDictionary.GetLocalizedValueName(confirmText);
             coinCount.gameObject.SetActive(true);
@@ -275,7 +272,7 @@ public class PopUpController : MonoBehaviour {
         popUpState = PopUpState.BuyCraftSlot;
         popUpSubject.text = localizationDictionary.GetLocalizedValueName(spendGoldConfirmSubject);
         popUpDescription.text = localizationDictionary.GetLocalizedValueDescription(spendGoldConfirmSubject);
-        if (playerStatsSO.playerManager.currentPlayerStats.goldCoin > _gold) {
+        if (playerStatsSO.playerManager.currentPlayerStats.goldCoin >= _gold) {
             confirmButton.gameObject.SetActive(true);
             confirmButtonText.text = localizationDictionary.GetLocalizedValueName(confirmText);
             coinCount.gameObject.SetActive(true);
@@ -294,7 +291,7 @@ public class PopUpController : MonoBehaviour {
         popUpState = PopUpState.BuyChestSlots;
         popUpSubject.text = localizationDictionary.GetLocalizedValueName(spendGoldConfirmSubject);
         popUpDescription.text = localizationDictionary.GetLocalizedValueDescription(spendGoldConfirmSubject);
-        if (playerStatsSO.playerManager.currentPlayerStats.goldCoin > _gold) {
+        if (playerStatsSO.playerManager.currentPlayerStats.goldCoin >= _gold) {
             confirmButton.gameObject.SetActive(true);
             confirmButtonText.text = localizationDictionary.GetLocalizedValueName(confirmText);
             coinCount.gameObject.SetActive(true);

@@ -136,6 +136,8 @@ public class CraftingTests : GameTest
             field.SetValue(popUp, "_" + field.Name);
         }
         go.SetActive(true);
+        // Closed until a job opens it, its buttons hidden.
+        popUp.Close();
     }
 
     string PopUpShown()
@@ -466,16 +468,17 @@ public class CraftingTests : GameTest
     [Fact]
     public void LockedQueueSlotIsBoughtForGold()
     {
-        MakeQueue(gold: 150);
+        MakeQueue(gold: 100);
         MakePopUp();
         CraftQueueDisplayer panel = MakeQueuePanel();
         ItemInCraftDisplayer locked = panel.queue.First(q => q.ItemInCraft.type == ItemInQueueType.Unavailable);
 
         locked.OnPointerClick(null);
         Assert.Equal("_spend_gold", PopUpShown());
+        Assert.True(popUp.confirmButton.gameObject.activeSelf && popUp.canselButton.gameObject.activeSelf);
         popUp.ConfirmButton();
 
-        Assert.Equal(50, player.currentPlayerStats.goldCoin);
+        Assert.Equal(0, player.currentPlayerStats.goldCoin);
         Assert.Equal(ItemInQueueType.Available, locked.ItemInCraft.type);
         Assert.Equal(3, queue.craftQueue.Count(q => q.type == ItemInQueueType.Available));
 
@@ -491,7 +494,7 @@ public class CraftingTests : GameTest
     [Fact]
     public void QueueWaitIsSkippedForGold()
     {
-        MakeQueue(gold: 50);
+        MakeQueue(gold: 3);
         MakePopUp();
         CraftQueueDisplayer panel = MakeQueuePanel();
         panel.secondsPerCoin = 60;
@@ -499,9 +502,10 @@ public class CraftingTests : GameTest
         Engine.RunUntil(() => queue.craftQueue[0].type == ItemInQueueType.InProgress);
 
         panel.ShowPopUp();
+        Assert.True(popUp.confirmButton.gameObject.activeSelf && popUp.canselButton.gameObject.activeSelf);
         popUp.ConfirmButton();
 
-        Assert.Equal(47, player.currentPlayerStats.goldCoin);
+        Assert.Equal(0, player.currentPlayerStats.goldCoin);
         Assert.True(Until(() => cloud.cloudItems.cloudItems.Count > 0, seconds: 10));
         Assert.Equal(2, cloud.cloudItems.cloudItems[0].count);
     }
@@ -837,7 +841,7 @@ public class CraftingTests : GameTest
     [Fact]
     public void TechnologyBuildIsFinishedAtOnceForGold()
     {
-        MakePlayer(techCoin: 10, gold: 50, more: AddTechnologies);
+        MakePlayer(techCoin: 10, gold: 4, more: AddTechnologies);
         MakePopUp();
         Give(1, 10);
         TechnologiesDisplay screen = MakeTechnologyScreen();
@@ -854,10 +858,11 @@ public class CraftingTests : GameTest
         Assert.Equal("4", screen.goldCoinCost.text);
         screen.ImmediatlyBuild();
         Assert.Equal("_spend_gold", PopUpShown());
+        Assert.True(popUp.confirmButton.gameObject.activeSelf && popUp.canselButton.gameObject.activeSelf);
         popUp.ConfirmButton();
         Engine.RunFrame();
 
-        Assert.Equal(46, player.currentPlayerStats.goldCoin);
+        Assert.Equal(0, player.currentPlayerStats.goldCoin);
         Assert.True(stats.IsBuild(0));
     }
 
