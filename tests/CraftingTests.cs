@@ -136,6 +136,8 @@ public class CraftingTests : GameTest
             field.SetValue(popUp, "_" + field.Name);
         }
         go.SetActive(true);
+        // Closed until a job opens it, its buttons hidden.
+        popUp.Close();
     }
 
     string PopUpShown()
@@ -466,24 +468,33 @@ public class CraftingTests : GameTest
     [Fact]
     public void LockedQueueSlotIsBoughtForGold()
     {
-        MakeQueue(gold: 150);
+        MakeQueue(gold: 100);
         MakePopUp();
         CraftQueueDisplayer panel = MakeQueuePanel();
         ItemInCraftDisplayer locked = panel.queue.First(q => q.ItemInCraft.type == ItemInQueueType.Unavailable);
 
         locked.OnPointerClick(null);
         Assert.Equal("_spend_gold", PopUpShown());
+        Assert.True(popUp.confirmButton.gameObject.activeSelf && popUp.canselButton.gameObject.activeSelf);
         popUp.ConfirmButton();
 
-        Assert.Equal(50, player.currentPlayerStats.goldCoin);
+        Assert.Equal(0, player.currentPlayerStats.goldCoin);
         Assert.Equal(ItemInQueueType.Available, locked.ItemInCraft.type);
         Assert.Equal(3, queue.craftQueue.Count(q => q.type == ItemInQueueType.Available));
+
+        // The next scene's player keeps the bought slot and the queued craft.
+        queue.AddToCraft(10, 500, 1);
+        UnityEngine.Object.Destroy(player.gameObject);
+        Engine.RunFrame();
+        MakeQueue();
+        Assert.Equal(2, queue.craftQueue.Count(q => q.type == ItemInQueueType.Unavailable));
+        Assert.Equal(10, queue.craftQueue[0].itemID);
     }
 
     [Fact]
     public void QueueWaitIsSkippedForGold()
     {
-        MakeQueue(gold: 50);
+        MakeQueue(gold: 3);
         MakePopUp();
         CraftQueueDisplayer panel = MakeQueuePanel();
         panel.secondsPerCoin = 60;
@@ -491,9 +502,10 @@ public class CraftingTests : GameTest
         Engine.RunUntil(() => queue.craftQueue[0].type == ItemInQueueType.InProgress);
 
         panel.ShowPopUp();
+        Assert.True(popUp.confirmButton.gameObject.activeSelf && popUp.canselButton.gameObject.activeSelf);
         popUp.ConfirmButton();
 
-        Assert.Equal(47, player.currentPlayerStats.goldCoin);
+        Assert.Equal(0, player.currentPlayerStats.goldCoin);
         Assert.True(Until(() => cloud.cloudItems.cloudItems.Count > 0, seconds: 10));
         Assert.Equal(2, cloud.cloudItems.cloudItems[0].count);
     }
@@ -508,15 +520,18 @@ public class CraftingTests : GameTest
     /// </summary>
     void MakeBenchTimer()
     {
+        GameManager.webAddress = TestServer.BaseUrl;
+        GameManager.currentID = "bench-" + Guid.NewGuid().ToString("N");
         benches = ScriptableObject.CreateInstance<WorkbenchManager>();
-        benches.workbenches = new List<WorkbenchIndexer>();
-        benches.IsUpdated = true;
         GameObject boot = new GameObject("GameManager");
         boot.tag = "GameManager";
         boot.SetActive(false);
         benchTimer = boot.AddComponent<WorkbenchTimer>();
         benchTimer.workbenchManager = benches;
         boot.SetActive(true);
+        // The start's download, as GameDownloader runs it: a new player has no benches on the server.
+        benchTimer.StartCoroutine(benchTimer.DownloadWorkbenches());
+        Assert.True(Until(() => benches.IsUpdated, seconds: 10));
     }
 
     /// <summary>
@@ -663,8 +678,6 @@ public class CraftingTests : GameTest
     [Fact]
     public void ItemsInCraftAreSavedOnTheServerAndComeBack()
     {
-        GameManager.webAddress = TestServer.BaseUrl;
-        GameManager.currentID = "bench-" + Guid.NewGuid().ToString("N");
         learned.LearnRecipe(10);
         MakePlayer();
         MakePopUp();
@@ -675,6 +688,10 @@ public class CraftingTests : GameTest
 
         benchTimer.SendMessage("OnApplicationPause", true);
         Assert.True(Until(() => TestServer.Shared.Get("items-in-craft?localID=" + GameManager.currentID) != null, seconds: 10));
+        // A bench built after the save gets its record too.
+        Workbench second = UnityEngine.Object.Instantiate(benches.currentWorkbench);
+        second.cellIndex = 3;
+        Assert.True(Until(() => benches.workbenches.Any(w => w.cellIndex == 3), seconds: 10));
         benches.Clear();
         benchTimer.SendMessage("OnApplicationPause", false);
         Assert.True(Until(() => benches.IsUpdated && benches.workbenches.Count > 0, seconds: 10));
@@ -777,7 +794,7 @@ public class CraftingTests : GameTest
     [Fact]
     public void TechnologyScreenListsLearnsAndBuildsATechnology()
     {
-        MakePlayer(techCoin: 10, more: AddTechnologies);
+        MakePlayer(techCoin: 10, level: 2, more: AddTechnologies);
         MakePopUp();
         Give(1, 10);
         Give(2, 10);
@@ -813,12 +830,18 @@ public class CraftingTests : GameTest
         TechnologyDisplayer next = TechTile(screen, "workbench_2");
         Assert.Equal(2, next.allStar);
         Assert.Equal(1, next.buildStar);
+        // Learned, it can be built on the built workbench_1.
+        next.DisplayRecipe();
+        screen.LearningSelectedObject();
+        Engine.RunFrame();
+        TechTile(screen, "workbench_2").DisplayRecipe();
+        Assert.True(screen.buildButton.interactable);
     }
 
     [Fact]
     public void TechnologyBuildIsFinishedAtOnceForGold()
     {
-        MakePlayer(techCoin: 10, gold: 50, more: AddTechnologies);
+        MakePlayer(techCoin: 10, gold: 4, more: AddTechnologies);
         MakePopUp();
         Give(1, 10);
         TechnologiesDisplay screen = MakeTechnologyScreen();
@@ -835,10 +858,11 @@ public class CraftingTests : GameTest
         Assert.Equal("4", screen.goldCoinCost.text);
         screen.ImmediatlyBuild();
         Assert.Equal("_spend_gold", PopUpShown());
+        Assert.True(popUp.confirmButton.gameObject.activeSelf && popUp.canselButton.gameObject.activeSelf);
         popUp.ConfirmButton();
         Engine.RunFrame();
 
-        Assert.Equal(46, player.currentPlayerStats.goldCoin);
+        Assert.Equal(0, player.currentPlayerStats.goldCoin);
         Assert.True(stats.IsBuild(0));
     }
 
