@@ -14,6 +14,8 @@ public class MeshInteraction : MonoBehaviour, IPointerClickHandler
     public GridGenerator gridGenerator;
     // The deck's cell managers in the order of the floor's cell list.
     public List<ShipCellManager> cells;
+    // Set once the decks have loaded; a save clears shipStuff.isUpdated afterwards.
+    private bool loaded;
 
     /// <summary>
     /// A deck can be built on once any of its cells is no longer disabled.
@@ -22,7 +24,7 @@ public class MeshInteraction : MonoBehaviour, IPointerClickHandler
     {
         get
         {
-            if (!shipStuff.isUpdated || gridGenerator.floorIndex >= shipStuff.decks.shipFloors.Count)
+            if (!loaded || gridGenerator.floorIndex >= shipStuff.decks.shipFloors.Count)
             {
                 return false;
             }
@@ -70,6 +72,7 @@ public class MeshInteraction : MonoBehaviour, IPointerClickHandler
         while (!shipStuff.isUpdated)
             yield return null;
 
+        loaded = true;
         gridGenerator.DrawGrid();
     }
 

@@ -816,6 +816,7 @@ public class WorldTests : GameTest
     [Fact]
     public void EachDeckGridLaysOutItsCellsAndATapSelectsTheCellForBuildMode()
     {
+        UseServer();
         MakeCamera().gameObject.AddComponent<Dragger>().enabled = false;
         Ship ship = MakeShip(ChestsSave(0, 0, new Dictionary<int, (int id, int count)>()));
         Engine.RunFrames(3);
@@ -855,6 +856,10 @@ public class WorldTests : GameTest
         ship.stuff.UpFloor();
         Assert.Equal(0, ship.floors.currentFloorIndex);
         ship.stuff.EmptyCellsAfterRestore(new List<DeckCell> { new DeckCell { floor = 1, index = 0 } });
+        // An autosave in between leaves the loaded decks readable.
+        GameManager gameManager = MakeGameManager();
+        gameManager.GetComponent<GameUploader>().shipStuffStorageSO = ship.stuff;
+        RunUpload(gameManager, "UploadShipDecks");
         Assert.True(ship.meshes[1].Unlocked);
         Assert.True(ship.meshes[1].gridGenerator.tiles[0].activeSelf);
         ship.stuff.UpFloor();
