@@ -39,15 +39,14 @@ public class CollectAction : PlayerAction
                         offsetPointInv.y = controller.resourceDetector.currentResource.position.y;
                         offsetPointInv.z = controller.resourceDetector.currentResource.position.z - 3;
                         // Three rays look for a clear line to the target: from the player, from a
-                        // point 10 units behind on z, and from 3 units behind the resource. The
-                        // third reuses the second ray's direction. A hit counts only when the hit
-                        // object's name matches the resource's name.
+                        // point 10 units behind on z, and from 3 units behind the resource. A hit
+                        // counts only when the hit object's name matches the resource's name.
                         if((Physics.Raycast(controller.transform.position, controller.resourceDetector.currentResource.position - 
                         controller.transform.position, out hit,
                         100, controller.resourceDetector.mask) && hit.transform.name == controller.currentResource.name)
                         || (Physics.Raycast(offsetPoint, controller.resourceDetector.currentResource.position - offsetPoint, out hit,
                         100, controller.resourceDetector.mask) && hit.transform.name == controller.currentResource.name
-                        || Physics.Raycast(offsetPointInv, controller.resourceDetector.currentResource.position - offsetPoint, out hit,
+                        || Physics.Raycast(offsetPointInv, controller.resourceDetector.currentResource.position - offsetPointInv, out hit,
                         100, controller.resourceDetector.mask) && hit.transform.name == controller.currentResource.name))
                         {
                             // hit keeps the result of the last ray that was cast, so the

@@ -279,6 +279,9 @@ public class PlayerTests : GameTest
         PlayerManager player = MakePlayer(Vector3.zero);
         CollectableGameObject near = MakeResource("Bush", new Vector3(20, 0, 0), InstrumentType.Hand, 1, 5, "bush");
         CollectableGameObject far = MakeResource("Bush", new Vector3(0, 0, 40), InstrumentType.Hand, 1, 5, "bush");
+        // Two boulders, which need a pickaxe, block the rays from the player and from behind it.
+        MakeResource("Boulder", new Vector3(10, 0, 0), InstrumentType.StonePickaxe, 3, 5, "tree");
+        MakeResource("Boulder", new Vector3(10, 0, -5), InstrumentType.StonePickaxe, 3, 5, "tree");
         PlayerStateController state = player.GetComponent<PlayerStateController>();
         ResourceDetector detector = player.GetComponent<ResourceDetector>();
         PlayerAnimationsEvents events = player.GetComponentInChildren<PlayerAnimationsEvents>();
