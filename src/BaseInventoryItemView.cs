@@ -102,7 +102,8 @@ public class BaseInventoryItemView : MonoBehaviour
                 countText.gameObject.SetActive(false);
                 break;
             case DisplayItemStatus.NoItem:
-                // Count and slider are left in their last state; only the icon is hidden.
+                slider.gameObject.SetActive(false);
+                countText.gameObject.SetActive(false);
                 mainImage.gameObject.SetActive(false);
                 break;
         }

@@ -88,9 +88,16 @@ public class ItemsTests : GameTest
         Fill(inventory.inventorySlots[0], Wood, 15);
         Fill(inventory.inventorySlots[1], Wood, 10);
         Fill(inventory.inventorySlots[2], Stone, 4);
+        Fill(inventory.inventorySlots[3], Spear, 1, 4);
 
         Drag(bagCells[2], bagCells[5]);
         Drag(bagCells[0], bagCells[1]);
+        Drag(bagCells[3], bagCells[6]);
+
+        // The emptied cells show neither the old count nor the wear bar.
+        Assert.False(bagCells[2].countText.gameObject.activeSelf);
+        Assert.False(bagCells[3].slider.gameObject.activeSelf);
+        Assert.True(bagCells[6].slider.gameObject.activeSelf);
 
         Assert.True(inventory.inventorySlots[2].IsEmpty);
         Assert.Equal(Stone, inventory.inventorySlots[5].ItemID);
