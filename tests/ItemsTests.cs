@@ -24,6 +24,7 @@ public class ItemsTests : GameTest
     const int SmallBag = 8;
     const int Berries = 9;
     const int DiaryPage = 11;
+    const int Rope = 139;
 
     ItemsStorage storage;
     Inventory inventory;
@@ -75,8 +76,8 @@ public class ItemsTests : GameTest
         Assert.True(model.Find("leather_helmet").gameObject.activeSelf);
         Assert.False(model.Find("Hair").gameObject.activeSelf);
         Assert.Equal(15, inventory.inventorySlots.Count(s => s.available));
-        // Both loads ran LoadData again; the definitions are the same eleven.
-        Assert.Equal(11, storage.Items.Count);
+        // Both loads ran LoadData again; the definitions are the same twelve.
+        Assert.Equal(12, storage.Items.Count);
     }
 
     // 2. Drag and drop moves a stack to an empty cell and stacks onto the same item.
@@ -233,7 +234,7 @@ public class ItemsTests : GameTest
         MakePlayer();
         MakeInterface();
         PlayerChest chest = MakePlayerChest();
-        Fill(chest.playerChestLists[0][0], Wood, 18);
+        Fill(chest.playerChestLists[0][1], Wood, 18);
         Fill(inventory.inventorySlots[4], Wood, 7);
         menuState.leftPanel = ItemCellType.Bag;
         menuState.rightPanel = ItemCellType.Chest;
@@ -241,9 +242,11 @@ public class ItemsTests : GameTest
         DoubleTap(bagCells[4]);
 
         Assert.True(inventory.inventorySlots[4].IsEmpty);
-        Assert.Equal(20, chest.playerChestLists[0][0].CurrentCount);
-        Assert.Equal(Wood, chest.playerChestLists[0][1].ItemID);
-        Assert.Equal(5, chest.playerChestLists[0][1].CurrentCount);
+        // A new chest keeps its first item, one of it, in the first slot.
+        Assert.Equal((Rope, 1), (chest.playerChestLists[0][0].ItemID, chest.playerChestLists[0][0].CurrentCount));
+        Assert.Equal(20, chest.playerChestLists[0][1].CurrentCount);
+        Assert.Equal(Wood, chest.playerChestLists[0][2].ItemID);
+        Assert.Equal(5, chest.playerChestLists[0][2].CurrentCount);
     }
 
     // 5. With the equipment panel open, a double tap on a bag cell equips the item.
@@ -592,7 +595,7 @@ public class ItemsTests : GameTest
         items.LoadData();
         items.LoadData();
 
-        Assert.Equal(11, items.Items.Count);
+        Assert.Equal(12, items.Items.Count);
         FoodItemInfo berries = Assert.IsType<FoodItemInfo>(items.Items.Single(i => i.Name == "berries"));
         Assert.Equal(10, berries.satiety);
         Assert.Equal(DisplayItemStatus.CountOnly, berries.DisplayItem());
