@@ -270,7 +270,7 @@ public static class StartScene
         Inventory inventory = go.AddComponent<Inventory>();
         inventory.equipmentModelsMan = new List<Transform> { man.transform };
         inventory.equipmentModelsWoman = new List<Transform> { woman.transform };
-        go.AddComponent<PlayerConroller>();
+        go.AddComponent<PlayerConroller>().playerPosition = Asset<Vector3SO>("playerPosition");
         go.AddComponent<PlayerAnimationController>();
         go.AddComponent<PlayerSoundManager>();
         GameObject highlight = new GameObject("ResourceHighlight");

@@ -20,6 +20,8 @@ public class PlayerConroller : MonoBehaviour
     public bool playerCanCollectResource;
     [HideInInspector]
     public bool playerHasDestinationToResource;
+    [Tooltip("The player's position, written each frame for the minimap and the effects")]
+    public Vector3SO playerPosition;
 
     private NavMeshAgent navMeshAgent;
     private PlayerManager playerManager;
@@ -43,6 +45,7 @@ public class PlayerConroller : MonoBehaviour
 
     private void Update()
     {
+        playerPosition.value = transform.position;
         if (playerManager.currentPlayerStats.isDie)
         {
             return;

@@ -28,6 +28,7 @@ public class EnemiesTests : GameTest
     readonly EnemyDecision[] decisions;
     readonly EnemyAction attackAction;
     readonly EnemyAction chaseAction;
+    readonly Vector3SO playerPosition;
 
     public EnemiesTests()
     {
@@ -35,6 +36,7 @@ public class EnemiesTests : GameTest
         prefabs.SetActive(false);
         UnityEngine.Object.DontDestroyOnLoad(prefabs);
         playerStatsSO = ScriptableObject.CreateInstance<PlayerStatsSO>();
+        playerPosition = ScriptableObject.CreateInstance<Vector3SO>();
         LocReporter.playerStatsSO = playerStatsSO;
         stateStorage = ScriptableObject.CreateInstance<EnemyBaseStateStorage>();
         stateStorage.stateList = new EnemyBaseStateList { baseStates = new List<EnemyBaseState>
@@ -330,7 +332,7 @@ public class EnemiesTests : GameTest
         }
         EnemyStateController controller = enemy.AddComponent<EnemyStateController>();
         controller.playerStatsSO = playerStatsSO;
-        controller.playerPosition = ScriptableObject.CreateInstance<Vector3SO>();
+        controller.playerPosition = playerPosition;
         controller.enemyAttack = ScriptableObject.CreateInstance<GameEvent>();
         controller.closeAttackDecision = decisions[0];
         controller.distanceAttackDecision = decisions[1];
@@ -426,7 +428,7 @@ public class EnemiesTests : GameTest
         inventory.notificationEvent = manager.notificationEvent;
         events.inventory = inventory;
         go.AddComponent<PlayerAnimationController>();
-        go.AddComponent<PlayerConroller>();
+        go.AddComponent<PlayerConroller>().playerPosition = playerPosition;
         EnemyDetector detector = go.AddComponent<EnemyDetector>();
         detector.mask = 1 << enemyLayer;
         SetPrivate(detector, "highlightCanvasPrefab", MakeHighlightPrefab());

@@ -665,7 +665,7 @@ public class PlayerTests : GameTest
         inventory.notificationEvent = notifications;
         inventory.displayableBox = ScriptableObject.CreateInstance<BoxSO>();
         events.inventory = inventory;
-        go.AddComponent<PlayerConroller>();
+        go.AddComponent<PlayerConroller>().playerPosition = ScriptableObject.CreateInstance<Vector3SO>();
         go.AddComponent<PlayerAnimationController>();
         PlayerSoundManager sounds = go.AddComponent<PlayerSoundManager>();
         sounds.eatSound = new List<AudioClip> { new AudioClip("eat") };

@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.AI;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -436,6 +437,7 @@ public class WorldTests : GameTest
     public void MinimapIconsSitAroundThePlayerAtScaleAndArePinnedToTheEdge()
     {
         Vector3SO playerPosition = ScriptableObject.CreateInstance<Vector3SO>();
+        PlayerConroller player = MakePlayer(Stats(home), position: playerPosition).GetComponent<PlayerConroller>();
         TransformSO mapTransform = ScriptableObject.CreateInstance<TransformSO>();
         TransformSO cameraTransform = ScriptableObject.CreateInstance<TransformSO>();
         RectTransform minimap = new GameObject("Minimap").AddComponent<RectTransform>();
@@ -468,12 +470,17 @@ public class WorldTests : GameTest
         Assert.Equal("tree", shown.GetComponent<Image>().sprite.name);
         // 90 minimap units over 45 world units: scale 2.
         AssertNear(new Vector3(60, 0, 0), shown.localPosition);
-        playerPosition.value = new Vector3(0, 0, 10);
+        // The icon keeps its place around the player as it walks, pinned to the edge when far.
+        player.MoveToTarget(new Vector3(0, 0, 10));
+        Assert.True(Engine.RunUntil(() => !player.playerHasDestinationToResource, 200));
         Engine.RunFrame();
-        AssertNear(new Vector2(30, -10).normalized * (Mathf.Sqrt(1000) * 2), shown.localPosition);
-        playerPosition.value = new Vector3(-60, 0, 0);
+        Vector3 at = player.transform.position;
+        AssertNear(new Vector3(30 - at.x, -at.z, 0) * 2, shown.localPosition);
+        player.MoveToTarget(new Vector3(-60, 0, 0));
+        Assert.True(Engine.RunUntil(() => !player.playerHasDestinationToResource, 600));
         Engine.RunFrame();
-        AssertNear(new Vector3(90, 0, 0), shown.localPosition);
+        at = player.transform.position;
+        AssertNear(new Vector3(30 - at.x, -at.z, 0).normalized * 90, shown.localPosition);
 
         UnityEngine.Object.Destroy(tree);
         Engine.RunFrames(2);
@@ -1132,7 +1139,7 @@ public class WorldTests : GameTest
         return stats;
     }
 
-    PlayerManager MakePlayer(PlayerStats stats, bool withTravel = false, bool inventory = false)
+    PlayerManager MakePlayer(PlayerStats stats, bool withTravel = false, bool inventory = false, Vector3SO position = null)
     {
         new SaveLoadPlayer().SavePlayer(stats);
         GameObject go = Inactive("Player");
@@ -1144,6 +1151,14 @@ public class WorldTests : GameTest
         manager.manModel.transform.SetParent(go.transform);
         manager.womanModel = new GameObject("Woman");
         manager.womanModel.transform.SetParent(go.transform);
+        if (position != null)
+        {
+            // The parts that walk it, as the prefab has them.
+            go.AddComponent<NavMeshAgent>();
+            manager.manModel.AddComponent<Animator>();
+            go.AddComponent<PlayerAnimationController>();
+            go.AddComponent<PlayerConroller>().playerPosition = position;
+        }
         if (withTravel)
         {
             TravelController travel = go.AddComponent<TravelController>();
