@@ -40,15 +40,15 @@ public class ServicePanel : MonoBehaviour
     }
 
     /// <summary>
-    /// True adds hpDifference and false subtracts it; assasinName is passed as the cause of the
-    /// change.
+    /// True adds hpDifference and false subtracts it (CahngeHP takes a positive amount as damage);
+    /// assasinName is passed as the cause of the change.
     /// </summary>
     public void ChangeHPButton(bool _multiplier)
     {
         if (_multiplier)
-            playerStatsSO.CahngeHP(hpDifference, assasinName);
-        else
             playerStatsSO.CahngeHP(-1 * hpDifference, assasinName);
+        else
+            playerStatsSO.CahngeHP(hpDifference, assasinName);
     }
 
     public void AddLevel()
@@ -57,8 +57,8 @@ public class ServicePanel : MonoBehaviour
     }
 
     /// <summary>
-    /// Here true passes a negative amount to the stat and false a positive one, opposite to the HP
-    /// button.
+    /// Here true passes a negative amount to the stat and false a positive one, so true lowers it,
+    /// unlike the HP button.
     /// </summary>
     public void ChangeSatietyButton(bool _multiplier)
     {

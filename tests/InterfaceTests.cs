@@ -734,6 +734,23 @@ public class InterfaceTests : GameTest
         Assert.Equal((1, 1), (single, listed));
     }
 
+    [Fact]
+    public void TheDeveloperPanelsHpButtonsTakeAndGiveBackHp()
+    {
+        World();
+        ServicePanel panel = UI("ServicePanel").AddComponent<ServicePanel>();
+        panel.playerStatsSO = statsSO;
+        Button minus = UI<Button>("HPMinus", panel.transform);
+        minus.onClick.AddListener(() => panel.ChangeHPButton(false));
+        Button plus = UI<Button>("HPPlus", panel.transform);
+        plus.onClick.AddListener(() => panel.ChangeHPButton(true));
+
+        minus.onClick.Invoke();
+        Assert.Equal(90, player.currentPlayerStats.playerCurrentHP);
+        plus.onClick.Invoke();
+        Assert.Equal(100, player.currentPlayerStats.playerCurrentHP);
+    }
+
     // ---- rules ----
 
     [Fact]
