@@ -419,6 +419,7 @@ public static class StartScene
         follower.Rotation = Asset<Vector3SO>("cameraRotation");
         follower.Rotation.value = new Vector3(45, 0, 0);
         camera.AddComponent<MusicSoundManager>();
+        Listen(camera, "hideLoadingScreen", follower.OnPlayerWasLoaded);
         camera.SetActive(true);
         GameObject island = new GameObject("IslandPoint");
         island.tag = "IslandPoint";

@@ -49,6 +49,10 @@ public class StartTests : GameTest
         GameObject player = GameObject.FindGameObjectWithTag("Player");
         Assert.Equal(GameObject.FindGameObjectWithTag("MapPoint").transform.position, player.transform.position);
         Assert.Equal("Mira", player.GetComponent<PlayerManager>().currentPlayerStats.playerName);
+        // The island's camera follows the spawned player at its offset.
+        player.transform.position += new Vector3(3, 0, 0);
+        Engine.RunFrame();
+        Assert.Equal(player.transform.position + new Vector3(0, 10, -10), Camera.main.transform.position);
         string saved = server.Get("player?localID=" + Id);
         Assert.Contains("\"playerName\":\"Mira\"", saved);
         Assert.Contains("\"playerClass\":" + (int)PlayerClass.Inventor, saved);
