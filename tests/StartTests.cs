@@ -53,6 +53,11 @@ public class StartTests : GameTest
         player.transform.position += new Vector3(3, 0, 0);
         Engine.RunFrame();
         Assert.Equal(player.transform.position + new Vector3(0, 10, -10), Camera.main.transform.position);
+        // The prefab's listener of the enemies' hit (what EnemyAnimationEvents raises) makes it attacked.
+        PlayerStateController state = player.GetComponent<PlayerStateController>();
+        Assert.False(state.isAttacked);
+        StartScene.Asset<GameEvent>("enemyAttack").Raise();
+        Assert.True(state.isAttacked);
         string saved = server.Get("player?localID=" + Id);
         Assert.Contains("\"playerName\":\"Mira\"", saved);
         Assert.Contains("\"playerClass\":" + (int)PlayerClass.Inventor, saved);
@@ -94,23 +99,6 @@ public class StartTests : GameTest
         Engine.RunFrames(10);
         Assert.False(NoticeShown(gameManager));
         Assert.Equal(string.Empty, StartScene.Scenes.currentScene);
-    }
-
-    [Fact]
-    public void AnEnemysHitMakesTheSpawnedPlayerAttacked()
-    {
-        using TestServer server = new TestServer();
-        server.Post("player", "{\"localID\":\"" + Id + "\",\"playerName\":\"Ann\"}");
-        GameManager gameManager = Start(server);
-        ConfirmNotices(gameManager);
-        Assert.True(Engine.RunUntil(() => gameManager.playerLoaded, 3000));
-        PlayerStateController state = GameObject.FindGameObjectWithTag("Player").GetComponent<PlayerStateController>();
-        Assert.False(state.isAttacked);
-
-        // What EnemyAnimationEvents raises on a hit.
-        StartScene.Asset<GameEvent>("enemyAttack").Raise();
-
-        Assert.True(state.isAttacked);
     }
 
     // ---- rules and error paths ----
