@@ -213,7 +213,7 @@ public static class StartScene
         go.AddComponent<GameDownloader>();
         go.AddComponent<GameStartingParametersDownloader>();
         go.AddComponent<PurchaseManager>();
-        go.AddComponent<ShoppingManager>();
+        go.AddComponent<ShoppingManager>().convertURLPrefix = serverAddress + "convert?access_key=KEY&from=";
         go.AddComponent<WorkbenchTimer>();
         go.AddComponent<com.adjust.sdk.Adjust>();
         go.AddComponent<AdjustReporter>().convertURLPrefix = serverAddress + "convert?access_key=KEY&from=";
