@@ -213,10 +213,11 @@ public static class StartScene
         go.AddComponent<GameDownloader>();
         go.AddComponent<GameStartingParametersDownloader>();
         go.AddComponent<PurchaseManager>();
-        go.AddComponent<ShoppingManager>().convertURLPrefix = serverAddress + "convert?access_key=KEY&from=";
+        string convertURLPrefix = serverAddress + "convert?access_key=KEY&from=";
+        go.AddComponent<ShoppingManager>().convertURLPrefix = convertURLPrefix;
         go.AddComponent<WorkbenchTimer>();
         go.AddComponent<com.adjust.sdk.Adjust>();
-        go.AddComponent<AdjustReporter>().convertURLPrefix = serverAddress + "convert?access_key=KEY&from=";
+        go.AddComponent<AdjustReporter>().convertURLPrefix = convertURLPrefix;
 
         StartingNotifications notifications = go.AddComponent<StartingNotifications>();
         notifications.containerTransform = Widget<RectTransform>(canvas.transform, "NotificationsContainer");
