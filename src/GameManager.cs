@@ -326,7 +326,7 @@ public class GameManager : MonoBehaviour
     }
 
     public string webTest = "https://test.gameserver.example/api/";
-    public string webBase = "http://203.0.113.5/api/";
+    public string webBase = "https://203.0.113.5/api/";
 
     string playerCurrentLanguage = "curent_game_language";
 
