@@ -450,8 +450,8 @@ public class GameManager : MonoBehaviour
         else
         {
             Debug.Log(request.downloadHandler.text);
+            ChangeScene(scenesManager.homeScene);
         }
-        ChangeScene(scenesManager.homeScene);
     }
     
     public void StartLoadingPlayer(object sender, EventArgs e)
@@ -714,8 +714,11 @@ public class GameManager : MonoBehaviour
                     timerSavePlayer += Time.deltaTime;
                 }
                 timerSavePlayer = 0;
-                StartUploadingParameters(true, string.Empty, "autosave", false);
-                Debug.Log("autosave");
+                if (canAutoSavePlayer && saveOnPause && playerLoaded)
+                {
+                    StartUploadingParameters(true, string.Empty, "autosave", false);
+                    Debug.Log("autosave");
+                }
             }
             yield return null;
         }

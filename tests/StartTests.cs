@@ -71,6 +71,13 @@ public class StartTests : GameTest
         Assert.NotNull(server.Get("player-rewards?localID=" + Id));
         Assert.NotNull(server.Get("items-in-craft?localID=" + Id));
         Assert.False(ScreenShown("NetworkErrorScreen"));
+
+        // The server gone while the next autosave waits: the status check shows the network error and
+        // that autosave is not started.
+        server.Dispose();
+        Assert.True(Engine.RunUntil(() => ScreenShown("NetworkErrorScreen"), 1000));
+        Engine.RunFrames(30 * 35);
+        Assert.Single(logs, "Log: autosave");
     }
 
     [Fact]
@@ -159,6 +166,26 @@ public class StartTests : GameTest
         {
             Directory.Delete(data, true);
         }
+    }
+
+    [Fact]
+    public void ANewPlayerTheServerCannotTakeGetsTheNetworkErrorAndNoHomeScene()
+    {
+        TestServer server = new TestServer();
+        GameManager gameManager = Start(server);
+        ConfirmNotices(gameManager);
+        Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<DemoPlayerManager>() != null));
+        DemoPlayerManager creation = UnityEngine.Object.FindObjectOfType<DemoPlayerManager>();
+        Text name = creation.transform.Find("NameText").GetComponent<Text>();
+        name.text = "Mira";
+
+        server.Dispose();
+        creation.Confirm(name);
+
+        Assert.True(Engine.RunUntil(() => ScreenShown("NetworkErrorScreen"), 3000));
+        Engine.RunFrames(30);
+        Assert.DoesNotContain("Log: [Scene] loaded Home (additive)", logs);
+        Assert.False(gameManager.playerLoaded);
     }
 
     // ---- helpers ----
