@@ -112,10 +112,12 @@ public class GameUploader : MonoBehaviour
         if (savePlayerCoroutine != null)
         {
             // StopAllCoroutines stops every coroutine on this behaviour, including the
-            // per-endpoint uploads started by the current save, not only the outer one.
+            // per-endpoint uploads started by the current save, not only the outer one. The
+            // player chest handle is cleared too, as a pass outside the home scene does not set it.
             StopAllCoroutines();
             StopCoroutine(savePlayerCoroutine);
             savePlayerCoroutine = null;
+            uploadPlayerChest = null;
         }
 
         // The handle stays non-null until UploadingParameters finishes. That is what the
