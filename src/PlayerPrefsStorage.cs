@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -69,9 +70,9 @@ public class PlayerPrefsStorage : ScriptableObject
                     PlayerPrefs.SetInt(_prefRecord.prefKey, Convert.ToInt32(_prefRecord.prefValue));
                     break;
                 case PrefType.Float:
-                    // Convert uses the current culture, so float text written under one locale may
-                    // fail to parse under another.
-                    PlayerPrefs.SetFloat(_prefRecord.prefKey, (float)Convert.ToDouble(_prefRecord.prefValue));
+                    // Float text is written and read in the invariant culture, so it loads the same
+                    // under any locale.
+                    PlayerPrefs.SetFloat(_prefRecord.prefKey, (float)Convert.ToDouble(_prefRecord.prefValue, CultureInfo.InvariantCulture));
                     break;
                 case PrefType.String:
                     PlayerPrefs.SetString(_prefRecord.prefKey, _prefRecord.prefValue);
@@ -127,7 +128,7 @@ public class PrefRecord
     }
     
     public PrefRecord(PrefType _type, string _key, float _value)
-        :this(_type, _key, _value.ToString())
+        :this(_type, _key, _value.ToString(CultureInfo.InvariantCulture))
     {
     }
     
