@@ -171,7 +171,7 @@ public class StartTests : GameTest
     [Fact]
     public void ANewPlayerTheServerCannotTakeGetsTheNetworkErrorAndNoHomeScene()
     {
-        TestServer server = new TestServer();
+        using TestServer server = new TestServer();
         GameManager gameManager = Start(server);
         ConfirmNotices(gameManager);
         Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<DemoPlayerManager>() != null));
