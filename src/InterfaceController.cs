@@ -148,7 +148,8 @@ public class InterfaceController : MonoBehaviour
     public void ShowInventory()
     {
         // The first panel opened from gameplay zooms the whole menu in. After that, switching
-        // between panels slides them instead. deffaultOpened is reset only in InventoryZoomOut.
+        // between panels slides them instead. deffaultOpened is reset in InventoryZoomOut and
+        // ShowDieScreen.
         if (deffaultOpened == false)
         {
             StartCoroutine(InventoryZoomIn());
@@ -287,9 +288,9 @@ public class InterfaceController : MonoBehaviour
         }
         else
         {
-            // The diary shares QuestPanel state with the quest view, so opening the diary while
-            // quests are showing is ignored as a same-window request.
-            if (slideCoroutine != null || currentWindow == OpenedWindow.QuestPanel) return;
+            // The diary shares QuestPanel state with the quest view. There is no same-window check
+            // here, so moving from the quests to the diary slides the quest panel again.
+            if (slideCoroutine != null) return;
             argumentVectors.Add(anchoredQuest);
             prevWindow = currentWindow;
             currentWindow = OpenedWindow.QuestPanel;
@@ -408,6 +409,9 @@ public class InterfaceController : MonoBehaviour
     public void ShowDieScreen()
     {
         ClosePanel();
+        // The menu is closed here, so the next Show call zooms in and restores the close and top
+        // buttons.
+        deffaultOpened = false;
         globalMapOverInterface.gameObject.SetActive(false);
         mapButton.gameObject.SetActive(false);
         globalMapPathes.gameObject.SetActive(false);
@@ -443,6 +447,7 @@ public class InterfaceController : MonoBehaviour
         mainGameInterface.gameObject.SetActive(true);
 
         backDeffInterface.gameObject.SetActive(false);
+        deathScreen.gameObject.SetActive(false);
     }
 
     public void ShowRestorableObject()

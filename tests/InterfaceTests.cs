@@ -187,6 +187,14 @@ public class InterfaceTests : GameTest
         Assert.Equal(Vector2.zero, ((RectTransform)ui.settingsPanel).anchoredPosition);
         Assert.True(ui.settingsPanel.gameObject.activeSelf && !ui.workbenchPannel.gameObject.activeSelf);
 
+        // From the quests, the diary opens on the same panel.
+        DiaryDisplayer diary = ui.questsPannel.GetComponent<DiaryDisplayer>();
+        ui.ShowQuestPannel();
+        Engine.RunFrames(30);
+        ui.ShowDiaryPannel();
+        Engine.RunFrames(30);
+        Assert.True(ui.questsPannel.gameObject.activeSelf && diary.lettersContainer.gameObject.activeSelf);
+
         ui.CloseButton();
         Engine.RunFrames(10);
         Assert.True(ui.mainGameInterface.gameObject.activeSelf);
@@ -239,6 +247,9 @@ public class InterfaceTests : GameTest
         Assert.True(ui.mainGameInterface.gameObject.activeSelf);
         Assert.False(ui.backDeffInterface.gameObject.activeSelf || ui.globalMapInterface.gameObject.activeSelf);
 
+        // Killed with a menu open.
+        ui.ShowInventory();
+        Engine.RunFrames(10);
         player.killer = "Crab";
         playerDeath.Raise();
         Assert.True(ui.deathScreen.gameObject.activeSelf && ui.backDeffInterface.gameObject.activeSelf);
@@ -248,6 +259,12 @@ public class InterfaceTests : GameTest
         reborn.Raise();
         Assert.True(ui.mainGameInterface.gameObject.activeSelf);
         Assert.False(ui.backDeffInterface.gameObject.activeSelf);
+
+        // The next menu zooms in with its close and top buttons, and the death screen stays hidden.
+        ui.ShowQuestPannel();
+        Engine.RunFrames(10);
+        Assert.True(ui.questsPannel.gameObject.activeSelf && ui.closeButton.gameObject.activeSelf && ui.topButtons.gameObject.activeSelf);
+        Assert.False(ui.deathScreen.gameObject.activeSelf);
     }
 
     [Fact]
@@ -983,6 +1000,12 @@ public class InterfaceTests : GameTest
         ui.settingsPanel = Panel("Settings", ui.backDeffInterface);
         settings = MakeSettings(ui.settingsPanel);
         crates = MakeCrates(ui.questsPannel);
+        DiaryDisplayer diary = ui.questsPannel.gameObject.AddComponent<DiaryDisplayer>();
+        diary.playerDiary = ScriptableObject.CreateInstance<PlayerDiary>();
+        foreach (string name in new[] { "diaryContainer", "lettersContainer", "letterContent", "letterHighlighte", "questContainer", "questContent", "questHighlighte" })
+        {
+            typeof(DiaryDisplayer).GetField(name).SetValue(diary, Panel(name, ui.questsPannel));
+        }
 
         ads = root.AddComponent<AppodealManager>();
         ads.rewardsDisplayer = crates;
