@@ -98,8 +98,8 @@ public class AllRewardsDisplayer : MonoBehaviour
     }
     public void OnClick(object sender, EventArgs args)
     {
-        // A non-null spinCoroutine means a spin is running, so selection changes are ignored until
-        // EndSpinning clears it.
+        // A non-null spinCoroutine means the strip is still scrolling, so selection changes are
+        // ignored until the prize is granted; the open button stays off until EndSpinning.
         if (spinCoroutine != null)
             return;
         if (selectedReward != null)
@@ -199,6 +199,8 @@ public class AllRewardsDisplayer : MonoBehaviour
         scrollRect.content.DOLocalMoveX(-1448, timeToScroll);
         yield return new WaitForSeconds(timeToScroll);
         GetReward();
+        // The prize is granted, so a close during the highlight has nothing left to grant.
+        spinCoroutine = null;
         HighlightWinningItem();
     }
 

@@ -596,10 +596,15 @@ public class InterfaceTests : GameTest
         Assert.False(tile.boxImage.gameObject.activeSelf);
         Assert.False(crates.openCrateButton.interactable);
         Assert.Equal(1, plot.currentQuest.progress);
+        // The strip stops after 3 s; the screen is closed during the 2 s highlight.
+        Engine.RunFrames(100);
+        ui.CloseButton();
         Assert.True(Wait(() => cloud.cloudItems.cloudItems.Count == 1));
         CloudItem prize = cloud.cloudItems.cloudItems[0];
         Assert.Equal(CloudItemType.BoxOpen, prize.sourceID);
         Assert.Contains(rewardsStorage.rewards[1].rewardList, r => itemsStorage.Items.First(i => i.Id == r.itemID).Name == prize.imageName);
+        // The close grants nothing more.
+        Assert.False(Engine.RunUntil(() => cloud.cloudItems.cloudItems.Count > 1, 300));
         Assert.DoesNotContain(logs, l => l.StartsWith("Exception"));
     }
 
