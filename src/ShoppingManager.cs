@@ -20,7 +20,7 @@ public class ShoppingManager : MonoBehaviour
     public string convertURLPrefix = "https://apilayer.net/api/convert?access_key=YOUR_ACCESS_KEY&from=";
     private readonly string convertURLSufix = "&to=USD&amount=";
 
-    void Start()
+    void OnEnable()
     {
         PurchaseManager.OnPurchaseConsumable += OnPurchaseConsumable;
         PurchaseManager.OnSuccessByGoldEvent += PurchaseManagerOnSuccessByGoldEvent;
@@ -120,7 +120,7 @@ public class ShoppingManager : MonoBehaviour
     {
         WWW www = new WWW(GameManager.webAddress + "unique-id");
         yield return www;
-        if (www.isDone)
+        if (string.IsNullOrEmpty(www.error))
         {
             if (shopItem.imageName == techCoinName)
             {

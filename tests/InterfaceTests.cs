@@ -481,6 +481,21 @@ public class InterfaceTests : GameTest
         // The server heard each purchase start and how it ended.
         Assert.True(Wait(() => PurchaseStages().Count == 6));
         Assert.Contains("{\"purchaseID\":\"wood_5\",\"stageOfPurchase\":2}", PurchaseStages());
+
+        // Turned off and on again, the manager still delivers.
+        shopping.enabled = false;
+        shopping.enabled = true;
+        player.currentPlayerStats.goldCoin = 40;
+        Tile("keys_3").OnPointerClick(null);
+        shop.BuyButton();
+        Assert.True(Wait(() => cloud.cloudItems.cloudItems.Count == 4));
+        Assert.Equal(keys + 6, player.currentPlayerStats.keyCoin);
+        // A unique id the server can't give delivers nothing.
+        GameManager.webAddress = TestServer.BaseUrl + "down/";
+        Tile("keys_3").OnPointerClick(null);
+        shop.BuyButton();
+        Assert.True(Wait(() => logs.Contains("Log: 404 Not Found") || cloud.cloudItems.cloudItems.Count > 4));
+        Assert.Equal((4, keys + 6), (cloud.cloudItems.cloudItems.Count, player.currentPlayerStats.keyCoin));
     }
 
     [Fact]
