@@ -153,9 +153,9 @@ public class ShopDisplay : MonoBehaviour
                 }
 
                 ShopSlotDisplay shopSlotDisplay = _currentItem.GetComponent<ShopSlotDisplay>();
-                shopSlotDisplay.clickEvent += ShowPopup;
                 if (shopSlotDisplay != null)
                 {
+                    shopSlotDisplay.clickEvent += ShowPopup;
                     shopSlotDisplay.shopItem = _concreteItems[i];
                     shopSlotDisplay.Show();
                 }
