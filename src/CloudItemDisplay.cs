@@ -51,12 +51,15 @@ public class CloudItemDisplay : MonoBehaviour, IPointerDownHandler, IPointerUpHa
         icon.sprite = spriteAtlasContainer.GetSpriteByName(cloudItem.imageName);
         icon.color = new Color(icon.color.r, icon.color.g, icon.color.b, 1);
 
-        // The count is shown only for stackable items; a count left active by an earlier Show
-        // stays active.
+        // The count is shown only for stackable items.
         if (cloudItem.inStuck)
         {
             countTransform.gameObject.SetActive(true);
             countText.text = cloudItem.count.ToString();
+        }
+        else
+        {
+            countTransform.gameObject.SetActive(false);
         }
         itemNameText.text = localization.GetLocalizedValueName(cloudItem.imageName);
     }

@@ -155,6 +155,8 @@ public class RouletteDisplayer : MonoBehaviour
         sequence.Append(trans.DOScale(animScale, animTime));
         sequence.Append(trans.DOScale(1, animTime));
         sequence.SetLoops(Loops);
+        // Targeting the reel's content lets OnDisable kill the highlight with the scroll.
+        sequence.SetTarget(scrollRect.content);
         // Finishing the highlight is what resets the reel and closes the screen.
         sequence.OnComplete(() => { EndSpinning(); });
     }
@@ -202,8 +204,8 @@ public class RouletteDisplayer : MonoBehaviour
 
     public void OnDisable()
     {
-        // If the screen is turned off mid-spin, the scroll tween is killed and the reel reset so
-        // reopening does not show a half-scrolled line.
+        // If the screen is turned off mid-spin, the scroll tween or the highlight is killed and the
+        // reel reset so reopening does not show a half-scrolled line.
         if (isSpinning)
         {
             scrollRect.content.DOKill(false);

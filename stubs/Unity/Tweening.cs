@@ -425,6 +425,15 @@ namespace DG.Tweening
             return t;
         }
 
+        public static T SetTarget<T>(this T t, object target) where T : Tween
+        {
+            if (t != null)
+            {
+                t.target = target;
+            }
+            return t;
+        }
+
         // A negative count loops for ever. Ignored once the tween is inside a sequence.
         public static T SetLoops<T>(this T t, int loops) where T : Tween
         {
