@@ -187,6 +187,14 @@ public class InterfaceTests : GameTest
         Assert.Equal(Vector2.zero, ((RectTransform)ui.settingsPanel).anchoredPosition);
         Assert.True(ui.settingsPanel.gameObject.activeSelf && !ui.workbenchPannel.gameObject.activeSelf);
 
+        // From the quests, the diary opens on the same panel.
+        DiaryDisplayer diary = ui.questsPannel.GetComponent<DiaryDisplayer>();
+        ui.ShowQuestPannel();
+        Engine.RunFrames(30);
+        ui.ShowDiaryPannel();
+        Engine.RunFrames(30);
+        Assert.True(ui.questsPannel.gameObject.activeSelf && diary.lettersContainer.gameObject.activeSelf);
+
         ui.CloseButton();
         Engine.RunFrames(10);
         Assert.True(ui.mainGameInterface.gameObject.activeSelf);
@@ -239,6 +247,9 @@ public class InterfaceTests : GameTest
         Assert.True(ui.mainGameInterface.gameObject.activeSelf);
         Assert.False(ui.backDeffInterface.gameObject.activeSelf || ui.globalMapInterface.gameObject.activeSelf);
 
+        // Killed with a menu open.
+        ui.ShowInventory();
+        Engine.RunFrames(10);
         player.killer = "Crab";
         playerDeath.Raise();
         Assert.True(ui.deathScreen.gameObject.activeSelf && ui.backDeffInterface.gameObject.activeSelf);
@@ -248,6 +259,12 @@ public class InterfaceTests : GameTest
         reborn.Raise();
         Assert.True(ui.mainGameInterface.gameObject.activeSelf);
         Assert.False(ui.backDeffInterface.gameObject.activeSelf);
+
+        // The next menu zooms in with its close and top buttons, and the death screen stays hidden.
+        ui.ShowQuestPannel();
+        Engine.RunFrames(10);
+        Assert.True(ui.questsPannel.gameObject.activeSelf && ui.closeButton.gameObject.activeSelf && ui.topButtons.gameObject.activeSelf);
+        Assert.False(ui.deathScreen.gameObject.activeSelf);
     }
 
     [Fact]
@@ -464,6 +481,21 @@ public class InterfaceTests : GameTest
         // The server heard each purchase start and how it ended.
         Assert.True(Wait(() => PurchaseStages().Count == 6));
         Assert.Contains("{\"purchaseID\":\"wood_5\",\"stageOfPurchase\":2}", PurchaseStages());
+
+        // Turned off and on again, the manager still delivers.
+        shopping.enabled = false;
+        shopping.enabled = true;
+        player.currentPlayerStats.goldCoin = 40;
+        Tile("keys_3").OnPointerClick(null);
+        shop.BuyButton();
+        Assert.True(Wait(() => cloud.cloudItems.cloudItems.Count == 4));
+        Assert.Equal(keys + 6, player.currentPlayerStats.keyCoin);
+        // A unique id the server can't give delivers nothing.
+        GameManager.webAddress = TestServer.BaseUrl + "down/";
+        Tile("keys_3").OnPointerClick(null);
+        shop.BuyButton();
+        Assert.True(Wait(() => logs.Contains("Log: 404 Not Found") || cloud.cloudItems.cloudItems.Count > 4));
+        Assert.Equal((4, keys + 6), (cloud.cloudItems.cloudItems.Count, player.currentPlayerStats.keyCoin));
     }
 
     [Fact]
@@ -579,10 +611,15 @@ public class InterfaceTests : GameTest
         Assert.False(tile.boxImage.gameObject.activeSelf);
         Assert.False(crates.openCrateButton.interactable);
         Assert.Equal(1, plot.currentQuest.progress);
+        // The strip stops after 3 s; the screen is closed during the 2 s highlight.
+        Engine.RunFrames(100);
+        ui.CloseButton();
         Assert.True(Wait(() => cloud.cloudItems.cloudItems.Count == 1));
         CloudItem prize = cloud.cloudItems.cloudItems[0];
         Assert.Equal(CloudItemType.BoxOpen, prize.sourceID);
         Assert.Contains(rewardsStorage.rewards[1].rewardList, r => itemsStorage.Items.First(i => i.Id == r.itemID).Name == prize.imageName);
+        // The close grants nothing more.
+        Assert.False(Engine.RunUntil(() => cloud.cloudItems.cloudItems.Count > 1, 300));
         Assert.DoesNotContain(logs, l => l.StartsWith("Exception"));
     }
 
@@ -983,6 +1020,12 @@ public class InterfaceTests : GameTest
         ui.settingsPanel = Panel("Settings", ui.backDeffInterface);
         settings = MakeSettings(ui.settingsPanel);
         crates = MakeCrates(ui.questsPannel);
+        DiaryDisplayer diary = ui.questsPannel.gameObject.AddComponent<DiaryDisplayer>();
+        diary.playerDiary = ScriptableObject.CreateInstance<PlayerDiary>();
+        foreach (string name in new[] { "diaryContainer", "lettersContainer", "letterContent", "letterHighlighte", "questContainer", "questContent", "questHighlighte" })
+        {
+            typeof(DiaryDisplayer).GetField(name).SetValue(diary, Panel(name, ui.questsPannel));
+        }
 
         ads = root.AddComponent<AppodealManager>();
         ads.rewardsDisplayer = crates;
