@@ -79,7 +79,8 @@ public class DropContainer : MonoBehaviour
 
     /// <summary>
     /// Restores saved contents over fresh slots. Each saved slot is rebuilt from JSON, then its
-    /// item info is looked up again by ID, and its slot type is reset to the generic type.
+    /// item info is looked up again by ID, its slot type is reset to the generic type, and it
+    /// reports this container as its source again.
     /// </summary>
     public void InitSlots(AllSlotData _slots)
     {
@@ -95,6 +96,7 @@ public class DropContainer : MonoBehaviour
                         loot[i].ItemInfo = it;
                     }
                     loot[i].SlotType = Inventory.AllSlotType;
+                    loot[i].getSource += GetSource;
                 }
         }
         
@@ -115,6 +117,7 @@ public class DropContainer : MonoBehaviour
                 var item = storage.Items.FirstOrDefault(info => info.Id == dropList[i].itemID);
                 if (item != null)
                 {
+                    loot[index].available = true;
                     loot[index].ItemInfo = item;
                     // Equipment gets a durability percentage: a roll of 75 with maxDurability 200
                     // gives 150. Stackables get a rolled count; bags get one.
@@ -195,7 +198,8 @@ public class DropContainer : MonoBehaviour
 
     /// <summary>
     /// Entries with a negative chance are always included. Weighted picks happen only when no entry
-    /// has a chance of zero and enough positive entries exist for the rolled size.
+    /// has a chance of zero and enough distinct positive-entry IDs, not already guaranteed, exist
+    /// for the rolled size.
     /// </summary>
     public List<int> GetItemsIDs()
     {
@@ -212,7 +216,7 @@ public class DropContainer : MonoBehaviour
         }
         int itemSize = UnityEngine.Random.Range(minLootSize, maxLootSize + 1);
         int counter = 0;
-        if (dropList.Any(l => l.chance == 0) || dropList.Count(l => l.chance > 0) < itemSize)
+        if (dropList.Any(l => l.chance == 0) || dropList.Where(l => l.chance > 0 && !items.Contains(l.itemID)).Select(l => l.itemID).Distinct().Count() < itemSize)
         {
             return items;
         }
