@@ -101,6 +101,9 @@ public class Inventory : MonoBehaviour
     private void Awake()
     {
         inventorySO.inventory = this;
+        // The size is static, so a player made again (in a new scene) starts from the default
+        // size; the worn bag adds its slots again when the equipment loads.
+        AvailableInventorySize = defaultInventorySize;
 
         if (playerStats.playerManager.currentPlayerStats.playerGender)
             equipmentModels = equipmentModelsMan;
@@ -756,9 +759,9 @@ public class Inventory : MonoBehaviour
         if (isPositive)
         {
             AvailableInventorySize += extraSize;
-            // Opens slots starting from defaultInventorySize. For example, extraSize 3 opens
-            // indices 10 to 12, whatever AvailableInventorySize was before the call.
-            for (int i = defaultInventorySize; i < defaultInventorySize + extraSize; i++)
+            // Opens the extraSize slots past the old size. For example, from 10, extraSize 3 opens
+            // indices 10 to 12.
+            for (int i = AvailableInventorySize - extraSize; i < AvailableInventorySize; i++)
             {
                 inventorySlots[i].available = true;
             }
@@ -767,9 +770,9 @@ public class Inventory : MonoBehaviour
         {
             AvailableInventorySize -= extraSize;
 
-            // Closes slots from the new AvailableInventorySize - 1 down to defaultInventorySize.
-            // For example, 13 minus 3 gives 10, so the loop body doesn't run.
-            for (int i = AvailableInventorySize - 1; i >= defaultInventorySize; i--)
+            // Closes the extraSize slots past the new size. For example, 13 minus 3 closes
+            // indices 12 down to 10.
+            for (int i = AvailableInventorySize + extraSize - 1; i >= AvailableInventorySize; i--)
             {
                 inventorySlots[i].available = false;
             }
@@ -1101,6 +1104,11 @@ public class Inventory : MonoBehaviour
         // these steps would drop nothing.
         CreateDropString(assasin);
 
+        // The worn gear is taken off first, so its stats and models go with it.
+        for (int i = 0; i < EquipmentSlots.Count; i++)
+        {
+            UnequipItem(EquipmentSlots[i]);
+        }
         InitEquipmentSlots();
         for (int i = 0; i < EquipmentSlots.Count; i++)
         {
@@ -1121,6 +1129,10 @@ public class Inventory : MonoBehaviour
             // with the rest of the gear.
             inventorySlots[i].available = i < defaultInventorySize;
         }
+        // The new equipment slots replace the ones the food slot and the equipment report held.
+        foodSlot = EquipmentSlots.First(s => s.SlotType == InventorySlotType.Food);
+        InitSortedSlots();
+        CheckDefaultModels();
         GetComponent<PlayerManager>().currentPlayerStatsSO.SetAttackAnimation(AttackAnimation.Hand);
     }
 

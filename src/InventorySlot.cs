@@ -79,7 +79,7 @@ public class InventorySlot
 	public string ToJson()
 	{
 		// The item id is appended after the JSON text, so the result is not itself valid JSON.
-		return JsonUtility.ToJson(this) + ItemInfo.Id;
+		return JsonUtility.ToJson(this) + ItemID;
 	}
 
 	/// <summary>
