@@ -53,9 +53,9 @@ public class ChestDisplayer : MonoBehaviour
     {
         DisplayItems();
         SetTakeAllButton();
-        // The header falls back to the default chest name, and to "not localized" if that key is
-        // missing too.
-        headerText.text = localization.GetLocalizedValueName(box.dropContainer.lootKey, localization.GetLocalizedValueName(defaultKey,"not localized"));
+        // The header falls back to the default chest name (also while the box has no container),
+        // and to "not localized" if that key is missing too.
+        headerText.text = localization.GetLocalizedValueName(box.dropContainer == null ? defaultKey : box.dropContainer.lootKey, localization.GetLocalizedValueName(defaultKey,"not localized"));
     }
     public void DisplayItems()
     {
@@ -72,7 +72,7 @@ public class ChestDisplayer : MonoBehaviour
 
     private void OnDisable()
     {
-        if (box.dropContainer.loot.All((item) => item.ItemID == InventorySlot.noItemId))
+        if (box.dropContainer != null && box.dropContainer.loot.All((item) => item.ItemID == InventorySlot.noItemId))
         {
         }
     }

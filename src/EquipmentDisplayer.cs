@@ -36,9 +36,12 @@ public class EquipmentDisplayer : MonoBehaviour
 
     public void OnEnable()
     {
-        // Assumes the inventory has an InUICamera child and that inventorySO.inventory is already
-        // set when this is enabled.
-        inventorySO.inventory.transform.Find("InUICamera").gameObject.SetActive(true);
+        // Assumes the inventory has an InUICamera child. Before inventorySO.inventory is set,
+        // SetSlots binds and displays the views once it comes.
+        if (inventorySO.inventory != null)
+        {
+            inventorySO.inventory.transform.Find("InUICamera").gameObject.SetActive(true);
+        }
         DisplayItems();
     }
 
