@@ -72,6 +72,8 @@ public class DraggableObject : MonoBehaviour,
         // While canScroll is true a Chest cell scrolls its list instead of lifting the item.
         if(displayer.cellType == cellType && canScroll) 
         {
+            // A scroll ends the long press, so canScroll stays on until the scroll ends.
+            OnPointerExit(eventData);
             scrollRect.OnBeginDrag(eventData);
             return;
         }
@@ -424,6 +426,9 @@ public class DraggableObject : MonoBehaviour,
         // Puts an icon hidden mid-drag back into its cell so it is not left under the root.
         transform.SetParent(beforeDragParent);
         GetComponent<RectTransform>().anchoredPosition = Vector3.zero;
+        // Disabling ends OneTap, so the click series starts over on the next click.
+        oneTap = null;
+        clickCount = 0;
     }
 
     public void OnPointerExit(PointerEventData eventData)
