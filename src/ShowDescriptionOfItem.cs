@@ -77,7 +77,6 @@ public class ShowDescriptionOfItem : MonoBehaviour
     /// shown.
     /// </summary>
     private void CloudItemDisplay_ShowDescriptionEvent(string id, Vector3 position) {
-        position = GetPosition(position);
         BaseItemInfo itemInfo = storage.Items.FirstOrDefault(someItem => (someItem.Name == id));
         if (itemInfo != null) {
             ShowItemDescription(storage.Items.FirstOrDefault(someItem => (someItem.Name == id)).Id, position);
@@ -89,7 +88,6 @@ public class ShowDescriptionOfItem : MonoBehaviour
     }
 
     private void ShopItemDisplay_ShowDescriptionEvent(string id, Vector3 position) {
-        position = GetPosition(position);
         BaseItemInfo itemInfo = storage.Items.FirstOrDefault(someItem => (someItem.Name == id));
         if (itemInfo != null) {
             ShowItemDescription(storage.Items.FirstOrDefault(someItem => (someItem.Name == id)).Id, position);
@@ -139,9 +137,6 @@ public class ShowDescriptionOfItem : MonoBehaviour
 
     public void ShowTechnologyDescription(int id, Vector3 position)
     {
-        // The position goes through GetPosition twice, so on the right half of the screen it is
-        // shifted twice.
-        position = GetPosition(position);
         canvasGroup.DOKill();
         storage.LoadData();
         Technology technology = technologies.technologies.First(itemIn => itemIn.id == id);
