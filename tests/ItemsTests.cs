@@ -78,6 +78,12 @@ public class ItemsTests : GameTest
         Assert.Equal(15, inventory.inventorySlots.Count(s => s.available));
         // Both loads ran LoadData again; the definitions are the same twelve.
         Assert.Equal(12, storage.Items.Count);
+        Assert.EndsWith("}-1", inventory.inventorySlots[2].ToJson());
+
+        // The player made again in the next scene: the bag adds its 5 slots to the default size once.
+        MakePlayer();
+        Assert.Equal(15, Inventory.AvailableInventorySize);
+        Assert.True(inventory.inventorySlots[14].available);
     }
 
     // 2. Drag and drop moves a stack to an empty cell and stacks onto the same item.
@@ -107,6 +113,19 @@ public class ItemsTests : GameTest
         Assert.Equal(5, inventory.inventorySlots[0].CurrentCount);
         Assert.Equal("20", bagCells[1].countText.text);
         Assert.Equal("5", bagCells[0].countText.text);
+
+        // A chest cell in a scroll list scrolls the list, however long the finger rests on it.
+        GameObject list = Panel("List");
+        list.AddComponent<ScrollRect>();
+        DraggableObject chestIcon = MakeCell<BaseInventoryItemView>(list.transform, Loose(Stone, 3), ItemCellType.Chest).draggableObject;
+        PointerEventData pointer = new PointerEventData(null) { pointerDrag = chestIcon.gameObject, position = new Vector2(700, 90) };
+        chestIcon.OnPointerDown(pointer);
+        chestIcon.OnBeginDrag(pointer);
+        Engine.RunFrames(6);
+        chestIcon.OnDrag(pointer);
+        Assert.Equal(Vector3.zero, chestIcon.transform.localPosition);
+        chestIcon.OnEndDrag(pointer);
+        chestIcon.OnPointerUp(pointer);
     }
 
     // 2. Dropping a helmet on the head cell equips it: armour and model change.
@@ -144,6 +163,15 @@ public class ItemsTests : GameTest
         Assert.Equal(6, inventory.inventorySlots[3].CurrentCount);
         Assert.True(drop.loot[0].IsEmpty);
         Assert.Equal(6, quest.progress);
+
+        // A box restored from its save, as ControlledChest does, still names itself as the source.
+        DropContainer saved = MakeDropContainer("chest_7", true);
+        saved.isGenerated = true;
+        saved.InitSlots(new AllSlotData { slotsData = new[] { new SlotData(JsonUtility.ToJson(Loose(Stone, 2)), Stone) } });
+        inventory.AddItems(saved);
+        Drag(MakeCell<BaseInventoryItemView>(ui.transform, saved.loot[0], ItemCellType.Loot), bagCells[4]);
+        Assert.Equal(Stone, inventory.inventorySlots[4].ItemID);
+        Assert.Contains(logs, l => l.Contains("Object name: chest_7"));
     }
 
     // 3. ComplexAdd fills the partial stack, then empty cells; what doesn't fit stays, with the
@@ -227,6 +255,32 @@ public class ItemsTests : GameTest
         Assert.False(drop.gameObject.activeSelf);
     }
 
+    // 4. Panels enabled before their inventory or box is there (as at scene start) take them when
+    // they come.
+    [Fact]
+    public void PanelsEnabledBeforeTheirInventoryOrBoxTakeThemWhenTheyCome()
+    {
+        MakePlayer();
+        MakeInterface();
+        ChestDisplayer chest = MakeChestDisplayer(inventory.displayableBox, () => { });
+        Assert.Equal("not localized", chest.headerText.text);
+        inventory.AddItems(MakeDropContainer("crate", true, new LootNamespace.Item { itemID = Stone, minValue = 8, maxValue = 8 }));
+        Engine.RunFrame();
+        Assert.True(chest.TakeAllButton.interactable);
+
+        GameObject panel = Panel("Equipment2");
+        panel.SetActive(false);
+        EquipmentDisplayer equipment = panel.AddComponent<EquipmentDisplayer>();
+        equipment.inventorySO = ScriptableObject.CreateInstance<InventorySO>();
+        equipment.Selector = selector;
+        equipment.itemsView = new List<EquipmnetItemView> { MakeCell<EquipmnetItemView>(panel.transform, new InventorySlot(), ItemCellType.Equipmant) };
+        panel.SetActive(true);
+        equipment.inventorySO.inventory = inventory;
+        Engine.RunFrame();
+        Assert.Same(inventory.EquipmentSlots[0], equipment.itemsView[0].itemSlot);
+        Assert.DoesNotContain(logs, l => l.StartsWith("Exception"));
+    }
+
     // 5. A double tap on a bag cell moves the item into the open chest.
     [Fact]
     public void DoubleTapMovesItemIntoOpenChest()
@@ -258,6 +312,12 @@ public class ItemsTests : GameTest
         Fill(inventory.inventorySlots[2], Spear, 1, 50);
         menuState.leftPanel = ItemCellType.Bag;
         menuState.rightPanel = ItemCellType.Equipmant;
+        // A tap, then the bag is closed and opened again within the double-tap time.
+        bagCells[2].draggableObject.OnPointerClick(new PointerEventData(null));
+        bagCells[2].transform.parent.gameObject.SetActive(false);
+        bagCells[2].transform.parent.gameObject.SetActive(true);
+        Engine.RunFrames(30);
+        Assert.True(EquipmentSlot(InventorySlotType.Weapon).IsEmpty);
 
         DoubleTap(bagCells[2]);
 
@@ -452,11 +512,20 @@ public class ItemsTests : GameTest
         Fill(inventory.inventorySlots[6], Spear, 1, 20);
         Fill(inventory.inventorySlots[1], Helmet, 1, 70);
         inventory.inventorySlots[1].MergeSlots(EquipmentSlot(InventorySlotType.Head));
+        Fill(inventory.inventorySlots[2], Berries, 2);
+        inventory.inventorySlots[2].MergeSlots(EquipmentSlot(InventorySlotType.Food));
 
         inventory.OnDie("Wolf");
 
         Assert.All(inventory.inventorySlots, s => Assert.True(s.IsEmpty));
         Assert.All(inventory.EquipmentSlots, s => Assert.True(s.IsEmpty));
+        // The helmet went with its armour and model; berries picked up later go into the bag.
+        Assert.Equal(0, playerManager.currentPlayerStats.playerCurrentArmor);
+        Assert.False(model.Find("leather_helmet").gameObject.activeSelf);
+        Assert.True(model.Find("Hair").gameObject.activeSelf);
+        Assert.DoesNotContain("leather_helmet", inventory.GetEquipmentString());
+        inventory.AddItems(MakeDropContainer("bush", false, new LootNamespace.Item { itemID = Berries, minValue = 3, maxValue = 3 }));
+        Assert.Equal(3, inventory.inventorySlots.Where(s => s.ItemID == Berries).Sum(s => s.CurrentCount));
         string saved = inventory.playerLoot.GetDataToSave("player-1");
         PlayerLoot body = ScriptableObject.CreateInstance<PlayerLoot>();
         body.itemsStorage = storage;
@@ -465,7 +534,7 @@ public class ItemsTests : GameTest
         body.InitSO();
         Assert.Equal(new Vector3(4, 0, -2), body.position);
         Assert.Equal("Island1", body.sceneName);
-        Assert.Equal(3, body.items.Count(s => !s.IsEmpty));
+        Assert.Equal(4, body.items.Count(s => !s.IsEmpty));
         inventory.playerLoot = body;
         MakeInterface();
         int closed = 0;
@@ -543,6 +612,27 @@ public class ItemsTests : GameTest
         Assert.Equal("5", stats[1].text);
         Assert.Equal(1f, description.GetComponent<CanvasGroup>().alpha);
         Assert.Equal(bagCells[0], selector.selectedItem);
+
+        // On the right half of the screen, shop, cloud and technology tooltips flip as an item's does.
+        Vector3 right = new Vector3(1500, 300, 0);
+        bagCells[0].transform.position = right;
+        bagCells[0].LongClick(true);
+        Vector3 flipped = description.transform.position;
+        Assert.True(flipped.x < right.x);
+        GameObject cell = new GameObject("Offer");
+        cell.SetActive(false);
+        cell.transform.position = right;
+        ShopItemDisplay shop = cell.AddComponent<ShopItemDisplay>();
+        shop.shopItem = new ShopItem("leather_helmet", false, 1);
+        CloudItemDisplay cloud = cell.AddComponent<CloudItemDisplay>();
+        cloud.cloudItem = new CloudItem { imageName = "leather_helmet" };
+        description.technologies = Asset<TechnologiesTree>("TechnologiesTree.json");
+        foreach (Action show in new Action[] { () => shop.OnPointerDown(null), () => cloud.OnPointerDown(null), () => description.ShowTechnologyDescription(1, right) })
+        {
+            description.transform.position = Vector3.zero;
+            show();
+            Assert.Equal(flipped, description.transform.position);
+        }
     }
 
     // 10. The top tabs switch on every click once the panel was opened again, and the currency
@@ -994,7 +1084,7 @@ public class ItemsTests : GameTest
         chest.gridTransform = new GameObject("Grid", typeof(RectTransform)).transform;
         chest.gridTransform.SetParent(panel.transform);
         for (int i = 0; i < 8; i++)
-            MakeCell<BaseInventoryItemView>(chest.gridTransform, box.dropContainer.loot[i], ItemCellType.Loot);
+            MakeCell<BaseInventoryItemView>(chest.gridTransform, box.dropContainer != null ? box.dropContainer.loot[i] : new InventorySlot(), ItemCellType.Loot);
         chest.TakeAllButton = Child<Button>(panel.transform, "TakeAll");
         chest.CloseButton = Child<Button>(panel.transform, "Close");
         chest.CloseButton.onClick.AddListener(() => onClose());

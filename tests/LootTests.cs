@@ -37,4 +37,24 @@ public class LootTests : GameTest
         Assert.Empty(storage.GetItems("unknown"));
         Assert.Equal(2, storage.GetPossibleLoot("crate").Count);
     }
+
+    [Fact]
+    public void DropListGeneratorsFillUsableSlotsAndStopAtTheDistinctItems()
+    {
+        DropContainer drop = new GameObject("crate").AddComponent<DropContainer>();
+        drop.storage = LoadItems();
+        drop.dropList = new List<DropItem> { new DropItem(1) { chance = 100f } };
+        drop.InitSlots();
+        drop.GenerateLoot();
+        Assert.Equal(1, drop.loot[0].ItemID);
+        Assert.True(drop.loot[0].available);
+
+        // Both weighted entries are item 1, next to the guaranteed item 2: two more distinct
+        // items can't be picked, so the loot is the guaranteed item alone.
+        drop.minLootSize = drop.maxLootSize = 2;
+        drop.dropList = new List<DropItem> { new DropItem(1) { chance = 50f }, new DropItem(1) { chance = 50f }, new DropItem(2) { chance = -1f } };
+        Assert.True(System.Threading.Tasks.Task.Run(drop.GenerateNewLoot).Wait(5000));
+        Assert.Equal(2, drop.loot[0].ItemID);
+        Assert.True(drop.loot[1].IsEmpty);
+    }
 }
