@@ -400,7 +400,7 @@ public class PlayerManager : MonoBehaviour
 	}
 	public void ChangePlayerArmor(int changeArmor)
 	{
-		currentPlayerStats.playerCurrentArmor = currentPlayerStats.playerArmor + currentPlayerStats.playerCurrentArmor + changeArmor;
+		currentPlayerStats.playerCurrentArmor = currentPlayerStats.playerCurrentArmor + changeArmor;
 		armorEvent.Raise(); 
 	}
 	 

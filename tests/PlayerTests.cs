@@ -38,6 +38,7 @@ public class PlayerTests : GameTest
     readonly GameObject prefabs;
     readonly EventHandler noResource = (sender, args) => { };
     readonly EventHandler noEnemy = (sender, args) => { };
+    readonly PlayerBase savedBase = PlayerStats.playerBase;
 
     public PlayerTests()
     {
@@ -72,6 +73,7 @@ public class PlayerTests : GameTest
     {
         PlayerAnimationsEvents.noResourceEvent -= noResource;
         PlayerAnimationsEvents.noEnemyEvent -= noEnemy;
+        PlayerStats.playerBase = savedBase;
         base.Dispose();
     }
 
@@ -80,9 +82,11 @@ public class PlayerTests : GameTest
     [Fact]
     public void ArmourReducesAHitHealingStopsAtTheMaximumAndAtZeroThePlayerDiesAndDropsItsBelongings()
     {
+        // A base armour of 3 and 6 more make 9.
+        PlayerStats.playerBase = new PlayerBase { playerArmor = 3 };
         PlayerManager player = MakePlayer(Vector3.zero);
         player.playerInventory.AddItemToInventoryByID(woodId);
-        statsSO.ChangeArmor(9);
+        statsSO.ChangeArmor(6);
         Func<int> hurt = Listen(player.damageEventDec);
         Func<int> healed = Listen(player.damageEventAdd);
         Func<int> died = Listen(player.playerDeath);
