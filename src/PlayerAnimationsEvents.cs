@@ -102,10 +102,10 @@ public class PlayerAnimationsEvents : MonoBehaviour
          && (playerStateController.currentEnemy != null && playerStateController.currentEnemy.GetComponent<MobHealth>().enemyDead) ||
             attackAnimation != playerStateController.playerStatsSO.attackAnimation)
         {
-            // The first and last exit conditions do not require a current enemy, yet it is
-            // dereferenced here.
-            MobHealth mh = playerStateController.currentEnemy.GetComponent<MobHealth>();
-            if (mh.enemyDead)
+            // The first and last exit conditions do not require a current enemy, so it is read
+            // only when one is set.
+            MobHealth mh = playerStateController.currentEnemy != null ? playerStateController.currentEnemy.GetComponent<MobHealth>() : null;
+            if (mh != null && mh.enemyDead)
             {
                 // Both events are invoked without a null check, so each needs at least one
                 // subscriber when an enemy dies.
@@ -146,8 +146,8 @@ public class PlayerAnimationsEvents : MonoBehaviour
         (playerStateController.attackButtonPressed.value || playerStateController.isAttacked)
          && (playerStateController.currentEnemy != null && playerStateController.currentEnemy.GetComponent<MobHealth>().enemyDead))
         {
-            MobHealth mh = playerStateController.currentEnemy.GetComponent<MobHealth>();
-            if (mh.enemyDead)
+            MobHealth mh = playerStateController.currentEnemy != null ? playerStateController.currentEnemy.GetComponent<MobHealth>() : null;
+            if (mh != null && mh.enemyDead)
             { 
                 noEnemyEvent.Invoke(this, new EventArgs());
                 OnEnemyDeadEvent.Invoke(this, new KillQuestEventArgs(1, QuestType.Kill, mh.enemyType));

@@ -237,6 +237,13 @@ public class PlayerTests : GameTest
         Assert.Equal((PlayerStateEnum.Deffault, false), (state.stateEnum, state.inAttack));
         Assert.Null(state.currentEnemy);
         Assert.False(animator.GetBool("Attack"));
+
+        // Hit events of the ending animation, after the button is let go, find no enemy.
+        state.attackButtonPressed.value = false;
+        events.SendMessage("MakeSuperDamageToEnemy");
+        events.MakeDamageToEnemy();
+        Assert.DoesNotContain(logs, l => l.StartsWith("Exception"));
+        Assert.Equal((PlayerStateEnum.Deffault, false), (state.stateEnum, state.inAttack));
     }
 
     [Fact]
