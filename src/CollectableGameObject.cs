@@ -85,7 +85,10 @@ public class CollectableGameObject : MonoBehaviour
                 if(soundManager != null)
                     soundManager.EventSound();
             }
-            dropContainer.isGenerated = false;
+            if (dropContainer != null)
+            {
+                dropContainer.isGenerated = false;
+            }
             // Moves the object to layer 0 while it plays the fall animation, so it is not picked
             // as a target again. RemovingNature restores the original layer.
             gameObject.SetLayer(0, true);

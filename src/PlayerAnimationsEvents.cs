@@ -228,7 +228,7 @@ public class PlayerAnimationsEvents : MonoBehaviour
                         // currentResource, so both must point at the same object here.
                         DropContainer dc = playerStateController.resourceDetector.currentResource.gameObject.GetComponent<DropContainer>();
                         playerStateController.playerInventory.AddItems(dc, true);
-                        LocReporter.Farm(ObjectType.source.ToString(), dc.lootKey, 
+                        LocReporter.Farm(ObjectType.source.ToString(), dc != null ? dc.lootKey : string.Empty, 
                         inventory.GetEquipmentString(), collectableGameObject.expPoint);
                     }
                     break;
@@ -286,10 +286,10 @@ public class PlayerAnimationsEvents : MonoBehaviour
                     break;
             }
         }
-        // currentResource is dereferenced here even when it was null above; the three checks end
-        // collecting when the target is gone, the instrument changed, or the object was moved to
-        // the Default layer.
-        if (!playerStateController.currentResource.gameObject.activeInHierarchy || //When Resource is destroyed
+        // The four checks end collecting when there is no target any more, the target is gone,
+        // the instrument changed, or the object was moved to the Default layer.
+        if (playerStateController.currentResource == null ||
+            !playerStateController.currentResource.gameObject.activeInHierarchy || //When Resource is destroyed
             it != playerStateController.playerStatsSO.instrumentType ||
             //When Instrument type changed from Hand to something other or vice versa
             playerStateController.currentResource.gameObject.layer == 0) //When current Object reference is dropped

@@ -277,11 +277,21 @@ public class PlayerTests : GameTest
 
         Assert.Equal(2, player.playerInventory.inventorySlots.Where(s => s.ItemID == woodId).Sum(s => s.CurrentCount));
         Assert.Equal(15, player.currentPlayerStats.playerCurrentExperience);
-        // The session is over and the felled tree goes.
+        // The session is over and the felled tree goes; a late hit event finds no resource.
         Assert.Null(state.currentResource);
         Assert.False(state.inCollect);
+        events.TakeResource();
+        Assert.False(animator.GetBool("Collect"));
         Engine.RunFrames(2);
         Assert.False(tree.gameObject.activeSelf);
+
+        // A log with no loot to drop goes all the same.
+        CollectableGameObject log = MakeResource("Log", new Vector3(0, 0, 8), InstrumentType.StoneAxe, 1, 5, null);
+        Assert.True(Engine.RunUntil(() => state.inCollect, 200));
+        events.TakeResource();
+        Engine.RunFrames(2);
+        Assert.False(log.gameObject.activeSelf);
+        Assert.Equal(20, player.currentPlayerStats.playerCurrentExperience);
     }
 
     [Fact]
@@ -752,10 +762,13 @@ public class PlayerTests : GameTest
         }
         go.transform.position = position;
         go.AddComponent<SphereCollider>();
-        DropContainer drop = go.AddComponent<DropContainer>();
-        drop.storage = itemsStorage;
-        drop.lootStorage = lootStorage;
-        drop.lootKey = lootKey;
+        if (lootKey != null)
+        {
+            DropContainer drop = go.AddComponent<DropContainer>();
+            drop.storage = itemsStorage;
+            drop.lootStorage = lootStorage;
+            drop.lootKey = lootKey;
+        }
         CollectableGameObject collectable = go.AddComponent<CollectableGameObject>();
         collectable.requireInstrumentType = tool;
         collectable.strengthPoints = strength;
