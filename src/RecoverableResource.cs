@@ -79,8 +79,8 @@ public class RecoverableResource : MonoBehaviour
         }
 
 
-        // This dereferences scenesManager even though the block above allows for it being null.
-        if (gameObject.scene.name != scenesManager.homeScene)
+        // Without a scenes manager the resource keeps its progress, as in the home scene.
+        if (scenesManager != null && gameObject.scene.name != scenesManager.homeScene)
         {
             // Outside the home scene and outside event scenes, progress is cleared on every load
             // unless the travelNote flag is set.
@@ -235,7 +235,7 @@ public class RecoverableResource : MonoBehaviour
 
             PlayerPrefs.SetString(nameSaveDrop, JsonUtility.ToJson(allSlots));
 
-            if (scenesManager.iventScene.Contains(gameObject.scene.name))
+            if (scenesManager != null && scenesManager.iventScene.Contains(gameObject.scene.name))
             {
                 if (locationsSettings != null)
                 {

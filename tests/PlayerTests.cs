@@ -372,6 +372,13 @@ public class PlayerTests : GameTest
 
         Assert.True(spot.dropContainer.isGenerated);
         Assert.Equal(2, spot.dropContainer.loot.Where(s => s.ItemID == woodId).Sum(s => s.CurrentCount));
+
+        // A box placed without a scenes manager keeps it too.
+        UnityEngine.Object.Destroy(spot.gameObject);
+        Engine.RunFrame();
+        spot = MakeRecoverableTree(600, true, false);
+        Engine.RunFrame();
+        Assert.True(spot.dropContainer.isGenerated);
     }
 
     [Fact]
@@ -780,7 +787,7 @@ public class PlayerTests : GameTest
         return collectable;
     }
 
-    RecoverableResource MakeRecoverableTree(float timer, bool visibleLoot = false)
+    RecoverableResource MakeRecoverableTree(float timer, bool visibleLoot = false, bool withScenes = true)
     {
         GameObject go = new GameObject("TreeSpot");
         go.SetActive(false);
@@ -790,7 +797,7 @@ public class PlayerTests : GameTest
         RecoverableResource spot = go.AddComponent<RecoverableResource>();
         spot.resource = tree.transform;
         spot.timer = timer;
-        spot.scenesManager = scenesManager;
+        spot.scenesManager = withScenes ? scenesManager : null;
         go.SetActive(true);
         return spot;
     }
