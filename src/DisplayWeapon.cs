@@ -39,6 +39,15 @@ public class DisplayWeapon : MonoBehaviour
         Display();
     }
 
+    private void OnDestroy()
+    {
+        item.OnDisplayEvent -= OnDisplayCall;
+        if (slotToDisplay != null)
+        {
+            slotToDisplay.OnSomeValuesChanged -= OnDisplayCall;
+        }
+    }
+
     public void Display()
     {
         // Re-enabled on every call because the NoItem branch hides it.

@@ -443,6 +443,13 @@ public class PlayerTests : GameTest
         WeaponSlot(player).ValuesChanged();
         Assert.True(weaponSlot.DefaultIcon.gameObject.activeSelf);
         Assert.False(weaponSlot.durability.gameObject.activeSelf);
+
+        // A quick slot gone with its scene no longer redraws for the slot.
+        UnityEngine.Object.Destroy(weaponSlot.gameObject);
+        Engine.RunFrame();
+        player.playerInventory.AddItemToEquipmentByID(spearId);
+        player.playerInventory.OnAttack();
+        Assert.NotEqual("spear", weaponSlot.mainImage.sprite?.name);
     }
 
     [Fact]
