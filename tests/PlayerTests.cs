@@ -38,6 +38,7 @@ public class PlayerTests : GameTest
     readonly GameObject prefabs;
     readonly EventHandler noResource = (sender, args) => { };
     readonly EventHandler noEnemy = (sender, args) => { };
+    readonly PlayerBase savedBase = PlayerStats.playerBase;
 
     public PlayerTests()
     {
@@ -72,6 +73,7 @@ public class PlayerTests : GameTest
     {
         PlayerAnimationsEvents.noResourceEvent -= noResource;
         PlayerAnimationsEvents.noEnemyEvent -= noEnemy;
+        PlayerStats.playerBase = savedBase;
         base.Dispose();
     }
 
@@ -80,9 +82,11 @@ public class PlayerTests : GameTest
     [Fact]
     public void ArmourReducesAHitHealingStopsAtTheMaximumAndAtZeroThePlayerDiesAndDropsItsBelongings()
     {
+        // A base armour of 3 and 6 more make 9.
+        PlayerStats.playerBase = new PlayerBase { playerArmor = 3 };
         PlayerManager player = MakePlayer(Vector3.zero);
         player.playerInventory.AddItemToInventoryByID(woodId);
-        statsSO.ChangeArmor(9);
+        statsSO.ChangeArmor(6);
         Func<int> hurt = Listen(player.damageEventDec);
         Func<int> healed = Listen(player.damageEventAdd);
         Func<int> died = Listen(player.playerDeath);
@@ -233,6 +237,13 @@ public class PlayerTests : GameTest
         Assert.Equal((PlayerStateEnum.Deffault, false), (state.stateEnum, state.inAttack));
         Assert.Null(state.currentEnemy);
         Assert.False(animator.GetBool("Attack"));
+
+        // Hit events of the ending animation, after the button is let go, find no enemy.
+        state.attackButtonPressed.value = false;
+        events.SendMessage("MakeSuperDamageToEnemy");
+        events.MakeDamageToEnemy();
+        Assert.DoesNotContain(logs, l => l.StartsWith("Exception"));
+        Assert.Equal((PlayerStateEnum.Deffault, false), (state.stateEnum, state.inAttack));
     }
 
     [Fact]
@@ -266,11 +277,21 @@ public class PlayerTests : GameTest
 
         Assert.Equal(2, player.playerInventory.inventorySlots.Where(s => s.ItemID == woodId).Sum(s => s.CurrentCount));
         Assert.Equal(15, player.currentPlayerStats.playerCurrentExperience);
-        // The session is over and the felled tree goes.
+        // The session is over and the felled tree goes; a late hit event finds no resource.
         Assert.Null(state.currentResource);
         Assert.False(state.inCollect);
+        events.TakeResource();
+        Assert.False(animator.GetBool("Collect"));
         Engine.RunFrames(2);
         Assert.False(tree.gameObject.activeSelf);
+
+        // A log with no loot to drop goes all the same.
+        CollectableGameObject log = MakeResource("Log", new Vector3(0, 0, 8), InstrumentType.StoneAxe, 1, 5, null);
+        Assert.True(Engine.RunUntil(() => state.inCollect, 200));
+        events.TakeResource();
+        Engine.RunFrames(2);
+        Assert.False(log.gameObject.activeSelf);
+        Assert.Equal(20, player.currentPlayerStats.playerCurrentExperience);
     }
 
     [Fact]
@@ -351,6 +372,13 @@ public class PlayerTests : GameTest
 
         Assert.True(spot.dropContainer.isGenerated);
         Assert.Equal(2, spot.dropContainer.loot.Where(s => s.ItemID == woodId).Sum(s => s.CurrentCount));
+
+        // A box placed without a scenes manager keeps it too.
+        UnityEngine.Object.Destroy(spot.gameObject);
+        Engine.RunFrame();
+        spot = MakeRecoverableTree(600, true, false);
+        Engine.RunFrame();
+        Assert.True(spot.dropContainer.isGenerated);
     }
 
     [Fact]
@@ -415,6 +443,13 @@ public class PlayerTests : GameTest
         WeaponSlot(player).ValuesChanged();
         Assert.True(weaponSlot.DefaultIcon.gameObject.activeSelf);
         Assert.False(weaponSlot.durability.gameObject.activeSelf);
+
+        // A quick slot gone with its scene no longer redraws for the slot.
+        UnityEngine.Object.Destroy(weaponSlot.gameObject);
+        Engine.RunFrame();
+        player.playerInventory.AddItemToEquipmentByID(spearId);
+        player.playerInventory.OnAttack();
+        Assert.NotEqual("spear", weaponSlot.mainImage.sprite?.name);
     }
 
     [Fact]
@@ -741,10 +776,13 @@ public class PlayerTests : GameTest
         }
         go.transform.position = position;
         go.AddComponent<SphereCollider>();
-        DropContainer drop = go.AddComponent<DropContainer>();
-        drop.storage = itemsStorage;
-        drop.lootStorage = lootStorage;
-        drop.lootKey = lootKey;
+        if (lootKey != null)
+        {
+            DropContainer drop = go.AddComponent<DropContainer>();
+            drop.storage = itemsStorage;
+            drop.lootStorage = lootStorage;
+            drop.lootKey = lootKey;
+        }
         CollectableGameObject collectable = go.AddComponent<CollectableGameObject>();
         collectable.requireInstrumentType = tool;
         collectable.strengthPoints = strength;
@@ -756,7 +794,7 @@ public class PlayerTests : GameTest
         return collectable;
     }
 
-    RecoverableResource MakeRecoverableTree(float timer, bool visibleLoot = false)
+    RecoverableResource MakeRecoverableTree(float timer, bool visibleLoot = false, bool withScenes = true)
     {
         GameObject go = new GameObject("TreeSpot");
         go.SetActive(false);
@@ -766,7 +804,7 @@ public class PlayerTests : GameTest
         RecoverableResource spot = go.AddComponent<RecoverableResource>();
         spot.resource = tree.transform;
         spot.timer = timer;
-        spot.scenesManager = scenesManager;
+        spot.scenesManager = withScenes ? scenesManager : null;
         go.SetActive(true);
         return spot;
     }
