@@ -4,8 +4,9 @@ using UnityEngine;
 public class SwitchHillDecision : EnemyDecision
 {
     /// <summary>
-    /// Decides whether the enemy should heal: the player must be within playerDetectRadius, and
-    /// another collider on the heal mask must be within hillRange.
+    /// Decides whether the enemy should heal: the chase target must be active, the player outside
+    /// attackCloseRange and within playerDetectRadius, and another collider on the heal mask must be
+    /// within hillRange.
     /// </summary>
     public override bool Decide(EnemyStateController controller)
     {
@@ -23,9 +24,9 @@ public class SwitchHillDecision : EnemyDecision
         if (enemyCloseAttackAbility != null && enemyCallEnemyAbility != null)
         {
             yes = controller.chaseTarget.gameObject.activeSelf && Vector3.Distance(controller.transform.position, controller.playerPosition.value) > enemyCloseAttackAbility.attackCloseRange;
-            // This assignment overwrites the previous line, so only the detect-radius check
-            // decides the result.
-            yes = Vector3.Distance(controller.transform.position, controller.playerPosition.value) < enemyCallEnemyAbility.playerDetectRadius;
+            // Outside close-attack range with an active target, the player must also be within the
+            // detect radius.
+            yes = yes && Vector3.Distance(controller.transform.position, controller.playerPosition.value) < enemyCallEnemyAbility.playerDetectRadius;
         }
         if (yes)
         {

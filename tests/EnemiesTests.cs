@@ -135,7 +135,7 @@ public class EnemiesTests : GameTest
     [Fact]
     public void TheHealersSpellHealsTheEnemiesAroundIt()
     {
-        MakePlayer(new Vector3(0, 0, 7));
+        PlayerManager player = MakePlayer(new Vector3(0, 0, 7));
         EnemyController healer = MakeRespawner(Vector3.zero, 2, EnemyType.Skeleton);
         MobHealth near = MakeRespawner(new Vector3(3, 0, 0), 1).enemyTransform.GetComponent<MobHealth>();
         MobHealth far = MakeRespawner(new Vector3(-20, 0, 0), 1).enemyTransform.GetComponent<MobHealth>();
@@ -154,6 +154,11 @@ public class EnemiesTests : GameTest
         Assert.Equal(15, near.currentHP);
         Assert.Equal(5, far.currentHP);
         Assert.Equal(40, healerEnemy.GetComponent<MobHealth>().currentHP);
+
+        // The player comes within close-attack range: the healer leaves the spell.
+        player.transform.position = new Vector3(0, 0, 1);
+        Engine.RunFrame();
+        Assert.False(healerEnemy.GetComponentInChildren<Animator>().GetBool("spellAttack"));
     }
 
     [Fact]
