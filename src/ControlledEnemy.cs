@@ -97,7 +97,9 @@ public class ControlledEnemy : MonoBehaviour
         if (concreteSceneEnemies != null) 
         {
             //Дополнительная рандомизация.  
-            if (concreteEnemy != null && UnityEngine.Random.Range(0f, 100f) <= concreteEnemy.chanceToInstatiate)
+            // Only a spawner saved alive comes here with a save: it passed its roll already, so it is
+            // placed again without one.
+            if (concreteEnemy != null && (enemiesScenesStorageSO.IsConcreteEnemySave(nameSave) || UnityEngine.Random.Range(0f, 100f) <= concreteEnemy.chanceToInstatiate))
             {
                 statesLoader.enemyType = this.concreteEnemy.enemyType;
                 statesLoader.enemyLevel = this.concreteEnemy.enemyLevel;

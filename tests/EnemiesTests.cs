@@ -292,7 +292,7 @@ public class EnemiesTests : GameTest
     }
 
     [Fact]
-    public void AnEnemyKilledAtAControlledSpawnerIsSavedDeadAndStaysHiddenOnTheNextVisit()
+    public void AnEnemyKilledAtAControlledSpawnerIsSavedDeadAndStaysHiddenAndAPlacedOneStaysOnTheNextVisits()
     {
         ControlledEnemy spawner = null;
         UnityEngine.SceneManagement.SceneManager.RegisterScene(island, () =>
@@ -313,6 +313,30 @@ public class EnemiesTests : GameTest
         UnityEngine.SceneManagement.SceneManager.LoadScene(island);
         Engine.RunFrames(2);
         Assert.False(spawner.gameObject.activeSelf);
+
+        // A beach of twelve spawners where half place their crab: each keeps what it got on every visit.
+        List<ControlledEnemy> beach = new List<ControlledEnemy>();
+        ConcreteEnemy crab = enemiesStorage.concreteSceneEnemies.concreteSceneEnemies[0].concreteAreaEnemies[0].concreteEnemies[0];
+        crab.countInScene = 12;
+        crab.chanceToInstatiate = 50;
+        UnityEngine.SceneManagement.SceneManager.RegisterScene(island, () =>
+        {
+            new GameObject("Enemies").AddComponent<SceneEnemiesController>().enemiesScenesStorageSO = enemiesStorage;
+            beach.Clear();
+            for (int i = 0; i < 12; i++)
+            {
+                beach.Add(MakeControlledEnemy("Beach", new Vector3(10 * i, 0, 50)));
+            }
+        });
+        bool[] placed = null;
+        for (int visit = 0; visit < 4; visit++)
+        {
+            UnityEngine.SceneManagement.SceneManager.LoadScene(island);
+            Engine.RunFrames(2);
+            bool[] now = beach.Select(s => s.GetComponentInChildren<MobHealth>() != null).ToArray();
+            placed ??= now;
+            Assert.Equal(placed, now);
+        }
     }
 
     // ---- set-up, as the scenes and prefabs would have it ----
