@@ -63,7 +63,7 @@ public class BasicMob : MonoBehaviour
         attackSpeed = 1f;
     }
 
-    private void OnCollisionEter(Collision collision)
+    private void OnCollisionEnter(Collision collision)
     {
         if(collision.gameObject.tag.Contains("Player"))
         {
