@@ -135,7 +135,7 @@ public class EnemiesTests : GameTest
     [Fact]
     public void TheHealersSpellHealsTheEnemiesAroundIt()
     {
-        MakePlayer(new Vector3(0, 0, 7));
+        PlayerManager player = MakePlayer(new Vector3(0, 0, 7));
         EnemyController healer = MakeRespawner(Vector3.zero, 2, EnemyType.Skeleton);
         MobHealth near = MakeRespawner(new Vector3(3, 0, 0), 1).enemyTransform.GetComponent<MobHealth>();
         MobHealth far = MakeRespawner(new Vector3(-20, 0, 0), 1).enemyTransform.GetComponent<MobHealth>();
@@ -154,6 +154,11 @@ public class EnemiesTests : GameTest
         Assert.Equal(15, near.currentHP);
         Assert.Equal(5, far.currentHP);
         Assert.Equal(40, healerEnemy.GetComponent<MobHealth>().currentHP);
+
+        // The player comes within close-attack range: the healer leaves the spell.
+        player.transform.position = new Vector3(0, 0, 1);
+        Engine.RunFrame();
+        Assert.False(healerEnemy.GetComponentInChildren<Animator>().GetBool("spellAttack"));
     }
 
     [Fact]
@@ -287,7 +292,7 @@ public class EnemiesTests : GameTest
     }
 
     [Fact]
-    public void AnEnemyKilledAtAControlledSpawnerIsSavedDeadAndStaysHiddenOnTheNextVisit()
+    public void AnEnemyKilledAtAControlledSpawnerIsSavedDeadAndStaysHiddenAndAPlacedOneStaysOnTheNextVisits()
     {
         ControlledEnemy spawner = null;
         UnityEngine.SceneManagement.SceneManager.RegisterScene(island, () =>
@@ -308,6 +313,30 @@ public class EnemiesTests : GameTest
         UnityEngine.SceneManagement.SceneManager.LoadScene(island);
         Engine.RunFrames(2);
         Assert.False(spawner.gameObject.activeSelf);
+
+        // A beach of twelve spawners where half place their crab: each keeps what it got on every visit.
+        List<ControlledEnemy> beach = new List<ControlledEnemy>();
+        ConcreteEnemy crab = enemiesStorage.concreteSceneEnemies.concreteSceneEnemies[0].concreteAreaEnemies[0].concreteEnemies[0];
+        crab.countInScene = 12;
+        crab.chanceToInstatiate = 50;
+        UnityEngine.SceneManagement.SceneManager.RegisterScene(island, () =>
+        {
+            new GameObject("Enemies").AddComponent<SceneEnemiesController>().enemiesScenesStorageSO = enemiesStorage;
+            beach.Clear();
+            for (int i = 0; i < 12; i++)
+            {
+                beach.Add(MakeControlledEnemy("Beach", new Vector3(10 * i, 0, 50)));
+            }
+        });
+        bool[] placed = null;
+        for (int visit = 0; visit < 4; visit++)
+        {
+            UnityEngine.SceneManagement.SceneManager.LoadScene(island);
+            Engine.RunFrames(2);
+            bool[] now = beach.Select(s => s.GetComponentInChildren<MobHealth>() != null).ToArray();
+            placed ??= now;
+            Assert.Equal(placed, now);
+        }
     }
 
     // ---- set-up, as the scenes and prefabs would have it ----
