@@ -269,8 +269,10 @@ public class TravelController : MonoBehaviour
                                            "yyyy-MM-dd HH:mm:ss",
                                             CultureInfo.InvariantCulture);
         }
-        // Runs even when the request fails, so any timeStartTraveling value already held is kept.
-        StartCoroutine(GetTime());
+        // Runs even when the request fails, so any timeStartTraveling value already held is kept;
+        // with none held, the countdown is not started from a default DateTime.
+        if (timeStartTraveling != default(DateTime))
+            StartCoroutine(GetTime());
     }
 
     IEnumerator GetTime()

@@ -318,6 +318,20 @@ public class WorldTests : GameTest
         Engine.RunFrames(30, 1f);
         Assert.True(playerStatsSO.InTravel());
         Assert.Equal(0f, player.GetComponent<TravelController>().percentWalking);
+
+        // Back online after a restart, but the trip's start can't be fetched: it still does not end.
+        TestServer server = UseServer();
+        lock (server.State)
+        {
+            server.State.timers.Remove(("walking", localID));
+        }
+        int before = errors;
+        player.gameObject.SetActive(false);
+        player.gameObject.SetActive(true);
+        Assert.True(Await(() => errors > before));
+        Settle();
+        Engine.RunFrames(30, 1f);
+        Assert.True(playerStatsSO.InTravel());
     }
 
     // ---- 6: event islands ----
