@@ -67,7 +67,6 @@ public class IventLocation : MonoBehaviour
         locationName = name;
         raisedString = name + statusPrefix;
         cicleString = name + ciclePrefix;
-        globalMap.playerTravelToEventIslandEvent += GlobalMap_playerTravelToEventIslandEvent;
     }
     private void OnDisable()
     {
@@ -84,6 +83,7 @@ public class IventLocation : MonoBehaviour
     }
     public void OnEnable()
     {
+        globalMap.playerTravelToEventIslandEvent += GlobalMap_playerTravelToEventIslandEvent;
         //---присваиваем настройки------------
 
         locationSettings = locationsSettings.settingsList.settingList.Find(item => item.locationName == locationName);

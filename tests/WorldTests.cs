@@ -389,6 +389,14 @@ public class WorldTests : GameTest
         parts.location.PlayerLiveLoc();
         Assert.Equal((int)IventLocationStatus.Show, PlayerPrefs.GetInt(eventIsland + " - status"));
         Assert.True(Engine.RunUntil(() => !parts.icon.gameObject.activeSelf, 100));
+
+        // Switched off and on again, it still hears from the map that the player arrived there.
+        parts.location.gameObject.SetActive(false);
+        parts.location.gameObject.SetActive(true);
+        playerStatsSO.SetPrevIsland(eventIsland);
+        screen.map.Initialize();
+        Assert.Equal((int)IventLocationStatus.PlayerInLocation, PlayerPrefs.GetInt(eventIsland + " - status"));
+        Assert.True(parts.location.isPlayerOnLoc);
     }
 
     // ---- 7: zoom, off-screen marker, minimap ----
