@@ -31,9 +31,9 @@ public class MapTargeterActivator : MonoBehaviour
 
 	void Update ()
 	{
-		if (thisRenderer != null)
+		if (thisRenderer != null && isInited)
 		{
-			// The marker shows only while the object is drawn by no camera.
+			// Once Init has run, the marker shows only while the object is drawn by no camera.
 			if (thisRenderer.isVisible)
 			{
 				targeter.gameObject.SetActive (false);

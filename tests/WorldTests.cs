@@ -453,6 +453,22 @@ public class WorldTests : GameTest
         seen.isVisible = true;
         Engine.RunFrame();
         Assert.False(targeter.gameObject.activeSelf);
+
+        // A marker that waits for its Init shows nothing before it, even with its island off screen.
+        marker.SetActive(false);
+        GameObject waiting = Inactive("Waiting");
+        waiting.AddComponent<MeshRenderer>();
+        MapTargeterActivator later = waiting.AddComponent<MapTargeterActivator>();
+        later.workAfterStart = false;
+        later.targeter = targeter.transform;
+        later.target = activator.target;
+        later.targetRect = activator.targetRect;
+        waiting.SetActive(true);
+        Engine.RunFrames(2);
+        Assert.False(targeter.gameObject.activeSelf);
+        later.Init();
+        Engine.RunFrame();
+        Assert.True(targeter.gameObject.activeSelf);
     }
 
     [Fact]
