@@ -35,8 +35,8 @@ public class InterfaceCameraController : MonoBehaviour
     // Disable interface
     void OnDisable()
     {
-        // Camera.current is null outside rendering callbacks, so this restore may be skipped.
-        if(Camera.current != null)
+        // The restore needs the main camera; with none left (its scene already gone) it is skipped.
+        if(GameObject.FindGameObjectWithTag(tagMainCamera) != null)
         {
             Camera mainCam = GameObject.FindGameObjectWithTag(tagMainCamera).GetComponent<Camera>();
             // After this pair of writes only the UI layer stays visible, because the second write

@@ -570,6 +570,12 @@ public class WorldTests : GameTest
         Assert.Equal(RenderMode.ScreenSpaceOverlay, canvas.renderMode);
         Assert.Equal(-1, camera.cullingMask);
         Assert.Equal(Quaternion.Euler(50, 0, 0).eulerAngles, camera.transform.rotation.eulerAngles);
+
+        // The map again, then the interface is switched off in play: the camera gets its view back.
+        controller.ShowMapMode();
+        ui.SetActive(false);
+        Assert.Equal(Quaternion.Euler(50, 0, 0).eulerAngles, camera.transform.rotation.eulerAngles);
+        Assert.NotEqual(~(1 << LayerMask.NameToLayer("Player")), camera.cullingMask);
     }
 
     [Fact]
