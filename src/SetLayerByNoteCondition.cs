@@ -14,7 +14,7 @@ public class SetLayerByNoteCondition : MonoBehaviour
 
     void Start()
     {
-        defaultLayer = gameObject.layer;
+        defaultLayer = 1 << gameObject.layer;
         // The int argument is a count and is ignored; any change re-checks the note.
         PlayerDiary.OnDiaryItemChange += OnNotesCountChange;
         StartCoroutine(WaitForPlayer());

@@ -49,13 +49,20 @@ public class WeatherController : MonoBehaviour
             return;
         }
 
-        // Put in the order of weathersIDs, so myWeathers[i] goes with weathersIDs[i].
+        // Put in the order of weathersIDs, so myWeathers[i] goes with myIDs[i]; ids missing from
+        // the storage are left out of both.
         List<Weather> myWeathers = weathersStorage.weathers.Where(w => weathersIDs.Any(we => we.id== w.id)).OrderBy(w => weathersIDs.FindIndex(we => we.id == w.id)).ToList();
+        List<IdChance> myIDs = weathersIDs.Where(we => myWeathers.Any(w => w.id == we.id)).ToList();
+
+        if (myWeathers.Count == 0)
+        {
+            return;
+        }
 
         float maxChance = 0f;
         for (int i = 0; i < myWeathers.Count; i++)
         {
-            maxChance += weathersIDs[i].rarity;
+            maxChance += myIDs[i].rarity;
         }
 
         float randomWeather = UnityEngine.Random.Range(0f, maxChance);
@@ -64,15 +71,15 @@ public class WeatherController : MonoBehaviour
 
         for (int i = 0; i < myWeathers.Count; i++)
         {
-            if (randomWeather <= weathersIDs[i].rarity)
+            if (randomWeather <= myIDs[i].rarity)
             {
                 newPeather = i;
                 break;
             }
-            randomWeather -= weathersIDs[i].rarity;
+            randomWeather -= myIDs[i].rarity;
         }
 
-        Debug.Log(weathersIDs[newPeather].id + "_____" + myWeathers[newPeather].id);
+        Debug.Log(myIDs[newPeather].id + "_____" + myWeathers[newPeather].id);
 
         Weather myWeather = myWeathers[newPeather];
 

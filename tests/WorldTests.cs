@@ -624,6 +624,39 @@ public class WorldTests : GameTest
             }
         }
         Assert.InRange(sunny, 120, 180);
+
+        // A kind missing from the storage takes its chance with it; with none stored nothing changes.
+        weather.weathersIDs = new List<IdChance> { new IdChance { id = 7, rarity = 5 }, new IdChance { id = 1, rarity = 0 }, new IdChance { id = 2, rarity = 5 } };
+        weather.GenerateWeather();
+        Assert.Equal(Color.gray, weather.light.color);
+        weather.weathersIDs = new List<IdChance> { new IdChance { id = 7, rarity = 1 } };
+        weather.GenerateWeather();
+        Assert.Equal(Color.gray, weather.light.color);
+    }
+
+    // ---- layers ----
+
+    [Fact]
+    public void AnObjectTakesItsNotesLayerOnceTheNoteIsInTheDiaryAndKeepsItsOwnLayerOtherwise()
+    {
+        PlayerDiary diary = ScriptableObject.CreateInstance<PlayerDiary>();
+        GameObject rock = Inactive("Rock");
+        rock.layer = LayerMask.NameToLayer("Enemy");
+        SetLayerByNoteCondition condition = rock.AddComponent<SetLayerByNoteCondition>();
+        condition.openNoteID = 4;
+        condition.playerDiary = diary;
+        condition.layer = LayerMask.GetMask("Tutorial");
+        rock.SetActive(true);
+        new GameObject("Player").tag = "Player";
+        Engine.RunFrames(2);
+        Assert.Equal(LayerMask.NameToLayer("Enemy"), rock.layer);
+
+        diary.json = "{\"diaryNotes\":[{\"noteID\":4}]}";
+        diary.Load();
+        Assert.Equal(LayerMask.NameToLayer("Tutorial"), rock.layer);
+        diary.json = "{\"diaryNotes\":[]}";
+        diary.Load();
+        Assert.Equal(LayerMask.NameToLayer("Enemy"), rock.layer);
     }
 
     // ---- 8: scene exits ----
