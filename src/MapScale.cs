@@ -64,8 +64,8 @@ public class MapScale : MonoBehaviour
 
             if (_path != null)
             {
-                // The width comes from the scale before the step, so it lags by one change.
-                _path.widthMultiplier = 15 * _concreteScale.x;
+                // The width follows the scale after the step.
+                _path.widthMultiplier = 15 * (_concreteScale.x + _change);
             }
         }
     }
