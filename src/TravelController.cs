@@ -269,10 +269,8 @@ public class TravelController : MonoBehaviour
                                            "yyyy-MM-dd HH:mm:ss",
                                             CultureInfo.InvariantCulture);
         }
-        // Runs even when the request fails, so any timeStartTraveling value already held is kept;
-        // with none held, the countdown is not started from a default DateTime.
-        if (timeStartTraveling != default(DateTime))
-            StartCoroutine(GetTime());
+        // Runs even when the request fails, so any timeStartTraveling value already held is kept.
+        StartCoroutine(GetTime());
     }
 
     IEnumerator GetTime()
@@ -287,11 +285,11 @@ public class TravelController : MonoBehaviour
                                       "yyyy-MM-dd HH:mm:ss",
                                        CultureInfo.InvariantCulture);
                 // Without an active journey, only the clock is updated and no start event is
-                // raised.
+                // raised; without a start time held, the countdown is not started.
                 if (inTraveling)
                 {
                     startTravelingEvent.Raise();
-                    canTravel = true;
+                    canTravel = timeStartTraveling != default(DateTime);
                 }
             }
             catch (Exception e)
