@@ -318,6 +318,20 @@ public class WorldTests : GameTest
         Engine.RunFrames(30, 1f);
         Assert.True(playerStatsSO.InTravel());
         Assert.Equal(0f, player.GetComponent<TravelController>().percentWalking);
+
+        // Back online after a restart, but the trip's start can't be fetched: it still does not end.
+        TestServer server = UseServer();
+        lock (server.State)
+        {
+            server.State.timers.Remove(("walking", localID));
+        }
+        int before = errors;
+        player.gameObject.SetActive(false);
+        player.gameObject.SetActive(true);
+        Assert.True(Await(() => errors > before));
+        Settle();
+        Engine.RunFrames(30, 1f);
+        Assert.True(playerStatsSO.InTravel());
     }
 
     // ---- 6: event islands ----
@@ -375,6 +389,14 @@ public class WorldTests : GameTest
         parts.location.PlayerLiveLoc();
         Assert.Equal((int)IventLocationStatus.Show, PlayerPrefs.GetInt(eventIsland + " - status"));
         Assert.True(Engine.RunUntil(() => !parts.icon.gameObject.activeSelf, 100));
+
+        // Switched off and on again, it still hears from the map that the player arrived there.
+        parts.location.gameObject.SetActive(false);
+        parts.location.gameObject.SetActive(true);
+        playerStatsSO.SetPrevIsland(eventIsland);
+        screen.map.Initialize();
+        Assert.Equal((int)IventLocationStatus.PlayerInLocation, PlayerPrefs.GetInt(eventIsland + " - status"));
+        Assert.True(parts.location.isPlayerOnLoc);
     }
 
     // ---- 7: zoom, off-screen marker, minimap ----
@@ -431,6 +453,22 @@ public class WorldTests : GameTest
         seen.isVisible = true;
         Engine.RunFrame();
         Assert.False(targeter.gameObject.activeSelf);
+
+        // A marker that waits for its Init shows nothing before it, even with its island off screen.
+        marker.SetActive(false);
+        GameObject waiting = Inactive("Waiting");
+        waiting.AddComponent<MeshRenderer>();
+        MapTargeterActivator later = waiting.AddComponent<MapTargeterActivator>();
+        later.workAfterStart = false;
+        later.targeter = targeter.transform;
+        later.target = activator.target;
+        later.targetRect = activator.targetRect;
+        waiting.SetActive(true);
+        Engine.RunFrames(2);
+        Assert.False(targeter.gameObject.activeSelf);
+        later.Init();
+        Engine.RunFrame();
+        Assert.True(targeter.gameObject.activeSelf);
     }
 
     [Fact]
@@ -532,6 +570,12 @@ public class WorldTests : GameTest
         Assert.Equal(RenderMode.ScreenSpaceOverlay, canvas.renderMode);
         Assert.Equal(-1, camera.cullingMask);
         Assert.Equal(Quaternion.Euler(50, 0, 0).eulerAngles, camera.transform.rotation.eulerAngles);
+
+        // The map again, then the interface is switched off in play: the camera gets its view back.
+        controller.ShowMapMode();
+        ui.SetActive(false);
+        Assert.Equal(Quaternion.Euler(50, 0, 0).eulerAngles, camera.transform.rotation.eulerAngles);
+        Assert.NotEqual(~(1 << LayerMask.NameToLayer("Player")), camera.cullingMask);
     }
 
     [Fact]
@@ -580,6 +624,39 @@ public class WorldTests : GameTest
             }
         }
         Assert.InRange(sunny, 120, 180);
+
+        // A kind missing from the storage takes its chance with it; with none stored nothing changes.
+        weather.weathersIDs = new List<IdChance> { new IdChance { id = 7, rarity = 5 }, new IdChance { id = 1, rarity = 0 }, new IdChance { id = 2, rarity = 5 } };
+        weather.GenerateWeather();
+        Assert.Equal(Color.gray, weather.light.color);
+        weather.weathersIDs = new List<IdChance> { new IdChance { id = 7, rarity = 1 } };
+        weather.GenerateWeather();
+        Assert.Equal(Color.gray, weather.light.color);
+    }
+
+    // ---- layers ----
+
+    [Fact]
+    public void AnObjectTakesItsNotesLayerOnceTheNoteIsInTheDiaryAndKeepsItsOwnLayerOtherwise()
+    {
+        PlayerDiary diary = ScriptableObject.CreateInstance<PlayerDiary>();
+        GameObject rock = Inactive("Rock");
+        rock.layer = LayerMask.NameToLayer("Enemy");
+        SetLayerByNoteCondition condition = rock.AddComponent<SetLayerByNoteCondition>();
+        condition.openNoteID = 4;
+        condition.playerDiary = diary;
+        condition.layer = LayerMask.GetMask("Tutorial");
+        rock.SetActive(true);
+        new GameObject("Player").tag = "Player";
+        Engine.RunFrames(2);
+        Assert.Equal(LayerMask.NameToLayer("Enemy"), rock.layer);
+
+        diary.json = "{\"diaryNotes\":[{\"noteID\":4}]}";
+        diary.Load();
+        Assert.Equal(LayerMask.NameToLayer("Tutorial"), rock.layer);
+        diary.json = "{\"diaryNotes\":[]}";
+        diary.Load();
+        Assert.Equal(LayerMask.NameToLayer("Enemy"), rock.layer);
     }
 
     // ---- 8: scene exits ----
