@@ -75,7 +75,8 @@ public class CraftQueueController : MonoBehaviour
 
     public void OnApplicationFocus(bool focus)
     {
-        StartCoroutine(UploadLastTime());
+        // Only losing focus pushes the time; on regaining it the resume reads the saved one.
+        if (!focus) StartCoroutine(UploadLastTime());
     }
 
     public void OnApplicationQuit()
@@ -320,7 +321,7 @@ public class CraftQueueController : MonoBehaviour
     {
         WWW www = new WWW(urlString + "time");
         yield return www;
-        if (www.isDone)
+        if (string.IsNullOrEmpty(www.error))
         {
             // The server time must be exactly "yyyy-MM-dd HH:mm:ss"; other text throws here.
             currnetTime = 
@@ -330,6 +331,8 @@ public class CraftQueueController : MonoBehaviour
         else
         {
             Debug.Log(www.error);
+            // As for the last push time, a failed request falls back to the local clock.
+            currnetTime = DateTime.Now;
         }
 
         currnetTimeCor = null;

@@ -65,7 +65,10 @@ public class WorkbenchTimer : MonoBehaviour
         if (www.isNetworkError || www.isHttpError)
         {
             Debug.Log("Workbench is not downloaded successfully: " + www.isNetworkError + " " + www.isHttpError + " " + www.responseCode);
-            workbenchManager.Clear();
+            // Only a player with no benches saved (404) starts empty; a failed request keeps the
+            // local progress.
+            if (www.responseCode == 404)
+                workbenchManager.Clear();
         }
         else
         {

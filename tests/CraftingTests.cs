@@ -459,9 +459,19 @@ public class CraftingTests : GameTest
         }
         int before = queue.craftQueue[0].timeToCraft;
 
+        // The engine sends focus with the resume; it leaves the saved time for the resume to read.
+        Engine.SendApplicationFocus(true);
+        Until(() => false, deltaTime: 0f, seconds: 1);
         queue.OnApplicationPause(false);
-        Assert.True(Until(() => queue.craftQueue[0].timeToCraft <= before - 100, seconds: 10));
+        Assert.True(Until(() => queue.craftQueue[0].timeToCraft <= before - 100, deltaTime: 0f, seconds: 10));
 
+        Assert.InRange(queue.craftQueue[0].timeToCraft, before - 105, before - 100);
+
+        // Offline, the resume fails quietly and the craft goes on counting down.
+        SetPrivate(queue, "urlString", "http://127.0.0.1:9/api/");
+        queue.OnApplicationPause(false);
+        Until(() => logs.Any(l => l.StartsWith("Exception")), deltaTime: 0f, seconds: 1);
+        Assert.DoesNotContain(logs, l => l.StartsWith("Exception"));
         Assert.InRange(queue.craftQueue[0].timeToCraft, before - 105, before - 100);
     }
 
@@ -701,6 +711,12 @@ public class CraftingTests : GameTest
         Assert.Equal(2, saved.cellIndex);
         Assert.Equal(10, saved.itemInCraft.itemID);
         Assert.Equal(ItemInQueueType.InProgress, saved.itemInCraft.type);
+
+        // A resume while offline keeps the bench's progress.
+        GameManager.webAddress = "http://127.0.0.1:9/api/";
+        benchTimer.SendMessage("OnApplicationPause", false);
+        Assert.True(Until(() => benches.IsUpdated, seconds: 10));
+        Assert.Equal(10, benches.workbenches.Single().itemInCraft.itemID);
     }
 
     // ---- job 4: technology screen ----
