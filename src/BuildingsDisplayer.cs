@@ -110,18 +110,18 @@ public class BuildingsDisplayer : MonoBehaviour, IPointerEnterHandler, IPointerE
     }
     public void DeclineReplaceChanges()
     {
-        // An existing building is kept as is. A placed building with nothing confirmed is undone
-        // below.
-        if (currentCell == null || buildExist)
+        // An existing building is kept as is. A placed building with nothing confirmed, or a move
+        // that was not confirmed, is undone below.
+        if (currentCell == null || (buildExist && !replaceMode))
         {
             return;
         }
 
-        // Replace mode moves the building from its current cell back to the cell it was taken
-        // from.
+        // Replace mode moves the building from the cell it was last dropped on back to the cell it
+        // was taken from.
         if(replaceMode)
         {
-            shipStuff.Replace(currentCell, replacingCellStart);
+            shipStuff.Replace(replacingCellTmp, replacingCellStart);
             return;
         }
 

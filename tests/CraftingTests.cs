@@ -1239,6 +1239,7 @@ public class CraftingTests : GameTest
             built.technologyType = TechnologyType.Workbench;
             built.techLevel = 1;
             d.concreteItemsCounts[1].itemCount = 1;
+            d.shipFloors[1].floorCells[3] = new ShipCell(3, ShipCellType.Trash, TechnologyType.Trash);
         });
         Give(1, 10);
         Give(2, 10);
@@ -1272,6 +1273,17 @@ public class CraftingTests : GameTest
         Engine.RunFrame();
         Assert.NotNull(decks[1].cells[1].GetComponentInChildren<Workbench>());
         Assert.Null(decks[1].cells[0].GetComponentInChildren<Workbench>());
+
+        // A move dropped on an empty cell, then stopped by a taken one, is undone on closing.
+        mode.Replace();
+        Tap(1, 2);
+        Tap(1, 3);
+        mode.gameObject.SetActive(false);
+        Assert.Equal(ShipCellType.Item, second.cellType);
+        Assert.Equal(ShipCellType.Empty, ship.decks.shipFloors[1].floorCells[2].cellType);
+        Assert.DoesNotContain(benches.workbenches, w => w.cellIndex == 2);
+        mode.gameObject.SetActive(true);
+        Tap(1, 1);
 
         // Delete: the freed cell shows a ghost of the selected kind, which leaving build mode drops.
         mode.Delete();
