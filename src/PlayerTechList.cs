@@ -30,7 +30,8 @@ public class PlayerTechnologiesList : ScriptableObject
     public void Init(string _json)
     {
         playerTechnologies.playerTechList.Clear();
-        playerTechnologies = JsonUtility.FromJson<PlayerTechList>(_json);
+        // An empty save parses to null; the cleared list is kept and rebuilt below.
+        playerTechnologies = JsonUtility.FromJson<PlayerTechList>(_json) ?? playerTechnologies;
         if (playerTechnologies.playerTechList.Count == 0)
         {
             Create();

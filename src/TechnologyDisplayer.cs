@@ -71,6 +71,7 @@ public class TechnologyDisplayer : MonoBehaviour, IPointerClickHandler
 			// The notification stays active but fully transparent.
 			NotificationImage.color = new Color(0, 0, 0, 0);
 			notificationText.gameObject.SetActive(false);
+			lockImage.gameObject.SetActive(false);
 
 			// Both lists must be at least as long as the counts.
 			for (int i = 0; i < allStar; ++i) {

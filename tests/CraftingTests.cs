@@ -810,7 +810,10 @@ public class CraftingTests : GameTest
     [Fact]
     public void TechnologyScreenListsLearnsAndBuildsATechnology()
     {
-        MakePlayer(techCoin: 10, level: 2, more: AddTechnologies);
+        MakePlayer(techCoin: 10, level: 1, more: AddTechnologies);
+        // An empty save gives the tree's technologies, none learned.
+        techList.Init(string.Empty);
+        Assert.Equal(tree.technologies.Select(t => t.id), techList.playerTechnologies.playerTechList.Select(t => t.id));
         MakePopUp();
         Give(1, 10);
         Give(2, 10);
@@ -842,10 +845,15 @@ public class CraftingTests : GameTest
         Assert.Equal(QuestType.Build, built.questType);
         Assert.Equal(1, built.techID);
 
-        // The workbench entry moves on to its next level, with one star built.
+        // The workbench entry moves on to its next level, with one star built, locked until level 2.
         TechnologyDisplayer next = TechTile(screen, "workbench_2");
         Assert.Equal(2, next.allStar);
         Assert.Equal(1, next.buildStar);
+        Assert.True(next.lockImage.gameObject.activeSelf);
+        player.ChangePlayerLevel();
+        screen.gameObject.SetActive(false);
+        screen.gameObject.SetActive(true);
+        Assert.False(next.lockImage.gameObject.activeSelf);
         // Learned, it can be built on the built workbench_1.
         next.DisplayRecipe();
         screen.LearningSelectedObject();
