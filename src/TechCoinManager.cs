@@ -33,12 +33,11 @@ public class TechCoinManager : MonoBehaviour
     /// </summary>
     public void CheckAvailableTechCoin()
     {
+        availableToCollectTechCoin = 0;
         for (int i = 0; i < recipesStorage.Recipes.Count; i++)
         {
             if (recipesStorage.Recipes[i].Level <= playerStatsSO.playerManager.currentPlayerStats.playerCurrentLevel)
             {
-                // This adds to the current value without resetting it first, so a second call adds
-                // the same total again.
                 availableToCollectTechCoin += recipesStorage.Recipes[i].price;
             }
         }

@@ -963,6 +963,13 @@ public class CraftingTests : GameTest
         Assert.Equal(1, player.currentPlayerStats.techCoin);
         Assert.Equal(1, player.currentPlayerStats.collectedTechCoin);
         Assert.False(bush.activeSelf);
+
+        // The cap, 0.8 of the level-1 prices (6), stays when the manager is enabled again.
+        player.currentPlayerStats.collectedTechCoin = 6;
+        TechCoinManager manager = player.GetComponent<TechCoinManager>();
+        manager.enabled = false;
+        manager.enabled = true;
+        Assert.False(stats.CanCollectTechCoin());
     }
 
     // ---- job 6: ship build mode ----
