@@ -422,8 +422,8 @@ public class CraftRecipesDisplayer : MonoBehaviour
             }
 
             // Checks for free space before anything is spent, so components are never used up
-            // without somewhere to put the result.
-            if (!inventory.inventory.CanFillStack(SelectedRecipe.recipe.ItemID, countToCraft))
+            // without somewhere to put the result: a stackable craft gives InStack units a count.
+            if (!inventory.inventory.CanFillStack(SelectedRecipe.recipe.ItemID, countToCraft * ((SelectedRecipe.recipe as StackableRecipe)?.InStack ?? 1)))
             {
                 popUpController.Inventory_OnNoSpace();
                 return;

@@ -369,6 +369,21 @@ public class CraftingTests : GameTest
 
         Assert.Equal(20, Count(9));
         Assert.Equal(10, Count(1));
+
+        // Four more berries, then a full bag with room for two more: a craft of two (four berries)
+        // is refused before anything is spent.
+        for (int i = 0; i < 6; i++)
+        {
+            book.UpdateCount(false);
+        }
+        book.CraftSelectedObject();
+        Give(2, 20 * inventory.inventorySlots.Count(s => s.available && s.ItemID == InventorySlot.noItemId));
+        book.UpdateCount(false);
+        book.UpdateCount(false);
+        book.CraftSelectedObject();
+        Assert.Equal("_no_space", PopUpShown());
+        Assert.Equal(6, Count(1));
+        Assert.Equal(28, Count(9));
     }
 
     // ---- job 2: craft queue ----
