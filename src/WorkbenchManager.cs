@@ -37,8 +37,13 @@ public class WorkbenchManager : ScriptableObject
 
     public void Replace(int _floor, int _cellOld, int _cellNew)
     {
-        // Moves a bench's record to a new cell on the same floor; the match ignores tech type.
-        workbenches.FirstOrDefault(someItem => someItem.floorIndex == _floor && someItem.cellIndex == _cellOld).cellIndex = _cellNew;
+        // Moves a bench's record to a new cell on the same floor; the match ignores tech type. A
+        // bench not yet queried has no record to move.
+        var indexer = workbenches.FirstOrDefault(someItem => someItem.floorIndex == _floor && someItem.cellIndex == _cellOld);
+        if (indexer != null)
+        {
+            indexer.cellIndex = _cellNew;
+        }
     }
 
     public ItemInCraft GetItemInCraft(int _floorIndex, int _cellIndex, TechnologyType _techType)
