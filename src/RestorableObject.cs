@@ -211,6 +211,7 @@ public class RestorableObject : MonoBehaviour
                             }
                             BottomItems[i].ValuesChanged();
                             incomingSlot.ValuesChanged();
+                            Inventory.SendItemEvent(info);
                         }
                     }
                 }
@@ -268,6 +269,7 @@ public class RestorableObject : MonoBehaviour
 
                         incomingSlot.CurrentCount -= difference;
                     }
+                    Inventory.SendItemEvent(info);
                     SaveData();
                 }
             }
