@@ -369,6 +369,21 @@ public class CraftingTests : GameTest
 
         Assert.Equal(20, Count(9));
         Assert.Equal(10, Count(1));
+
+        // Four more berries, then a full bag with room for two more: a craft of two (four berries)
+        // is refused before anything is spent.
+        for (int i = 0; i < 6; i++)
+        {
+            book.UpdateCount(false);
+        }
+        book.CraftSelectedObject();
+        Give(2, 20 * inventory.inventorySlots.Count(s => s.available && s.ItemID == InventorySlot.noItemId));
+        book.UpdateCount(false);
+        book.UpdateCount(false);
+        book.CraftSelectedObject();
+        Assert.Equal("_no_space", PopUpShown());
+        Assert.Equal(6, Count(1));
+        Assert.Equal(28, Count(9));
     }
 
     // ---- job 2: craft queue ----
@@ -459,9 +474,19 @@ public class CraftingTests : GameTest
         }
         int before = queue.craftQueue[0].timeToCraft;
 
+        // The engine sends focus with the resume; it leaves the saved time for the resume to read.
+        Engine.SendApplicationFocus(true);
+        Until(() => false, deltaTime: 0f, seconds: 1);
         queue.OnApplicationPause(false);
-        Assert.True(Until(() => queue.craftQueue[0].timeToCraft <= before - 100, seconds: 10));
+        Assert.True(Until(() => queue.craftQueue[0].timeToCraft <= before - 100, deltaTime: 0f, seconds: 10));
 
+        Assert.InRange(queue.craftQueue[0].timeToCraft, before - 105, before - 100);
+
+        // Offline, the resume fails quietly and the craft goes on counting down.
+        SetPrivate(queue, "urlString", "http://127.0.0.1:9/api/");
+        queue.OnApplicationPause(false);
+        Until(() => logs.Any(l => l.StartsWith("Exception")), deltaTime: 0f, seconds: 1);
+        Assert.DoesNotContain(logs, l => l.StartsWith("Exception"));
         Assert.InRange(queue.craftQueue[0].timeToCraft, before - 105, before - 100);
     }
 
@@ -701,6 +726,12 @@ public class CraftingTests : GameTest
         Assert.Equal(2, saved.cellIndex);
         Assert.Equal(10, saved.itemInCraft.itemID);
         Assert.Equal(ItemInQueueType.InProgress, saved.itemInCraft.type);
+
+        // A resume while offline keeps the bench's progress.
+        GameManager.webAddress = "http://127.0.0.1:9/api/";
+        benchTimer.SendMessage("OnApplicationPause", false);
+        Assert.True(Until(() => benches.IsUpdated, seconds: 10));
+        Assert.Equal(10, benches.workbenches.Single().itemInCraft.itemID);
     }
 
     // ---- job 4: technology screen ----
@@ -794,7 +825,10 @@ public class CraftingTests : GameTest
     [Fact]
     public void TechnologyScreenListsLearnsAndBuildsATechnology()
     {
-        MakePlayer(techCoin: 10, level: 2, more: AddTechnologies);
+        MakePlayer(techCoin: 10, level: 1, more: AddTechnologies);
+        // An empty save gives the tree's technologies, none learned.
+        techList.Init(string.Empty);
+        Assert.Equal(tree.technologies.Select(t => t.id), techList.playerTechnologies.playerTechList.Select(t => t.id));
         MakePopUp();
         Give(1, 10);
         Give(2, 10);
@@ -826,10 +860,15 @@ public class CraftingTests : GameTest
         Assert.Equal(QuestType.Build, built.questType);
         Assert.Equal(1, built.techID);
 
-        // The workbench entry moves on to its next level, with one star built.
+        // The workbench entry moves on to its next level, with one star built, locked until level 2.
         TechnologyDisplayer next = TechTile(screen, "workbench_2");
         Assert.Equal(2, next.allStar);
         Assert.Equal(1, next.buildStar);
+        Assert.True(next.lockImage.gameObject.activeSelf);
+        player.ChangePlayerLevel();
+        screen.gameObject.SetActive(false);
+        screen.gameObject.SetActive(true);
+        Assert.False(next.lockImage.gameObject.activeSelf);
         // Learned, it can be built on the built workbench_1.
         next.DisplayRecipe();
         screen.LearningSelectedObject();
@@ -939,6 +978,13 @@ public class CraftingTests : GameTest
         Assert.Equal(1, player.currentPlayerStats.techCoin);
         Assert.Equal(1, player.currentPlayerStats.collectedTechCoin);
         Assert.False(bush.activeSelf);
+
+        // The cap, 0.8 of the level-1 prices (6), stays when the manager is enabled again.
+        player.currentPlayerStats.collectedTechCoin = 6;
+        TechCoinManager manager = player.GetComponent<TechCoinManager>();
+        manager.enabled = false;
+        manager.enabled = true;
+        Assert.False(stats.CanCollectTechCoin());
     }
 
     // ---- job 6: ship build mode ----
@@ -1223,6 +1269,7 @@ public class CraftingTests : GameTest
             built.technologyType = TechnologyType.Workbench;
             built.techLevel = 1;
             d.concreteItemsCounts[1].itemCount = 1;
+            d.shipFloors[1].floorCells[3] = new ShipCell(3, ShipCellType.Trash, TechnologyType.Trash);
         });
         Give(1, 10);
         Give(2, 10);
@@ -1256,6 +1303,17 @@ public class CraftingTests : GameTest
         Engine.RunFrame();
         Assert.NotNull(decks[1].cells[1].GetComponentInChildren<Workbench>());
         Assert.Null(decks[1].cells[0].GetComponentInChildren<Workbench>());
+
+        // A move dropped on an empty cell, then stopped by a taken one, is undone on closing.
+        mode.Replace();
+        Tap(1, 2);
+        Tap(1, 3);
+        mode.gameObject.SetActive(false);
+        Assert.Equal(ShipCellType.Item, second.cellType);
+        Assert.Equal(ShipCellType.Empty, ship.decks.shipFloors[1].floorCells[2].cellType);
+        Assert.DoesNotContain(benches.workbenches, w => w.cellIndex == 2);
+        mode.gameObject.SetActive(true);
+        Tap(1, 1);
 
         // Delete: the freed cell shows a ghost of the selected kind, which leaving build mode drops.
         mode.Delete();
