@@ -467,6 +467,9 @@ public class CraftingTests : GameTest
         string id = player.currentPlayerStats.localID;
         queue.AddToCraft(10, 500, 1);
         Engine.RunUntil(() => queue.craftQueue[0].type == ItemInQueueType.InProgress);
+        // The start's own recalculation ends before the timer is pushed, so it takes nothing off.
+        FieldInfo lastTime = typeof(CraftQueueController).GetField("LastTimeCor", BindingFlags.Instance | BindingFlags.NonPublic);
+        Assert.True(Until(() => lastTime.GetValue(queue) == null, deltaTime: 0f));
         // The craft timer was last pushed 100 seconds ago.
         using (var form = new System.Net.Http.FormUrlEncodedContent(new Dictionary<string, string> { ["localID"] = id, ["seconds"] = "100" }))
         {
