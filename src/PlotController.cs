@@ -30,6 +30,7 @@ public class PlotController : MonoBehaviour
     void Awake()
     {
         playerRewards = GetComponent<PlayerRewards>();
+        playerQuestsController = GetComponent<PlayerQuestsController>();
         // Inventory events and enemy-death events all go through OnEventCall to update quest
         // progress.
         inventory.questEvent += OnEventCall;
@@ -191,7 +192,6 @@ public class PlotController : MonoBehaviour
     public void GetReward()
     {
         if (!currentQuest.IsDone) return;
-        // playerQuestsController is never assigned in this class.
         playerQuestsController.starQuest.progress += currentQuest.quest.starPoints;
 
       playerRewards.AddReward(currentQuest.quest.rewardID);

@@ -441,8 +441,17 @@ public class QuestsTests : GameTest
         Assert.False(dialog.otherspeakerBubble.gameObject.activeSelf);
         dialog.OnContinueButtonPress();
         Assert.Equal("EN dialog_parrot_bye text", dialog.otherSpeakerText.text);
+        // Pressed before the parrot's slide-out ended: the parrot comes back and stays.
+        Engine.RunFrames(40);
+        Assert.True(dialog.otherspeakerBubble.gameObject.activeSelf);
+        Assert.True(dialog.otherSpeakerImage.gameObject.activeSelf);
         dialog.OnContinueButtonPress();
         Assert.False(dialog.gameObject.activeSelf);
+
+        // Claiming it adds its star points to the daily star quest; it was the last story quest.
+        plot.GetReward();
+        Assert.Equal(5, daily.starQuest.progress);
+        Assert.Equal(-1, plot.currentQuest.QuestID);
     }
 
     // ---- job 7: the main tutorial ----
