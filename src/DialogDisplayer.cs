@@ -82,12 +82,14 @@ public class DialogDisplayer : MonoBehaviour
     public void ShowPlayer()
     {
         // If the portrait is already shown, the slide-in is skipped so consecutive player lines
-        // don't restart the tween.
-        if (playerImage.gameObject.active)
+        // don't restart the tween. A portrait still sliding out has its bubble off already; its
+        // hide tween is killed so its completion can't turn the portrait off again.
+        if (playerBubble.gameObject.activeSelf)
             return;
         playerBubble.gameObject.SetActive(true);
         playerImage.gameObject.SetActive(true);
         RectTransform rect = playerImage.transform as RectTransform;
+        rect.DOKill();
         Debug.Log("Player pos showing at " + -(rect.rect.width + 127));
         // Slides the portrait to minus its width plus 127; the log above prints a different value
         // because of its extra brackets.
@@ -108,12 +110,13 @@ public class DialogDisplayer : MonoBehaviour
     
     public void ShowOhterSpeaker()
     {
-        if (otherSpeakerImage.gameObject.active)
+        if (otherspeakerBubble.gameObject.activeSelf)
             return;
 
         otherspeakerBubble.gameObject.SetActive(true);
         otherSpeakerImage.gameObject.SetActive(true);
         RectTransform rect = otherSpeakerImage.transform as RectTransform;
+        rect.DOKill();
         // The other speaker slides in to half its width left of the anchor, and in
         // HideOtherSpeaker out to a full width left.
         rect.DOAnchorPosX(-rect.rect.width / 2, ShowTime);
