@@ -380,18 +380,22 @@ public class PlayerQuestsController : MonoBehaviour
     }
     #endregion
     /// <summary>
-    /// Adds star points and one chest, then clears the slot, or rolls a new quest if this was the
-    /// star quest; the following rescan can complete new learn, build or restore quests at once.
+    /// Adds star points and one chest (none for a rewardID with no entry), then clears the slot, or
+    /// rolls a new quest if this was the star quest; the following rescan can complete new learn,
+    /// build or restore quests at once.
     /// </summary>
     public void GetRewardOfSpecificQuest(QuestController quest)
     {
         // Undone quests give nothing, so a repeated call on a cleared slot is ignored.
         if (!quest.IsDone) return;
         starQuest.progress += quest.quest.starPoints;
-        string reward = rewardsStorage.rewards.FirstOrDefault(r=>r.id == quest.quest.rewardID).name;
-        shoppingManager.AddChest(reward, false, 1);
+        string reward = rewardsStorage.rewards.FirstOrDefault(r=>r.id == quest.quest.rewardID)?.name;
+        if (reward != null)
+        {
+            shoppingManager.AddChest(reward, false, 1);
 
-        LocReporter.Chests(reward, ChestStatus.collect.ToString(), ChestSource.quest.ToString(), quest.QuestName);
+            LocReporter.Chests(reward, ChestStatus.collect.ToString(), ChestSource.quest.ToString(), quest.QuestName);
+        }
         LocReporter.Quests(quest.QuestName, QuestStatus.completed.ToString());
         bool isStarQuest = quest.quest.GetType() == typeof(StarPointsQuest);
         if (isStarQuest)

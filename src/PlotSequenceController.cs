@@ -323,7 +323,8 @@ public class PlotSequenceController : MonoBehaviour
     }
 
     /// <summary>
-    /// The reward is looked up by rewardID and added as one chest through the shopping manager.
+    /// The reward is looked up by rewardID and added as one chest through the shopping manager; a
+    /// rewardID with no entry gives no chest.
     /// </summary>
     public void GetReward()
     {
@@ -332,9 +333,12 @@ public class PlotSequenceController : MonoBehaviour
         //get reward 
         int questID = currentQuest.quest.questID;
         Quest newQuest = null;
-        string reward = rewardsStorage.rewards.FirstOrDefault(r => r.id == currentQuest.quest.rewardID).name;
-        LocReporter.Chests(reward, ChestStatus.collect.ToString(), ChestSource.quest.ToString(), currentQuest.QuestName);
-        shoppingManager.AddChest(reward, false, 1);
+        string reward = rewardsStorage.rewards.FirstOrDefault(r => r.id == currentQuest.quest.rewardID)?.name;
+        if (reward != null)
+        {
+            LocReporter.Chests(reward, ChestStatus.collect.ToString(), ChestSource.quest.ToString(), currentQuest.QuestName);
+            shoppingManager.AddChest(reward, false, 1);
+        }
 
         if (newQuest == null)
         {

@@ -410,6 +410,18 @@ public class QuestsTests : GameTest
         Engine.RunFrames(10);
         Assert.Equal(storyCollectQuest, story.currentQuest.QuestID);
         Assert.Empty(cloud.cloudItems.cloudItems);
+
+        // A reward id that no chest has: the done quest shows the plain frame and claiming it
+        // sends no chest but moves the story on.
+        story.currentQuest.quest.rewardID = 99;
+        Give(stoneId, 3);
+        PlotSequenceDisplayer journal = MakeJournal();
+        Assert.Same(journal.defaultIconForQuests, JournalCards(journal)[0].highlightIfDone.sprite);
+        JournalCards(journal)[0].OnPointerClick(null);
+        Engine.RunFrames(10);
+        Assert.Equal(storyKillQuest, story.currentQuest.QuestID);
+        Assert.Equal(new[] { storyKillQuest, storyFindNoteQuest }, JournalCards(journal).Select(c => c.quest.QuestID));
+        Assert.Empty(cloud.cloudItems.cloudItems);
     }
 
     // ---- job 6: dialogs ----
