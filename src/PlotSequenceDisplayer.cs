@@ -150,11 +150,13 @@ public class PlotSequenceDisplayer : MonoBehaviour
     }
 
     /// <summary>
-    /// The id is a reward id; an unknown id leaves reward null.
+    /// The id is a reward id; an unknown id gets the default icon.
     /// </summary>
     public Sprite GetReadyHighlight(int id)
     {
         RewardContainter reward = rewards.rewards.FirstOrDefault(r => r.id == id);
+        if (reward == null)
+            return defaultIconForQuests;
         switch (reward.chest)
         {
             case RewardChestType.CommonBox:

@@ -246,11 +246,11 @@ public class QuestsControllerDisplayer : MonoBehaviour
 
     /// <summary>
     /// Picks the highlight frame from the chest type of the reward with this id; any type not
-    /// listed gets the default icon.
+    /// listed gets the default icon, as does an id with no reward.
     /// </summary>
     public Sprite GetReadyHighlight(int id)
     {
-        var chestType = rewards.rewards.FirstOrDefault(r => r.id == id).chest;
+        var chestType = rewards.rewards.FirstOrDefault(r => r.id == id)?.chest;
         switch (chestType)
         {
             case RewardChestType.CommonBox:

@@ -56,9 +56,9 @@ public class SpriteAtlasContainer : ScriptableObject {
         return boxes.GetSprite(name);
     }
     public Sprite GetBoxSprite(int id) {
-        // Throws when no reward has this id, since FirstOrDefault then yields null.
-        string name = rewardsStorage.rewards.FirstOrDefault(rew => rew.id == id).name.ToString();
-        return boxes.GetSprite(name);
+        // No sprite when no reward has this id.
+        string name = rewardsStorage.rewards.FirstOrDefault(rew => rew.id == id)?.name;
+        return name == null ? null : boxes.GetSprite(name);
     }
     public Sprite GetRestoreObjectSprite(string name) {
         return restoreObjects.GetSprite(name);
