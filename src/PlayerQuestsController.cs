@@ -250,8 +250,8 @@ public class PlayerQuestsController : MonoBehaviour
     }
 
     /// <summary>
-    /// Learn quests are always completed here, whatever the player has learned; build and restore
-    /// quests are completed only when their target already exists.
+    /// Learn quests are completed only when their technology is learned or built, build and restore
+    /// quests only when their target already exists.
     /// </summary>
     public void CheckReadyOrLearnedBuilds()
     {
@@ -261,7 +261,9 @@ public class PlayerQuestsController : MonoBehaviour
             if (controller.quest == null) continue;
             if (controller.quest.GetType() == typeof(LearnTechnologyQuest))
             {
-                controller.CompleteQuest();
+                int _tec = ((LearnTechnologyQuest)controller.quest).technologyID;
+                if (technologies.DoYouHaveThisLearning(_tec) || technologies.DoYouHaveThisBuilding(_tec))
+                    controller.CompleteQuest();
                 Debug.Log("You know what");
             }
             else if (controller.quest.GetType() == typeof(BuildTechnologyQuest))

@@ -279,6 +279,10 @@ public class QuestsTests : GameTest
     [Fact]
     public void EventsOfOtherTargetsOrOtherKindsLeaveTheQuestsAlone()
     {
+        dailyQuests.QuestsDataList.Add(new QuestStorage.QuestData { Type = "LearnTechnologyQuest", Name = "learn_workbench",
+            Data = "{\"questID\":6,\"countToDo\":1,\"starPoints\":5,\"rewardID\":0,\"level\":1,\"technologyID\":1}" });
+        dailyQuests.LoadData();
+        PostDailyQuests(new[] { (collectWoodQuest, 0), (6, 0), (killCrabsQuest, 0) }, 10, 0);
         MakeWorld();
         Give(stoneId, 5);
         daily.OnEventCall(this, new KillQuestEventArgs(1, QuestType.Kill, EnemyType.Wolf));
@@ -286,6 +290,15 @@ public class QuestsTests : GameTest
         Assert.All(daily.quests, q => Assert.Equal(0, q.progress));
         daily.OnEventCall(this, new KillQuestEventArgs(2, QuestType.Kill, EnemyType.Crab));
         Assert.Equal(2, daily.quests.First(q => q.QuestID == killCrabsQuest).progress);
+
+        // Claiming a reward completes a learn quest only once its technology is learned.
+        Give(woodId, 10);
+        daily.GetRewardOfSpecificQuest(daily.quests[0]);
+        Assert.False(daily.quests.First(q => q.QuestID == 6).IsDone);
+        Assert.True(player.GetComponent<PlayerTechnologies>().LearnTechnologie(1));
+        daily.OnEventCall(this, new KillQuestEventArgs(1, QuestType.Kill, EnemyType.Crab));
+        daily.GetRewardOfSpecificQuest(daily.quests.First(q => q.QuestID == killCrabsQuest));
+        Assert.True(daily.quests.Single().IsDone);
     }
 
     // ---- job 9: notifications ----
