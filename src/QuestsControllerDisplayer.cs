@@ -71,6 +71,17 @@ public class QuestsControllerDisplayer : MonoBehaviour
         SetPlotQuest();
     }
 
+    private void OnDestroy()
+    {
+        // The quest controllers outlive the panel, so its handlers go with it.
+        plotController.OnQuestChangeEvent -= OnQuestChange;
+        if (playerQuests.playerQuests == null)
+            return;
+        playerQuests.playerQuests.updateTimer -= ShowTimeToEnd;
+        playerQuests.playerQuests.allQuestsChanged -= ResetQuests;
+        playerQuests.playerQuests.OnQuestChangeEvent -= OnQuestChange;
+    }
+
     public void SetQuests()
     {
         StartCoroutine(SetPannel());
@@ -78,8 +89,8 @@ public class QuestsControllerDisplayer : MonoBehaviour
     
     /// <summary>
     /// Polls every 0.1 s until both the quest data and its star quest exist, then subscribes and
-    /// builds the panel. Each call adds the handlers again, so calling SetQuests again leads to
-    /// repeated callbacks.
+    /// builds the panel. Each call removes the handlers before adding them, so calling SetQuests
+    /// again leaves one of each.
     /// </summary>
     public IEnumerator SetPannel()
     {
@@ -87,17 +98,23 @@ public class QuestsControllerDisplayer : MonoBehaviour
         {
             yield return new WaitForSeconds(0.1f);
         }
+        playerQuests.playerQuests.updateTimer -= ShowTimeToEnd;
         playerQuests.playerQuests.updateTimer += ShowTimeToEnd;
+        playerQuests.playerQuests.allQuestsChanged -= ResetQuests;
         playerQuests.playerQuests.allQuestsChanged += ResetQuests;
         SetStarQuest();
         SetDailyQuest();
         // Forces layout now so the star entry is sized correctly in the same frame it is added.
         LayoutRebuilder.ForceRebuildLayoutImmediate((RectTransform) starContainer);
+         playerQuests.playerQuests.OnQuestChangeEvent -= OnQuestChange;
          playerQuests.playerQuests.OnQuestChangeEvent += OnQuestChange;
     }
     
     public void SetStarQuest()
     {
+        // A panel built again replaces its star entry.
+        if (starQuestDisplayer != null)
+            Destroy(starQuestDisplayer.gameObject);
         var star = Instantiate(starQuestDisplayerPrefab, starContainer);
         starQuestDisplayer = star.GetComponent<StarQuestDisplayer>();
         starQuestDisplayer.quest = playerQuests.playerQuests.starQuest;

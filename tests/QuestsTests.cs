@@ -155,8 +155,12 @@ public class QuestsTests : GameTest
         MakeWorld();
         QuestsControllerDisplayer panel = MakeQuestsPanel();
         Assert.True(Until(() => DailyCards(panel).Count == 3));
+        // Building the panel again keeps one entry per quest.
+        panel.SetQuests();
         Give(woodId, 10);
         Engine.RunFrame();
+        Assert.Equal(3, DailyCards(panel).Count);
+        Assert.Single(panel.starContainer.GetComponentsInChildren<StarQuestDisplayer>());
 
         QuestDisplayer card = DailyCards(panel).First(c => c.quest.QuestID == collectWoodQuest);
         Assert.Equal("EN " + QuestDisplayer.doneString, card.progressText.text);
@@ -193,6 +197,14 @@ public class QuestsTests : GameTest
         Assert.Equal("EpicBox", cloud.cloudItems.cloudItems[0].imageName);
         Assert.IsType<StarPointsQuest>(daily.starQuest.quest);
         Assert.Equal(0, daily.starQuest.progress);
+
+        // The panel goes with its scene; later quest changes no longer reach it.
+        UnityEngine.Object.Destroy(panel.gameObject);
+        Engine.RunFrame();
+        Give(woodId, 10);
+        Engine.RunFrame();
+        Assert.Empty(UnityEngine.Object.FindObjectsOfType<QuestDisplayer>());
+        Assert.DoesNotContain(logs, l => l.StartsWith("Exception"));
     }
 
     // ---- job 3: re-rolling a daily quest ----
