@@ -44,8 +44,8 @@ public class EventSequence : MonoBehaviour
 
 	private void StartSequence(IEnumerable<SequenceCommand> commands)
 	{
-		// Starting a new sequence replaces the queue; a running coroutine keeps draining the new
-		// queue too.
+		// Starting a new sequence replaces the queue and stops the running one.
+		StopAllCoroutines();
 		CommandsQueue = new Queue<SequenceCommand>(commands);
 		InProgress = true;
 		StartCoroutine(SequenceCoroutine());

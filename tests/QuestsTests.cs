@@ -501,9 +501,17 @@ public class QuestsTests : GameTest
         TutorialController tutorial = MakeTutorial(prefs);
         Engine.RunFrames(3);
         Assert.Equal(new[] { "JoystickStep" }, Shown());
+        // A hide started while the step's show still runs takes its place.
+        List<string> fired = new List<string>();
+        EventSequence joystick = UnityEngine.Object.FindObjectOfType<EventSequence>();
+        SetPrivate(joystick, "ShowSequence", new[] { Command(1, () => fired.Add("show")) });
+        SetPrivate(joystick, "HideSequence", new[] { Command(0, () => fired.Add("hide")) });
+        joystick.StartShowSequence();
+        Engine.RunFrame();
 
         Tap("JoystickButton");
-        Engine.RunFrames(3);
+        Engine.RunFrames(40);
+        Assert.Equal(new[] { "hide" }, fired);
         Tap("TakeButton");
         Engine.RunFrames(3);
         Assert.Equal(new[] { "JoystickStep", "TakeStep", "TakeAllStep" }, Shown());
@@ -978,6 +986,13 @@ public class QuestsTests : GameTest
         SetPrivate(step.sequencePrefab, "ShowSequence", new EventSequence.SequenceCommand[0]);
         SetPrivate(step.sequencePrefab, "HideSequence", new EventSequence.SequenceCommand[0]);
         return step;
+    }
+
+    static EventSequence.SequenceCommand Command(float delay, UnityEngine.Events.UnityAction action)
+    {
+        EventSequence.SequenceCommand command = new EventSequence.SequenceCommand { Delay = delay, Event = new UnityEngine.Events.UnityEvent() };
+        command.Event.AddListener(action);
+        return command;
     }
 
     /// <summary>
