@@ -51,9 +51,11 @@ public class MiniTutorialUI : MonoBehaviour
 
     private void OnDisable()
     {
-        // Stops any pulse mid-way, so a button can be left at a partial scale until its deactivate
-        // event resets it.
+        // Stops any pulse mid-way and puts both buttons back at rest, as their deactivate events
+        // would, so an alarm that activates after the next enable pulses again.
         StopAllCoroutines();
+        MiniTutorial_deactivateResourceAlarm(this, null);
+        MiniTutorial_deactivateEnemyAlarm(this, null);
 
         MiniTutorial.activateEnemyAlarm -= MiniTutorial_activateEnemyAlarm;
         MiniTutorial.deactivateEnemyAlarm -= MiniTutorial_deactivateEnemyAlarm;

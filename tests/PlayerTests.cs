@@ -432,6 +432,9 @@ public class PlayerTests : GameTest
         EventHandler off = (sender, args) => hints.Add("off");
         MiniTutorial.activateResourceAlarm += on;
         MiniTutorial.deactivateResourceAlarm += off;
+        MiniTutorialUI hint = new GameObject("Hints").AddComponent<MiniTutorialUI>();
+        hint.resourceButton = new GameObject("Take").transform;
+        hint.enemyButton = new GameObject("Attack").transform;
         try
         {
             // The overlay shows the share of health lost.
@@ -453,6 +456,14 @@ public class PlayerTests : GameTest
                 CollectableGameObject tree = MakeResource("Tree", new Vector3(2, 0, 0), InstrumentType.Hand, 1, 0, "tree");
                 Assert.True(Engine.RunUntil(() => detector.currentResource == tree.transform, 10));
                 Assert.Equal(i < 2, hints.Contains("on"));
+                if (i == 0)
+                {
+                    // Its button pulses, and again after the hints were off mid-pulse.
+                    Engine.RunFrames(5);
+                    hint.gameObject.SetActive(false);
+                    hint.gameObject.SetActive(true);
+                    Assert.True(Engine.RunUntil(() => hint.resourceButton.localScale.x == hint.scaleMultiplierMin, 60));
+                }
                 player.GetComponent<PlayerStateController>().currentResource = tree.transform;
                 player.GetComponentInChildren<PlayerAnimationsEvents>().TakeResource();
                 Assert.Equal("off", hints.Last());
@@ -463,6 +474,7 @@ public class PlayerTests : GameTest
         {
             MiniTutorial.activateResourceAlarm -= on;
             MiniTutorial.deactivateResourceAlarm -= off;
+            hint.gameObject.SetActive(false);
         }
         Assert.Equal(3, counters.resourceCollected);
         Assert.Equal(3, PlayerPrefs.GetInt(counters.resourceCollectedString));
