@@ -243,7 +243,7 @@ public class NotificationSystem : MonoBehaviour
             break;
 
             case NotificationType.WeaponBroke:
-                text = localizationDictionary.GetLocalizedValueName(messageWeaponBroke, "not localized");
+                text = localizationDictionary.GetLocalizedValueName(messageWeaponBroke, "not localized") + " " + localizationDictionary.GetLocalizedValueName(text, "not localized");
                 currentSprite = weaponBrokeSprite;
                 SendMessage();
             break;
