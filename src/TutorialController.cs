@@ -431,6 +431,7 @@ public class TutorialController : MonoBehaviour
     public void RestartTutorial()
     {
         DeleteTutorialData();
+        tutorialData = new TutorialSaveData(TutorialStep.HighlightJoystick, TutorialStage.Joystick, false);
         TryShowStep(TutorialStep.HighlightJoystick);
     }
     [ContextMenu("PlayStep")]
