@@ -419,7 +419,7 @@ public class ItemsTests : GameTest
     public void DurabilityWearsAndItemsBreakAtZero()
     {
         MakePlayer();
-        Transform notices = MakeNotifications("Your weapon is broken - ", "Weapon broken", "Your equipement is broken - ", "Broken:", "leather_helmet", "Leather helmet");
+        Transform notices = MakeNotifications("Your weapon is broken - ", "Weapon broken:", "spear", "Spear", "Your equipement is broken - ", "Broken:", "leather_helmet", "Leather helmet");
         Fill(inventory.inventorySlots[0], Spear, 1, 4);
         Fill(inventory.inventorySlots[1], Helmet, 1, 6);
         inventory.inventorySlots[0].MergeSlots(EquipmentSlot(InventorySlotType.Weapon));
@@ -438,7 +438,7 @@ public class ItemsTests : GameTest
         Assert.Equal(attackWithSpear - 10, playerManager.currentPlayerStats.playerCurrentAttackPower);
         Assert.Equal(0, playerManager.currentPlayerStats.playerCurrentArmor);
         Assert.True(model.Find("Hair").gameObject.activeSelf);
-        Assert.Equal(new[] { "Weapon broken", "Broken: Leather helmet" }, Notices(notices));
+        Assert.Equal(new[] { "Weapon broken: Spear", "Broken: Leather helmet" }, Notices(notices));
     }
 
     // 8. Death drops everything into the body loot, which is saved with the place of death and
