@@ -250,8 +250,8 @@ public class PlayerQuestsController : MonoBehaviour
     }
 
     /// <summary>
-    /// Learn quests are always completed here, whatever the player has learned; build and restore
-    /// quests are completed only when their target already exists.
+    /// Learn quests are completed only when their technology is learned or built, build and restore
+    /// quests only when their target already exists.
     /// </summary>
     public void CheckReadyOrLearnedBuilds()
     {
@@ -261,7 +261,9 @@ public class PlayerQuestsController : MonoBehaviour
             if (controller.quest == null) continue;
             if (controller.quest.GetType() == typeof(LearnTechnologyQuest))
             {
-                controller.CompleteQuest();
+                int _tec = ((LearnTechnologyQuest)controller.quest).technologyID;
+                if (technologies.DoYouHaveThisLearning(_tec) || technologies.DoYouHaveThisBuilding(_tec))
+                    controller.CompleteQuest();
                 Debug.Log("You know what");
             }
             else if (controller.quest.GetType() == typeof(BuildTechnologyQuest))
@@ -380,18 +382,22 @@ public class PlayerQuestsController : MonoBehaviour
     }
     #endregion
     /// <summary>
-    /// Adds star points and one chest, then clears the slot, or rolls a new quest if this was the
-    /// star quest; the following rescan can complete new learn, build or restore quests at once.
+    /// Adds star points and one chest (none for a rewardID with no entry), then clears the slot, or
+    /// rolls a new quest if this was the star quest; the following rescan can complete new learn,
+    /// build or restore quests at once.
     /// </summary>
     public void GetRewardOfSpecificQuest(QuestController quest)
     {
         // Undone quests give nothing, so a repeated call on a cleared slot is ignored.
         if (!quest.IsDone) return;
         starQuest.progress += quest.quest.starPoints;
-        string reward = rewardsStorage.rewards.FirstOrDefault(r=>r.id == quest.quest.rewardID).name;
-        shoppingManager.AddChest(reward, false, 1);
+        string reward = rewardsStorage.rewards.FirstOrDefault(r=>r.id == quest.quest.rewardID)?.name;
+        if (reward != null)
+        {
+            shoppingManager.AddChest(reward, false, 1);
 
-        LocReporter.Chests(reward, ChestStatus.collect.ToString(), ChestSource.quest.ToString(), quest.QuestName);
+            LocReporter.Chests(reward, ChestStatus.collect.ToString(), ChestSource.quest.ToString(), quest.QuestName);
+        }
         LocReporter.Quests(quest.QuestName, QuestStatus.completed.ToString());
         bool isStarQuest = quest.quest.GetType() == typeof(StarPointsQuest);
         if (isStarQuest)

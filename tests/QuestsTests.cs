@@ -155,8 +155,12 @@ public class QuestsTests : GameTest
         MakeWorld();
         QuestsControllerDisplayer panel = MakeQuestsPanel();
         Assert.True(Until(() => DailyCards(panel).Count == 3));
+        // Building the panel again keeps one entry per quest.
+        panel.SetQuests();
         Give(woodId, 10);
         Engine.RunFrame();
+        Assert.Equal(3, DailyCards(panel).Count);
+        Assert.Single(panel.starContainer.GetComponentsInChildren<StarQuestDisplayer>());
 
         QuestDisplayer card = DailyCards(panel).First(c => c.quest.QuestID == collectWoodQuest);
         Assert.Equal("EN " + QuestDisplayer.doneString, card.progressText.text);
@@ -193,6 +197,14 @@ public class QuestsTests : GameTest
         Assert.Equal("EpicBox", cloud.cloudItems.cloudItems[0].imageName);
         Assert.IsType<StarPointsQuest>(daily.starQuest.quest);
         Assert.Equal(0, daily.starQuest.progress);
+
+        // The panel goes with its scene; later quest changes no longer reach it.
+        UnityEngine.Object.Destroy(panel.gameObject);
+        Engine.RunFrame();
+        Give(woodId, 10);
+        Engine.RunFrame();
+        Assert.Empty(UnityEngine.Object.FindObjectsOfType<QuestDisplayer>());
+        Assert.DoesNotContain(logs, l => l.StartsWith("Exception"));
     }
 
     // ---- job 3: re-rolling a daily quest ----
@@ -279,6 +291,10 @@ public class QuestsTests : GameTest
     [Fact]
     public void EventsOfOtherTargetsOrOtherKindsLeaveTheQuestsAlone()
     {
+        dailyQuests.QuestsDataList.Add(new QuestStorage.QuestData { Type = "LearnTechnologyQuest", Name = "learn_workbench",
+            Data = "{\"questID\":6,\"countToDo\":1,\"starPoints\":5,\"rewardID\":0,\"level\":1,\"technologyID\":1}" });
+        dailyQuests.LoadData();
+        PostDailyQuests(new[] { (collectWoodQuest, 0), (6, 0), (killCrabsQuest, 0) }, 10, 0);
         MakeWorld();
         Give(stoneId, 5);
         daily.OnEventCall(this, new KillQuestEventArgs(1, QuestType.Kill, EnemyType.Wolf));
@@ -286,6 +302,15 @@ public class QuestsTests : GameTest
         Assert.All(daily.quests, q => Assert.Equal(0, q.progress));
         daily.OnEventCall(this, new KillQuestEventArgs(2, QuestType.Kill, EnemyType.Crab));
         Assert.Equal(2, daily.quests.First(q => q.QuestID == killCrabsQuest).progress);
+
+        // Claiming a reward completes a learn quest only once its technology is learned.
+        Give(woodId, 10);
+        daily.GetRewardOfSpecificQuest(daily.quests[0]);
+        Assert.False(daily.quests.First(q => q.QuestID == 6).IsDone);
+        Assert.True(player.GetComponent<PlayerTechnologies>().LearnTechnologie(1));
+        daily.OnEventCall(this, new KillQuestEventArgs(1, QuestType.Kill, EnemyType.Crab));
+        daily.GetRewardOfSpecificQuest(daily.quests.First(q => q.QuestID == killCrabsQuest));
+        Assert.True(daily.quests.Single().IsDone);
     }
 
     // ---- job 9: notifications ----
@@ -410,6 +435,18 @@ public class QuestsTests : GameTest
         Engine.RunFrames(10);
         Assert.Equal(storyCollectQuest, story.currentQuest.QuestID);
         Assert.Empty(cloud.cloudItems.cloudItems);
+
+        // A reward id that no chest has: the done quest shows the plain frame and claiming it
+        // sends no chest but moves the story on.
+        story.currentQuest.quest.rewardID = 99;
+        Give(stoneId, 3);
+        PlotSequenceDisplayer journal = MakeJournal();
+        Assert.Same(journal.defaultIconForQuests, JournalCards(journal)[0].highlightIfDone.sprite);
+        JournalCards(journal)[0].OnPointerClick(null);
+        Engine.RunFrames(10);
+        Assert.Equal(storyKillQuest, story.currentQuest.QuestID);
+        Assert.Equal(new[] { storyKillQuest, storyFindNoteQuest }, JournalCards(journal).Select(c => c.quest.QuestID));
+        Assert.Empty(cloud.cloudItems.cloudItems);
     }
 
     // ---- job 6: dialogs ----
@@ -441,8 +478,17 @@ public class QuestsTests : GameTest
         Assert.False(dialog.otherspeakerBubble.gameObject.activeSelf);
         dialog.OnContinueButtonPress();
         Assert.Equal("EN dialog_parrot_bye text", dialog.otherSpeakerText.text);
+        // Pressed before the parrot's slide-out ended: the parrot comes back and stays.
+        Engine.RunFrames(40);
+        Assert.True(dialog.otherspeakerBubble.gameObject.activeSelf);
+        Assert.True(dialog.otherSpeakerImage.gameObject.activeSelf);
         dialog.OnContinueButtonPress();
         Assert.False(dialog.gameObject.activeSelf);
+
+        // Claiming it adds its star points to the daily star quest; it was the last story quest.
+        plot.GetReward();
+        Assert.Equal(5, daily.starQuest.progress);
+        Assert.Equal(-1, plot.currentQuest.QuestID);
     }
 
     // ---- job 7: the main tutorial ----
@@ -455,9 +501,17 @@ public class QuestsTests : GameTest
         TutorialController tutorial = MakeTutorial(prefs);
         Engine.RunFrames(3);
         Assert.Equal(new[] { "JoystickStep" }, Shown());
+        // A hide started while the step's show still runs takes its place.
+        List<string> fired = new List<string>();
+        EventSequence joystick = UnityEngine.Object.FindObjectOfType<EventSequence>();
+        SetPrivate(joystick, "ShowSequence", new[] { Command(1, () => fired.Add("show")) });
+        SetPrivate(joystick, "HideSequence", new[] { Command(0, () => fired.Add("hide")) });
+        joystick.StartShowSequence();
+        Engine.RunFrame();
 
         Tap("JoystickButton");
-        Engine.RunFrames(3);
+        Engine.RunFrames(40);
+        Assert.Equal(new[] { "hide" }, fired);
         Tap("TakeButton");
         Engine.RunFrames(3);
         Assert.Equal(new[] { "JoystickStep", "TakeStep", "TakeAllStep" }, Shown());
@@ -932,6 +986,13 @@ public class QuestsTests : GameTest
         SetPrivate(step.sequencePrefab, "ShowSequence", new EventSequence.SequenceCommand[0]);
         SetPrivate(step.sequencePrefab, "HideSequence", new EventSequence.SequenceCommand[0]);
         return step;
+    }
+
+    static EventSequence.SequenceCommand Command(float delay, UnityEngine.Events.UnityAction action)
+    {
+        EventSequence.SequenceCommand command = new EventSequence.SequenceCommand { Delay = delay, Event = new UnityEngine.Events.UnityEvent() };
+        command.Event.AddListener(action);
+        return command;
     }
 
     /// <summary>
