@@ -70,6 +70,7 @@ public class ControlledEnemy : MonoBehaviour
         if (concreteEnemy != null && !enemiesScenesStorageSO.IsConcreteEnemyDead(nameSave))
         {
             enemiesScenesStorageSO.AddConcreteEnemySave(nameSave, concreteEnemy, false);
+            enemiesScenesStorageSO.GetCocreteEnemySave(nameSave).enemyPlaced = enemyObject != null;
         }
     }
 
@@ -97,9 +98,9 @@ public class ControlledEnemy : MonoBehaviour
         if (concreteSceneEnemies != null) 
         {
             //Дополнительная рандомизация.  
-            // Only a spawner saved alive comes here with a save: it passed its roll already, so it is
-            // placed again without one.
-            if (concreteEnemy != null && (enemiesScenesStorageSO.IsConcreteEnemySave(nameSave) || UnityEngine.Random.Range(0f, 100f) <= concreteEnemy.chanceToInstatiate))
+            // A spawner saved alive with its enemy placed passed its roll already, so it is placed
+            // again without one.
+            if (concreteEnemy != null && (enemiesScenesStorageSO.GetCocreteEnemySave(nameSave)?.enemyPlaced == true || UnityEngine.Random.Range(0f, 100f) <= concreteEnemy.chanceToInstatiate))
             {
                 statesLoader.enemyType = this.concreteEnemy.enemyType;
                 statesLoader.enemyLevel = this.concreteEnemy.enemyLevel;

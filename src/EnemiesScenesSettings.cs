@@ -58,6 +58,7 @@ public class EnemySave
     public string enemyName;
     public ConcreteEnemy enemyConcrete;
     public bool enemyDead; 
+    public bool enemyPlaced;
 
     public EnemySave(string _name, ConcreteEnemy _enemyConcrete, bool _dead)
     {

@@ -315,7 +315,9 @@ public class EnemiesTests : GameTest
         Assert.False(spawner.gameObject.activeSelf);
 
         // A beach of twelve spawners where half place their crab: each keeps what it got on every visit.
+        // A spawner in an area the settings do not list never gets an enemy.
         List<ControlledEnemy> beach = new List<ControlledEnemy>();
+        ControlledEnemy cliff = null;
         ConcreteEnemy crab = enemiesStorage.concreteSceneEnemies.concreteSceneEnemies[0].concreteAreaEnemies[0].concreteEnemies[0];
         crab.countInScene = 12;
         crab.chanceToInstatiate = 50;
@@ -327,6 +329,8 @@ public class EnemiesTests : GameTest
             {
                 beach.Add(MakeControlledEnemy("Beach", new Vector3(10 * i, 0, 50)));
             }
+            cliff = MakeControlledEnemy("Cliff", new Vector3(0, 20, 80));
+            cliff.areaKey = "cliff";
         });
         bool[] placed = null;
         for (int visit = 0; visit < 4; visit++)
@@ -336,6 +340,7 @@ public class EnemiesTests : GameTest
             bool[] now = beach.Select(s => s.GetComponentInChildren<MobHealth>() != null).ToArray();
             placed ??= now;
             Assert.Equal(placed, now);
+            Assert.Null(cliff.GetComponentInChildren<MobHealth>());
         }
     }
 
