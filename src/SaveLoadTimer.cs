@@ -26,7 +26,7 @@ public class SaveLoadTimer
         }
 
         DateTime dateTime =
-        (JsonDateTime)JsonUtility.FromJson<JsonDateTime>(
+        JsonUtility.FromJson<JsonDateTime>(
             PlayerPrefs.GetString(timerName + TimerKeyPostfix, string.Empty));
 
         return dateTime;
