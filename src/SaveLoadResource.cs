@@ -5,8 +5,7 @@ public class SaveLoadResource
 {
     public void SaveResourceTimer(string resourceName, DateTime dateTime)
     {
-        DateTime time = dateTime;
-        string jsonTime = JsonUtility.ToJson((JsonDateTime)time);
+        string jsonTime = JsonUtility.ToJson((JsonDateTime)dateTime);
         
         PlayerPrefs.SetString(resourceName, jsonTime);
 
