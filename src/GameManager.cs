@@ -277,12 +277,12 @@ public class GameManager : MonoBehaviour
         }
     }
 
-    DateTime time;
+    DateTime pauseTime;
     void OnApplicationPause(bool pauseStatus)
     {
         if (pauseStatus == true)
         {
-            time = DateTime.Now;
+            pauseTime = DateTime.Now;
         }
 
         if (playerLoaded &&
@@ -299,7 +299,7 @@ public class GameManager : MonoBehaviour
         {
             if (playerLoaded)
             {
-                if (Mathf.Abs((float)(time - DateTime.Now).TotalSeconds) > deltaTimeNewSession)
+                if (Mathf.Abs((float)(pauseTime - DateTime.Now).TotalSeconds) > deltaTimeNewSession)
                 {
                     LocReporter.SessionStart();
                 }
@@ -434,8 +434,8 @@ public class GameManager : MonoBehaviour
     {
         string url = webAddress + "player";
         playerStats.localID = currentID;
-        SaveLoadPlayer plManager = new SaveLoadPlayer();
-        string json = plManager.SendPlayer(playerStats);
+        SaveLoadPlayer saveLoadPlayer = new SaveLoadPlayer();
+        string json = saveLoadPlayer.SendPlayer(playerStats);
         byte[] requestBody = System.Text.Encoding.UTF8.GetBytes(json);
         UnityWebRequest request = UnityWebRequest.Put(url, requestBody);
         request.method = "POST";
@@ -465,9 +465,9 @@ public class GameManager : MonoBehaviour
         GameObject[] allPlayers = GameObject.FindGameObjectsWithTag(playerTag);
         if(allPlayers != null)
         {
-            foreach (GameObject pl in allPlayers)
+            foreach (GameObject player in allPlayers)
             {
-                Destroy(pl);
+                Destroy(player);
             }
         }  
             StartDownloadPlayer();
