@@ -43,9 +43,9 @@ public class ServicePanel : MonoBehaviour
     /// True adds hpDifference and false subtracts it (CahngeHP takes a positive amount as damage);
     /// assasinName is passed as the cause of the change.
     /// </summary>
-    public void ChangeHPButton(bool _multiplier)
+    public void ChangeHPButton(bool _negate)
     {
-        if (_multiplier)
+        if (_negate)
             playerStatsSO.CahngeHP(-1 * hpDifference, assasinName);
         else
             playerStatsSO.CahngeHP(hpDifference, assasinName);
@@ -60,17 +60,17 @@ public class ServicePanel : MonoBehaviour
     /// Here true passes a negative amount to the stat and false a positive one, so true lowers it,
     /// unlike the HP button.
     /// </summary>
-    public void ChangeSatietyButton(bool _multiplier)
+    public void ChangeSatietyButton(bool _negate)
     {
-        if (_multiplier)
+        if (_negate)
             playerStatsSO.ChangeSatiety(-1 * satietyDifference);
         else
             playerStatsSO.ChangeSatiety(satietyDifference);
     }
 
-    public void ChangeThirstButton(bool _multiplier)
+    public void ChangeThirstButton(bool _negate)
     {
-        if (_multiplier)
+        if (_negate)
             playerStatsSO.ChangeThirst(-1 * thirstDifference);
         else
             playerStatsSO.ChangeThirst(thirstDifference);
@@ -102,12 +102,12 @@ public class ServicePanel : MonoBehaviour
     {
         ClearItemsPannel();
 
-        // tmpID is copied per pass so each button's listener keeps its own item id.
+        // itemId is copied per pass so each button's listener keeps its own item id.
         for (int i = 0; i < storage.Items.Count; i++)
         {
             GameObject item = Instantiate(itemButtonPrefab, container);
-            int tmpID = storage.Items[i].Id;
-            item.GetComponent<Button>().onClick.AddListener(() => AddItemById(tmpID));
+            int itemId = storage.Items[i].Id;
+            item.GetComponent<Button>().onClick.AddListener(() => AddItemById(itemId));
             // Index 1 takes the second Image, expected to be a child icon, since index 0 is the
             // button's own Image.
             item.GetComponentsInChildren<Image>()[1].sprite = sprites.GetItemSpriteById(storage.Items[i].Id);
@@ -128,9 +128,9 @@ public class ServicePanel : MonoBehaviour
     /// </summary>
     public void SetActiveItemsPannel()
     {
-        bool setBool = !itemsPannel.gameObject.active;
-        itemsPannel.gameObject.SetActive(setBool);
-        if (setBool)
+        bool open = !itemsPannel.gameObject.active;
+        itemsPannel.gameObject.SetActive(open);
+        if (open)
         {
             SetItemsPannel();
         }
