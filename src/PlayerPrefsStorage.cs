@@ -16,13 +16,13 @@ public class PlayerPrefsStorage : ScriptableObject
     /// <summary>
     /// Lets callers avoid subscribing the same handler to PrefsLoaded twice.
     /// </summary>
-    public bool ContainsDelegateToLoad(Delegate d)
+    public bool ContainsDelegateToLoad(Delegate handler)
     {
         if (PrefsLoaded != null)
         {
-            foreach (Delegate Delegate in PrefsLoaded.GetInvocationList())
+            foreach (Delegate subscribed in PrefsLoaded.GetInvocationList())
             {
-                if (Delegate == d)
+                if (subscribed == handler)
                     return true;
             }
         }
