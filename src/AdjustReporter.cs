@@ -74,10 +74,10 @@ public class AdjustReporter : MonoBehaviour
                 try
                 {
                     Debug.Log(www.downloadHandler.text);
-                    ConvertRequest rp = JsonUtility.FromJson<ConvertRequest>(www.downloadHandler.text);
+                    ConvertRequest conversion = JsonUtility.FromJson<ConvertRequest>(www.downloadHandler.text);
                     // The converted amount is reduced by the store's share, e.g. 10 USD with a
                     // rate of 0.3 is reported as 7 USD.
-                    SendPurchaseEvent((float)rp.result * (1 - googleInterestRate), _currency);
+                    SendPurchaseEvent((float)conversion.result * (1 - googleInterestRate), _currency);
                 }
                 catch (Exception e)
                 {
