@@ -33,26 +33,26 @@ public class BuildingManager : MonoBehaviour
             {
                 // Technologies of the same type are scanned in tree order, and the last one marked
                 // Built wins. That means only one building per type is spawned.
-                var tmp = technologiesTree.technologies.Where(someTech => someTech.technologyType == type).ToList();
+                var technologiesOfType = technologiesTree.technologies.Where(someTech => someTech.technologyType == type).ToList();
 
-                string tmpBuildignName = string.Empty;
+                string buildingName = string.Empty;
 
-                for (int i = 0; i < tmp.Count; i++)
+                for (int i = 0; i < technologiesOfType.Count; i++)
                 {
                     // Throws if the player's list lacks an id that exists in the tree.
-                    var state = playerStatsSO.playerTechnologies.playerTechnologiesSO.playerTechnologies.playerTechList.First(someTech => someTech.id == tmp[i].id);
+                    var state = playerStatsSO.playerTechnologies.playerTechnologiesSO.playerTechnologies.playerTechList.First(someTech => someTech.id == technologiesOfType[i].id);
 
                     if(state.technologyState == TechnologyState.Built)
                     {
-                        tmpBuildignName = technologiesTree.technologies.First(someTech => someTech.id == state.id).name;
+                        buildingName = technologiesTree.technologies.First(someTech => someTech.id == state.id).name;
                     }
                 }
                 
-                if(tmpBuildignName != string.Empty) 
+                if(buildingName != string.Empty) 
                 {
                     // The prefab is loaded by the technology's name from Resources/Buildings. If
                     // no prefab has that name, nothing is spawned.
-                    GameObject spawned = Resources.Load<GameObject>("Buildings/" + tmpBuildignName);
+                    GameObject spawned = Resources.Load<GameObject>("Buildings/" + buildingName);
 
                     if(spawned != null) 
                     {
