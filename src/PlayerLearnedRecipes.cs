@@ -12,28 +12,28 @@ public class PlayerLearnedRecipes : ScriptableObject
     /// <summary>
     /// A lookup for an unknown ID adds an unlearned entry, so this query also grows the list.
     /// </summary>
-    public bool IsLearned(int techID)
+    public bool IsLearned(int recipeID)
     {
-        LearnedRecipe temp = learnedRecipes.FirstOrDefault(r=>r.recipeID==techID);
+        LearnedRecipe learnedRecipe = learnedRecipes.FirstOrDefault(r=>r.recipeID==recipeID);
 
-        if (temp != null)
+        if (learnedRecipe != null)
         {
-            return temp.isLearned;
+            return learnedRecipe.isLearned;
         }
         else
         {
-            temp = new LearnedRecipe();
-            temp.recipeID = techID;
-            temp.isLearned = false;
-            learnedRecipes.Add(temp);
-            return temp.isLearned;
+            learnedRecipe = new LearnedRecipe();
+            learnedRecipe.recipeID = recipeID;
+            learnedRecipe.isLearned = false;
+            learnedRecipes.Add(learnedRecipe);
+            return learnedRecipe.isLearned;
         }
     }
     
-    public void LoadData(string srt)
+    public void LoadData(string json)
     {
         // An empty save string starts fresh, with every non-technology recipe unlearned.
-        if (srt == string.Empty)
+        if (json == string.Empty)
         {
             List<CraftRecipe> recipes = recipesStorage.Recipes.Where(r=>!(r.recipeType==RecipeType.Technology)).ToList();
             learnedRecipes = new List<LearnedRecipe>();
@@ -46,27 +46,27 @@ public class PlayerLearnedRecipes : ScriptableObject
         {
             // Overwrites the fields with the saved JSON; the recipesStorage reference is kept,
             // since the saved data never contains it.
-            JsonUtility.FromJsonOverwrite(srt, this);
+            JsonUtility.FromJsonOverwrite(json, this);
         }
     }
 
     /// <summary>
     /// Adds the entry if it is missing, so learning works even for IDs that were never listed.
     /// </summary>
-    public void LearnRecipe(int techID)
+    public void LearnRecipe(int recipeID)
     {
-        LearnedRecipe temp = learnedRecipes.FirstOrDefault(r=>r.recipeID==techID);
+        LearnedRecipe learnedRecipe = learnedRecipes.FirstOrDefault(r=>r.recipeID==recipeID);
 
-        if (temp == null)
+        if (learnedRecipe == null)
         {
-            temp = new LearnedRecipe();
-            temp.recipeID = techID;
-            temp.isLearned = true;
-            learnedRecipes.Add(temp);
+            learnedRecipe = new LearnedRecipe();
+            learnedRecipe.recipeID = recipeID;
+            learnedRecipe.isLearned = true;
+            learnedRecipes.Add(learnedRecipe);
         }
         else
         {
-            temp.isLearned = true;
+            learnedRecipe.isLearned = true;
         }
     }
     
