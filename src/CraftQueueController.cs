@@ -93,7 +93,7 @@ public class CraftQueueController : MonoBehaviour
             {
                 // The && binds tighter than ||, so any InProgress entry matches even with itemID
                 // -1; only Ready entries need a real item.
-                queuedItem = craftQueue.FirstOrDefault(item => item.itemID != -1 && item.type == ItemInQueueType.Ready ||
+                queuedItem = craftQueue.FirstOrDefault(item => item.itemID != InventorySlot.noItemId && item.type == ItemInQueueType.Ready ||
                                                                item.type == ItemInQueueType.InProgress);
                 if (queuedItem != null)
                 {
@@ -116,11 +116,11 @@ public class CraftQueueController : MonoBehaviour
         {
             // An empty or missing save gets five slots: two open and three locked, priced 100, 200
             // and 300 coins.
-            craftQueue.Add(new ItemInCraft(0,0, -1, ItemInQueueType.Available, 0));
-            craftQueue.Add(new ItemInCraft(0,0, -1, ItemInQueueType.Available, 0));
-            craftQueue.Add(new ItemInCraft(0, 0, -1, ItemInQueueType.Unavailable, 100));
-            craftQueue.Add(new ItemInCraft(0, 0, -1, ItemInQueueType.Unavailable, 200));
-            craftQueue.Add(new ItemInCraft(0, 0, -1, ItemInQueueType.Unavailable, 300));
+            craftQueue.Add(new ItemInCraft(0,0, InventorySlot.noItemId, ItemInQueueType.Available, 0));
+            craftQueue.Add(new ItemInCraft(0,0, InventorySlot.noItemId, ItemInQueueType.Available, 0));
+            craftQueue.Add(new ItemInCraft(0, 0, InventorySlot.noItemId, ItemInQueueType.Unavailable, 100));
+            craftQueue.Add(new ItemInCraft(0, 0, InventorySlot.noItemId, ItemInQueueType.Unavailable, 200));
+            craftQueue.Add(new ItemInCraft(0, 0, InventorySlot.noItemId, ItemInQueueType.Unavailable, 300));
         }
         else
         {
@@ -202,7 +202,7 @@ public class CraftQueueController : MonoBehaviour
     public void AddToReadyItems()
     {
         // An empty front slot (itemID -1) yields no ready item.
-        if (craftQueue[0].itemID == -1)
+        if (craftQueue[0].itemID == InventorySlot.noItemId)
         {
             return;
         }
@@ -248,10 +248,10 @@ public class CraftQueueController : MonoBehaviour
         {
             yield return null;
         }
-        TimeSpan tmp = currnetTime.Subtract(lastPushTime);
+        TimeSpan elapsed = currnetTime.Subtract(lastPushTime);
         // The absolute value means a server clock behind the saved time still counts as elapsed
         // time. Example: saved 12:00:00, server 12:02:30 gives 150 seconds.
-        int timeDifference = (int)Mathf.Abs((float)tmp.TotalSeconds);
+        int timeDifference = (int)Mathf.Abs((float)elapsed.TotalSeconds);
 
         // Elapsed seconds are spent front to back: with 150 seconds and front times 100 and 80,
         // the first item finishes, 50 remain and the next drops to 30.

@@ -58,7 +58,7 @@ public class CraftQueueDisplayer : MonoBehaviour
 
     public void DisplayCurrentItem()
     {
-        if (craftQueue.queueController.craftQueue[0].itemID != -1)
+        if (craftQueue.queueController.craftQueue[0].itemID != InventorySlot.noItemId)
         {
             skipButton.gameObject.SetActive(true);
             SetSkipButton();
@@ -142,9 +142,9 @@ public class CraftQueueDisplayer : MonoBehaviour
     {
         // Whichever locked view is clicked, the first locked slot in order is the one offered, so
         // slots unlock front to back.
-        var tmp = queue.FirstOrDefault(cr => cr.ItemInCraft.type == ItemInQueueType.Unavailable);
-        itemToBuy = tmp;
-        popUpController.BuyCraftSlot(tmp.ItemInCraft.coinCost);
+        var firstLocked = queue.FirstOrDefault(cr => cr.ItemInCraft.type == ItemInQueueType.Unavailable);
+        itemToBuy = firstLocked;
+        popUpController.BuyCraftSlot(firstLocked.ItemInCraft.coinCost);
     }
 
     public void ConfirmBuy()

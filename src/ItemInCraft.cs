@@ -29,7 +29,7 @@ public class ItemInCraft
     {
         timeToCraft = 0;
         countToCraft = 0;
-        itemID = -1;
+        itemID = InventorySlot.noItemId;
         type = ItemInQueueType.Available;
     }
 }

@@ -53,7 +53,7 @@ public class WorkbenchManager : ScriptableObject
         {
             // Unknown bench positions get an idle entry created on demand, so later lookups return
             // the same ItemInCraft.
-            indexer = new WorkbenchIndexer(_floorIndex, _cellIndex, _techType, new ItemInCraft(0, 0, -1, ItemInQueueType.Available, 0));
+            indexer = new WorkbenchIndexer(_floorIndex, _cellIndex, _techType, new ItemInCraft(0, 0, InventorySlot.noItemId, ItemInQueueType.Available, 0));
             workbenches.Add(indexer);
         }
         return indexer.itemInCraft;
