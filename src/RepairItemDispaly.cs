@@ -93,10 +93,10 @@ public class RepairItemDispaly : MonoBehaviour
         for (int i = 0; i < partDisplayers.Count; i++)
         {
             partDisplayers[i].itemSlot = allItemSlots[i];
-            var temp = recipeComponents.Find(someRec => someRec.id == partDisplayers[i].itemSlot.ItemID);
-            if (temp != null)
+            var component = recipeComponents.Find(someRec => someRec.id == partDisplayers[i].itemSlot.ItemID);
+            if (component != null)
             {
-                partDisplayers[i].maxCount = temp.neededCount;
+                partDisplayers[i].maxCount = component.neededCount;
             }       
             partDisplayers[i].DisplayItem();       
         }
@@ -133,10 +133,10 @@ public class RepairItemDispaly : MonoBehaviour
                 }
                 else
                 {
-                    int val = partDisplayers[partDisplayers[i].itemSlot.Index].maxCount - partDisplayers[i].itemSlot.CurrentCount;
-                    eventInfo.count = val;
+                    int addedCount = partDisplayers[partDisplayers[i].itemSlot.Index].maxCount - partDisplayers[i].itemSlot.CurrentCount;
+                    eventInfo.count = addedCount;
                     partDisplayers[i].itemSlot.CurrentCount = partDisplayers[partDisplayers[i].itemSlot.Index].maxCount;
-                    _incomingSlot.CurrentCount -= val;
+                    _incomingSlot.CurrentCount -= addedCount;
 
                 }
                 // The new count is written to the cell's repair record too, so progress outlasts
@@ -178,10 +178,10 @@ public class RepairItemDispaly : MonoBehaviour
         }
         else
         {
-            int val = partDisplayers[thisItem.Index].maxCount - thisItem.CurrentCount;
-            eventInfo.count = val;
+            int addedCount = partDisplayers[thisItem.Index].maxCount - thisItem.CurrentCount;
+            eventInfo.count = addedCount;
             thisItem.CurrentCount = partDisplayers[thisItem.Index].maxCount;
-            incomingItem.CurrentCount -= val;
+            incomingItem.CurrentCount -= addedCount;
 
         }
         Inventory.SendItemEvent(eventInfo);
