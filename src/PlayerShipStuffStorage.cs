@@ -38,7 +38,7 @@ public class PlayerShipStuffStorage : ScriptableObject
     public GameEvent buildEvent;
 
 
-    private CraftRecipe tempCraftRecipe;
+    private CraftRecipe currentTechRecipe;
     private List<CraftRecipe> craftRecipes = new List<CraftRecipe>();
 
     private List<MeshInteraction> meshes;
@@ -141,11 +141,11 @@ public class PlayerShipStuffStorage : ScriptableObject
     {
         if (decks.shipFloors[_currentFloor].floorCells[_currentCell].technologyType != TechnologyType.None)
         {
-            // Assumes every non-None type has a counter entry; otherwise test is null and the
-            // decrement throws.
-            var test = decks.concreteItemsCounts.Find(someItem => someItem.itemType == decks.shipFloors[_currentFloor].floorCells[_currentCell].technologyType);
+            // Assumes every non-None type has a counter entry; otherwise concreteItemCount is null
+            // and the decrement throws.
+            var concreteItemCount = decks.concreteItemsCounts.Find(someItem => someItem.itemType == decks.shipFloors[_currentFloor].floorCells[_currentCell].technologyType);
 
-            test.itemCount--;
+            concreteItemCount.itemCount--;
         }  
 
         chestsStorageSO.RemoveChest(_currentFloor, _currentCell);
@@ -208,13 +208,13 @@ public class PlayerShipStuffStorage : ScriptableObject
         // The technology is matched on both type and level, so the cell's techLevel has to match a
         // tree entry.
         Technology cellTech = technologiesTreeSO.technologies.Find(someItem => someItem.technologyType == currentCellManager.shipCell.technologyType && someItem.level == currentCellManager.shipCell.techLevel);
-        var con = playerTechnologiesSO.playerTechnologies.playerTechList.FirstOrDefault(someItem => someItem.id == cellTech.id);
+        var playerTechnology = playerTechnologiesSO.playerTechnologies.playerTechList.FirstOrDefault(someItem => someItem.id == cellTech.id);
 
         switch (cellTech.technologyType)
         {
             case TechnologyType.Chest:
                 decks.shipFloors[currentCellManager.currentCellFloor].floorCells[currentCellManager.currentCellIndex].cellType = ShipCellType.Item;
-                con.technologyState = TechnologyState.Built;
+                playerTechnology.technologyState = TechnologyState.Built;
                 chestsStorageSO.AddChest(currentCellManager.currentCellFloor, currentCellManager.currentCellIndex,
                     currentCellManager.currentTechLevel);
                 break;
@@ -224,7 +224,7 @@ public class PlayerShipStuffStorage : ScriptableObject
                 break;
             default:
                 decks.shipFloors[currentCellManager.currentCellFloor].floorCells[currentCellManager.currentCellIndex].cellType = ShipCellType.Item;
-                con.technologyState = TechnologyState.Built;
+                playerTechnology.technologyState = TechnologyState.Built;
                 break;
         }
         ReloadConcreteCell();
@@ -266,8 +266,8 @@ public class PlayerShipStuffStorage : ScriptableObject
     public void Replace(ShipCellManager _start, ShipCellManager _end)
     {
         var cells = decks.shipFloors[_start.currentCellFloor].floorCells;
-        var _s = cells.Find(someCell => someCell.cellIndex == _start.currentCellIndex);
-        var _e = cells.Find(someCell => someCell.cellIndex == _end.currentCellIndex);
+        var startCell = cells.Find(someCell => someCell.cellIndex == _start.currentCellIndex);
+        var endCell = cells.Find(someCell => someCell.cellIndex == _end.currentCellIndex);
 
         switch (_start.shipCell.technologyType)
         {
@@ -290,15 +290,15 @@ public class PlayerShipStuffStorage : ScriptableObject
 
         // Only type, level and technology are swapped; direction and cellIndex stay with each
         // cell.
-        var buffCallType = _s.cellType;
-        var buffLevel = _s.techLevel;
-        var buffTech = _s.technologyType;
-        _s.cellType = _e.cellType;
-        _s.techLevel = _e.techLevel;
-        _s.technologyType = _e.technologyType;
-        _e.cellType = buffCallType;
-        _e.techLevel = buffLevel;
-        _e.technologyType = buffTech;
+        var buffCallType = startCell.cellType;
+        var buffLevel = startCell.techLevel;
+        var buffTech = startCell.technologyType;
+        startCell.cellType = endCell.cellType;
+        startCell.techLevel = endCell.techLevel;
+        startCell.technologyType = endCell.technologyType;
+        endCell.cellType = buffCallType;
+        endCell.techLevel = buffLevel;
+        endCell.technologyType = buffTech;
 
         ReloadConcreteCell(_start);
         ReloadConcreteCell(_end);
@@ -369,8 +369,8 @@ public class PlayerShipStuffStorage : ScriptableObject
     public List<RecipeComponent> GetReciepeInfo()
     {
         craftRecipes = recipesStorageSO.Recipes.Where(someRecipe => someRecipe.recipeType == RecipeType.Technology).ToList();
-        tempCraftRecipe = craftRecipes.FirstOrDefault(someRec => someRec.ItemID == currentTechnology.id );
-        return tempCraftRecipe.Components;
+        currentTechRecipe = craftRecipes.FirstOrDefault(someRec => someRec.ItemID == currentTechnology.id );
+        return currentTechRecipe.Components;
     }
 
   
@@ -385,12 +385,12 @@ public class PlayerShipStuffStorage : ScriptableObject
         craftRecipes = recipesStorageSO.Recipes.Where(someRecipe => someRecipe.recipeType == RecipeType.Technology).ToList();
         Debug.Log("Tech null: " + (technology == null));
 
-        CraftRecipe tempCRecipe = craftRecipes.FirstOrDefault(someRec => someRec.ItemID == technology.id);
+        CraftRecipe techRecipe = craftRecipes.FirstOrDefault(someRec => someRec.ItemID == technology.id);
 
         RepairItem repair = new RepairItem { floorIndex = _floor, cellIndex = _cell };
-        for (int i = 0; i < tempCRecipe.Components.Count; i++)
+        for (int i = 0; i < techRecipe.Components.Count; i++)
         {
-            repair.repairParts.Add(new RepairPart(tempCRecipe.Components[i].id, 0));
+            repair.repairParts.Add(new RepairPart(techRecipe.Components[i].id, 0));
         }
 
 
@@ -456,11 +456,11 @@ public class PlayerShipStuffStorage : ScriptableObject
     {
         List<Indexes> skippedCell = new List<Indexes>();
         // Disabled cells are turned into grid row and column by their position in the floor list.
-        var buff = decks.shipFloors[floorIndex].floorCells.Where(c => c.cellType == ShipCellType.Disable ).ToList();
-        for (int i = 0; i < buff.Count; i++)
+        var disabledCells = decks.shipFloors[floorIndex].floorCells.Where(c => c.cellType == ShipCellType.Disable ).ToList();
+        for (int i = 0; i < disabledCells.Count; i++)
         {
             skippedCell.Add(GridGenerator.GetIndexes(
-                decks.shipFloors[floorIndex].floorCells.IndexOf(buff[i]),
+                decks.shipFloors[floorIndex].floorCells.IndexOf(disabledCells[i]),
                 decks.shipFloors[floorIndex].deckWidth));
         }
 
