@@ -190,9 +190,9 @@ public class TechnologiesDisplay : MonoBehaviour
 		dispTechImage.sprite = recipeDisp.MainImage.sprite;
 		storage.LoadData();
         
-		Technology recipe = technologiesTree.technologies.First(someItem => someItem.id == recipeDisp.recipe.ItemID);
-        dispTechText.text = localizationDictionary.GetLocalizedValueName(recipe.name);
-        descriptionText.text = localizationDictionary.GetLocalizedValueDescription(recipe.name);
+		Technology shownTechnology = technologiesTree.technologies.First(someItem => someItem.id == recipeDisp.recipe.ItemID);
+        dispTechText.text = localizationDictionary.GetLocalizedValueName(shownTechnology.name);
+        descriptionText.text = localizationDictionary.GetLocalizedValueDescription(shownTechnology.name);
 
         techCoin.text = technologiesTree.technologies.First(someItem => someItem.id == recipeDisp.recipe.ItemID).coinCost.ToString();
 
@@ -348,40 +348,40 @@ public class TechnologiesDisplay : MonoBehaviour
 
 	public void ShowDesctiption(object sender, EventArgs args) {
 
-		ComponentDescriptionEventArgs cdea = args as ComponentDescriptionEventArgs;
-		int index = cdea.index;
-		CraftComponentDisplayer bar = sender as CraftComponentDisplayer;
+		ComponentDescriptionEventArgs descriptionArgs = args as ComponentDescriptionEventArgs;
+		int index = descriptionArgs.index;
+		CraftComponentDisplayer componentDisplayer = sender as CraftComponentDisplayer;
 
 		CraftRecipe recipe = selectedTech.recipe;
 
 		// Indices follow the slot layout: components first, then prerequisite technologies.
 		int itemsAndTechsCount = recipe.TechnologiesIDs.Count + recipe.Components.Count;
 
-		if (index >= itemsAndTechsCount || !cdea.active) {
+		if (index >= itemsAndTechsCount || !descriptionArgs.active) {
 			showDescription.HideDescription();
 			return;
 		}
 
 		if (index >= recipe.Components.Count) {
-			showDescription.ShowTechnologyDescription(recipe.TechnologiesIDs[index - recipe.Components.Count], bar.transform.position);
+			showDescription.ShowTechnologyDescription(recipe.TechnologiesIDs[index - recipe.Components.Count], componentDisplayer.transform.position);
 		}
 		else {
-			showDescription.ShowItemDescription(recipe.Components[index].id, bar.transform.position);
+			showDescription.ShowItemDescription(recipe.Components[index].id, componentDisplayer.transform.position);
 		}
 	}
 
 	public void ShowOpeningItemDescription(object sender, EventArgs args) {
 
-		ComponentDescriptionEventArgs cdea = args as ComponentDescriptionEventArgs;
-		int index = cdea.index;
-		OppenedItemDisplayer bar = sender as OppenedItemDisplayer;
+		ComponentDescriptionEventArgs descriptionArgs = args as ComponentDescriptionEventArgs;
+		int index = descriptionArgs.index;
+		OppenedItemDisplayer itemDisplayer = sender as OppenedItemDisplayer;
 
 		CraftRecipe recipe = selectedTech.recipe;
 		List<int> oppenedItems = technologiesTree.technologies.First(someItem => someItem.id == selectedTech.recipe.ItemID).oppenedItems;
 
 		int itemsCount = oppenedItems.Count;
 
-		if (index >= itemsCount || !cdea.active) {
+		if (index >= itemsCount || !descriptionArgs.active) {
 			showDescription.HideDescription();
 			return;
 		}
@@ -389,7 +389,7 @@ public class TechnologiesDisplay : MonoBehaviour
 		// Compares against the component count rather than the unlocked item count, so some
 		// unlocked slots show no description.
 		if (index < recipe.Components.Count) {
-			showDescription.ShowItemDescription(oppenedItems[index], bar.transform.position);
+			showDescription.ShowItemDescription(oppenedItems[index], itemDisplayer.transform.position);
 		}
 	}
 }
