@@ -295,27 +295,27 @@ public class CraftRecipesDisplayer : MonoBehaviour
                 StatsText[i].text = string.Empty;
             }
 
-            ((Text)StatsText[0]).text =
+            StatsText[0].text =
                 localizationDictionary.GetLocalizedValueName("_craft_in_stack", "not localized") + ":";
 
-            ((Text)StatsText[1]).text = ((StackableRecipe) SelectedRecipe.recipe).InStack.ToString();
+            StatsText[1].text = ((StackableRecipe) SelectedRecipe.recipe).InStack.ToString();
         }
         else
         {
             // GetStats returns pairs: even indexes hold a localization key for the label, odd
             // indexes hold the value.
-            string[] temp = item.GetStats();
+            string[] stats = item.GetStats();
             for (int i = 0; i < StatsText.Count; i++)
             {
-                if (i < temp.Length)
+                if (i < stats.Length)
                 {
                     if (i % 2 == 0)
                     {
-                        ((Text)StatsText[i]).text = localizationDictionary.GetLocalizedValueName(temp[i], "not localized") + ":";
+                        StatsText[i].text = localizationDictionary.GetLocalizedValueName(stats[i], "not localized") + ":";
                     }
                     else
                     {
-                        ((Text)StatsText[i]).text = temp[i];
+                        StatsText[i].text = stats[i];
                     }
                 }
                 else
@@ -369,13 +369,13 @@ public class CraftRecipesDisplayer : MonoBehaviour
         {
             List<int> CountsArray = inventory.inventory.GetItemsCount(SelectedRecipe.recipe.Components);
 
-            bool fl = true;
+            bool enoughComponents = true;
 
             for (int i = 0; i < CountsArray.Count; i++)
             {
                 if (CountsArray[i] < (SelectedRecipe.recipe.Components[i].neededCount * countToCraft))
                 {
-                    fl = false;
+                    enoughComponents = false;
                     break;
                 }
             }
@@ -387,7 +387,7 @@ public class CraftRecipesDisplayer : MonoBehaviour
                 techs.Add(playerStatsSO.IsBuild(SelectedRecipe.recipe.TechnologiesIDs[i]));
             }
 
-            CraftButton.interactable = fl && techs.All(b => b == true) && GetPlayerLevel() >= SelectedRecipe.recipe.Level;
+            CraftButton.interactable = enoughComponents && techs.All(b => b == true) && GetPlayerLevel() >= SelectedRecipe.recipe.Level;
             craftButtonText.key = craftText;
             craftButtonText.Localize();
 
