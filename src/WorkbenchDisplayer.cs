@@ -112,13 +112,13 @@ public class WorkbenchDisplayer : MonoBehaviour
 
     public void SetWorkbenchName()
     {
-        string s = string.Empty;
+        string techName = string.Empty;
         Technology tech = technologiesTree.technologies.FirstOrDefault(t => t.technologyType == currentWorkbench.technologyType && t.level == currentWorkbench.techLevel);
         if (tech != null)
         {
-            s = tech.name;
+            techName = tech.name;
         }
-        workbenchName.text = localization.GetLocalizedValueName(s, currentWorkbench.technologyType.ToString());
+        workbenchName.text = localization.GetLocalizedValueName(techName, currentWorkbench.technologyType.ToString());
     }
 
     public void OnDisable()
@@ -217,14 +217,14 @@ public class WorkbenchDisplayer : MonoBehaviour
     {
         // Recipes whose technologies are at or below the bench level, excluding technology
         // recipes, sorted by recipe level.
-        IEnumerable<Technology> enumerable = technologiesTree.technologies.Where(tech => tech.technologyType == workbenchManager.currentWorkbench.technologyType && tech.level <= workbenchManager.currentWorkbench.techLevel);
-        return recipesStorage.Recipes.Where(r => r.TechnologiesIDs.Any(t => enumerable.Any(intech => intech.id == t)) && r.recipeType != RecipeType.Technology).OrderBy(r => r.Level).ToList();
+        IEnumerable<Technology> benchTechnologies = technologiesTree.technologies.Where(tech => tech.technologyType == workbenchManager.currentWorkbench.technologyType && tech.level <= workbenchManager.currentWorkbench.techLevel);
+        return recipesStorage.Recipes.Where(r => r.TechnologiesIDs.Any(t => benchTechnologies.Any(intech => intech.id == t)) && r.recipeType != RecipeType.Technology).OrderBy(r => r.Level).ToList();
     }
 
     public List<CraftRecipe> GetAnyTechLevelRecipes()
     {
-        IEnumerable<Technology> enumerable = technologiesTree.technologies.Where(tech => tech.technologyType == workbenchManager.currentWorkbench.technologyType);
-        return recipesStorage.Recipes.Where(r => r.TechnologiesIDs.Any(t => enumerable.Any(intech => intech.id == t)) && r.recipeType != RecipeType.Technology).OrderBy(r => r.Level).ToList();
+        IEnumerable<Technology> benchTechnologies = technologiesTree.technologies.Where(tech => tech.technologyType == workbenchManager.currentWorkbench.technologyType);
+        return recipesStorage.Recipes.Where(r => r.TechnologiesIDs.Any(t => benchTechnologies.Any(intech => intech.id == t)) && r.recipeType != RecipeType.Technology).OrderBy(r => r.Level).ToList();
     }
 
     private void ClearOldRecipes()
@@ -384,9 +384,9 @@ public class WorkbenchDisplayer : MonoBehaviour
     {
         skipContainer.gameObject.SetActive(itemInCraft.type == ItemInQueueType.InProgress && playerLearnedRecipes.IsLearned(SelectedRecipe.recipe.ItemID));
         // The shown price is the one charged; it also gates the button.
-        int time = CalculateSkipPrice();
-        skipPriceText.text = time.ToString();
-        skipButton.interactable = playerStatsSO.playerManager.currentPlayerStats.goldCoin >= time;
+        int skipPrice = CalculateSkipPrice();
+        skipPriceText.text = skipPrice.ToString();
+        skipButton.interactable = playerStatsSO.playerManager.currentPlayerStats.goldCoin >= skipPrice;
     }
 
     public bool CanCraftItem()
@@ -520,10 +520,10 @@ public class WorkbenchDisplayer : MonoBehaviour
                     itemInCraft.countToCraft = countToCraft;
                     // The quest event is raised before the components are consumed.
                     onCraftEvent(this, new CraftQuestEventArgs(itemInCraft.countToCraft, QuestType.Craft, itemInCraft.itemID));
-                    EventItemInfo newInfo = new EventItemInfo();
-                    newInfo.objectName = currentWorkbench.technologyType.ToString() + currentWorkbench.techLevel;
-                    newInfo.detail1 = ItemDetail1.produced.ToString();
-                    inventory.inventory.UseItemsForCraft(SelectedRecipe.recipe.Components, newInfo, countToCraft);
+                    EventItemInfo startEventInfo = new EventItemInfo();
+                    startEventInfo.objectName = currentWorkbench.technologyType.ToString() + currentWorkbench.techLevel;
+                    startEventInfo.detail1 = ItemDetail1.produced.ToString();
+                    inventory.inventory.UseItemsForCraft(SelectedRecipe.recipe.Components, startEventInfo, countToCraft);
                     SelectedRecipe.DisplayRecipe();
                     inventoryDisplayer.DisplayInventory();
                     countToCraft = 1;
@@ -541,10 +541,10 @@ public class WorkbenchDisplayer : MonoBehaviour
                     itemInCraft.type = ItemInQueueType.InProgress;
                     itemInCraft.countToCraft += countToCraft;
                     Debug.Log("Add:" + itemInCraft.countToCraft);
-                    EventItemInfo newInfo2 = new EventItemInfo();
-                    newInfo2.objectName = currentWorkbench.technologyType.ToString() + currentWorkbench.techLevel;
-                    newInfo2.detail1 = ItemDetail1.produced.ToString();
-                    inventory.inventory.UseItemsForCraft(SelectedRecipe.recipe.Components, newInfo2, countToCraft);
+                    EventItemInfo addEventInfo = new EventItemInfo();
+                    addEventInfo.objectName = currentWorkbench.technologyType.ToString() + currentWorkbench.techLevel;
+                    addEventInfo.detail1 = ItemDetail1.produced.ToString();
+                    inventory.inventory.UseItemsForCraft(SelectedRecipe.recipe.Components, addEventInfo, countToCraft);
                     SelectedRecipe.DisplayRecipe();
                     inventoryDisplayer.DisplayInventory();
                     break;
@@ -647,12 +647,12 @@ public class WorkbenchDisplayer : MonoBehaviour
     /// </summary>
     public int CalculateSkipPrice()
     {
-        int tempTime = itemInCraft.timeToCraft;
+        int secondsLeft = itemInCraft.timeToCraft;
         int count = 0;
-        while (tempTime > 0)
+        while (secondsLeft > 0)
         {
             count++;
-            tempTime -= secondsPerCoin;
+            secondsLeft -= secondsPerCoin;
         }
         return count;
     }
