@@ -59,7 +59,7 @@ public class BuildingsDisplayer : MonoBehaviour, IPointerEnterHandler, IPointerE
     CraftRecipe lastRecipe;
 
     ShipCellManager currentCell;
-    ShipCellManager replacingCellTmp;
+    ShipCellManager replacingCellCurrent;
     ShipCellManager replacingCellStart;
     ShipCell replacingShipCell;
     int replaceIdnex;
@@ -121,7 +121,7 @@ public class BuildingsDisplayer : MonoBehaviour, IPointerEnterHandler, IPointerE
         // was taken from.
         if(replaceMode)
         {
-            shipStuff.Replace(replacingCellTmp, replacingCellStart);
+            shipStuff.Replace(replacingCellCurrent, replacingCellStart);
             return;
         }
 
@@ -141,7 +141,7 @@ public class BuildingsDisplayer : MonoBehaviour, IPointerEnterHandler, IPointerE
     public void SetBuildingModeDefaults()
     {
         currentCell = null;
-        replacingCellTmp = null;
+        replacingCellCurrent = null;
         replaceMode = false;
         buildExist = false;
         replaceIdnex = -1;
@@ -164,10 +164,10 @@ public class BuildingsDisplayer : MonoBehaviour, IPointerEnterHandler, IPointerE
             else
             {
                 buildExist = false;
-                // Moves the building from its last position to this empty cell. replacingCellTmp
-                // then follows it, so the next pick moves it again.
-                shipStuff.Replace(replacingCellTmp, currentCell);
-                replacingCellTmp = currentCell;
+                // Moves the building from its last position to this empty cell.
+                // replacingCellCurrent then follows it, so the next pick moves it again.
+                shipStuff.Replace(replacingCellCurrent, currentCell);
+                replacingCellCurrent = currentCell;
             }
             SetButtonsInteraction();
             CheckWindow();
@@ -207,14 +207,14 @@ public class BuildingsDisplayer : MonoBehaviour, IPointerEnterHandler, IPointerE
     /// </summary>
     public void ShowComponentDescription(object sender, System.EventArgs args)
     {
-        ComponentDescriptionEventArgs args1 = (args as ComponentDescriptionEventArgs);
-        int index = args1.index;
-        CraftComponentDisplayer dis = sender as CraftComponentDisplayer;
+        ComponentDescriptionEventArgs descriptionArgs = (args as ComponentDescriptionEventArgs);
+        int index = descriptionArgs.index;
+        CraftComponentDisplayer componentDisplayer = sender as CraftComponentDisplayer;
         var recipe = lastRecipe;
         int componentsCount = recipe.TechnologiesIDs.Count + recipe.Components.Count;
 
         // Release (active false) or a slot past the recipe's entries hides the popup.
-        if (index >= componentsCount || !args1.active)
+        if (index >= componentsCount || !descriptionArgs.active)
         {
             description.HideDescription();
             return;
@@ -222,11 +222,11 @@ public class BuildingsDisplayer : MonoBehaviour, IPointerEnterHandler, IPointerE
 
         if (index < recipe.Components.Count)
         {
-            description.ShowItemDescription(recipe.Components[index].id, dis.transform.position);
+            description.ShowItemDescription(recipe.Components[index].id, componentDisplayer.transform.position);
         }
         else
         {
-            description.ShowTechnologyDescription(recipe.TechnologiesIDs[index - recipe.Components.Count], dis.transform.position);
+            description.ShowTechnologyDescription(recipe.TechnologiesIDs[index - recipe.Components.Count], componentDisplayer.transform.position);
         }
     }
 
@@ -538,8 +538,7 @@ public class BuildingsDisplayer : MonoBehaviour, IPointerEnterHandler, IPointerE
             techLearnImage.gameObject.SetActive(true);
             techCountText.gameObject.SetActive(true);
             upgradeButton.image.sprite = learnSprite;
-            int count = lastRecipe.price;
-            techCountText.text = count.ToString();
+            techCountText.text = lastRecipe.price.ToString();
             // Learning is always clickable. Coin and level shortfalls are reported by popups in
             // Upgrade instead.
             upgradeButton.interactable = true;
@@ -646,7 +645,7 @@ public class BuildingsDisplayer : MonoBehaviour, IPointerEnterHandler, IPointerE
         // Finishing a move keeps the building at its current cell and leaves replace mode.
         if (replaceMode)
         {
-            replacingCellTmp = null;
+            replacingCellCurrent = null;
             replaceMode = false;
             replaceIdnex = -1;
             buildExist = true;
@@ -677,7 +676,7 @@ public class BuildingsDisplayer : MonoBehaviour, IPointerEnterHandler, IPointerE
     {
         replaceMode = true;
         buildExist = false;
-        replacingCellTmp = currentCell;
+        replacingCellCurrent = currentCell;
         replacingCellStart = currentCell;
         replacingShipCell.technologyType = currentCell.shipCell.technologyType;
         replacingShipCell.cellType = currentCell.shipCell.cellType;
