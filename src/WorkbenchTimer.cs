@@ -38,14 +38,14 @@ public class WorkbenchTimer : MonoBehaviour
         }
     }
 
-    public void AddDelegate(GetTime e)
+    public void AddDelegate(GetTime listener)
     {
-        secondLeft += e;
+        secondLeft += listener;
     }
 
-    public void RemoveDelegate(GetTime e)
+    public void RemoveDelegate(GetTime listener)
     {
-        secondLeft -= e;
+        secondLeft -= listener;
     }
 
     /// <summary>
