@@ -83,10 +83,10 @@ public class RecipeDisplayer : MonoBehaviour, IPointerClickHandler
         return (pointerHoldEvent == null);
     }
 
-    public void InvokeHoldEvent(bool Parameter)
+    public void InvokeHoldEvent(bool pressed)
     {
         // Throws if nothing is subscribed; check HoldEventNull first.
-        pointerHoldEvent(this, new LongClickEventArgs(Parameter));
+        pointerHoldEvent(this, new LongClickEventArgs(pressed));
     }
 
     public void DisplayRecipe()
