@@ -43,8 +43,7 @@ public class RepairStorage : ScriptableObject
     {
         try
         {
-            RepairItem theItem = repairItemList.repairItems.Find(someItem => someItem.floorIndex == _floorIndex && someItem.cellIndex == _cellIndex);
-            return theItem;
+            return repairItemList.repairItems.Find(someItem => someItem.floorIndex == _floorIndex && someItem.cellIndex == _cellIndex);
         }
         catch (System.Exception exp)
         {

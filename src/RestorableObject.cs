@@ -59,9 +59,7 @@ public class RestorableObject : MonoBehaviour
 
         foreach (var slot in BottomItems)
         {
-            var info = JsonUtility.ToJson(slot);
-            var id = slot.ItemID;
-            slotsData.Add(new SlotData(info, id));
+            slotsData.Add(new SlotData(JsonUtility.ToJson(slot), slot.ItemID));
         }
 
         var data = new RestorableSlotsData();
