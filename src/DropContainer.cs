@@ -47,11 +47,11 @@ public class DropContainer : MonoBehaviour
     public void GetLootFromStorage()
     {
         if (lootStorage == null) return;
-        var l = lootStorage.GetPossibleLoot(lootKey);
+        var possibleLoot = lootStorage.GetPossibleLoot(lootKey);
         dropList = new List<DropItem>();
-        for (int j = 0; j < l.Count; j++)
+        for (int j = 0; j < possibleLoot.Count; j++)
         {
-            dropList.Add(new DropItem(l[j].itemID));
+            dropList.Add(new DropItem(possibleLoot[j].itemID));
         }
     }
 
@@ -90,10 +90,10 @@ public class DropContainer : MonoBehaviour
                 for(int i = 0; i < _slots.slotsData.Length; i++)
                 {
                     loot[i] = JsonUtility.FromJson<InventorySlot>(_slots.slotsData[i].slotInfo);
-                    BaseItemInfo it = storage.Items.FirstOrDefault(item => item.Id == _slots.slotsData[i].itemID);
-                    if (it != null)
+                    BaseItemInfo itemInfo = storage.Items.FirstOrDefault(item => item.Id == _slots.slotsData[i].itemID);
+                    if (itemInfo != null)
                     {
-                        loot[i].ItemInfo = it;
+                        loot[i].ItemInfo = itemInfo;
                     }
                     loot[i].SlotType = Inventory.AllSlotType;
                     loot[i].getSource += GetSource;
@@ -123,8 +123,8 @@ public class DropContainer : MonoBehaviour
                     // gives 150. Stackables get a rolled count; bags get one.
                     if ((item.InventorySlotType & Inventory.StackableSlotType) == 0 && (item.InventorySlotType & InventorySlotType.Bag) == 0 && item.InventorySlotType != 0)
                     {
-                        int durq = UnityEngine.Random.Range(dropList[i].minAmount, dropList[i].maxAmount + 1);
-                        loot[index].currentDurability = durq * ((EquipmentItemInfo)loot[index].ItemInfo).maxDurability /100f;
+                        int durabilityPercent = UnityEngine.Random.Range(dropList[i].minAmount, dropList[i].maxAmount + 1);
+                        loot[index].currentDurability = durabilityPercent * ((EquipmentItemInfo)loot[index].ItemInfo).maxDurability /100f;
                         loot[index].CurrentCount = 1;
                     }
                     else if ((item.InventorySlotType & InventorySlotType.Bag) == 0)
@@ -167,8 +167,8 @@ public class DropContainer : MonoBehaviour
                 loot[i].ItemInfo = item;
                 if ((item.InventorySlotType & Inventory.StackableSlotType) == 0 && (item.InventorySlotType & InventorySlotType.Bag) == 0 && item.InventorySlotType != 0 && item.InventorySlotType != InventorySlotType.Story)
                 {
-                    int durq = UnityEngine.Random.Range(GeneratedLoot[i].minAmount, GeneratedLoot[i].maxAmount + 1);
-                    loot[i].currentDurability = durq * ((EquipmentItemInfo)loot[i].ItemInfo).maxDurability / 100f;
+                    int durabilityPercent = UnityEngine.Random.Range(GeneratedLoot[i].minAmount, GeneratedLoot[i].maxAmount + 1);
+                    loot[i].currentDurability = durabilityPercent * ((EquipmentItemInfo)loot[i].ItemInfo).maxDurability / 100f;
                     loot[i].CurrentCount = 1;
                 }
                 else if ((item.InventorySlotType & InventorySlotType.Bag) == 0 && item.InventorySlotType != InventorySlotType.Story)
@@ -297,11 +297,11 @@ public class DropContainer : MonoBehaviour
 
     public List<DropItem> GetLoot()
     {
-        List<DropItem> dItems = new List<DropItem>();
-        dItems.AddRange(basicItems.loot);
-        dItems.AddRange(questsItems.loot);
-        dItems.AddRange(bonusItems.loot);
-        return dItems;
+        List<DropItem> dropItems = new List<DropItem>();
+        dropItems.AddRange(basicItems.loot);
+        dropItems.AddRange(questsItems.loot);
+        dropItems.AddRange(bonusItems.loot);
+        return dropItems;
     }
     /// <summary>
     /// Fills slots directly from the stored collection for lootKey. For equipment, min and max
@@ -320,8 +320,8 @@ public class DropContainer : MonoBehaviour
                 loot[i].ItemInfo = item;
                 if ((item.InventorySlotType & Inventory.StackableSlotType) == 0 && (item.InventorySlotType & InventorySlotType.Bag) == 0 && item.InventorySlotType != 0 && item.InventorySlotType != InventorySlotType.Story)
                 {
-                    float durq = UnityEngine.Random.Range(items[i].minValue, items[i].maxValue);
-                    loot[i].currentDurability = durq * ((EquipmentItemInfo)loot[i].ItemInfo).maxDurability / 100f;
+                    float durabilityPercent = UnityEngine.Random.Range(items[i].minValue, items[i].maxValue);
+                    loot[i].currentDurability = durabilityPercent * ((EquipmentItemInfo)loot[i].ItemInfo).maxDurability / 100f;
                     loot[i].CurrentCount = 1;
                 }
                 else if ((item.InventorySlotType & InventorySlotType.Bag) == 0 && item.InventorySlotType != InventorySlotType.Story)
