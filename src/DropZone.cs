@@ -19,8 +19,8 @@ public class DropZone : MonoBehaviour, IDropHandler, IPointerEnterHandler, IPoin
             return;
         }
 
-        DraggableObject d = eventData.pointerDrag.GetComponent<DraggableObject>();
-        if (d != null)
+        DraggableObject draggable = eventData.pointerDrag.GetComponent<DraggableObject>();
+        if (draggable != null)
         {
             BaseInventoryItemView display = GetComponent<BaseInventoryItemView>();
             if (display != null)
@@ -31,7 +31,7 @@ public class DropZone : MonoBehaviour, IDropHandler, IPointerEnterHandler, IPoin
                     return;
                 }
             }
-            d.expectedParent = transform;
+            draggable.expectedParent = transform;
         }
     }
 
@@ -44,12 +44,12 @@ public class DropZone : MonoBehaviour, IDropHandler, IPointerEnterHandler, IPoin
             return;
         }
         
-        DraggableObject d = eventData.pointerDrag.GetComponent<DraggableObject>();
-        if (d != null)
+        DraggableObject draggable = eventData.pointerDrag.GetComponent<DraggableObject>();
+        if (draggable != null)
         {
             // Leaving a cell clears the target, so a drop outside any cell returns the item to its
             // origin.
-            d.expectedParent = null;
+            draggable.expectedParent = null;
         }
     }
 }
