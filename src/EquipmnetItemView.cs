@@ -28,12 +28,12 @@ public class EquipmnetItemView : BaseInventoryItemView
 
     public void DragCall(object sender, EventArgs args)
     {
-        DraggableObject d = sender as DraggableObject;
-        DragEventArgs item = args as DragEventArgs;
-        if (item.isBegin)
+        DraggableObject draggable = sender as DraggableObject;
+        DragEventArgs dragArgs = args as DragEventArgs;
+        if (dragArgs.isBegin)
         {
             // Lights up only for slots of the same type as the dragged item.
-            if (itemSlot.ItemSlotType == d.displayer.itemSlot.ItemSlotType)
+            if (itemSlot.ItemSlotType == draggable.displayer.itemSlot.ItemSlotType)
             {
                 HightlightImage.gameObject.SetActive(true);
             }
