@@ -58,7 +58,7 @@ public class InventoryDisplayer : MonoBehaviour
     
     public void PseudoClick(object sender, EventArgs args)
     {
-        BaseInventoryItemView d = sender as BaseInventoryItemView;
+        BaseInventoryItemView cell = sender as BaseInventoryItemView;
     }
 
     public void DisplayInventory()
