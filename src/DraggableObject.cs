@@ -31,7 +31,7 @@ public class DraggableObject : MonoBehaviour,
     private SelectedItemController itemController;
     private float Timer = 0.5f;
     private float DragTimer = 0.4f;
-    private float TimerTmp;
+    private float TimerDefault;
     private bool isLongClick;
     private bool isInited;
     private int clickCount = 0;
@@ -39,7 +39,7 @@ public class DraggableObject : MonoBehaviour,
     /// Cells of this type sit in a scroll list, so drags on them go to the ScrollRect until a long
     /// press turns scrolling off.
     /// </summary>
-    private ItemCellType cellType = ItemCellType.Chest;
+    private ItemCellType scrollCellType = ItemCellType.Chest;
     private InterfaceSoundManager soundManager;
     bool canScroll = true;
     UnityEngine.UI.ScrollRect scrollRect;
@@ -51,7 +51,7 @@ public class DraggableObject : MonoBehaviour,
         soundManager = GetComponentInParent<InterfaceSoundManager>();
         itemController = GetComponentInParent<SelectedItemController>();
         beforeDragParent = transform.parent;
-        TimerTmp = Timer;
+        TimerDefault = Timer;
         canvasGroup = GetComponent<CanvasGroup>();
         // The parent must carry a BaseInventoryItemView; every handler below dereferences
         // displayer.
@@ -60,7 +60,7 @@ public class DraggableObject : MonoBehaviour,
 
         // scrollRect is only looked up for Chest cells, and the handlers only forward to it under
         // the same Chest check.
-        if (displayer.cellType == cellType)
+        if (displayer.cellType == scrollCellType)
         {
             scrollRect = GetComponentInParent<UnityEngine.UI.ScrollRect>();
         }
@@ -70,7 +70,7 @@ public class DraggableObject : MonoBehaviour,
     public void OnBeginDrag(PointerEventData eventData)
     {
         // While canScroll is true a Chest cell scrolls its list instead of lifting the item.
-        if(displayer.cellType == cellType && canScroll) 
+        if(displayer.cellType == scrollCellType && canScroll) 
         {
             // A scroll ends the long press, so canScroll stays on until the scroll ends.
             OnPointerExit(eventData);
@@ -92,7 +92,7 @@ public class DraggableObject : MonoBehaviour,
 
     public void OnDrag(PointerEventData eventData)
     {
-        if (displayer.cellType == cellType && canScroll) 
+        if (displayer.cellType == scrollCellType && canScroll) 
         {
             scrollRect.OnDrag(eventData);
             return;
@@ -102,7 +102,7 @@ public class DraggableObject : MonoBehaviour,
 
     public void OnEndDrag(PointerEventData eventData)
     {
-        if (displayer.cellType == cellType && canScroll) 
+        if (displayer.cellType == scrollCellType && canScroll) 
         {
             scrollRect.OnEndDrag(eventData);
             canScroll = true;
@@ -417,7 +417,7 @@ public class DraggableObject : MonoBehaviour,
             longClickCoroutine = null;
         }
         // Restores the full countdown for the next press.
-        Timer = TimerTmp;
+        Timer = TimerDefault;
         displayer.LongClick(false);
     }
 
