@@ -311,10 +311,10 @@ public class Inventory : MonoBehaviour
     public void ComplexAdd(CloudItem addSlot, EventItemInfo itemInfo, bool sendInfo = true)
     {
         int itemId;
-        BaseItemInfo temp = ItemsStorage.Items.FirstOrDefault(someItem => someItem.Name == addSlot.imageName);
-        if (temp != null)
+        BaseItemInfo storedItem = ItemsStorage.Items.FirstOrDefault(someItem => someItem.Name == addSlot.imageName);
+        if (storedItem != null)
         {
-            itemId = temp.Id;
+            itemId = storedItem.Id;
         }
         else
         {
@@ -412,7 +412,7 @@ public class Inventory : MonoBehaviour
         int id = addSlot.ItemID;
         string name = addSlot.ItemName;
         ItemType type = addSlot.ItemType;
-        string name2 = addSlot.ItemInfo.Name;
+        string notificationName = addSlot.ItemInfo.Name;
         bool noSpaceError = false;
         // Repeats until addSlot is emptied by ClearSlot or the inventory runs out of room.
         // Whatever doesn't fit stays in addSlot.
@@ -477,7 +477,7 @@ public class Inventory : MonoBehaviour
                 {
                     questEvent(this, new CollectQuestEventArgs(count, QuestType.Collect, id));
                 }
-                notificationEvent.Raise(count, name2, NotificationType.Collecting);
+                notificationEvent.Raise(count, notificationName, NotificationType.Collecting);
             }
 
             if (noSpaceError)
@@ -500,7 +500,7 @@ public class Inventory : MonoBehaviour
         }
         int count = 0;
         int id = addSlot.ItemID;
-        string name2 = addSlot.ItemInfo.Name;
+        string itemName = addSlot.ItemInfo.Name;
         if (CanAddItem(addSlot.ItemID))
         {
             int index = FindFirstNotFullSlot(addSlot.ItemID);
@@ -913,8 +913,7 @@ public class Inventory : MonoBehaviour
         }
         if (drop.sendEquipment)
         {
-            string equipezi = GetEquipmentString();
-            LocReporter.Farm(ObjectType.source.ToString(), drop.lootKey, equipezi, 0);
+            LocReporter.Farm(ObjectType.source.ToString(), drop.lootKey, GetEquipmentString(), 0);
         }
 
         // Loot in a hidden container goes straight into the inventory; visible loot opens the box
@@ -990,12 +989,12 @@ public class Inventory : MonoBehaviour
 
     public List<int> GetItemsCount(List<RecipeComponent> components)
     {
-        List<int> number = new List<int>();
+        List<int> counts = new List<int>();
         for (int i = 0; i < components.Count; i++)
         {
-            number.Add(inventorySlots.Where(someItem => someItem.ItemID == components[i].id).Sum(SomeItem => SomeItem.CurrentCount));
+            counts.Add(inventorySlots.Where(someItem => someItem.ItemID == components[i].id).Sum(SomeItem => SomeItem.CurrentCount));
         }
-        return number;
+        return counts;
     }
 
     /// <summary>
@@ -1004,7 +1003,7 @@ public class Inventory : MonoBehaviour
     /// </summary>
     /// <param name="components"></param>
     /// <param name="number"></param>
-    public void UseItemsForCraft(List<RecipeComponent> components, EventItemInfo evii, int number = 1)
+    public void UseItemsForCraft(List<RecipeComponent> components, EventItemInfo eventInfo, int number = 1)
     {
         // Required amounts are multiplied by the number of crafts. For example, 3 wood per craft
         // times 2 crafts needs 6.
@@ -1013,7 +1012,7 @@ public class Inventory : MonoBehaviour
         {
             neededToTakeIt[i] = neededToTakeIt[i] * number;
         }
-        evii.type = ItemEventType.decome.ToString();
+        eventInfo.type = ItemEventType.decome.ToString();
         for (int i = 0; i < components.Count; i++)
         {
             // The smallest stacks are used up first, so fewer slots are left partly filled.
@@ -1027,10 +1026,10 @@ public class Inventory : MonoBehaviour
                 else if (needed[j].CurrentCount <= neededToTakeIt[i])
                 {
                     #region mixpanel SimpleItemsSend
-                    evii.itemType = needed[j].ItemType.ToString();
-                    evii.itemName = needed[j].ItemName;
-                    evii.count = needed[j].CurrentCount;
-                    SendItemEvent(evii);
+                    eventInfo.itemType = needed[j].ItemType.ToString();
+                    eventInfo.itemName = needed[j].ItemName;
+                    eventInfo.count = needed[j].CurrentCount;
+                    SendItemEvent(eventInfo);
                     #endregion
 
 
@@ -1040,10 +1039,10 @@ public class Inventory : MonoBehaviour
                 else
                 {
                     #region mixpanel SimpleItemsSend
-                    evii.itemType = needed[j].ItemType.ToString();
-                    evii.itemName = needed[j].ItemName;
-                    evii.count = neededToTakeIt[i];
-                    SendItemEvent(evii);
+                    eventInfo.itemType = needed[j].ItemType.ToString();
+                    eventInfo.itemName = needed[j].ItemName;
+                    eventInfo.count = neededToTakeIt[i];
+                    SendItemEvent(eventInfo);
                     #endregion
                     needed[j].CurrentCount -= neededToTakeIt[i];
                     neededToTakeIt[i] = 0;
@@ -1165,11 +1164,11 @@ public class Inventory : MonoBehaviour
         }
 
         InventorySlot Weapon = EquipmentSlots.FirstOrDefault(item => item.SlotType == InventorySlotType.Weapon && item.ItemID != InventorySlot.noItemId);
-        bool tempResult = false;
+        bool weaponFits = false;
         if (Weapon != null)
         {
-            tempResult = (((Weapon.ItemInfo as WeaponItemInfo).instrumentType & requireType) != 0) ? true : false;
-            if (tempResult)
+            weaponFits = (((Weapon.ItemInfo as WeaponItemInfo).instrumentType & requireType) != 0) ? true : false;
+            if (weaponFits)
             {
                 return true;
             }
@@ -1177,14 +1176,14 @@ public class Inventory : MonoBehaviour
 
         // Weapons carried in the inventory count as well, because OnBeginCollect will swap one of
         // them in.
-        List<InventorySlot> EquipedWeapons = inventorySlots.FindAll(item => item.ItemSlotType == InventorySlotType.Weapon && item.ItemID != InventorySlot.noItemId).ToList();
-        bool innerResult = false;
-        if (EquipedWeapons != null && EquipedWeapons.Count != 0)
+        List<InventorySlot> inventoryWeapons = inventorySlots.FindAll(item => item.ItemSlotType == InventorySlotType.Weapon && item.ItemID != InventorySlot.noItemId).ToList();
+        bool inventoryWeaponFits = false;
+        if (inventoryWeapons != null && inventoryWeapons.Count != 0)
         {
-            for (int i = 0; i < EquipedWeapons.Count; i++)
+            for (int i = 0; i < inventoryWeapons.Count; i++)
             {
-                innerResult = (((EquipedWeapons[i].ItemInfo as WeaponItemInfo).instrumentType & requireType) != 0) ? true : false;
-                if (innerResult)
+                inventoryWeaponFits = (((inventoryWeapons[i].ItemInfo as WeaponItemInfo).instrumentType & requireType) != 0) ? true : false;
+                if (inventoryWeaponFits)
                 {
                     return true;
                 }
@@ -1215,17 +1214,17 @@ public class Inventory : MonoBehaviour
             return;
         }
 
-        List<InventorySlot> EquipedWeapons = inventorySlots.Where(item => item.ItemSlotType == InventorySlotType.Weapon && item.ItemID != InventorySlot.noItemId).ToList();
+        List<InventorySlot> inventoryWeapons = inventorySlots.Where(item => item.ItemSlotType == InventorySlotType.Weapon && item.ItemID != InventorySlot.noItemId).ToList();
 
-        if (EquipedWeapons != null && EquipedWeapons.Count != 0)
+        if (inventoryWeapons != null && inventoryWeapons.Count != 0)
         {
-            for (int i = 0; i < EquipedWeapons.Count; i++)
+            for (int i = 0; i < inventoryWeapons.Count; i++)
             {
-                if (((EquipedWeapons[i].ItemInfo as WeaponItemInfo).instrumentType & requireType) != 0)
+                if (((inventoryWeapons[i].ItemInfo as WeaponItemInfo).instrumentType & requireType) != 0)
                 {
                     // The matching tool from the inventory is merged into the weapon slot and
                     // remembered, so OnEndCollect can merge it back into place afterwards.
-                    onCollectResource = EquipedWeapons[i];
+                    onCollectResource = inventoryWeapons[i];
                     onCollectResource.MergeSlots(Weapon);
                     Weapon.ValuesChanged();
                     return;
@@ -1346,12 +1345,12 @@ public class Inventory : MonoBehaviour
 
     public string GetEquipmentString()
     {
-        string r = "{";
+        string equipmentString = "{";
         for (int i = 0; i < sortedSlots.Count; i++)
         {
-            r += InventorySlot.GetItemString(sortedSlots[i]);
+            equipmentString += InventorySlot.GetItemString(sortedSlots[i]);
         }
-        return r + "}";
+        return equipmentString + "}";
     }
 
     #endregion
@@ -1402,31 +1401,31 @@ public class Inventory : MonoBehaviour
 
         // Every equipped armour piece loses durability on each hit, and a piece that reaches zero
         // breaks the same way a weapon does.
-        List<InventorySlot> Armor = EquipmentSlots.Where(item => (item.SlotType & Inventory.Armor) != 0
+        List<InventorySlot> armorSlots = EquipmentSlots.Where(item => (item.SlotType & Inventory.Armor) != 0
                                                                 && item.ItemID != InventorySlot.noItemId).ToList();
-        for (int i = 0; i < Armor.Count; i++)
+        for (int i = 0; i < armorSlots.Count; i++)
         {
 
 
-            Armor[i].currentDurability -= (Armor[i].ItemInfo as ArmorItemInfo).durabilityDecrement;
+            armorSlots[i].currentDurability -= (armorSlots[i].ItemInfo as ArmorItemInfo).durabilityDecrement;
 
-            if (Armor[i].currentDurability <= 0)
+            if (armorSlots[i].currentDurability <= 0)
             {
                 SendItemEvent(new EventItemInfo()
                 {
                     type = ItemEventType.decome.ToString(),
-                    itemType = Armor[i].ItemType.ToString(),
-                    itemName = Armor[i].ItemName,
+                    itemType = armorSlots[i].ItemType.ToString(),
+                    itemName = armorSlots[i].ItemName,
                     detail1 = ItemDetail1.broken.ToString(),
                     objectName = "character",
                     count = 1
                 });
-                UnequipItem(Armor[i]);
-                notificationEvent.Raise(Armor[i].ItemName, NotificationType.ArmorBroke);
-                Armor[i].ClearSlot();
+                UnequipItem(armorSlots[i]);
+                notificationEvent.Raise(armorSlots[i].ItemName, NotificationType.ArmorBroke);
+                armorSlots[i].ClearSlot();
                 CheckDefaultModels();
             }
-            Armor[i].ValuesChanged();
+            armorSlots[i].ValuesChanged();
         }
     }
 
@@ -1627,19 +1626,19 @@ public class Inventory : MonoBehaviour
 
     public void AddItemToEquipmentByID(int id)
     {
-        BaseItemInfo temp = ItemsStorage.Items.FirstOrDefault(item => item.Id == id);
+        BaseItemInfo itemInfo = ItemsStorage.Items.FirstOrDefault(item => item.Id == id);
         // An unknown id looks up the Resource slot, which doesn't exist, so the call does nothing.
-        int index = ActualSlotIndex(temp == null ? InventorySlotType.Resource : temp.InventorySlotType);
-        if (temp != null && index != -1)
+        int index = ActualSlotIndex(itemInfo == null ? InventorySlotType.Resource : itemInfo.InventorySlotType);
+        if (itemInfo != null && index != -1)
         {
-            EquipmentSlots[index].ItemInfo = temp;
-            EquipmentSlots[index].CurrentCount = EquipmentSlots[index].ItemInfo == null ? 1 : temp.MaxInStack;
-            if ((temp.InventorySlotType & StackableSlotType) == 0
-                && (temp.InventorySlotType & InventorySlotType.Bag) == 0
-                && temp.InventorySlotType != 0)
+            EquipmentSlots[index].ItemInfo = itemInfo;
+            EquipmentSlots[index].CurrentCount = EquipmentSlots[index].ItemInfo == null ? 1 : itemInfo.MaxInStack;
+            if ((itemInfo.InventorySlotType & StackableSlotType) == 0
+                && (itemInfo.InventorySlotType & InventorySlotType.Bag) == 0
+                && itemInfo.InventorySlotType != 0)
             {
-                Debug.Log(temp.InventorySlotType);
-                EquipmentSlots[index].currentDurability = (temp as EquipmentItemInfo).maxDurability;
+                Debug.Log(itemInfo.InventorySlotType);
+                EquipmentSlots[index].currentDurability = (itemInfo as EquipmentItemInfo).maxDurability;
             }
             EquipmentSlots[index].ItemInfo.ApplyStats(playerStats, true);
         }
@@ -1650,10 +1649,10 @@ public class Inventory : MonoBehaviour
     }
     public int ActualSlotIndex(InventorySlotType slotType)
     {
-        InventorySlot tmp = EquipmentSlots.FirstOrDefault(item => item.SlotType == slotType);
-        if (tmp != null)
+        InventorySlot slot = EquipmentSlots.FirstOrDefault(item => item.SlotType == slotType);
+        if (slot != null)
         {
-            return EquipmentSlots.IndexOf(tmp);
+            return EquipmentSlots.IndexOf(slot);
         }
         else
         {
