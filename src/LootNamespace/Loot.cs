@@ -44,17 +44,17 @@ namespace LootNamespace
         /// </summary>
         public List<Item> GetItems()
         {
-            List<Item> points = new List<Item>();
-            var x = 0f;
+            List<Item> droppedItems = new List<Item>();
+            var roll = 0f;
             for (int i = 0; i < collections.Count; i++)
             {
-                x = Random.Range(0f, 100f);
-                if (x < collections[i].chance)
+                roll = Random.Range(0f, 100f);
+                if (roll < collections[i].chance)
                 {
-                    points.Add(collections[i].items[Random.Range(0, collections[i].items.Count)]);
+                    droppedItems.Add(collections[i].items[Random.Range(0, collections[i].items.Count)]);
                 }
             }
-            return points;
+            return droppedItems;
         }
     }
 
@@ -132,12 +132,12 @@ public class LootStorage : ScriptableObject
     public List<LootNamespace.Item> GetItems(string key)
     {
         var collection = itemsCollections.FirstOrDefault(i => i.key == key);
-        List<LootNamespace.Item> item = new List<LootNamespace.Item>();
+        List<LootNamespace.Item> droppedItems = new List<LootNamespace.Item>();
         if (collection != null)
         {
-            item = collection.GetItems();
+            droppedItems = collection.GetItems();
         }
-        return item;
+        return droppedItems;
     }
 
     /// <summary>
@@ -150,9 +150,9 @@ public class LootStorage : ScriptableObject
 
         if (collection != null)
         {
-            foreach (var i in collection.collections)
+            foreach (var itemsCollection in collection.collections)
             {
-                possibleItems.AddRange(i.items);
+                possibleItems.AddRange(itemsCollection.items);
             }
         }
 
