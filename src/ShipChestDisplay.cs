@@ -77,15 +77,15 @@ public class ShipChestDisplay : MonoBehaviour
     {
         EventItemInfo eventItem = new EventItemInfo();
 
-        var theList = chestsStorageSO.currentChest.inventorySlots;
+        var chestSlots = chestsStorageSO.currentChest.inventorySlots;
 
-        for (int i = 0; i < theList.Count; i++)
+        for (int i = 0; i < chestSlots.Count; i++)
         {
-            if (theList[i].ItemID == InventorySlot.noItemId)
+            if (chestSlots[i].ItemID == InventorySlot.noItemId)
                 continue;
 
             // Empty slots are skipped; all items go through one shared EventItemInfo.
-            inventorySO.inventory.ComplexAdd(theList[i], eventItem, false, false, false);
+            inventorySO.inventory.ComplexAdd(chestSlots[i], eventItem, false, false, false);
         }
     }
 
