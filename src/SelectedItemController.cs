@@ -96,12 +96,12 @@ public class SelectedItemController : MonoBehaviour {
     /// the tooltip.
     /// </summary>
     public void LongClick(object sender, EventArgs args) {
-        LongClickEventArgs button = (object)args as LongClickEventArgs;
+        LongClickEventArgs longClick = args as LongClickEventArgs;
         BaseInventoryItemView cell = sender as BaseInventoryItemView;
-        if (selectedItem != cell && button.pressed) {
+        if (selectedItem != cell && longClick.pressed) {
             Clicked(sender, args);
         }
-        if (button.pressed) {
+        if (longClick.pressed) {
             description.ShowDescription((sender as BaseInventoryItemView));
         } else {
             description.HideDescription();
