@@ -73,13 +73,13 @@ public class ShowDescriptionOfItem : MonoBehaviour
     }
 
     /// <summary>
-    /// Here the id is matched against the item's Name, and the numeric Id of that item is then
-    /// shown.
+    /// Here the itemName is matched against the item's Name, and the numeric Id of that item is
+    /// then shown.
     /// </summary>
-    private void CloudItemDisplay_ShowDescriptionEvent(string id, Vector3 position) {
-        BaseItemInfo itemInfo = storage.Items.FirstOrDefault(someItem => (someItem.Name == id));
+    private void CloudItemDisplay_ShowDescriptionEvent(string itemName, Vector3 position) {
+        BaseItemInfo itemInfo = storage.Items.FirstOrDefault(someItem => (someItem.Name == itemName));
         if (itemInfo != null) {
-            ShowItemDescription(storage.Items.FirstOrDefault(someItem => (someItem.Name == id)).Id, position);
+            ShowItemDescription(storage.Items.FirstOrDefault(someItem => (someItem.Name == itemName)).Id, position);
         }
     }
 
@@ -87,10 +87,10 @@ public class ShowDescriptionOfItem : MonoBehaviour
         HideDescription();
     }
 
-    private void ShopItemDisplay_ShowDescriptionEvent(string id, Vector3 position) {
-        BaseItemInfo itemInfo = storage.Items.FirstOrDefault(someItem => (someItem.Name == id));
+    private void ShopItemDisplay_ShowDescriptionEvent(string itemName, Vector3 position) {
+        BaseItemInfo itemInfo = storage.Items.FirstOrDefault(someItem => (someItem.Name == itemName));
         if (itemInfo != null) {
-            ShowItemDescription(storage.Items.FirstOrDefault(someItem => (someItem.Name == id)).Id, position);
+            ShowItemDescription(storage.Items.FirstOrDefault(someItem => (someItem.Name == itemName)).Id, position);
         }
         
     }
@@ -180,8 +180,8 @@ public class ShowDescriptionOfItem : MonoBehaviour
     public void ShowDescriptionInRestObj(object sender, System.EventArgs args)
     {
         RestoreSlotItemView item = sender as RestoreSlotItemView;
-        LongClickEventArgs button = (object)args as LongClickEventArgs;
-        if (item.itemSlot.ItemID == InventorySlot.noItemId || !button.pressed)
+        LongClickEventArgs longClick = args as LongClickEventArgs;
+        if (item.itemSlot.ItemID == InventorySlot.noItemId || !longClick.pressed)
         {
             HideDescription();
             return;
@@ -197,8 +197,8 @@ public class ShowDescriptionOfItem : MonoBehaviour
     public void ShowDescriptionInRepairObj(object sender, System.EventArgs args)
     {
         RepairPartDisplay item = sender as RepairPartDisplay;
-        LongClickEventArgs button = (object)args as LongClickEventArgs;
-        if (item.itemSlot.ItemID == InventorySlot.noItemId || !button.pressed)
+        LongClickEventArgs longClick = args as LongClickEventArgs;
+        if (item.itemSlot.ItemID == InventorySlot.noItemId || !longClick.pressed)
         {
             HideDescription();
             return;
@@ -244,16 +244,16 @@ public class ShowDescriptionOfItem : MonoBehaviour
 
     public Vector3 GetPosition(Vector3 pos)
     {
-        Vector3 temp = new Vector3(pos.x, pos.y, pos.z);
+        Vector3 position = new Vector3(pos.x, pos.y, pos.z);
         // Past half the screen width the panel flips to the left of the point, moved by its own
         // scaled width plus the scaled offset, and uses the right-side sprite.
         if (pos.x > halphScreenWidth)
         {
-            temp = pos + new Vector3(-width * screenScale.x, 0, 0) + offset * screenScale.x;
+            position = pos + new Vector3(-width * screenScale.x, 0, 0) + offset * screenScale.x;
             mainImage.sprite = rightSprite;
         }
         else
             mainImage.sprite = leftSprite;
-        return temp;
+        return position;
     }
 }
