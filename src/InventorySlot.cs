@@ -157,12 +157,12 @@ public class InventorySlot
     /// <summary>
     /// Returns false if the given delegate is already subscribed to SlotEvent.
     /// </summary>
-    public bool CanAddEvent(Delegate e)
+    public bool CanAddEvent(Delegate handler)
 	{
 		if (SlotEvent == null) return true;
 		foreach (var invocationDelegate in SlotEvent.GetInvocationList())
 		{
-			if (invocationDelegate == e)
+			if (invocationDelegate == handler)
 				return false;
 		}
 		return true;
