@@ -124,9 +124,7 @@ public class ControlledChest : MonoBehaviour
             var slotsData = new System.Collections.Generic.List<SlotData>();
             foreach (var slot in dropContainer.loot)
             {
-                var info = JsonUtility.ToJson(slot);
-                var id = slot.ItemID;
-                slotsData.Add(new SlotData(info, id));
+                slotsData.Add(new SlotData(JsonUtility.ToJson(slot), slot.ItemID));
             }
             var allSlots = new AllSlotData();
             allSlots.slotsData = slotsData.ToArray();
