@@ -21,7 +21,7 @@ public class Inventory : MonoBehaviour
                                                         InventorySlotType.Ammo |
                                                         InventorySlotType.Food;
     public static int MaxInventorySize = 25;
-    public static int AvailableInventorySize = 10;
+    public static int AvailableInventorySize = defaultInventorySize;
 
     #region Equipment fields
 

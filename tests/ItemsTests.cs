@@ -730,7 +730,7 @@ public class ItemsTests : GameTest
 
         Assert.True(EquipmentSlot(InventorySlotType.Bag).IsEmpty);
         Assert.Equal(SmallBag, inventory.inventorySlots[0].ItemID);
-        Assert.Equal(10, inventory.inventorySlots.Count(s => s.available));
+        Assert.Equal(Inventory.defaultInventorySize, inventory.inventorySlots.Count(s => s.available));
     }
 
     [Fact]
