@@ -49,7 +49,7 @@ public class ItemsTests : GameTest
         Inventory.AvailableInventorySize = Inventory.defaultInventorySize;
     }
 
-    // 1. The bag and the equipment come back from the saved JSON, items resolved by id.
+    // The bag and the equipment come back from the saved JSON, items resolved by id.
     [Fact]
     public void LoadsBagAndEquipmentFromSavedJson()
     {
@@ -86,7 +86,7 @@ public class ItemsTests : GameTest
         Assert.True(inventory.inventorySlots[14].available);
     }
 
-    // 2. Drag and drop moves a stack to an empty cell and stacks onto the same item.
+    // Drag and drop moves a stack to an empty cell and stacks onto the same item.
     [Fact]
     public void DragAndDropMovesAndStacks()
     {
@@ -128,7 +128,7 @@ public class ItemsTests : GameTest
         chestIcon.OnPointerUp(pointer);
     }
 
-    // 2. Dropping a helmet on the head cell equips it: armour and model change.
+    // Dropping a helmet on the head cell equips it: armour and model change.
     [Fact]
     public void DropOnEquipmentCellEquipsTheItem()
     {
@@ -145,7 +145,7 @@ public class ItemsTests : GameTest
         Assert.False(model.Find("Hair").gameObject.activeSelf);
     }
 
-    // 2. Loot dragged into an empty bag cell counts for the collect quest of that item.
+    // Loot dragged into an empty bag cell counts for the collect quest of that item.
     [Fact]
     public void LootDraggedIntoEmptyBagCellCountsForCollectQuest()
     {
@@ -174,7 +174,7 @@ public class ItemsTests : GameTest
         Assert.Contains(logs, l => l.Contains("Object name: chest_7"));
     }
 
-    // 3. ComplexAdd fills the partial stack, then empty cells; what doesn't fit stays, with the
+    // ComplexAdd fills the partial stack, then empty cells; what doesn't fit stays, with the
     // 'no space' notification.
     [Fact]
     public void ComplexAddFillsStacksThenEmptySlotsAndKeepsTheRest()
@@ -195,7 +195,7 @@ public class ItemsTests : GameTest
         Assert.Equal(new[] { "25 x Wood collected", "No space in the bag" }, Notices(notices));
     }
 
-    // 3. Without notifications a full bag raises OnNoSpace, which opens the 'no space' pop-up.
+    // Without notifications a full bag raises OnNoSpace, which opens the 'no space' pop-up.
     [Fact]
     public void FullBagWithoutNotificationsOpensNoSpacePopUp()
     {
@@ -212,7 +212,7 @@ public class ItemsTests : GameTest
         Assert.DoesNotContain(inventory.inventorySlots, s => s.ItemID == Wood);
     }
 
-    // 4. A hidden container's loot goes straight into the bag.
+    // A hidden container's loot goes straight into the bag.
     [Fact]
     public void PicksUpLootFromDropContainer()
     {
@@ -230,7 +230,7 @@ public class ItemsTests : GameTest
         Assert.True(drop.LootIsEmpty());
     }
 
-    // 4. Take all from an open box moves its loot into the bag and closes the emptied box.
+    // Take all from an open box moves its loot into the bag and closes the emptied box.
     [Fact]
     public void TakeAllFromOpenBox()
     {
@@ -255,7 +255,7 @@ public class ItemsTests : GameTest
         Assert.False(drop.gameObject.activeSelf);
     }
 
-    // 4. Panels enabled before their inventory or box is there (as at scene start) take them when
+    // Panels enabled before their inventory or box is there (as at scene start) take them when
     // they come.
     [Fact]
     public void PanelsEnabledBeforeTheirInventoryOrBoxTakeThemWhenTheyCome()
@@ -281,7 +281,7 @@ public class ItemsTests : GameTest
         Assert.DoesNotContain(logs, l => l.StartsWith("Exception"));
     }
 
-    // 5. A double tap on a bag cell moves the item into the open chest.
+    // A double tap on a bag cell moves the item into the open chest.
     [Fact]
     public void DoubleTapMovesItemIntoOpenChest()
     {
@@ -303,7 +303,7 @@ public class ItemsTests : GameTest
         Assert.Equal(5, chest.playerChestLists[0][2].CurrentCount);
     }
 
-    // 5. With the equipment panel open, a double tap on a bag cell equips the item.
+    // With the equipment panel open, a double tap on a bag cell equips the item.
     [Fact]
     public void DoubleTapOnBagCellWithEquipmentOpenEquips()
     {
@@ -325,7 +325,7 @@ public class ItemsTests : GameTest
         Assert.Equal(AttackAnimation.Spear, playerManager.currentPlayerStatsSO.attackAnimation);
     }
 
-    // 5. A double tap on a bag cell moves the item into the open ship chest, the repair panel
+    // A double tap on a bag cell moves the item into the open ship chest, the repair panel
     // (up to the part's needed count) or the restorable object on the right.
     [Fact]
     public void DoubleTapMovesItemIntoShipChestRepairPanelAndRestorableObject()
@@ -366,7 +366,7 @@ public class ItemsTests : GameTest
         Assert.False(bridge.CheckIsDone());
     }
 
-    // 6. The Equip button puts a bag on and opens its slots.
+    // The Equip button puts a bag on and opens its slots.
     [Fact]
     public void EquipButtonPutsOnBagAndOpensSlots()
     {
@@ -384,7 +384,7 @@ public class ItemsTests : GameTest
         Assert.Equal(15, Inventory.AvailableInventorySize);
     }
 
-    // 6. Delete asks the pop-up first; confirming clears the cell.
+    // Delete asks the pop-up first; confirming clears the cell.
     [Fact]
     public void DeleteButtonClearsCellAfterConfirm()
     {
@@ -405,7 +405,7 @@ public class ItemsTests : GameTest
         Assert.False(selector.DeleteButton.interactable);
     }
 
-    // 6. Use eats one food (satiety, thirst and hp rise) and reads a story item.
+    // Use eats one food (satiety, thirst and hp rise) and reads a story item.
     [Fact]
     public void UseButtonEatsFoodAndReadsStoryItem()
     {
@@ -434,7 +434,7 @@ public class ItemsTests : GameTest
         Assert.Equal(1, questPanelShown);
     }
 
-    // 6. Divide moves half of a stack into the first empty cell.
+    // Divide moves half of a stack into the first empty cell.
     [Fact]
     public void DivideSplitsStackIntoFirstEmptyCell()
     {
@@ -453,7 +453,7 @@ public class ItemsTests : GameTest
         Assert.Equal("4", bagCells[1].countText.text);
     }
 
-    // 7. Collecting swaps the right tool from the bag into the hand and back.
+    // Collecting swaps the right tool from the bag into the hand and back.
     [Fact]
     public void CollectingPicksTheRightToolFromTheBag()
     {
@@ -474,7 +474,7 @@ public class ItemsTests : GameTest
         Assert.Equal(StoneAxe, inventory.inventorySlots[0].ItemID);
     }
 
-    // 7. Attacks wear the weapon and hits wear the armour; at 0 they break with their notice.
+    // Attacks wear the weapon and hits wear the armour; at 0 they break with their notice.
     [Fact]
     public void DurabilityWearsAndItemsBreakAtZero()
     {
@@ -501,7 +501,7 @@ public class ItemsTests : GameTest
         Assert.Equal(new[] { "Weapon broken: Spear", "Broken: Leather helmet" }, Notices(notices));
     }
 
-    // 8. Death drops everything into the body loot, which is saved with the place of death and
+    // Death drops everything into the body loot, which is saved with the place of death and
     // taken back with Take all.
     [Fact]
     public void DeathDropsEverythingIntoBodyLootAndTakeAllGetsItBack()
@@ -549,7 +549,7 @@ public class ItemsTests : GameTest
         Assert.Equal(1, closed);
     }
 
-    // 8. The body loot saved at death is spawned where the player died when the game starts
+    // The body loot saved at death is spawned where the player died when the game starts
     // again in that scene; Take all from the spawned player's loot gets it back.
     [Fact]
     public void BodyLootIsSpawnedWhereThePlayerDiedOnTheNextStartAndTakenBack()
@@ -594,7 +594,7 @@ public class ItemsTests : GameTest
         Assert.Null(GameObject.Find("PlayerLoot(Clone)"));
     }
 
-    // 9. A long press shows the tooltip with the localized name, description and stats.
+    // A long press shows the tooltip with the localized name, description and stats.
     [Fact]
     public void TooltipShowsLocalizedNameDescriptionAndStats()
     {
@@ -635,7 +635,7 @@ public class ItemsTests : GameTest
         }
     }
 
-    // 10. The top tabs switch on every click once the panel was opened again, and the currency
+    // The top tabs switch on every click once the panel was opened again, and the currency
     // bar follows the panel.
     [Fact]
     public void TopTabsAndCurrencyBarSwitchWithThePanels()
