@@ -160,7 +160,7 @@ public class PlayerLoot : ScriptableObject
     /// <summary>
     /// Also stores the given id as localID beside the position and scene.
     /// </summary>
-    public string GetDataToSave(string googleID)
+    public string GetDataToSave(string localID)
     {
         PlayerLootData allSlotData = new PlayerLootData();
         List<SlotData> slotsData = new List<SlotData>();
@@ -170,7 +170,7 @@ public class PlayerLoot : ScriptableObject
         }
 
         allSlotData.slotsData = slotsData.ToArray();
-        allSlotData.localID = googleID;
+        allSlotData.localID = localID;
         allSlotData.position = position;
         allSlotData.sceneName = sceneName;
         return JsonUtility.ToJson(allSlotData);
