@@ -69,11 +69,11 @@ public class GlobalMap : MonoBehaviour
 	public event System.EventHandler playerTravelToEventIslandEvent;
 	private Vector3 pos1;
 	private Vector3 pos2;
-	private string gameMan = "GameManager";
+	private string gameManagerTag = "GameManager";
 	
 	private void OnEnable()
 	{
-		gameManager = GameObject.FindGameObjectWithTag(gameMan).GetComponent<GameManager>();
+		gameManager = GameObject.FindGameObjectWithTag(gameManagerTag).GetComponent<GameManager>();
 		Initialize();
 	}
 

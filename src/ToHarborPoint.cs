@@ -8,13 +8,13 @@ public class ToHarborPoint : MonoBehaviour
     private GameManager gameManager;
     public string sceneToLoading;
     private string playerTag = "Player";
-    private string gameMan = "GameManager";
+    private string gameManagerTag = "GameManager";
     private void OnTriggerEnter(Collider other)
     {
         if (other.gameObject.tag == playerTag)
         {
             // Throws if no object is tagged GameManager or it has no GameManager component.
-            gameManager = GameObject.FindGameObjectWithTag(gameMan).GetComponent<GameManager>();
+            gameManager = GameObject.FindGameObjectWithTag(gameManagerTag).GetComponent<GameManager>();
             gameManager.scenesManager.fromMap = false;
             gameManager.LoadingScene(sceneToLoading);
         }

@@ -8,12 +8,12 @@ public class ToIslandPoint : MonoBehaviour
     private GameManager gameManager;
     public string sceneToLoading;
     private string playerTag = "Player";
-    private string gameMan = "GameManager";
+    private string gameManagerTag = "GameManager";
     private void OnTriggerEnter(Collider other)
     {
         if (other.gameObject.tag == playerTag)
         {
-            gameManager = GameObject.FindGameObjectWithTag(gameMan).GetComponent<GameManager>();
+            gameManager = GameObject.FindGameObjectWithTag(gameManagerTag).GetComponent<GameManager>();
             gameManager.scenesManager.fromMap = true;
             gameManager.LoadingScene(sceneToLoading);
         }
@@ -22,7 +22,7 @@ public class ToIslandPoint : MonoBehaviour
     /// Same transition as the trigger, callable without a collider.
     /// </summary>
     public void Test() {
-        gameManager = GameObject.FindGameObjectWithTag(gameMan).GetComponent<GameManager>();
+        gameManager = GameObject.FindGameObjectWithTag(gameManagerTag).GetComponent<GameManager>();
             gameManager.scenesManager.fromMap = true;
             gameManager.LoadingScene(sceneToLoading);
     }

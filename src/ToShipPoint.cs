@@ -9,12 +9,12 @@ public class ToShipPoint : MonoBehaviour
     private GameManager gameManager;
     public string sceneToLoading;
     private string playerTag = "Player";
-    private string gameMan = "GameManager";
+    private string gameManagerTag = "GameManager";
     private void OnTriggerEnter(Collider other)
     {
         if (other.gameObject.tag == playerTag)
         {
-            gameManager = GameObject.FindGameObjectWithTag(gameMan).GetComponent<GameManager>();
+            gameManager = GameObject.FindGameObjectWithTag(gameManagerTag).GetComponent<GameManager>();
             gameManager.scenesManager.fromMap = true;
             // Requires a PlayerManager on the object tagged Player.
             PlayerManager playerManager = other.gameObject.GetComponent<PlayerManager>();

@@ -21,7 +21,7 @@ public class TravelController : MonoBehaviour
     public bool inTraveling;
     private bool canTravel;
     public DateTime timeStartTraveling;
-    string gameMan = "GameManager";
+    string gameManagerTag = "GameManager";
     float powerTimer;
     float addPowerTimer=60f;
     int addPower=5;
@@ -33,7 +33,7 @@ public class TravelController : MonoBehaviour
     void OnEnable()
     {
         // Needs an object tagged GameManager in the scene; if there is none, this line throws.
-        gameManager = GameObject.FindGameObjectWithTag(gameMan).GetComponent<GameManager>();
+        gameManager = GameObject.FindGameObjectWithTag(gameManagerTag).GetComponent<GameManager>();
         playerStatsSO.travelController = this;
         // Reads the traveling start time from the server and then the server clock, so that timing
         // survives restarts.
