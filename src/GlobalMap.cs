@@ -67,8 +67,8 @@ public class GlobalMap : MonoBehaviour
 	private bool setCenter;
 	public Transform eventLocPosition;
 	public event System.EventHandler playerTravelToEventIslandEvent;
-	private Vector3 pos1;
-	private Vector3 pos2;
+	private Vector3 lowerPoint;
+	private Vector3 upperPoint;
 	private string gameManagerTag = "GameManager";
 	
 	private void OnEnable()
@@ -197,9 +197,9 @@ public class GlobalMap : MonoBehaviour
 						// update.
 						mapIconTransform.position = bezierCurvesPath.bezierPath[0];
 						mapIconTransform.gameObject.SetActive(true);
-						Canvas conv = mapIconTransform.gameObject.GetComponent<Canvas>();
-						conv.overrideSorting = true;
-						conv.sortingLayerID = 3;
+						Canvas iconCanvas = mapIconTransform.gameObject.GetComponent<Canvas>();
+						iconCanvas.overrideSorting = true;
+						iconCanvas.sortingLayerID = 3;
 					}
 				}
 			}
@@ -242,12 +242,12 @@ public class GlobalMap : MonoBehaviour
 			// percentWalking is used as a fractional index into bezierPath. For 12.4, the icon
 			// lerps 40% of the way from point 12 to point 13. The path therefore needs at least
 			// ceil(max percent)+1 points.
-			int val = (int)System.Math.Truncate((double)playerStatsSO.travelController.percentWalking);
-			int valMax = (int)System.Math.Ceiling((double)playerStatsSO.travelController.percentWalking);
+			int lowerIndex = (int)System.Math.Truncate((double)playerStatsSO.travelController.percentWalking);
+			int upperIndex = (int)System.Math.Ceiling((double)playerStatsSO.travelController.percentWalking);
 			// Lifts the icon by 5 units above the curve.
-			pos1 = new Vector3(bezierCurvesPath.bezierPath[val].x, bezierCurvesPath.bezierPath[val].y + 5, bezierCurvesPath.bezierPath[val].z);
-			pos2 = new Vector3(bezierCurvesPath.bezierPath[valMax].x, bezierCurvesPath.bezierPath[valMax].y + 5, bezierCurvesPath.bezierPath[valMax].z);
-			mapIconTransform.position = Vector3.Lerp(pos1, pos2, (playerStatsSO.travelController.percentWalking - (float)System.Math.Truncate((double)playerStatsSO.travelController.percentWalking)));
+			lowerPoint = new Vector3(bezierCurvesPath.bezierPath[lowerIndex].x, bezierCurvesPath.bezierPath[lowerIndex].y + 5, bezierCurvesPath.bezierPath[lowerIndex].z);
+			upperPoint = new Vector3(bezierCurvesPath.bezierPath[upperIndex].x, bezierCurvesPath.bezierPath[upperIndex].y + 5, bezierCurvesPath.bezierPath[upperIndex].z);
+			mapIconTransform.position = Vector3.Lerp(lowerPoint, upperPoint, (playerStatsSO.travelController.percentWalking - (float)System.Math.Truncate((double)playerStatsSO.travelController.percentWalking)));
 
 			mapIconTimerText.text = rightTime.ToReadableString(playerStatsSO.travelController.timeToArrive);
 		}
