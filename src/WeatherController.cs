@@ -67,21 +67,21 @@ public class WeatherController : MonoBehaviour
 
         float randomWeather = UnityEngine.Random.Range(0f, maxChance);
 
-        int newPeather = 0;
+        int weatherIndex = 0;
 
         for (int i = 0; i < myWeathers.Count; i++)
         {
             if (randomWeather <= myIDs[i].rarity)
             {
-                newPeather = i;
+                weatherIndex = i;
                 break;
             }
             randomWeather -= myIDs[i].rarity;
         }
 
-        Debug.Log(myIDs[newPeather].id + "_____" + myWeathers[newPeather].id);
+        Debug.Log(myIDs[weatherIndex].id + "_____" + myWeathers[weatherIndex].id);
 
-        Weather myWeather = myWeathers[newPeather];
+        Weather myWeather = myWeathers[weatherIndex];
 
         light.color = myWeather.lightColor;
         light.intensity = myWeather.lightIntensity;
