@@ -7,7 +7,7 @@ public class InterfaceCameraController : MonoBehaviour
     /// Camera rotation saved in Awake so it can be restored after map mode resets it to identity.
     /// </summary>
     private Quaternion camQuaternion;
-    string tagUI = "UI";
+    string layerUI = "UI";
     string tagMainCamera = "MainCamera";
     string layerPlayer = "Player";
 
@@ -42,7 +42,7 @@ public class InterfaceCameraController : MonoBehaviour
             // After this pair of writes only the UI layer stays visible, because the second write
             // replaces the first.
             mainCam.cullingMask = -1;
-            mainCam.cullingMask = 1 << LayerMask.NameToLayer(tagUI);
+            mainCam.cullingMask = 1 << LayerMask.NameToLayer(layerUI);
 
             mainCam.gameObject.transform.rotation = camQuaternion;
         }
