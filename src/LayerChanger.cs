@@ -1,8 +1,8 @@
 using UnityEngine;
-using Sortable = UnityEngine.UI.GraphicRaycaster;
+using UnityEngine.UI;
 
 [RequireComponent(typeof(Canvas))]
-[RequireComponent(typeof(Sortable))]
+[RequireComponent(typeof(GraphicRaycaster))]
 
 public class LayerChanger : MonoBehaviour
 {
@@ -25,7 +25,7 @@ public class LayerChanger : MonoBehaviour
     protected string OriginSortingLayer;
 
     private Canvas canvas;
-    private Sortable raycaster;
+    private GraphicRaycaster raycaster;
 
     /// <summary>
     /// Inspector values are always overwritten, so every instance moves to the Tutorial layer with
@@ -34,7 +34,7 @@ public class LayerChanger : MonoBehaviour
     void Awake()
     {
         canvas = GetComponent<Canvas>();
-        raycaster = GetComponent<Sortable>();
+        raycaster = GetComponent<GraphicRaycaster>();
         canvas.overrideSorting = true;
         canvas.sortingOrder = 2;
         ChangeToLayer = "Tutorial";
