@@ -197,11 +197,11 @@ public class IventLocation : MonoBehaviour
 
     private void SetNextCicleNumber()
     {
-        int num = PlayerPrefs.GetInt(cicleString, 0);
-        num++;
-        locationSettings.cicleNumber = num;
-        PlayerPrefs.SetInt(cicleString, num);
-        prefsStorage.AddRecord(new PrefRecord(PrefType.Int, cicleString, num));
+        int cicleNumber = PlayerPrefs.GetInt(cicleString, 0);
+        cicleNumber++;
+        locationSettings.cicleNumber = cicleNumber;
+        PlayerPrefs.SetInt(cicleString, cicleNumber);
+        prefsStorage.AddRecord(new PrefRecord(PrefType.Int, cicleString, cicleNumber));
     }
     private void SetCicleNumber()
     {
