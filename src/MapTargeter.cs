@@ -100,11 +100,11 @@ public class MapTargeter : MonoBehaviour
 			rotat = Quaternion.LookRotation (direction);
 		}
 
-		// Vector3.Angle is unsigned (0 to 180), so k mirrors it. A target at anchored x 0 or more
+		// Vector3.Angle is unsigned (0 to 180), so sign mirrors it. A target at anchored x 0 or more
 		// gives a negative z rotation.
-		float     k = targetRect.anchoredPosition.x >= 0f ? 1 * -1f : 1f;
+		float     sign = targetRect.anchoredPosition.x >= 0f ? 1 * -1f : 1f;
 
-		targetIcon.rotation = Quaternion.Euler (0f, 0f, k * Vector3.Angle (direction, transform.up));
+		targetIcon.rotation = Quaternion.Euler (0f, 0f, sign * Vector3.Angle (direction, transform.up));
 	}
 
 	public void CenterOnTarget ()
