@@ -36,7 +36,7 @@ public class SetLayerByNoteCondition : MonoBehaviour
         SetLayerByCondition();
     }
 
-    public void OnNotesCountChange(int noteID)
+    public void OnNotesCountChange(int unreadCount)
     {
         SetLayerByCondition();
     }
