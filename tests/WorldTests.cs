@@ -77,7 +77,7 @@ public class WorldTests : GameTest
         GameDownloader.downloaded = savedDownloaded;
     }
 
-    // ---- 1, 2: the map screen ----
+    // ---- the map screen ----
 
     [Fact]
     public void TheMapShowsTheCurrentIslandWithTheGreenButtonAndDuringATripTheTargetTheRouteAndTheSpeedUpButton()
@@ -163,7 +163,7 @@ public class WorldTests : GameTest
         Assert.False(screen.map.locationPanel.gameObject.activeSelf);
     }
 
-    // ---- 3, 4, 5: travel and energy through the server ----
+    // ---- travel and energy through the server ----
 
     [Fact]
     public void ATripOnFootStartsOnTheServerFollowsTheServerClockAndEndsOnTheNewIsland()
@@ -334,7 +334,7 @@ public class WorldTests : GameTest
         Assert.True(playerStatsSO.InTravel());
     }
 
-    // ---- 6: event islands ----
+    // ---- event islands ----
 
     [Fact]
     public void AnEventIslandAppearsExpiresAndReappearsOnItsTimersSavedInPrefsAndPrefRecords()
@@ -399,7 +399,7 @@ public class WorldTests : GameTest
         Assert.True(parts.location.isPlayerOnLoc);
     }
 
-    // ---- 7: zoom, off-screen marker, minimap ----
+    // ---- zoom, off-screen marker, minimap ----
 
     [Fact]
     public void TheMapZoomsWithinItsRangeAndTheRouteLineFollows()
@@ -525,7 +525,7 @@ public class WorldTests : GameTest
         Assert.Equal(0, minimap.childCount);
     }
 
-    // ---- 12: camera and weather ----
+    // ---- camera and weather ----
 
     [Fact]
     public void TheCameraFollowsThePlayerAtItsOffset()
@@ -659,7 +659,7 @@ public class WorldTests : GameTest
         Assert.Equal(LayerMask.NameToLayer("Enemy"), rock.layer);
     }
 
-    // ---- 8: scene exits ----
+    // ---- scene exits ----
 
     [Fact]
     public void WalkingIntoAMapIslandHarbourOrShipPointSavesAndLoadsThatScene()
@@ -701,7 +701,7 @@ public class WorldTests : GameTest
         Assert.Equal("PlayerShip", GameObject.FindGameObjectWithTag("Player").GetComponent<PlayerManager>().currentPlayerStats.fromIsland);
     }
 
-    // ---- 9, 10, 11: chests ----
+    // ---- chests ----
 
     [Fact]
     public void TheHomeChestOpensTakesAndGivesItemsTakesAllSortsAndIsSavedThroughTheServer()
