@@ -32,9 +32,9 @@ public class IventLocation : MonoBehaviour
 
     public Text timerText;
     public Text timeToRestText;
-    private readonly string showPrefix = " - show";
-    private readonly string statusPrefix = " - status";
-    private readonly string ciclePrefix = " - cicle";
+    private readonly string showSuffix = " - show";
+    private readonly string statusSuffix = " - status";
+    private readonly string cicleSuffix = " - cicle";
 
     private bool isRised;
 
@@ -65,8 +65,8 @@ public class IventLocation : MonoBehaviour
     void Awake()
     {
         locationName = name;
-        raisedString = name + statusPrefix;
-        cicleString = name + ciclePrefix;
+        raisedString = name + statusSuffix;
+        cicleString = name + cicleSuffix;
     }
     private void OnDisable()
     {
@@ -96,7 +96,7 @@ public class IventLocation : MonoBehaviour
         }
         //--присваиваем загрузки для включения\выключения----------  
 
-        timeShow = dataReaderWriter.LoadResourceTimer(locationName + showPrefix);
+        timeShow = dataReaderWriter.LoadResourceTimer(locationName + showSuffix);
 
 
         // A missing key reads as 0, which is taken as a new location on first run.
@@ -123,8 +123,8 @@ public class IventLocation : MonoBehaviour
                 case IventLocationStatus.NewLocation:
                     // For a new location the loaded show time is saved back unchanged before the
                     // first roll.
-                    dataReaderWriter.SaveResourceTimer(locationName + showPrefix, timeShow);
-                    prefsStorage.AddRecord(new PrefRecord(PrefType.String, locationName + showPrefix, JsonUtility.ToJson((JsonDateTime)timeShow)));
+                    dataReaderWriter.SaveResourceTimer(locationName + showSuffix, timeShow);
+                    prefsStorage.AddRecord(new PrefRecord(PrefType.String, locationName + showSuffix, JsonUtility.ToJson((JsonDateTime)timeShow)));
                     SetActiveWithProbability();
                     break;
                 case IventLocationStatus.Hide:
@@ -242,8 +242,8 @@ public class IventLocation : MonoBehaviour
                         SetActiveWithProbability();
 
 
-                        dataReaderWriter.SaveResourceTimer(locationName + showPrefix, timeShow);
-                        prefsStorage.AddRecord(new PrefRecord(PrefType.String, locationName + showPrefix, JsonUtility.ToJson((JsonDateTime)timeShow)));
+                        dataReaderWriter.SaveResourceTimer(locationName + showSuffix, timeShow);
+                        prefsStorage.AddRecord(new PrefRecord(PrefType.String, locationName + showSuffix, JsonUtility.ToJson((JsonDateTime)timeShow)));
                     }
 
                 }
@@ -324,8 +324,8 @@ public class IventLocation : MonoBehaviour
             //обновляем сейвы  
             timeShow = DateTime.Now;
 
-            dataReaderWriter.SaveResourceTimer(locationName + showPrefix, timeShow);
-            prefsStorage.AddRecord(new PrefRecord(PrefType.String, locationName + showPrefix, JsonUtility.ToJson((JsonDateTime)timeShow)));
+            dataReaderWriter.SaveResourceTimer(locationName + showSuffix, timeShow);
+            prefsStorage.AddRecord(new PrefRecord(PrefType.String, locationName + showSuffix, JsonUtility.ToJson((JsonDateTime)timeShow)));
         }
 
         isPlayerOnLoc = false;
