@@ -3,12 +3,11 @@ using UnityEngine;
 [CreateAssetMenu (menuName = "PluggablePlayer/Decisions/Collect")]
 public class CollectDecision : PlayerDecision
 {
-    private CollectableGameObject tempCollObj;
+    private CollectableGameObject targetCollectable;
 
     public override bool Decide(PlayerStateController controller)
     {
-        bool targetVisible = Collect(controller);
-        return targetVisible;
+        return Collect(controller);
     }
 
     /// <summary>
@@ -23,7 +22,7 @@ public class CollectDecision : PlayerDecision
         {
             // Cached across calls: if the detector loses its target, the object from the previous
             // call is used.
-            tempCollObj = controller.resourceDetector.currentResource.GetComponent<CollectableGameObject>();
+            targetCollectable = controller.resourceDetector.currentResource.GetComponent<CollectableGameObject>();
         }
         // Any joystick input cancels collecting.
         if(controller.stateEnum == PlayerStateEnum.Collect &&
@@ -35,10 +34,10 @@ public class CollectDecision : PlayerDecision
             controller.playerManager.playerInventory.OnEndCollect();
             return false;
         }
-        // Uses tempCollObj, which can belong to an earlier target when the current one has no
+        // Uses targetCollectable, which can belong to an earlier target when the current one has no
         // CollectableGameObject.
         if(controller.collectButtonPressed.value && controller.resourceDetector.currentResource != null && 
-        !controller.playerManager.playerInventory.CanCollectResource(tempCollObj.requireInstrumentType))
+        !controller.playerManager.playerInventory.CanCollectResource(targetCollectable.requireInstrumentType))
         {
             controller.MessageNoInstrument();
             controller.stateEnum = PlayerStateEnum.Deffault;
@@ -51,25 +50,25 @@ public class CollectDecision : PlayerDecision
             if (controller.navMeshAgent.velocity.magnitude == 0)
             {
                 if (controller.resourceDetector.currentResource != null && controller.playerManager.playerInventory
-                .CanCollectResource(tempCollObj.requireInstrumentType))
+                .CanCollectResource(targetCollectable.requireInstrumentType))
                 {
-                    if(tempCollObj.dropContainer == null)
+                    if(targetCollectable.dropContainer == null)
                     {
-                        controller.playerManager.playerInventory.OnBeginCollect(tempCollObj.requireInstrumentType);
+                        controller.playerManager.playerInventory.OnBeginCollect(targetCollectable.requireInstrumentType);
                         return true;
                     }
                     else
                     {
                         // A visible container bypasses the inventory space check; a hidden one
                         // needs room for its whole drop list.
-                        if(tempCollObj.dropContainer.isVisible)
+                        if(targetCollectable.dropContainer.isVisible)
                         {
-                            controller.playerManager.playerInventory.OnBeginCollect(tempCollObj.requireInstrumentType);
+                            controller.playerManager.playerInventory.OnBeginCollect(targetCollectable.requireInstrumentType);
                             return true;
                         }
-                        if(controller.playerManager.playerInventory.CanCollectLoot(tempCollObj.dropContainer.dropList))
+                        if(controller.playerManager.playerInventory.CanCollectLoot(targetCollectable.dropContainer.dropList))
                         {
-                            controller.playerManager.playerInventory.OnBeginCollect(tempCollObj.requireInstrumentType);
+                            controller.playerManager.playerInventory.OnBeginCollect(targetCollectable.requireInstrumentType);
                             return true;
                         }
                         else
@@ -86,23 +85,23 @@ public class CollectDecision : PlayerDecision
         {
             if(controller.resourceDetector.currentResource != null)
             {
-                if(tempCollObj.dropContainer == null)
+                if(targetCollectable.dropContainer == null)
                 {
-                    controller.playerManager.playerInventory.OnBeginCollect(tempCollObj.requireInstrumentType);
+                    controller.playerManager.playerInventory.OnBeginCollect(targetCollectable.requireInstrumentType);
                     controller.stateEnum = PlayerStateEnum.Collect;
                     return true;
                 }
                 else
                 {
-                    if(tempCollObj.dropContainer.isVisible)
+                    if(targetCollectable.dropContainer.isVisible)
                     {
-                        controller.playerManager.playerInventory.OnBeginCollect(tempCollObj.requireInstrumentType);
+                        controller.playerManager.playerInventory.OnBeginCollect(targetCollectable.requireInstrumentType);
                         controller.stateEnum = PlayerStateEnum.Collect;
                         return true;
                     }
-                    if(controller.playerManager.playerInventory.CanCollectLoot(tempCollObj.dropContainer.dropList))
+                    if(controller.playerManager.playerInventory.CanCollectLoot(targetCollectable.dropContainer.dropList))
                     {
-                        controller.playerManager.playerInventory.OnBeginCollect(tempCollObj.requireInstrumentType);
+                        controller.playerManager.playerInventory.OnBeginCollect(targetCollectable.requireInstrumentType);
                         controller.stateEnum = PlayerStateEnum.Collect;
                         return true;
                     }

@@ -5,8 +5,7 @@ public class PlayerAttackDecision : PlayerDecision
 {
     public override bool Decide(PlayerStateController controller)
     {
-        bool targetVisible = Attack(controller);
-        return targetVisible;
+        return Attack(controller);
     }
     
     /// <summary>
