@@ -51,9 +51,9 @@ public class BllodController : MonoBehaviour
     {
         // Opacity is the fraction of health lost. For example, 30 of 100 HP gives an alpha of 0.7.
         // A maximum HP of zero would divide by zero.
-        float temp = (float)playerStatsSO.playerManager.currentPlayerStats.playerCurrentHP /
+        float healthFraction = (float)playerStatsSO.playerManager.currentPlayerStats.playerCurrentHP /
                    (float)playerStatsSO.playerManager.currentPlayerStats.playerMaximumHP;
-        Color color = new Color(startColor.r, startColor.g, startColor.b, 1 - temp);
+        Color color = new Color(startColor.r, startColor.g, startColor.b, 1 - healthFraction);
         float timer = 0f;
         bloodDisplay.gameObject.SetActive(true);
         while (timer <= timeToCorrectColor)

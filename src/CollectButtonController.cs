@@ -19,10 +19,10 @@ public class CollectButtonController : MonoBehaviour
 
     public void SetButton(object sender, System.EventArgs args)
     {
-        // The args must be a CollectButtonEventArgs, or tempArgs is null and the next line throws.
-        var tempArgs = args as CollectButtonEventArgs;
+        // The args must be a CollectButtonEventArgs, or buttonArgs is null and the next line throws.
+        var buttonArgs = args as CollectButtonEventArgs;
         // Instrument types not listed here keep the previous icon.
-        switch (tempArgs.instrumentType)
+        switch (buttonArgs.instrumentType)
         {
             case InstrumentType.IronAxe:
                 icon.sprite = axeSprite;
@@ -38,6 +38,6 @@ public class CollectButtonController : MonoBehaviour
                 break;
         }
         // An inactive tool shows at 35% opacity.
-        icon.color = tempArgs.active?white:halphWhite;
+        icon.color = buttonArgs.active?white:halphWhite;
     }
 }
