@@ -104,15 +104,15 @@ public class PlayerAnimationsEvents : MonoBehaviour
         {
             // The first and last exit conditions do not require a current enemy, so it is read
             // only when one is set.
-            MobHealth mh = playerStateController.currentEnemy != null ? playerStateController.currentEnemy.GetComponent<MobHealth>() : null;
-            if (mh != null && mh.enemyDead)
+            MobHealth mobHealth = playerStateController.currentEnemy != null ? playerStateController.currentEnemy.GetComponent<MobHealth>() : null;
+            if (mobHealth != null && mobHealth.enemyDead)
             {
                 // Both events are invoked without a null check, so each needs at least one
                 // subscriber when an enemy dies.
                 noEnemyEvent.Invoke(this, new EventArgs());
-                OnEnemyDeadEvent.Invoke(this, new KillQuestEventArgs(1, QuestType.Kill, mh.enemyType));
-                LocReporter.Farm(ObjectType.enemy.ToString(), mh.enemyType.ToString(), 
-                inventory.GetEquipmentString(), mh.Expirience);
+                OnEnemyDeadEvent.Invoke(this, new KillQuestEventArgs(1, QuestType.Kill, mobHealth.enemyType));
+                LocReporter.Farm(ObjectType.enemy.ToString(), mobHealth.enemyType.ToString(), 
+                inventory.GetEquipmentString(), mobHealth.Expirience);
             }
             // Every attack flag and both enemy references are cleared together so the attack
             // action and decisions start from a clean state on the next tick.
@@ -146,11 +146,11 @@ public class PlayerAnimationsEvents : MonoBehaviour
         (playerStateController.attackButtonPressed.value || playerStateController.isAttacked)
          && (playerStateController.currentEnemy != null && playerStateController.currentEnemy.GetComponent<MobHealth>().enemyDead))
         {
-            MobHealth mh = playerStateController.currentEnemy != null ? playerStateController.currentEnemy.GetComponent<MobHealth>() : null;
-            if (mh != null && mh.enemyDead)
+            MobHealth mobHealth = playerStateController.currentEnemy != null ? playerStateController.currentEnemy.GetComponent<MobHealth>() : null;
+            if (mobHealth != null && mobHealth.enemyDead)
             { 
                 noEnemyEvent.Invoke(this, new EventArgs());
-                OnEnemyDeadEvent.Invoke(this, new KillQuestEventArgs(1, QuestType.Kill, mh.enemyType));
+                OnEnemyDeadEvent.Invoke(this, new KillQuestEventArgs(1, QuestType.Kill, mobHealth.enemyType));
             }
             playerStateController.animatorController.PlayerAttackDisable();
             playerStateController.stateEnum = PlayerStateEnum.Deffault;
@@ -192,9 +192,9 @@ public class PlayerAnimationsEvents : MonoBehaviour
     {
         // Remembered so the exit check can see that the instrument changed while the animation was
         // playing.
-        InstrumentType it = playerStateController.playerStatsSO.instrumentType;
+        InstrumentType startInstrumentType = playerStateController.playerStatsSO.instrumentType;
 
-        if (it != InstrumentType.Hand)
+        if (startInstrumentType != InstrumentType.Hand)
         {
             playerPickUpEvent.Raise();
         }
@@ -226,9 +226,9 @@ public class PlayerAnimationsEvents : MonoBehaviour
                         playerStateController.playerStatsSO.ChangeExp(collectableGameObject.expPoint);
                         // The drop container is read from the detector's reference, not from
                         // currentResource, so both must point at the same object here.
-                        DropContainer dc = playerStateController.resourceDetector.currentResource.gameObject.GetComponent<DropContainer>();
-                        playerStateController.playerInventory.AddItems(dc, true);
-                        LocReporter.Farm(ObjectType.source.ToString(), dc != null ? dc.lootKey : string.Empty, 
+                        DropContainer resourceDropContainer = playerStateController.resourceDetector.currentResource.gameObject.GetComponent<DropContainer>();
+                        playerStateController.playerInventory.AddItems(resourceDropContainer, true);
+                        LocReporter.Farm(ObjectType.source.ToString(), resourceDropContainer != null ? resourceDropContainer.lootKey : string.Empty, 
                         inventory.GetEquipmentString(), collectableGameObject.expPoint);
                     }
                     break;
@@ -237,10 +237,10 @@ public class PlayerAnimationsEvents : MonoBehaviour
                     playerStateController.playerInventory.AddItems(dropContainer, true);
                     break;
                 case restorableObjectLayer:
-                    RestorableObject ro = playerStateController.currentResource.gameObject.GetComponent<RestorableObject>();
-                    if(ro != null)
+                    RestorableObject restorableObject = playerStateController.currentResource.gameObject.GetComponent<RestorableObject>();
+                    if(restorableObject != null)
                     {
-                        playerStateController.playerInventory.DisplayResorableObject(ro);
+                        playerStateController.playerInventory.DisplayResorableObject(restorableObject);
                     }
                     break;
                 case techResourceLayer:
@@ -260,8 +260,8 @@ public class PlayerAnimationsEvents : MonoBehaviour
                     playerStateController.playerManager.playerInventory.DisplayPlayerChest();
                     break;
                 case speakingObjectLayer:
-                    SpeakingObject so = playerStateController.currentResource.gameObject.GetComponent<SpeakingObject>();
-                    so.InteractWithObject();
+                    SpeakingObject speakingObject = playerStateController.currentResource.gameObject.GetComponent<SpeakingObject>();
+                    speakingObject.InteractWithObject();
                     break;
                 case playerBodyLayer:
                     playerStateController.GetComponent<Inventory>().ICSO.interfaceController.ShowPlayerLoot();
@@ -290,7 +290,7 @@ public class PlayerAnimationsEvents : MonoBehaviour
         // the instrument changed, or the object was moved to the Default layer.
         if (playerStateController.currentResource == null ||
             !playerStateController.currentResource.gameObject.activeInHierarchy || //When Resource is destroyed
-            it != playerStateController.playerStatsSO.instrumentType ||
+            startInstrumentType != playerStateController.playerStatsSO.instrumentType ||
             //When Instrument type changed from Hand to something other or vice versa
             playerStateController.currentResource.gameObject.layer == 0) //When current Object reference is dropped
         {
