@@ -39,18 +39,18 @@ public class PlayerActionsCounters : ScriptableObject
 
         // Every Init must be paired with a Close. Otherwise the handlers stack up and each event
         // counts more than once.
-        PlayerAnimationsEvents.noResourceEvent += ResourceDetector_noResourceEvent;
-        PlayerAnimationsEvents.noEnemyEvent += EnemyDetector_noEnemyEvent;
+        PlayerAnimationsEvents.noResourceEvent += PlayerAnimationsEvents_noResourceEvent;
+        PlayerAnimationsEvents.noEnemyEvent += PlayerAnimationsEvents_noEnemyEvent;
     }
 
-    private void EnemyDetector_noEnemyEvent(object sender, EventArgs e)
+    private void PlayerAnimationsEvents_noEnemyEvent(object sender, EventArgs e)
     {
         // Each noEnemy animation event counts as one kill.
         enemyKill++;
         SaveState();
     }
 
-    private void ResourceDetector_noResourceEvent(object sender, EventArgs e)
+    private void PlayerAnimationsEvents_noResourceEvent(object sender, EventArgs e)
     {
         resourceCollected++;
         SaveState();
@@ -70,7 +70,7 @@ public class PlayerActionsCounters : ScriptableObject
 
     public void Close() 
     {
-        PlayerAnimationsEvents.noResourceEvent -= ResourceDetector_noResourceEvent;
-        PlayerAnimationsEvents.noEnemyEvent -= EnemyDetector_noEnemyEvent;
+        PlayerAnimationsEvents.noResourceEvent -= PlayerAnimationsEvents_noResourceEvent;
+        PlayerAnimationsEvents.noEnemyEvent -= PlayerAnimationsEvents_noEnemyEvent;
     }
 }
