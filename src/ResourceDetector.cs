@@ -15,10 +15,10 @@ public class ResourceDetector : MonoBehaviour
 	public PlayerStatsSO playerStatsSO;
 	[Tooltip("Radius where we detecting resources")]
 	public float radius;
-	float tempRadius;
+	float baseRadius;
     [Tooltip("Resources Mask")]
     public LayerMask mask = new LayerMask();
-	LayerMask tempMask;
+	LayerMask baseMask;
 	[SerializeField]
 	[Tooltip("Canvas object with wich we want to hightlight our resource")]
 	private GameObject highlightCanvasPrefab;
@@ -70,7 +70,7 @@ public class ResourceDetector : MonoBehaviour
 		
         radius = playerStatsSO.playerManager.currentPlayerStats.playerDetectResourceRadius;
 		// The radius is kept so AutoLootOff can restore it.
-		tempRadius = radius;
+		baseRadius = radius;
          
         delay = requestFrequency;
 		// Hand is always added, so resources that need no tool can always be collected.
@@ -78,7 +78,7 @@ public class ResourceDetector : MonoBehaviour
 		highlighTransform = Instantiate(highlightCanvasPrefab).transform;
 		circle = highlighTransform.GetComponent<CircleMessGenerator>();
 		projector = highlighTransform.GetComponent<Projector>();
-		tempMask = mask;
+		baseMask = mask;
     }
 
     void Update()
@@ -106,7 +106,7 @@ public class ResourceDetector : MonoBehaviour
 	{
 		// Radius and mask are replaced here and restored by AutoLootOff. Example: a base radius of
 		// 6 becomes 900.
-		radius = tempRadius * 150;
+		radius = baseRadius * 150;
 		mask = LayerMask.GetMask("Resource") + LayerMask.GetMask("TechResource");
 		currentResource = null;
 		HideHighLight();
@@ -115,8 +115,8 @@ public class ResourceDetector : MonoBehaviour
 
 	public void AutoLootOff()
 	{
-		radius = tempRadius;
-		mask = tempMask;
+		radius = baseRadius;
+		mask = baseMask;
 		autoMode = false;
 	}
 
@@ -131,19 +131,19 @@ public class ResourceDetector : MonoBehaviour
             if (resources != null && resources.Length > 0)
             {
                 // The current target is kept as the starting candidate while it remains active.
-                Transform tempTarget = currentResource == null || currentResource.gameObject.activeInHierarchy == false || (mask.value & (1 << currentResource.gameObject.layer)) == 0 ? resources[0].transform : currentResource;
+                Transform closestTarget = currentResource == null || currentResource.gameObject.activeInHierarchy == false || (mask.value & (1 << currentResource.gameObject.layer)) == 0 ? resources[0].transform : currentResource;
 
                 for (int i = 0; i < resources.Length; i++)
                 {
                     // A candidate must be closer by deltaDistance to replace the target. Example:
                     // a target at 3.4 is kept against a candidate at 3.0, which stops the
                     // highlight flickering between two close resources.
-                    if (Vector3.Distance(resources[i].transform.position, transform.position) + deltaDistance < Vector3.Distance(tempTarget.transform.position, transform.position))
+                    if (Vector3.Distance(resources[i].transform.position, transform.position) + deltaDistance < Vector3.Distance(closestTarget.transform.position, transform.position))
                     {
-                        tempTarget = resources[i].transform;
+                        closestTarget = resources[i].transform;
                     }
                 }
-                currentResource = tempTarget.transform;
+                currentResource = closestTarget.transform;
                 if (resourceDetectEvent != null)
                 {
                     resourceDetectEvent(this, new EventArgs());
@@ -151,29 +151,29 @@ public class ResourceDetector : MonoBehaviour
 
                 highlighTransform.gameObject.SetActive(true);
                 highlighTransform.position = currentResource.position + offset;
-                CollectableGameObject coll = currentResource.GetComponent<CollectableGameObject>();
+                CollectableGameObject collectable = currentResource.GetComponent<CollectableGameObject>();
                 // Any tier of a tool type maps to the Iron button, so the button depends only on
                 // the tool type.
-                if (coll.requireInstrumentType == InstrumentType.Hand)
+                if (collectable.requireInstrumentType == InstrumentType.Hand)
                 {
                     InvokeButton(InstrumentType.Hand, true);
                 }
-                else if ((coll.requireInstrumentType & Axe) != 0)
+                else if ((collectable.requireInstrumentType & Axe) != 0)
                 {
                     InvokeButton(InstrumentType.IronAxe, true);
                 }
-                else if ((coll.requireInstrumentType & Hoe) != 0)
+                else if ((collectable.requireInstrumentType & Hoe) != 0)
                 {
                     InvokeButton(InstrumentType.IronHoe, true);
                 }
-                else if ((coll.requireInstrumentType & Pickaxe) != 0)
+                else if ((collectable.requireInstrumentType & Pickaxe) != 0)
                 {
                     InvokeButton(InstrumentType.IronPickaxe, true);
                 }
-                if (coll != null)
+                if (collectable != null)
                 {
-                    projector.orthographicSize = coll.canvasScaler;
-                    highlighTransform.localScale = vector3One * coll.canvasScaler;
+                    projector.orthographicSize = collectable.canvasScaler;
+                    highlighTransform.localScale = vector3One * collectable.canvasScaler;
                 }
 
             }
@@ -197,32 +197,32 @@ public class ResourceDetector : MonoBehaviour
 
                 if (currRes != null && currRes.Count > 0)
                 {
-                    Transform tempTarget = currentResource == null || currentResource.gameObject.activeInHierarchy == false || (mask.value & (1 << currentResource.gameObject.layer)) == 0 ? currRes[0].resource : currentResource;
+                    Transform closestTarget = currentResource == null || currentResource.gameObject.activeInHierarchy == false || (mask.value & (1 << currentResource.gameObject.layer)) == 0 ? currRes[0].resource : currentResource;
                     for (int i = 0; i < currRes.Count; i++)
                     {
-                        if (Vector3.Distance(currRes[i].resource.position, transform.position) + deltaDistance < Vector3.Distance(tempTarget.transform.position, transform.position))
+                        if (Vector3.Distance(currRes[i].resource.position, transform.position) + deltaDistance < Vector3.Distance(closestTarget.transform.position, transform.position))
                         {
 
-                            CollectableGameObject c = currRes[i].colObj;
-                            if (c != null && c.dropContainer != null)
+                            CollectableGameObject candidate = currRes[i].colObj;
+                            if (candidate != null && candidate.dropContainer != null)
                             {
-                                if (playerStatsSO.playerManager.playerInventory.CanCollectLoot(c.dropContainer.dropList) && playerStatsSO.playerManager.playerInventory.CanCollectResource(c.requireInstrumentType))
+                                if (playerStatsSO.playerManager.playerInventory.CanCollectLoot(candidate.dropContainer.dropList) && playerStatsSO.playerManager.playerInventory.CanCollectResource(candidate.requireInstrumentType))
                                 {
-                                    tempTarget = currRes[i].resource;
+                                    closestTarget = currRes[i].resource;
                                 }
                             }
                             else if (currRes[i].resourceLayer == 13)
                             {
-                                tempTarget = currRes[i].resource;
+                                closestTarget = currRes[i].resource;
                             }
                         }
                     }
-                    CollectableGameObject col = tempTarget.GetComponent<CollectableGameObject>();
+                    CollectableGameObject closestCollectable = closestTarget.GetComponent<CollectableGameObject>();
                     // The chosen target is checked again; if the check fails, the player is told
                     // that there is no space.
-                    if (tempTarget.gameObject.layer == 13 || (playerStatsSO.playerManager.playerInventory.CanCollectLoot(col.dropContainer.dropList) && playerStatsSO.playerManager.playerInventory.CanCollectResource(col.requireInstrumentType)))
+                    if (closestTarget.gameObject.layer == 13 || (playerStatsSO.playerManager.playerInventory.CanCollectLoot(closestCollectable.dropContainer.dropList) && playerStatsSO.playerManager.playerInventory.CanCollectResource(closestCollectable.requireInstrumentType)))
                     {
-                        currentResource = tempTarget.transform;
+                        currentResource = closestTarget.transform;
                         if (resourceDetectEvent != null)
                         {
                             resourceDetectEvent(this, new EventArgs());
@@ -230,27 +230,27 @@ public class ResourceDetector : MonoBehaviour
 
                         highlighTransform.gameObject.SetActive(true);
                         highlighTransform.position = currentResource.position + offset;
-                        CollectableGameObject coll = currentResource.GetComponent<CollectableGameObject>();
-                        if (coll.requireInstrumentType == InstrumentType.Hand)
+                        CollectableGameObject collectable = currentResource.GetComponent<CollectableGameObject>();
+                        if (collectable.requireInstrumentType == InstrumentType.Hand)
                         {
                             InvokeButton(InstrumentType.Hand, true);
                         }
-                        else if ((coll.requireInstrumentType & Axe) != 0)
+                        else if ((collectable.requireInstrumentType & Axe) != 0)
                         {
                             InvokeButton(InstrumentType.IronAxe, true);
                         }
-                        else if ((coll.requireInstrumentType & Hoe) != 0)
+                        else if ((collectable.requireInstrumentType & Hoe) != 0)
                         {
                             InvokeButton(InstrumentType.IronHoe, true);
                         }
-                        else if ((coll.requireInstrumentType & Pickaxe) != 0)
+                        else if ((collectable.requireInstrumentType & Pickaxe) != 0)
                         {
                             InvokeButton(InstrumentType.IronPickaxe, true);
                         }
-                        if (coll != null)
+                        if (collectable != null)
                         {
-                            projector.orthographicSize = coll.canvasScaler;
-                            highlighTransform.localScale = vector3One * coll.canvasScaler;
+                            projector.orthographicSize = collectable.canvasScaler;
+                            highlighTransform.localScale = vector3One * collectable.canvasScaler;
                         }
                     }
                     else
