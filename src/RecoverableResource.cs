@@ -7,8 +7,8 @@ using UnityEngine;
 /// </summary>
 public class RecoverableResource : MonoBehaviour
 {
-    private DateTime time1;
-    private DateTime time2;
+    private DateTime harvestTime;
+    private DateTime currentTime;
     private bool timerSet = false;
 
     public Transform resource;
@@ -166,12 +166,12 @@ public class RecoverableResource : MonoBehaviour
 
         // With no save this returns now minus timer, so the check below shows the resource
         // straight away. isSaved becomes true only when a time was stored.
-        time1 = new SaveLoadResource().LoadResourceTimer(nameSave, TimeSpan.FromSeconds(timer), ref isSaved);
-        time2 = DateTime.Now;
+        harvestTime = new SaveLoadResource().LoadResourceTimer(nameSave, TimeSpan.FromSeconds(timer), ref isSaved);
+        currentTime = DateTime.Now;
 
         // Example: timer 1.5 and a save 2 s old gives 2 >= 1.5, so the resource is shown and its
         // save cleared.
-        if ((time2 - time1 >= TimeSpan.FromSeconds(timer) && timer != noRecover) || (timer == noRecover && !isSaved))
+        if ((currentTime - harvestTime >= TimeSpan.FromSeconds(timer) && timer != noRecover) || (timer == noRecover && !isSaved))
         {
             resource.gameObject.SetActive(true);
             PlayerPrefs.DeleteKey(nameSave);
@@ -296,7 +296,7 @@ public class RecoverableResource : MonoBehaviour
                         natureAnimation.HitResource();
                     }
 
-                    time1 = DateTime.Now;
+                    harvestTime = DateTime.Now;
                     timerSet = true;
                     SaveResource();
                 }
@@ -317,13 +317,13 @@ public class RecoverableResource : MonoBehaviour
             if (!isActive && timer != noRecover)
             {
 
-                time2 = DateTime.Now;
-                timeTeResp = (time2 - time1).TotalSeconds;
+                currentTime = DateTime.Now;
+                timeTeResp = (currentTime - harvestTime).TotalSeconds;
                 // Strictly greater than here, while OnEnable uses >=.
-                if (time2 - time1 > TimeSpan.FromSeconds(timer))
+                if (currentTime - harvestTime > TimeSpan.FromSeconds(timer))
                 {
                     isActive = true;
-                    time1 = DateTime.Now;
+                    harvestTime = DateTime.Now;
 
                     if (resource != null)
                     {
