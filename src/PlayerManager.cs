@@ -178,7 +178,7 @@ public class PlayerManager : MonoBehaviour
 			}
 			else if(damage != 0)
 			{
-				int armorResistance = (int)(currentPlayerStats.playerCurrentArmor/3);
+				int armorResistance = currentPlayerStats.playerCurrentArmor/3;
 				damage -= armorResistance;
 				if(damage <= 0)
 					damage = 1;
@@ -379,12 +379,12 @@ public class PlayerManager : MonoBehaviour
 	/// </summary>
 	void ChangeNextLevelExp()
 	{
-		long expTempo = firstLevelExpirience;
+		long nextLevelExp = firstLevelExpirience;
 		for (int i = 1; i < currentPlayerStats.playerCurrentLevel; i++)
 		{
-			expTempo = (long)Mathf.Round(expTempo * nextLevelMultiplier);
+			nextLevelExp = (long)Mathf.Round(nextLevelExp * nextLevelMultiplier);
 		}
-		currentPlayerStats.playerNextLevelExperience = expTempo;
+		currentPlayerStats.playerNextLevelExperience = nextLevelExp;
 	}
 	public void ChangePlayerLevel()
 	{	
@@ -561,11 +561,11 @@ public class PlayerStats
     }
     public static PlayerStats CreateFromJson(string jsonString)
     {
-        PlayerStats tempPlayerStats = JsonUtility.FromJson<PlayerStats>(jsonString);
+        PlayerStats loadedStats = JsonUtility.FromJson<PlayerStats>(jsonString);
         // Run after deserializing so the derived and maximum values come from playerBase instead
         // of the JSON.
-        DefParams(tempPlayerStats);
-        return tempPlayerStats;
+        DefParams(loadedStats);
+        return loadedStats;
     }
 
 	private static void DefParams(PlayerStats _playerStats)
