@@ -55,16 +55,16 @@ public class PlayerBase
     /// An empty string yields default stats; any other text is parsed as JSON. Either way the
     /// result is saved straight back, so the first run writes the defaults.
     /// </summary>
-    public static PlayerBase CreateFromJson(string _params = "")
+    public static PlayerBase CreateFromJson(string _json = "")
     {
         PlayerBase playerBase;
-        if(_params == string.Empty)
+        if(_json == string.Empty)
         {
             playerBase = new PlayerBase();
         }
         else
         {
-            playerBase = UnityEngine.JsonUtility.FromJson<PlayerBase>(_params);
+            playerBase = UnityEngine.JsonUtility.FromJson<PlayerBase>(_json);
         }
         playerBase.SaveBasePlayer();
         return playerBase;
