@@ -28,7 +28,7 @@ public class DisplayWeapon : MonoBehaviour
         item.OnDisplayEvent += OnDisplayCall;
         // First throws if the inventory has no equipment slot of DisplayType, so every type set in
         // the inspector needs a matching slot.
-        slotToDisplay = inventorySO.inventory.EquipmentSlots.First(item => item.SlotType == DisplayType);
+        slotToDisplay = inventorySO.inventory.EquipmentSlots.First(slot => slot.SlotType == DisplayType);
         slotToDisplay.OnSomeValuesChanged += OnDisplayCall;
 
         if (textEmmiter != null)
