@@ -33,13 +33,13 @@ public class CollectableGameObject : MonoBehaviour
     private EventSoundManager soundManager;
     public DropContainer dropContainer;
 
-    private int currentLayer;
+    private int originalLayer;
     
     private void Awake()
     {
         dropContainer = GetComponent<DropContainer>();
         strengthPointsStarting = strengthPoints;
-        currentLayer = gameObject.layer;
+        originalLayer = gameObject.layer;
         // An object set with no required instrument can be gathered by hand.
         if (requireInstrumentType == 0)
         {
@@ -126,7 +126,7 @@ public class CollectableGameObject : MonoBehaviour
             yield return null;
         }
         gameObject.SetActive(false);
-        gameObject.SetLayer(currentLayer, true);
+        gameObject.SetLayer(originalLayer, true);
     }
     
     public void CollectingLootBox()
