@@ -23,7 +23,7 @@ public class EnemyDetector : MonoBehaviour
 
     // Canvas object with wich we want to hightlight our resource
     [Tooltip("Canvas object with wich we want to hightlight our resource")]
-    private EnemyCanvasDisplayer highlighTransform;
+    private EnemyCanvasDisplayer highlightCanvas;
 
     // Varible to call SetClosest target
     [Tooltip("Varible to call SetClosest target")]
@@ -46,7 +46,7 @@ public class EnemyDetector : MonoBehaviour
     {
         playerManager = GetComponent<PlayerManager>();
         delay = requestFrequency;
-        highlighTransform = Instantiate(highlightCanvasPrefab);
+        highlightCanvas = Instantiate(highlightCanvasPrefab);
         radius = playerManager.currentPlayerStats.playerDetectEnemyRadius;
     }
 
@@ -63,29 +63,29 @@ public class EnemyDetector : MonoBehaviour
         // The highlight follows the target every frame, even between scans.
         if (currentEnemy != null)
         {
-            highlighTransform.transform.position = currentEnemy.position;
-            highlighTransform.UpdateCircle();
+            highlightCanvas.transform.position = currentEnemy.position;
+            highlightCanvas.UpdateCircle();
         }
     }
 
     void SetClothestTarget()
     {
-        Collider[] tmp = Physics.OverlapSphere(transform.position, radius, mask);
+        Collider[] hitColliders = Physics.OverlapSphere(transform.position, radius, mask);
 
-        if (tmp != null && tmp.Length > 0)
+        if (hitColliders != null && hitColliders.Length > 0)
         {
             // The current enemy is kept unless it is gone, inactive or moved out of the mask
             // layers. Otherwise the first hit becomes the starting candidate.
-            Transform updatedTarget = (currentEnemy == null || currentEnemy.gameObject.activeInHierarchy == false || (mask.value & (1 << currentEnemy.gameObject.layer)) == 0) ? tmp[0].transform : currentEnemy;
+            Transform updatedTarget = (currentEnemy == null || currentEnemy.gameObject.activeInHierarchy == false || (mask.value & (1 << currentEnemy.gameObject.layer)) == 0) ? hitColliders[0].transform : currentEnemy;
 
-            for (int i = 0; i < tmp.Length; i++)
+            for (int i = 0; i < hitColliders.Length; i++)
             {
                 // A candidate must be closer by more than deltaDistance to replace the target. For
                 // example, with a target at 3.0 and a candidate at 2.6, 2.6 + 0.5 is not less than
                 // 3.0, so the target stays.
-                if (Vector3.Distance(tmp[i].transform.position, transform.position) + deltaDistance < Vector3.Distance(updatedTarget.transform.position, transform.position))
+                if (Vector3.Distance(hitColliders[i].transform.position, transform.position) + deltaDistance < Vector3.Distance(updatedTarget.transform.position, transform.position))
                 {
-                    updatedTarget = tmp[i].transform;
+                    updatedTarget = hitColliders[i].transform;
                 }
             }
 
@@ -101,7 +101,7 @@ public class EnemyDetector : MonoBehaviour
                 }
             }
 
-            highlighTransform.gameObject.SetActive(true);
+            highlightCanvas.gameObject.SetActive(true);
 
             // Raised on every scan that finds an enemy, not only when the target changes.
             enemyDetectEvent?.Invoke(this, new EventArgs());
@@ -110,7 +110,7 @@ public class EnemyDetector : MonoBehaviour
         else
         {
             currentEnemy = null;
-            highlighTransform.gameObject.SetActive(false);
+            highlightCanvas.gameObject.SetActive(false);
             noEnemyEvent?.Invoke(this, new EventArgs());
         }
     }
