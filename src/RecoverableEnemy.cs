@@ -5,8 +5,8 @@ using UnityEngine;
 
 public class RecoverableEnemy : MonoBehaviour
 {
-    DateTime time1;
-    DateTime time2;
+    DateTime deathTime;
+    DateTime currentTime;
 
     bool timerSet;
     public float timer = 1.5f;
@@ -42,12 +42,10 @@ public class RecoverableEnemy : MonoBehaviour
     {
         // Compares the saved death time with now; once timer seconds have passed, the enemy spawns
         // at once and the save is cleared.
-        time1 = new SaveLoadResource().LoadResourceTimer(nameSave, TimeSpan.FromSeconds(timer));
-        time2 = DateTime.Now;
+        deathTime = new SaveLoadResource().LoadResourceTimer(nameSave, TimeSpan.FromSeconds(timer));
+        currentTime = DateTime.Now;
 
-        TimeSpan t = time2 - time1;
-
-        if (t >= TimeSpan.FromSeconds(timer))
+        if (currentTime - deathTime >= TimeSpan.FromSeconds(timer))
         {
             if (!enemyController.enemySpowned)
             {
@@ -86,25 +84,23 @@ public class RecoverableEnemy : MonoBehaviour
                 isActive = false;
                 if (timerSet == false)
                 {
-                    time1 = DateTime.Now;
+                    deathTime = DateTime.Now;
                     timerSet = true;
                 }
 
-                new SaveLoadResource().SaveResourceTimer(nameSave, time1);
+                new SaveLoadResource().SaveResourceTimer(nameSave, deathTime);
             }
             if (!isActive)
             {
-                time2 = DateTime.Now;
-                timeTeResp = (time2 - time1).TotalSeconds;
-
-                TimeSpan t = time2 - time1;
+                currentTime = DateTime.Now;
+                timeTeResp = (currentTime - deathTime).TotalSeconds;
 
                 // Respawns only after more than timer seconds; the check runs every 1 to 5
                 // seconds, so a respawn can come up to 5 seconds late.
-                if (t > TimeSpan.FromSeconds(timer))
+                if (currentTime - deathTime > TimeSpan.FromSeconds(timer))
                 {
                     isActive = true;
-                    time1 = DateTime.Now;
+                    deathTime = DateTime.Now;
                     enemyController.SpownEnemy();
                     timerSet = false;
 
