@@ -18,7 +18,7 @@ public class SwitchCloseAttackDecision : EnemyDecision
             return false; 
         }
 
-        bool yes = false; 
+        bool inAttackRange = false; 
 
         // Without an EnemyCloseAttackAbility the result stays false and the animator is left
         // untouched.
@@ -26,13 +26,13 @@ public class SwitchCloseAttackDecision : EnemyDecision
         if (enemyCloseAttackAbility != null)
         {
             // Distance is measured to playerPosition.value, not to the chase target's transform.
-            yes = controller.chaseTarget.gameObject.activeSelf && Vector3.Distance(controller.transform.position, controller.playerPosition.value) <= enemyCloseAttackAbility.attackCloseRange;
-            if (!yes)
+            inAttackRange = controller.chaseTarget.gameObject.activeSelf && Vector3.Distance(controller.transform.position, controller.playerPosition.value) <= enemyCloseAttackAbility.attackCloseRange;
+            if (!inAttackRange)
             {
                 controller.animatorController.CloseAttackDisable(); 
             }
         }
 
-        return yes;
+        return inAttackRange;
     }
 }

@@ -16,24 +16,24 @@ public class SwitchDistanceAttackDecision : EnemyDecision
             return false; 
         }
 
-        bool yes = false;
+        bool inAttackRange = false;
 
         EnemyDistanceAttackAbility enemyDistanceAttackAbility = controller.GetComponent<EnemyDistanceAttackAbility>();
         if (enemyDistanceAttackAbility != null)
         {
-            yes = controller.chaseTarget.gameObject.activeSelf && Vector3.Distance(controller.transform.position, controller.playerPosition.value) <= enemyDistanceAttackAbility.attackDistanceRange;
+            inAttackRange = controller.chaseTarget.gameObject.activeSelf && Vector3.Distance(controller.transform.position, controller.playerPosition.value) <= enemyDistanceAttackAbility.attackDistanceRange;
         }
 
         // Returning true here signals a state change even though the enemy is out of range; the
         // animation is disabled first.
-        if (!yes && controller.stateEnum == StateEnum.DistanceAttack)
+        if (!inAttackRange && controller.stateEnum == StateEnum.DistanceAttack)
         {
             controller.animatorController.DistanceAttackDisable();
             return true;
         }
         else
         {
-            return yes;
+            return inAttackRange;
         }
     }
 }

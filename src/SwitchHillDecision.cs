@@ -16,19 +16,19 @@ public class SwitchHillDecision : EnemyDecision
             controller.animatorController.SpellAttackDisable();
             return false; 
         }
-        bool yes = false;
+        bool shouldHeal = false;
 
         EnemyCloseAttackAbility enemyCloseAttackAbility = controller.GetComponent<EnemyCloseAttackAbility>();
         EnemyCallEnemyAbility enemyCallEnemyAbility = controller.GetComponent<EnemyCallEnemyAbility>();
-        // Both close attack and call-enemy abilities are required; otherwise yes stays false.
+        // Both close attack and call-enemy abilities are required; otherwise shouldHeal stays false.
         if (enemyCloseAttackAbility != null && enemyCallEnemyAbility != null)
         {
-            yes = controller.chaseTarget.gameObject.activeSelf && Vector3.Distance(controller.transform.position, controller.playerPosition.value) > enemyCloseAttackAbility.attackCloseRange;
+            shouldHeal = controller.chaseTarget.gameObject.activeSelf && Vector3.Distance(controller.transform.position, controller.playerPosition.value) > enemyCloseAttackAbility.attackCloseRange;
             // Outside close-attack range with an active target, the player must also be within the
             // detect radius.
-            yes = yes && Vector3.Distance(controller.transform.position, controller.playerPosition.value) < enemyCallEnemyAbility.playerDetectRadius;
+            shouldHeal = shouldHeal && Vector3.Distance(controller.transform.position, controller.playerPosition.value) < enemyCallEnemyAbility.playerDetectRadius;
         }
-        if (yes)
+        if (shouldHeal)
         {
             EnemyHillAbility enemyHillAbility = controller.GetComponent<EnemyHillAbility>();
             if (enemyHillAbility != null)
@@ -38,25 +38,25 @@ public class SwitchHillDecision : EnemyDecision
                 // One hit means only the enemy itself is in range, so there is nobody to heal.
                 if (overlapColliders == null || overlapColliders.Length <= 1)
                 { // (1) т.к есть хоть кто, то в этом радиусе - это сам враг.
-                    yes = false; 
+                    shouldHeal = false; 
                 }
             }
             else
             {
-                yes = false; 
+                shouldHeal = false; 
             }
         }
 
         // As in the distance decision, leaving HillAbillity returns true after the spell animation
         // is disabled, so the state machine switches out.
-        if (!yes && controller.stateEnum == StateEnum.HillAbillity)
+        if (!shouldHeal && controller.stateEnum == StateEnum.HillAbillity)
         {
             controller.animatorController.SpellAttackDisable();
             return true;
         }
         else
         {
-            return yes;
+            return shouldHeal;
         }
     }
 }
