@@ -15,7 +15,7 @@ public class BasicMob : MonoBehaviour
     public PlayerStatsSO playerStatsSO;
 
     private float attackDistance = 1f;
-    private float attackSpeed = 1f;
+    private float attackReady = 1f;
 
     void Start()
     {
@@ -33,12 +33,12 @@ public class BasicMob : MonoBehaviour
             }
             else
             {
-                // attackSpeed works as a ready flag: 1 stops the agent and clears it, 0 waits for
+                // attackReady works as a ready flag: 1 stops the agent and clears it, 0 waits for
                 // AttackPause to restore it after one second.
-                if(attackSpeed > 0)
+                if(attackReady > 0)
                 {
                     navMeshAgent.isStopped = true;
-                    attackSpeed = 0f;
+                    attackReady = 0f;
                 }
                 else
                 {
@@ -60,7 +60,7 @@ public class BasicMob : MonoBehaviour
     {
         yield return new WaitForSeconds(1);
         attackCoroutine = null;
-        attackSpeed = 1f;
+        attackReady = 1f;
     }
 
     private void OnCollisionEnter(Collision collision)
