@@ -17,7 +17,7 @@ public class ControlledEnemy : MonoBehaviour
     public GameObject boxInTheEnemy;
     public GameObject enemyManager;
     public Transform respownPoint;
-    private GameObject thisEnemy; 
+    private GameObject enemyPrefab; 
 
     public string areaKey;
     public ConcreteEnemy concreteEnemy;
@@ -93,7 +93,7 @@ public class ControlledEnemy : MonoBehaviour
     public void PlaceEnemy()
     {
         // Does nothing if its scene has no settings entry.
-        ConcreteSceneEnemies concreteSceneEnemies = enemiesScenesStorageSO.concreteSceneEnemies.concreteSceneEnemies.Find(some => some.sceneName == gameObject.scene.name);
+        ConcreteSceneEnemies concreteSceneEnemies = enemiesScenesStorageSO.concreteSceneEnemies.concreteSceneEnemies.Find(sceneEnemies => sceneEnemies.sceneName == gameObject.scene.name);
 
         if (concreteSceneEnemies != null) 
         {
@@ -108,13 +108,13 @@ public class ControlledEnemy : MonoBehaviour
 
                 // The prefab is loaded from Resources by the enum name, e.g. "EnemiesPrefabs/"
                 // plus the type name.
-                thisEnemy = Resources.Load<GameObject>(prefabDir + concreteEnemy.enemyType);
+                enemyPrefab = Resources.Load<GameObject>(prefabDir + concreteEnemy.enemyType);
                 if (concreteEnemy.lootKey != string.Empty)
                 {
                     boxInTheEnemy.GetComponent<DropContainer>().lootKey = concreteEnemy.lootKey;
                 }
 
-                if (thisEnemy != null) 
+                if (enemyPrefab != null) 
                 {
                     // Destroys any earlier instance so that placing again does not duplicate the
                     // enemy.
@@ -123,7 +123,7 @@ public class ControlledEnemy : MonoBehaviour
                         Destroy(enemyObject);
                     }
 
-                    enemyObject = Instantiate(thisEnemy, respownPoint.position, Quaternion.identity, transform);
+                    enemyObject = Instantiate(enemyPrefab, respownPoint.position, Quaternion.identity, transform);
                     enemyObject.GetComponent<MobHealth>().boxInTheMob = boxInTheEnemy;
                     enemyObject.GetComponent<EnemyStateController>().enemyManager = enemyManager;
                 }
