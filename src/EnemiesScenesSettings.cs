@@ -85,7 +85,7 @@ public class SceneEnemiesController : MonoBehaviour
     /// </summary>
     public void Init()
     {
-        ConcreteSceneEnemies concreteSceneEnemies = enemiesScenesStorageSO.concreteSceneEnemies.concreteSceneEnemies.Find(some => some.sceneName == gameObject.scene.name);
+        ConcreteSceneEnemies concreteSceneEnemies = enemiesScenesStorageSO.concreteSceneEnemies.concreteSceneEnemies.Find(sceneEnemies => sceneEnemies.sceneName == gameObject.scene.name);
 
         if (concreteSceneEnemies != null) 
         { 
@@ -100,31 +100,31 @@ public class SceneEnemiesController : MonoBehaviour
 
                     if (xChance <= cocnreteAreaEnemies[i].concreteEnemies[j].chanceToSelect)
                     {
-                        ConcreteEnemy thisEnemy = cocnreteAreaEnemies[i].concreteEnemies[j];  
+                        ConcreteEnemy selectedEnemy = cocnreteAreaEnemies[i].concreteEnemies[j];  
 
                         // Takes only registered spawners, i.e. those without a save, whose areaKey
                         // matches this area.
-                        List<ControlledEnemy> concreteEnemies = enemiesScenesStorageSO.controlledEnemiesList.FindAll(someEnemy => someEnemy.areaKey == cocnreteAreaEnemies[i].areaKey);
+                        List<ControlledEnemy> areaSpawners = enemiesScenesStorageSO.controlledEnemiesList.FindAll(someEnemy => someEnemy.areaKey == cocnreteAreaEnemies[i].areaKey);
 
                         // countEnemies is min(countInScene, spawners), e.g. countInScene 2 with 5
                         // spawners hides 3 and places 2.
-                        countEnemies = concreteEnemies != null ? thisEnemy.countInScene <= concreteEnemies.Count ? thisEnemy.countInScene : concreteEnemies.Count : 0; 
+                        countEnemies = areaSpawners != null ? selectedEnemy.countInScene <= areaSpawners.Count ? selectedEnemy.countInScene : areaSpawners.Count : 0; 
 
-                        if (concreteEnemies.Count >= countEnemies)
+                        if (areaSpawners.Count >= countEnemies)
                         {
                             // Random spawners are removed from the list after hiding, so none is
                             // hidden twice.
-                            for(int hideCount = concreteEnemies.Count - countEnemies, k = 0; k < hideCount; k++)
+                            for(int hideCount = areaSpawners.Count - countEnemies, k = 0; k < hideCount; k++)
                             {
-                                int enemyIndex = UnityEngine.Random.Range(0, concreteEnemies.Count); 
-                                concreteEnemies[enemyIndex].HideEnemy(); 
-                                concreteEnemies.Remove(concreteEnemies[enemyIndex]); 
+                                int enemyIndex = UnityEngine.Random.Range(0, areaSpawners.Count); 
+                                areaSpawners[enemyIndex].HideEnemy(); 
+                                areaSpawners.Remove(areaSpawners[enemyIndex]); 
                             }
 
-                            for(int spawnCount = 0; spawnCount < concreteEnemies.Count; spawnCount++)
+                            for(int spawnCount = 0; spawnCount < areaSpawners.Count; spawnCount++)
                             {
-                                concreteEnemies[spawnCount].concreteEnemy = thisEnemy;
-                                concreteEnemies[spawnCount].PlaceEnemy();
+                                areaSpawners[spawnCount].concreteEnemy = selectedEnemy;
+                                areaSpawners[spawnCount].PlaceEnemy();
                             }
                         }
                         // Stops at the first selected candidate, so each area gets at most one
