@@ -102,11 +102,11 @@ public class EnemiesScenesStorage : ScriptableObject
 
     public void RemoveConcreteEnemySave(string _name)
     {
-        EnemySave enemy = allEnemiesSave.enemySaves.Find(someSave => someSave.enemyName == _name);
+        EnemySave enemySave = allEnemiesSave.enemySaves.Find(someSave => someSave.enemyName == _name);
 
-        if(enemy != null)
+        if(enemySave != null)
         {
-            allEnemiesSave.enemySaves.Remove(enemy);
+            allEnemiesSave.enemySaves.Remove(enemySave);
         }
     }
 
@@ -115,16 +115,16 @@ public class EnemiesScenesStorage : ScriptableObject
     /// </summary>
     public void AddConcreteEnemySave(string _name, ConcreteEnemy _enemy, bool _isDead)
     {
-        EnemySave enemy = allEnemiesSave.enemySaves.Find(someSave => someSave.enemyName == _name);
+        EnemySave enemySave = allEnemiesSave.enemySaves.Find(someSave => someSave.enemyName == _name);
 
-        if(enemy == null)
+        if(enemySave == null)
         {
             allEnemiesSave.enemySaves.Add(new EnemySave(_name, _enemy, _isDead)); 
         }
         else
         {
-            enemy.enemyConcrete = _enemy; 
-            enemy.enemyDead = _isDead; 
+            enemySave.enemyConcrete = _enemy; 
+            enemySave.enemyDead = _isDead; 
         }
     }
 
