@@ -9,15 +9,15 @@ public class ActiveStateDecision : EnemyDecision
     /// </summary>
     public override bool Decide(EnemyStateController controller)
     {
-        bool chaseTargetIsActive = false;
+        bool playerDetected = false;
         EnemyCallEnemyAbility enemyCallAbility = controller.GetComponent<EnemyCallEnemyAbility>();
 
         // An enemy without EnemyCallEnemyAbility never becomes active.
         if (!controller.playerStatsSO.IsPlayerDie() && enemyCallAbility != null)
         {
-            chaseTargetIsActive = controller.chaseTarget.gameObject.activeSelf 
+            playerDetected = controller.chaseTarget.gameObject.activeSelf 
                                && Vector3.Distance(controller.transform.position, controller.playerPosition.value) < enemyCallAbility.playerDetectRadius;
         }
-        return chaseTargetIsActive;
+        return playerDetected;
     }
 }
