@@ -83,13 +83,13 @@ public class PlayerChestDisplayer : MonoBehaviour
     }
     public void ShowList(int index) {
         // The page needs at least as many slots as there are displayers.
-        List<InventorySlot> ints = playerChest.playerChest.playerChestLists[index];
+        List<InventorySlot> slots = playerChest.playerChest.playerChestLists[index];
         for (int i = 0; i < displayers.Count; i++)
         {
             // The handler is moved from the old slot to the new one so the old slot no longer
             // redraws this view.
             displayers[i].itemSlot.OnSomeValuesChanged -= displayers[i].OnDisplayCall;
-            displayers[i].itemSlot = ints[i];
+            displayers[i].itemSlot = slots[i];
             displayers[i].itemSlot.OnSomeValuesChanged += displayers[i].OnDisplayCall;
             displayers[i].DisplayItem();
         }
