@@ -64,32 +64,28 @@ public class ShopDisplay : MonoBehaviour
     public void ShowHot()
     {
         isCoinPage = false;
-        var concreteItems = itemsContainer.SelectHot();
-        DisplayPage(concreteItems);
+        DisplayPage(itemsContainer.SelectHot());
         HighLight(0);
     }
 
     public void ShowEquipmant()
     {
         isCoinPage = false;
-        var concreteItems = itemsContainer.SelectEquipmant();
-        DisplayPage(concreteItems);
+        DisplayPage(itemsContainer.SelectEquipmant());
         HighLight(2);
     }
 
     public void ShowResources()
     {
         isCoinPage = false;
-        var concreteItems = itemsContainer.SelectResource();
-        DisplayPage(concreteItems);
+        DisplayPage(itemsContainer.SelectResource());
         HighLight(1);
     }
 
     public void ShowCoin()
     {
         isCoinPage = true;
-        var concreteItems = itemsContainer.SelectCoin();
-        DisplayPage(concreteItems);
+        DisplayPage(itemsContainer.SelectCoin());
         HighLight(4);
     }
 
@@ -181,9 +177,9 @@ public class ShopDisplay : MonoBehaviour
 
     public void ShowPopup(object sender, EventArgs args)
     {
-        ShopSlotDisplay _obj = sender as ShopSlotDisplay;
+        ShopSlotDisplay _slotDisplay = sender as ShopSlotDisplay;
 
-        IShopItem shopItem = _obj.shopItem;
+        IShopItem shopItem = _slotDisplay.shopItem;
         selectedItem = shopItem;
 
         popupPanel.gameObject.SetActive(true);
