@@ -80,13 +80,13 @@ public class AllRewardsDisplayer : MonoBehaviour
     }
     public void SetDisplays()
     {
-        List<RewardController> finalList = playerRewards.rewards;
+        List<RewardController> rewards = playerRewards.rewards;
         for (int i = 0; i < displayers.Count; i++)
         {
             displayers[i].Reward = null;
-            if (i < finalList.Count)
+            if (i < rewards.Count)
             {
-                displayers[i].Reward = finalList[i];
+                displayers[i].Reward = rewards[i];
             }
             displayers[i].Display();
         }
@@ -216,12 +216,12 @@ public class AllRewardsDisplayer : MonoBehaviour
         // One full turn lasts halfDuration * loops * 2 = 0.5 * 2 * 2 = 2 s, the same length as the
         // scale sequence, and the glow is destroyed when the tween is killed.
         shinig.transform.DORotate(new Vector3(0, 0, 360), halfDuration *loops * 2, RotateMode.LocalAxisAdd).OnKill(()=> { Destroy(shinig.gameObject); }) ;
-        Sequence s = DOTween.Sequence();
-        s.Append(image.DOScale(size, halfDuration));
-        s.Append(image.DOScale(1, halfDuration));
+        Sequence sequence = DOTween.Sequence();
+        sequence.Append(image.DOScale(size, halfDuration));
+        sequence.Append(image.DOScale(1, halfDuration));
         // Grow then shrink, repeated twice, for 2 s in total before EndSpinning runs.
-        s.SetLoops(loops);
-        s.OnComplete(() => { EndSpinning(); });
+        sequence.SetLoops(loops);
+        sequence.OnComplete(() => { EndSpinning(); });
     }
 
     public void EndSpinning()
@@ -247,7 +247,7 @@ public class AllRewardsDisplayer : MonoBehaviour
     {
         // Sorting by world x makes rewardIndex refer to the on-screen order of the slots rather
         // than the hierarchy order.
-        spinList = spinList.OrderBy(i => i.transform.position.x).ToList();
+        spinList = spinList.OrderBy(slot => slot.transform.position.x).ToList();
         var itemInStorage = itemsStorage.Items.FirstOrDefault(storedItem => storedItem.Id == spinList[rewardIndex].reward.itemID);
         // The item is stackable when its slot type shares any bit with
         // Inventory.StackableSlotType.
