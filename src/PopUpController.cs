@@ -145,7 +145,7 @@ public class PopUpController : MonoBehaviour {
     /// Opened when a purchase fails for lack of gold. Confirm leads to the gold shop, and cancel
     /// only closes the dialog.
     /// </summary>
-    private void AddGold(IShopItem args) {
+    private void AddGold(IShopItem shopItem) {
         popUp.gameObject.SetActive(true);
         popUpState = PopUpState.GoldGet;
         popUpSubject.text = localizationDictionary.GetLocalizedValueName(goldGetSubject);
@@ -195,7 +195,7 @@ public class PopUpController : MonoBehaviour {
             // Cost scales with the missing share of energy, rounded up: with goldCoinPriceEnergy
             // 25, current 40 and maximum 100, (1 - 0.4) * 25 = 15 gold. Any shortfall at all costs
             // at least 1 gold.
-            energyCost = (int)Mathf.CeilToInt((float)((playerStatsSO.playerManager.currentPlayerStats.playerMaximumPower - playerStatsSO.playerManager.currentPlayerStats.playerCurrentPower) * goldCoinPriceEnergy) / (float)playerStatsSO.playerManager.currentPlayerStats.playerMaximumPower);
+            energyCost = Mathf.CeilToInt((float)((playerStatsSO.playerManager.currentPlayerStats.playerMaximumPower - playerStatsSO.playerManager.currentPlayerStats.playerCurrentPower) * goldCoinPriceEnergy) / (float)playerStatsSO.playerManager.currentPlayerStats.playerMaximumPower);
             // Here the player may spend exactly the gold they hold, as in the spend dialogs.
             if (energyCost <= playerStatsSO.playerManager.currentPlayerStats.goldCoin) {
                 confirmButton.gameObject.SetActive(true);
