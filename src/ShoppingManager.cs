@@ -31,17 +31,17 @@ public class ShoppingManager : MonoBehaviour
         PurchaseManager.OnSuccessByGoldEvent -= PurchaseManagerOnSuccessByGoldEvent;
     }
 
-    private void PurchaseManagerOnSuccessByGoldEvent(IShopItem args)
+    private void PurchaseManagerOnSuccessByGoldEvent(IShopItem shopItem)
     {
-        for (int i = 0; i < args.ItemList().Count; i++)
+        for (int i = 0; i < shopItem.ItemList().Count; i++)
         {
-            StartCoroutine(GetID(CloudItemType.GoldPurchase, args.ItemList()[i]));
-            if ( args.ItemList()[i].imageName == goldCoinName)
+            StartCoroutine(GetID(CloudItemType.GoldPurchase, shopItem.ItemList()[i]));
+            if ( shopItem.ItemList()[i].imageName == goldCoinName)
             {
-                LocReporter.Gold("income", "shop", args.ShopItemType.ToString(), args.NameDesc(), args.ItemList()[i].count);
+                LocReporter.Gold("income", "shop", shopItem.ShopItemType.ToString(), shopItem.NameDesc(), shopItem.ItemList()[i].count);
             }
         }
-        adjustReporter.PurchaseEvent(args.Price(), "gold_coin");
+        adjustReporter.PurchaseEvent(shopItem.Price(), "gold_coin");
 
     }
 
