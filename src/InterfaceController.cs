@@ -100,7 +100,7 @@ public class InterfaceController : MonoBehaviour
     /// This list is the scratch input for SlideScreen. It is filled by one Show call and cleared
     /// when the slide ends.
     /// </summary>
-    private List<RectTransform> argumentVectors = new List<RectTransform>();
+    private List<RectTransform> panelsToSlide = new List<RectTransform>();
 
     public CurrenciesController currenciesController;
 
@@ -158,17 +158,17 @@ public class InterfaceController : MonoBehaviour
         else
         {
             // Ignores the request while a slide is running or the inventory is already showing.
-            // Starting a second slide would add more anchors to the shared argumentVectors list
+            // Starting a second slide would add more anchors to the shared panelsToSlide list
             // while the running coroutine is iterating over it.
             if (slideCoroutine != null || currentWindow == OpenedWindow.InventoryPanel) return;
             // Equipment and inventory are shown side by side, so both of them slide together.
-            argumentVectors.Add(anchoredEquipment);
-            argumentVectors.Add(anchoredInventory);
+            panelsToSlide.Add(anchoredEquipment);
+            panelsToSlide.Add(anchoredInventory);
             // prevWindow must be set before SlideScreen starts, because the coroutine reads the
             // two windows to choose the slide direction.
             prevWindow = currentWindow;
             currentWindow = OpenedWindow.InventoryPanel;
-            slideCoroutine = StartCoroutine(SlideScreen(argumentVectors));
+            slideCoroutine = StartCoroutine(SlideScreen(panelsToSlide));
         }
 
         // Every Show method first hides all panels and the menu background, then turns on just the
@@ -213,13 +213,13 @@ public class InterfaceController : MonoBehaviour
             // Deffault as the current window. There is no same-window check here, so reopening one
             // of them while it is already open slides it in again.
             if (slideCoroutine != null) return;
-            argumentVectors.Add(anchoredInventory);
-            argumentVectors.Add(anchoredPlayerLoot);
+            panelsToSlide.Add(anchoredInventory);
+            panelsToSlide.Add(anchoredPlayerLoot);
             prevWindow = currentWindow;
             // Recording Deffault (0) means any slide into a container comes from the left, unless
             // the previous window was also Deffault.
             currentWindow = OpenedWindow.Deffault;
-            slideCoroutine = StartCoroutine(SlideScreen(argumentVectors));
+            slideCoroutine = StartCoroutine(SlideScreen(panelsToSlide));
         }
 
         ClosePanel();
@@ -256,10 +256,10 @@ public class InterfaceController : MonoBehaviour
         else
         {
             if (slideCoroutine != null || currentWindow == OpenedWindow.QuestPanel) return;
-            argumentVectors.Add(anchoredQuest);
+            panelsToSlide.Add(anchoredQuest);
             prevWindow = currentWindow;
             currentWindow = OpenedWindow.QuestPanel;
-            slideCoroutine = StartCoroutine(SlideScreen(argumentVectors));
+            slideCoroutine = StartCoroutine(SlideScreen(panelsToSlide));
         }
 
         ClosePanel();
@@ -291,10 +291,10 @@ public class InterfaceController : MonoBehaviour
             // The diary shares QuestPanel state with the quest view. There is no same-window check
             // here, so moving from the quests to the diary slides the quest panel again.
             if (slideCoroutine != null) return;
-            argumentVectors.Add(anchoredQuest);
+            panelsToSlide.Add(anchoredQuest);
             prevWindow = currentWindow;
             currentWindow = OpenedWindow.QuestPanel;
-            slideCoroutine = StartCoroutine(SlideScreen(argumentVectors));
+            slideCoroutine = StartCoroutine(SlideScreen(panelsToSlide));
         }
 
         ClosePanel();
@@ -329,11 +329,11 @@ public class InterfaceController : MonoBehaviour
         else
         {
             if (slideCoroutine != null) return;
-            argumentVectors.Add(anchoredInventory);
-            argumentVectors.Add(anchoredBox);
+            panelsToSlide.Add(anchoredInventory);
+            panelsToSlide.Add(anchoredBox);
             prevWindow = currentWindow;
             currentWindow = OpenedWindow.Deffault;
-            slideCoroutine = StartCoroutine(SlideScreen(argumentVectors));
+            slideCoroutine = StartCoroutine(SlideScreen(panelsToSlide));
         }
 
         ClosePanel();
@@ -370,11 +370,11 @@ public class InterfaceController : MonoBehaviour
         else
         {
             if (slideCoroutine != null) return;
-            argumentVectors.Add(anchoredInventory);
-            argumentVectors.Add(workbenchPannel.GetComponent<RectTransform>());
+            panelsToSlide.Add(anchoredInventory);
+            panelsToSlide.Add(workbenchPannel.GetComponent<RectTransform>());
             prevWindow = currentWindow;
             currentWindow = OpenedWindow.Deffault;
-            slideCoroutine = StartCoroutine(SlideScreen(argumentVectors));
+            slideCoroutine = StartCoroutine(SlideScreen(panelsToSlide));
         }
 
         ClosePanel();
@@ -460,11 +460,11 @@ public class InterfaceController : MonoBehaviour
         else
         {
             if (slideCoroutine != null) return;
-            argumentVectors.Add(anchoredInventory);
-            argumentVectors.Add(anchoredRestorable);
+            panelsToSlide.Add(anchoredInventory);
+            panelsToSlide.Add(anchoredRestorable);
             prevWindow = currentWindow;
             currentWindow = OpenedWindow.Deffault;
-            slideCoroutine = StartCoroutine(SlideScreen(argumentVectors));
+            slideCoroutine = StartCoroutine(SlideScreen(panelsToSlide));
         }
 
         ClosePanel();
@@ -499,11 +499,11 @@ public class InterfaceController : MonoBehaviour
         else
         {
             if (slideCoroutine != null) return;
-            argumentVectors.Add(anchoredInventory);
-            argumentVectors.Add(anchoredRepair);
+            panelsToSlide.Add(anchoredInventory);
+            panelsToSlide.Add(anchoredRepair);
             prevWindow = currentWindow;
             currentWindow = OpenedWindow.Deffault;
-            slideCoroutine = StartCoroutine(SlideScreen(argumentVectors));
+            slideCoroutine = StartCoroutine(SlideScreen(panelsToSlide));
         }
 
         ClosePanel();
@@ -538,10 +538,10 @@ public class InterfaceController : MonoBehaviour
         else
         {
             if (slideCoroutine != null || currentWindow == OpenedWindow.CraftPanel) return;
-            argumentVectors.Add(anchoredCraft);
+            panelsToSlide.Add(anchoredCraft);
             prevWindow = currentWindow;
             currentWindow = OpenedWindow.CraftPanel;
-            slideCoroutine = StartCoroutine(SlideScreen(argumentVectors));
+            slideCoroutine = StartCoroutine(SlideScreen(panelsToSlide));
         }
 
         ClosePanel();
@@ -571,10 +571,10 @@ public class InterfaceController : MonoBehaviour
         else
         {
             if (slideCoroutine != null || currentWindow == OpenedWindow.TechPanel) return;
-            argumentVectors.Add(anchoredTech);
+            panelsToSlide.Add(anchoredTech);
             prevWindow = currentWindow;
             currentWindow = OpenedWindow.TechPanel;
-            slideCoroutine = StartCoroutine(SlideScreen(argumentVectors));
+            slideCoroutine = StartCoroutine(SlideScreen(panelsToSlide));
         }
 
         ClosePanel();
@@ -602,10 +602,10 @@ public class InterfaceController : MonoBehaviour
         else
         {
             if (slideCoroutine != null || currentWindow == OpenedWindow.SettingsPanel) return;
-            argumentVectors.Add(settingsPanel.GetComponent<RectTransform>());
+            panelsToSlide.Add(settingsPanel.GetComponent<RectTransform>());
             prevWindow = currentWindow;
             currentWindow = OpenedWindow.SettingsPanel;
-            slideCoroutine = StartCoroutine(SlideScreen(argumentVectors));
+            slideCoroutine = StartCoroutine(SlideScreen(panelsToSlide));
         }
 
         ClosePanel();
@@ -636,10 +636,10 @@ public class InterfaceController : MonoBehaviour
         else
         {
             if (slideCoroutine != null || currentWindow == OpenedWindow.ShopPanel) return;
-            argumentVectors.Add(anchoredShop);
+            panelsToSlide.Add(anchoredShop);
             prevWindow = currentWindow;
             currentWindow = OpenedWindow.ShopPanel;
-            slideCoroutine = StartCoroutine(SlideScreen(argumentVectors));
+            slideCoroutine = StartCoroutine(SlideScreen(panelsToSlide));
         }
 
         ClosePanel();
@@ -678,10 +678,10 @@ public class InterfaceController : MonoBehaviour
                 // There is no same-window check here, so moving from the shop to its coin page
                 // slides the shop panel again.
                 if (slideCoroutine != null) return;
-                argumentVectors.Add(anchoredShop);
+                panelsToSlide.Add(anchoredShop);
                 prevWindow = currentWindow;
                 currentWindow = OpenedWindow.ShopPanel;
-                slideCoroutine = StartCoroutine(SlideScreen(argumentVectors));
+                slideCoroutine = StartCoroutine(SlideScreen(panelsToSlide));
             }
             ClosePanel();
 
@@ -768,11 +768,11 @@ public class InterfaceController : MonoBehaviour
         else
         {
             if (slideCoroutine != null) return;
-            argumentVectors.Add(anchoredInventory);
-            argumentVectors.Add(anchoredChest);
+            panelsToSlide.Add(anchoredInventory);
+            panelsToSlide.Add(anchoredChest);
             prevWindow = currentWindow;
             currentWindow = OpenedWindow.Deffault;
-            slideCoroutine = StartCoroutine(SlideScreen(argumentVectors));
+            slideCoroutine = StartCoroutine(SlideScreen(panelsToSlide));
         }
 
         ClosePanel();
@@ -808,11 +808,11 @@ public class InterfaceController : MonoBehaviour
         else
         {
             if (slideCoroutine != null) return;
-            argumentVectors.Add(anchoredInventory);
-            argumentVectors.Add(shipChestTransform.GetComponent<RectTransform>());
+            panelsToSlide.Add(anchoredInventory);
+            panelsToSlide.Add(shipChestTransform.GetComponent<RectTransform>());
             prevWindow = currentWindow;
             currentWindow = OpenedWindow.Deffault;
-            slideCoroutine = StartCoroutine(SlideScreen(argumentVectors));
+            slideCoroutine = StartCoroutine(SlideScreen(panelsToSlide));
         }
 
         ClosePanel();
@@ -955,7 +955,7 @@ public class InterfaceController : MonoBehaviour
         if ((int)prevWindow < (int)currentWindow) multiplier = 1f;
         else multiplier = -1f;
 
-        Vector2 tempVector = Vector2.zero;
+        Vector2 position = Vector2.zero;
 
         // Uses <= so that a step landing exactly on slideTimer still draws the final frame at x =
         // 0.
@@ -963,8 +963,8 @@ public class InterfaceController : MonoBehaviour
         {
             for (int i = 0; i < _anchors.Count; i++)
             {
-                tempVector.x = Mathf.Lerp(multiplier * 3600f, 0f, timer / slideTimer);
-                _anchors[i].anchoredPosition = tempVector;
+                position.x = Mathf.Lerp(multiplier * 3600f, 0f, timer / slideTimer);
+                _anchors[i].anchoredPosition = position;
             }
             timer += Time.fixedDeltaTime;
             yield return new WaitForFixedUpdate();
@@ -977,10 +977,10 @@ public class InterfaceController : MonoBehaviour
             if (_anchors[i].anchoredPosition.x != 0f) _anchors[i].anchoredPosition = Vector2.zero;
         }
 
-        // argumentVectors is a shared field that the Show methods fill just before starting this
+        // panelsToSlide is a shared field that the Show methods fill just before starting this
         // coroutine, so it has to be emptied here. If it were not, the next slide would also move
         // every panel from earlier slides.
-        argumentVectors.Clear();
+        panelsToSlide.Clear();
 
         // Clearing the handle last re-opens the guard in the Show methods. Until this line runs,
         // every slide request returns early.
