@@ -9,7 +9,7 @@ public class ButtonClickAnimation : MonoBehaviour
   public void AnimateButtonClick(GameObject go)
   {
     // Shrinks uniformly, then returns to scale 1, not to the button's previous scale.
-    go.transform.DOScale(this.onClickScale, this.toScaleTime).OnComplete((TweenCallback) (() => go.transform.DOScale(1f, this.fromScaleTime)));
+    go.transform.DOScale(this.onClickScale, this.toScaleTime).OnComplete(() => go.transform.DOScale(1f, this.fromScaleTime));
   }
 
   public void OnButtonDown(GameObject go) => go.transform.DOScale(this.onClickScale, 0.0f);

@@ -134,7 +134,7 @@ public class RouletteDisplayer : MonoBehaviour
     public IEnumerator Spinner()
     {
         int timeToScroll = 3;
-        (scrollRect.content as RectTransform).DOLocalMoveX(-1438f, timeToScroll);
+        scrollRect.content.DOLocalMoveX(-1438f, timeToScroll);
         yield return new WaitForSeconds(timeToScroll);
         HighlightWinningItem();
     }
