@@ -126,7 +126,7 @@ public class PurchaseManager : MonoBehaviour, IStoreListener
     // --- IStoreListener
     //
 
-    // Вызывается, когда Unity Tap completed и успешно инициализируется
+    // Вызывается, когда Unity IAP completed и успешно инициализируется
     public void OnInitialized(IStoreController controller, IExtensionProvider extensions)
     {
         // Purchasing has succeeded initializing. Collect our Purchasing references.
@@ -137,7 +137,7 @@ public class PurchaseManager : MonoBehaviour, IStoreListener
         m_StoreExtensionProvider = extensions;
     }
 
-    //вызывается при ошибке Unity Tap в процессе инициализации
+    //вызывается при ошибке Unity IAP в процессе инициализации
     public void OnInitializeFailed(InitializationFailureReason error)
     {
         Debug.Log("OnInitializeFailed InitializationFailureReason:" + error);
