@@ -943,7 +943,7 @@ public class InterfaceTests : GameTest
         inventory.notificationEvent = notifications;
         playerRewards = go.AddComponent<PlayerRewards>();
         playerRewards.rewardsStorage = rewardsStorage;
-        // The story quests are the quests part's; here it only counts the opened crates of its
+        // The story quests are tested with the quests; here it only counts the opened crates of its
         // current quest.
         plot = go.AddComponent<PlotSequenceController>();
         plot.enabled = false;
@@ -959,8 +959,8 @@ public class InterfaceTests : GameTest
         }
         if (withQueue)
         {
-            // The queue's own timing (its countdown and the server's craft timer) is the crafting
-            // part's; here it only holds the queue that the pop-up skips.
+            // The queue's own timing (its countdown and the server's craft timer) is tested with the
+            // crafting; here it only holds the queue that the pop-up skips.
             CraftQueueController queue = go.AddComponent<CraftQueueController>();
             queue.enabled = false;
             queue.storage = itemsStorage;
