@@ -23,11 +23,11 @@ public class SelectedButtonController : MonoBehaviour
         SelectedButton[] buttons = transform.GetComponentsInChildren<SelectedButton>();
 
         // Subscribe to each button's clickEvent.
-        foreach (SelectedButton sb in buttons)
+        foreach (SelectedButton button in buttons)
         {
             // Only buttons present as children at Awake are wired; ones added later never notify
             // this controller.
-            sb.clickEvenet += SelectButton;
+            button.clickEvenet += SelectButton;
         }
     }
 
