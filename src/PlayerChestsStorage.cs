@@ -74,7 +74,7 @@ public class PlayerChestsStorage : ScriptableObject
     public void Replace(int _floor, int _cellOld, int _cellNew)
     {
         // Throws if no chest is found at the old cell, so call this only for built chests.
-        playerChests.FirstOrDefault(someItem => someItem.floorIndex == _floor && someItem.cellIndex == _cellOld).cellIndex = _cellNew;
+        playerChests.FirstOrDefault(someChest => someChest.floorIndex == _floor && someChest.cellIndex == _cellOld).cellIndex = _cellNew;
     }
     /// <summary>
     /// The level is raised before UpgradeChest runs, so the chest is rebuilt at the new level.
