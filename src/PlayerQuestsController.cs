@@ -38,7 +38,7 @@ public class PlayerQuestsController : MonoBehaviour
     public RestorableObjects restorableObjects;
     public PlotController plotController;
     public PlayerDiary playerDiary;
-    string ulrStr = GameManager.webAddress;
+    string urlString = GameManager.webAddress;
     public bool replaceQuest;
 
     PlayerRewards playerRewards;
@@ -51,7 +51,7 @@ public class PlayerQuestsController : MonoBehaviour
     /// <summary>
     /// Seconds added on top of the server countdown before the next download is started.
     /// </summary>
-    const int сooldown = 60;
+    const int cooldown = 60;
     int currentCooldown;
 
     PlayerTechnologies technologies;
@@ -318,9 +318,9 @@ public class PlayerQuestsController : MonoBehaviour
     {
         // An empty string means nothing has been saved yet, and the code then takes the first-run
         // branch.
-        string quests = PlayerPrefs.GetString(saveKey, string.Empty);
-        AllQuestControllersData allQuestsData = JsonUtility.FromJson<AllQuestControllersData>(quests);
-        if (quests != string.Empty)
+        string json = PlayerPrefs.GetString(saveKey, string.Empty);
+        AllQuestControllersData allQuestsData = JsonUtility.FromJson<AllQuestControllersData>(json);
+        if (json != string.Empty)
         {
             Quests = new List<QuestController>();
             int playerLevel = GetComponent<PlayerManager>().currentPlayerStats.playerCurrentLevel;
@@ -492,13 +492,13 @@ public class PlayerQuestsController : MonoBehaviour
     /// </summary>
     public IEnumerator GetSecondsLeft()
     {
-        string url = ulrStr + "quest-timer";
+        string url = urlString + "quest-timer";
         yield return new WaitForSecondsRealtime(5);
         UnityWebRequest webRequest = UnityWebRequest.Get(url);
         System.DateTime lastTime = new System.DateTime();
         yield return webRequest.SendWebRequest();
         int.TryParse(webRequest.downloadHandler.text, out SecondsToRestartQuests);
-        SecondsToRestartQuests += сooldown;
+        SecondsToRestartQuests += cooldown;
         if (allQuestsChanged != null)
         {
             allQuestsChanged(this, new System.EventArgs());
@@ -508,7 +508,7 @@ public class PlayerQuestsController : MonoBehaviour
 
     IEnumerator DownloadPlayerQuests()
     {
-        string url = ulrStr + "player-quests?localID=" + currentID;
+        string url = urlString + "player-quests?localID=" + currentID;
         UnityWebRequest www = UnityWebRequest.Get(url);
         yield return www.SendWebRequest();
 
@@ -529,7 +529,7 @@ public class PlayerQuestsController : MonoBehaviour
     }
     #endregion
 
-    public void OnApplicationPause(bool focus)
+    public void OnApplicationPause(bool pause)
     {
 
     }
