@@ -163,7 +163,7 @@ public class NotificationSystem : MonoBehaviour
     {
         if(messagesList.Count > 0)
         {
-            NotMessage tmpTransform = messagesList[0];
+            NotMessage oldestMessage = messagesList[0];
             if(timer < timeMessageLive)
             {
                 timer += Time.deltaTime;
@@ -171,7 +171,7 @@ public class NotificationSystem : MonoBehaviour
             else
             {
                 messagesList.Remove(messagesList[0]);
-                Destroy(tmpTransform.transform.gameObject);
+                Destroy(oldestMessage.transform.gameObject);
                 // Resetting here makes the next notice in line get a full timeMessageLive of its
                 // own.
                 timer = 0;
@@ -345,7 +345,7 @@ public class NotificationSystem : MonoBehaviour
     private void SendMessage()
     {
         // The prefab must carry a NotificationContainer, or the GetComponent result below is null.
-        GameObject localChild = Instantiate(
+        GameObject messageObject = Instantiate(
                 transformMessage.gameObject,
                 parrentTransform);
 
@@ -353,14 +353,12 @@ public class NotificationSystem : MonoBehaviour
         // be a RectTransform or this cast throws.
         LayoutRebuilder.ForceRebuildLayoutImmediate((RectTransform)parrentTransform);
 
-        NotificationContainer notificationContainer = localChild.GetComponent<NotificationContainer>();
+        NotificationContainer notificationContainer = messageObject.GetComponent<NotificationContainer>();
 
         notificationContainer.messageText.text = text;
         notificationContainer.iconImage.sprite = currentSprite;
 
-        NotMessage notMessage = new NotMessage(localChild.transform);
-
-        messagesList.Add(notMessage);    
+        messagesList.Add(new NotMessage(messageObject.transform));    
     }
 
 
