@@ -19,7 +19,7 @@ public class PlayerDiaryManager : MonoBehaviour
 
     public float lifeTimePopUp = 5f;
     Coroutine popupCoroutine;
-    private Vector3 def;
+    private Vector3 lookAtOffset;
     public float dec = 1f;
     bool showCanva = true;
 
@@ -27,7 +27,7 @@ public class PlayerDiaryManager : MonoBehaviour
     {
         // Camera.main must exist when the object is enabled.
         mainCam = Camera.main.transform;
-        def = new Vector3(0, dec, 0);
+        lookAtOffset = new Vector3(0, dec, 0);
     }
 
     private void Start()
@@ -41,7 +41,7 @@ public class PlayerDiaryManager : MonoBehaviour
     {
         // Turns the popup toward a point dec units above the camera each frame.
         if (showCanva)
-            popupCanva.LookAt(mainCam.position + def);
+            popupCanva.LookAt(mainCam.position + lookAtOffset);
     }
 
     public void ShowPopUp()
