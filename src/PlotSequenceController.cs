@@ -44,9 +44,9 @@ public class PlotSequenceController : MonoBehaviour
         inventory.questEvent += OnEventCall;
         PlayerAnimationsEvents[] playerAnimationsEvents = GetComponentsInChildren<PlayerAnimationsEvents>();
         shoppingManager = FindObjectOfType<ShoppingManager>();
-        foreach (PlayerAnimationsEvents p in playerAnimationsEvents)
+        foreach (PlayerAnimationsEvents eventsProvider in playerAnimationsEvents)
         {
-            p.OnEnemyDeadEvent += OnEventCall;
+            eventsProvider.OnEnemyDeadEvent += OnEventCall;
         }
         // Load must run before CheckQuestIsDone so the check sees the restored quest rather than
         // an empty one.
@@ -287,12 +287,12 @@ public class PlotSequenceController : MonoBehaviour
     {
         openedSequences = openedSequences
             .OrderBy(s => s.sequenceID).ToList();
-        OpenedSequence seeqIDtmp = openedSequences
+        OpenedSequence firstOpened = openedSequences
             .FirstOrDefault(s => s.state == QuestSequenceState.Opened);
-        if (seeqIDtmp == null)
+        if (firstOpened == null)
             return null;
         return questSequences.questSequences
-            .FirstOrDefault(s => s.ID == seeqIDtmp.sequenceID);
+            .FirstOrDefault(s => s.ID == firstOpened.sequenceID);
     }
     
     /// <summary>
@@ -371,10 +371,10 @@ public class PlotSequenceController : MonoBehaviour
     {
         if (currentQuest.QuestID != -1)
             return;
-        QuestsSequence s = GetNextSeeq();
-        if (s == null)
+        QuestsSequence nextSeeq = GetNextSeeq();
+        if (nextSeeq == null)
             return;
-        ClearAndSetQuestByID(s.questsIDs[0]);
+        ClearAndSetQuestByID(nextSeeq.questsIDs[0]);
     }
 
     /// <summary>
@@ -436,16 +436,16 @@ public class PlotSequenceController : MonoBehaviour
             List<OpenedSequence> otherSeqs = openedSequences.Where(s => s.state == QuestSequenceState.Opened && s.sequenceID != currentSeq.ID).ToList();
             if (otherSeqs != null)
             {
-                List<QuestsSequence> otherSeqIDs = questSequences.questSequences.Where(s => otherSeqs.Any(inS => inS.sequenceID == s.ID) && s.ID != currentSeq.ID)
+                List<QuestsSequence> otherSequences = questSequences.questSequences.Where(s => otherSeqs.Any(inS => inS.sequenceID == s.ID) && s.ID != currentSeq.ID)
                     .ToList();
 
-                if (otherSeqIDs != null)
+                if (otherSequences != null)
                 {
-                    for (int i = 0; i < otherSeqIDs.Count; i++)
+                    for (int i = 0; i < otherSequences.Count; i++)
                     {
-                        for (int j = 0; j < otherSeqIDs[i].questsIDs.Count; j++)
+                        for (int j = 0; j < otherSequences[i].questsIDs.Count; j++)
                         {
-                            locket.Add(otherSeqIDs[i].questsIDs[j]);
+                            locket.Add(otherSequences[i].questsIDs[j]);
                         }
                     }
                 }
