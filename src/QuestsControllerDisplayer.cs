@@ -134,8 +134,8 @@ public class QuestsControllerDisplayer : MonoBehaviour
         // Only one story displayer may exist at a time, so the previous one is removed before a
         // new one is created.
         ClearPlotDisplayer();
-        var obj = Instantiate(linearQuestPrefab, plotContainer);
-        plotQuestDisplayer = obj.GetComponent<QuestDisplayer>();
+        var plotQuestObject = Instantiate(linearQuestPrefab, plotContainer);
+        plotQuestDisplayer = plotQuestObject.GetComponent<QuestDisplayer>();
         plotQuestDisplayer.quest = plotController.currentQuest;
         plotQuestDisplayer.getItemSpriteEvent += GetItemSprite;
         plotQuestDisplayer.getRewardEvent += GetPlotReward;
@@ -160,8 +160,8 @@ public class QuestsControllerDisplayer : MonoBehaviour
         displayers = new List<QuestDisplayer>();
         for (int i = 0; i < playerQuests.playerQuests.quests.Count; i++)
         {
-            var obj = Instantiate(questDisplayerPrefab, dailyContainer);
-            displayers.Add(obj.GetComponent<QuestDisplayer>());
+            var dailyQuestObject = Instantiate(questDisplayerPrefab, dailyContainer);
+            displayers.Add(dailyQuestObject.GetComponent<QuestDisplayer>());
             
             displayers[i].quest = playerQuests.playerQuests.quests[i];
             displayers[i].getItemSpriteEvent += GetItemSprite;
