@@ -12,8 +12,8 @@ public class DiaryDisplayer : MonoBehaviour
     
     public Transform diaryContainer;
     public GameObject collapsedNote;
-    private GameObject someObject;
-    private DiaryNoteDisplayer someNote;
+    private GameObject noteObject;
+    private DiaryNoteDisplayer noteDisplayer;
     
     [HideInInspector]
     public Transform calledNote;
@@ -48,16 +48,16 @@ public class DiaryDisplayer : MonoBehaviour
         DiaryNoteDisplayer firstNote = null;
         for (int i = 0; i < playerDiary.playerDiary.diaryNotes.Count; i++)
         {
-            someObject = Instantiate(collapsedNote, diaryContainer);
-            someNote = someObject.GetComponent<DiaryNoteDisplayer>();
-            someNote.noteID = playerDiary.playerDiary.diaryNotes[i].noteID;
+            noteObject = Instantiate(collapsedNote, diaryContainer);
+            noteDisplayer = noteObject.GetComponent<DiaryNoteDisplayer>();
+            noteDisplayer.noteID = playerDiary.playerDiary.diaryNotes[i].noteID;
             if (playerDiary.playerDiary.diaryNotes[i].noteState == NoteState.Read)
-                someNote.isReaded = true;
+                noteDisplayer.isReaded = true;
             
             // Throws KeyNotFoundException if a player note's ID is missing from diaryStorage.
-            someNote.subjectText.text = localization.GetLocalizedValueName(diaryStorage.diaryDictionary[someNote.noteID].noteSubject, "not localized");
+            noteDisplayer.subjectText.text = localization.GetLocalizedValueName(diaryStorage.diaryDictionary[noteDisplayer.noteID].noteSubject, "not localized");
             if (i == 0)
-                firstNote = someNote;
+                firstNote = noteDisplayer;
         }
         // OpenNote marks the first note read, which updates the unread counters.
         if (playerDiary.playerDiary.diaryNotes.Count > 0)
