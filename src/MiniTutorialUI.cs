@@ -31,8 +31,8 @@ public class MiniTutorialUI : MonoBehaviour
 
     public float scaleMultiplierMin = 0.5f;
 
-    private bool isRes = false;
-    private bool isEne = false;
+    private bool isResourceAlarmOn = false;
+    private bool isEnemyAlarmOn = false;
 
     private void OnEnable()
     {
@@ -66,7 +66,7 @@ public class MiniTutorialUI : MonoBehaviour
 
     private void MiniTutorial_deactivateResourceAlarm(object sender, System.EventArgs e)
     {
-        isRes = false;
+        isResourceAlarmOn = false;
 
         if (alarmResourceCoroutine != null)
         {
@@ -84,9 +84,9 @@ public class MiniTutorialUI : MonoBehaviour
     {
         // Repeated activate events while already pulsing are ignored, so the cycle is not
         // restarted.
-        if (isRes == false)
+        if (isResourceAlarmOn == false)
         {
-            isRes = true;
+            isResourceAlarmOn = true;
 
             if (alarmResourceCoroutine != null)
             {
@@ -98,7 +98,7 @@ public class MiniTutorialUI : MonoBehaviour
 
     private void MiniTutorial_deactivateEnemyAlarm(object sender, System.EventArgs e)
     {
-        isEne = false;
+        isEnemyAlarmOn = false;
 
         if(alarmEnemyCoroutine != null)
         {
@@ -112,9 +112,9 @@ public class MiniTutorialUI : MonoBehaviour
 
     private void MiniTutorial_activateEnemyAlarm(object sender, System.EventArgs e)
     {
-        if (isEne == false)
+        if (isEnemyAlarmOn == false)
         {
-            isEne = true;
+            isEnemyAlarmOn = true;
 
             if (alarmEnemyCoroutine != null)
             {
