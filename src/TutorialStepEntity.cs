@@ -56,9 +56,9 @@ public class TutorialStepEntity : ScriptableObject
         InitHighlightetObjects();
         // Objects without a LayerChanger get one added, so every highlighted object can be
         // switched and later restored.
-        foreach (GameObject obj in highlightedGameObejcts)
+        foreach (GameObject highlightedObject in highlightedGameObejcts)
         {
-            LayerChanger layerChanger = obj.GetComponent<LayerChanger>();
+            LayerChanger layerChanger = highlightedObject.GetComponent<LayerChanger>();
             if (layerChanger != null)
             {
                 if (toOrigin) { layerChanger.ResetLayers(); }
@@ -66,7 +66,7 @@ public class TutorialStepEntity : ScriptableObject
             }
             else
             {
-                layerChanger = obj.AddComponent<LayerChanger>();
+                layerChanger = highlightedObject.AddComponent<LayerChanger>();
                 if (toOrigin) { layerChanger.ResetLayers(); }
                 else { layerChanger.SetLayers(); }
             }
