@@ -34,8 +34,7 @@ public class SpeakingObject : MonoBehaviour
     private void CheckActivation()
     {
         // Only the object whose questID matches the current story quest stays active.
-        var active = questID == plotQuestSO.plotController.currentQuest.QuestID;
-        gameObject.SetActive(active);
+        gameObject.SetActive(questID == plotQuestSO.plotController.currentQuest.QuestID);
     }
     public void OnPlayerQuestComplete(object sender, EventArgs args)
     {
