@@ -122,7 +122,7 @@ public class QuestsTests : GameTest
         atlases.restoreObjects = Atlas("island_bridge");
     }
 
-    // ---- job 1: daily quests ----
+    // ---- daily quests ----
 
     [Fact]
     public void DailyQuestsDownloadIntoTheSlotsAndCollectingAndBuildingAdvanceThemUntilTheyAreDone()
@@ -147,7 +147,7 @@ public class QuestsTests : GameTest
         Assert.Contains("4 x EN wood EN  collected", NoticeTexts());
     }
 
-    // ---- job 2: claiming a reward ----
+    // ---- claiming a reward ----
 
     [Fact]
     public void ClaimingADoneQuestSendsItsChestToTheCloudEmptiesTheSlotAndAddsItsStarPoints()
@@ -207,7 +207,7 @@ public class QuestsTests : GameTest
         Assert.DoesNotContain(logs, l => l.StartsWith("Exception"));
     }
 
-    // ---- job 3: re-rolling a daily quest ----
+    // ---- re-rolling a daily quest ----
 
     [Fact]
     public void TheFirstRerollIsFreeAndLaterOnesCostGoldThroughThePopUp()
@@ -237,7 +237,7 @@ public class QuestsTests : GameTest
         Assert.DoesNotContain(daily.quests, q => q.quest is StarPointsQuest);
     }
 
-    // ---- job 4: the refresh timer, saving and restoring ----
+    // ---- the refresh timer, saving and restoring ----
 
     [Fact]
     public void TheRefreshTimerCountsDownFromTheServersQuestTimer()
@@ -313,7 +313,7 @@ public class QuestsTests : GameTest
         Assert.True(daily.quests.Single().IsDone);
     }
 
-    // ---- job 9: notifications ----
+    // ---- notifications ----
 
     [Fact]
     public void ARaisedNotificationShowsItsLocalizedMessageWithItsIconAndGoesAwayAfterItsTime()
@@ -344,7 +344,7 @@ public class QuestsTests : GameTest
         Assert.Single(NoticeTexts());
     }
 
-    // ---- job 5: story sequences ----
+    // ---- story sequences ----
 
     [Fact]
     public void ADiaryPageOpensItsSequenceWhoseQuestAdvancesIsClaimedInTheJournalAndTheNextFollows()
@@ -449,7 +449,7 @@ public class QuestsTests : GameTest
         Assert.Empty(cloud.cloudItems.cloudItems);
     }
 
-    // ---- job 6: dialogs ----
+    // ---- dialogs ----
 
     [Fact]
     public void SpeakingToTheParrotFinishesTheSpeakQuestAndPlaysItsDialogOnePhrasePerContinue()
@@ -491,7 +491,7 @@ public class QuestsTests : GameTest
         Assert.Equal(-1, plot.currentQuest.QuestID);
     }
 
-    // ---- job 7: the main tutorial ----
+    // ---- the main tutorial ----
 
     [Fact]
     public void TutorialStepsShowInOrderEachEndsOnItsTriggerAndTheProgressIsSaved()
@@ -565,7 +565,7 @@ public class QuestsTests : GameTest
         Assert.False(obstacle.activeSelf);
     }
 
-    // ---- job 8: the diary ----
+    // ---- the diary ----
 
     [Fact]
     public void PickingUpAStoryItemAddsANoteWithItsPopupTheDiaryListsItAndOpeningItMarksItRead()
@@ -603,7 +603,7 @@ public class QuestsTests : GameTest
         Assert.Equal(NoteState.Read, diary.playerDiary.diaryNotes.Single(n => n.noteID == 1).noteState);
     }
 
-    // ---- job 10: localization ----
+    // ---- localization ----
 
     [Fact]
     public void TheLanguageComesFromTheSavedChoiceOrTheSystemLanguageAndSwitchingRelocalizesTheTexts()
