@@ -258,7 +258,7 @@ public class CraftingTests : GameTest
         return prefab;
     }
 
-    // ---- job 1: recipe book ----
+    // ---- recipe book ----
 
     CraftRecipesDisplayer MakeRecipeBook()
     {
@@ -386,7 +386,7 @@ public class CraftingTests : GameTest
         Assert.Equal(28, Count(9));
     }
 
-    // ---- job 2: craft queue ----
+    // ---- craft queue ----
 
     CloudStorage cloud;
     CraftQueueControllerSO queueSO;
@@ -538,7 +538,7 @@ public class CraftingTests : GameTest
         Assert.Equal(2, cloud.cloudItems.cloudItems[0].count);
     }
 
-    // ---- job 3: workbench ----
+    // ---- workbench ----
 
     WorkbenchManager benches;
     WorkbenchTimer benchTimer;
@@ -737,7 +737,7 @@ public class CraftingTests : GameTest
         Assert.Equal(10, benches.workbenches.Single().itemInCraft.itemID);
     }
 
-    // ---- job 4: technology screen ----
+    // ---- technology screen ----
 
     PlayerTechnologies techs;
     PlayerTechnologiesList techList;
@@ -925,7 +925,7 @@ public class CraftingTests : GameTest
         Assert.Equal(TechnologyState.None, stats.TechnologyState(1));
     }
 
-    // ---- job 5: tech coin pickups ----
+    // ---- tech coin pickups ----
 
     [Fact]
     public void TechCoinPickupIsRaisedOnAResourceAndGatheringItGivesATechCoin()
@@ -990,7 +990,7 @@ public class CraftingTests : GameTest
         Assert.False(stats.CanCollectTechCoin());
     }
 
-    // ---- job 6: ship build mode ----
+    // ---- ship build mode ----
 
     PlayerShipStuffStorage ship;
     RepairStorage repairs;
@@ -1336,7 +1336,7 @@ public class CraftingTests : GameTest
         Assert.Equal(1, floors.currentFloorIndex);
     }
 
-    // ---- job 7: restorable objects ----
+    // ---- restorable objects ----
 
     RestorableObjectsItemsStorage restItems;
     RestorableObjects restored;
@@ -1426,7 +1426,7 @@ public class CraftingTests : GameTest
         Assert.False(restored.IsBuildDone("island_bridge"));
     }
 
-    // ---- job 8: home buildings ----
+    // ---- home buildings ----
 
     [Fact]
     public void HomeSceneShowsTheLastBuiltLevelOfEachTechnology()
