@@ -242,12 +242,12 @@ public class GlobalMap : MonoBehaviour
 			// percentWalking is used as a fractional index into bezierPath. For 12.4, the icon
 			// lerps 40% of the way from point 12 to point 13. The path therefore needs at least
 			// ceil(max percent)+1 points.
-			int lowerIndex = (int)System.Math.Truncate((double)playerStatsSO.travelController.percentWalking);
-			int upperIndex = (int)System.Math.Ceiling((double)playerStatsSO.travelController.percentWalking);
+			int lowerIndex = (int)System.Math.Truncate(playerStatsSO.travelController.percentWalking);
+			int upperIndex = (int)System.Math.Ceiling(playerStatsSO.travelController.percentWalking);
 			// Lifts the icon by 5 units above the curve.
 			lowerPoint = new Vector3(bezierCurvesPath.bezierPath[lowerIndex].x, bezierCurvesPath.bezierPath[lowerIndex].y + 5, bezierCurvesPath.bezierPath[lowerIndex].z);
 			upperPoint = new Vector3(bezierCurvesPath.bezierPath[upperIndex].x, bezierCurvesPath.bezierPath[upperIndex].y + 5, bezierCurvesPath.bezierPath[upperIndex].z);
-			mapIconTransform.position = Vector3.Lerp(lowerPoint, upperPoint, (playerStatsSO.travelController.percentWalking - (float)System.Math.Truncate((double)playerStatsSO.travelController.percentWalking)));
+			mapIconTransform.position = Vector3.Lerp(lowerPoint, upperPoint, (playerStatsSO.travelController.percentWalking - (float)System.Math.Truncate(playerStatsSO.travelController.percentWalking)));
 
 			mapIconTimerText.text = rightTime.ToReadableString(playerStatsSO.travelController.timeToArrive);
 		}
