@@ -419,7 +419,7 @@ public class WorkbenchDisplayer : MonoBehaviour
         // An idle bench previews the selected recipe; otherwise it shows the item actually in
         // craft.
         itemInCraftDisplayer.ItemImage.sprite = itemInCraft.type == ItemInQueueType.Available ? SelectedRecipe.MainImage.sprite : sprites.GetItemSpriteById(workbenchManager.currentWorkbench.itemInCraft.itemID);
-        timeToGetReady.text = rightTime.ToReadableString((float)workbenchManager.currentWorkbench.itemInCraft.timeToCraft);
+        timeToGetReady.text = rightTime.ToReadableString(workbenchManager.currentWorkbench.itemInCraft.timeToCraft);
         timeToGetReady.gameObject.SetActive(itemInCraft.type == ItemInQueueType.InProgress);
         CountToCraftText.gameObject.SetActive(itemInCraft.type == ItemInQueueType.Available);
         itemInCraftDisplayer.countText.text = workbenchManager.currentWorkbench.itemInCraft.countToCraft.ToString();
